@@ -1,0 +1,9 @@
+namespace Valmebex.SMSMessaging {
+    public class SMSNotifyEventArgs {
+        public SMSMessage SMS;
+
+        public SMSNotifyEventArgs(SMSMessage sms) {
+            this.SMS = sms;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using Valmebex.Logger.XiLog.HW;
+using Valmebex.Logger.XiLog.HW.Properties;
+using XiLogLoggerPlugIn;
+
+namespace DalleRex.Logger.XiLog.UI.Interfaces
+{
+    /// <summary>
+    /// Contract for pages that configure a logger over a given connection mode.
+    /// </summary>
+    internal interface IManageDevice
+    {
+        XiLogLogger Logger { get; set; }
+        XiLogProperties Properties { get; set; }
+        bool IsSerialOnly { get; }
+        object ParentObject { get; set; }
+        ConnectionMode ConnectionMode { get; set; }
+    }
+
+    /// <summary>
+    /// Status page contract; PostInit and Run are driven by the hosting form.
+    /// </summary>
+    internal interface IStatus : IManageDevice
+    {
+        void Run();
+        void ShowResult();
+        void Upload();
+        void PostInit();
+        bool SaveRemote { get; set; }
+    }
+
+}
