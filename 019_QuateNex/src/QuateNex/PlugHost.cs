@@ -288,6 +288,16 @@ namespace QuateNex
 			return objPlugInForm;
 		}
 
+		DalleRex.PlugIn.IPlugInForm DalleRex.PlugIn.IHostBI.CreatePlugInForm (DalleRex.PlugIn.IPlugBI objSourcePlugIn, int iFormID)
+		{
+			return ((DalleRex.PlugIn.IHostBI)this).CreatePlugInForm(objSourcePlugIn, iFormID, null, PlugInFormFlags.None);
+		}
+
+		DalleRex.PlugIn.IPlugInForm DalleRex.PlugIn.IHostBI.CreatePlugInForm (DalleRex.PlugIn.IPlugBI objSourcePlugIn, int iFormID, object objData)
+		{
+			return ((DalleRex.PlugIn.IHostBI)this).CreatePlugInForm(objSourcePlugIn, iFormID, objData, PlugInFormFlags.None);
+		}
+
 		DalleRex.PlugIn.IPlugInForm DalleRex.PlugIn.IHostBI.CreatePlugInForm (DalleRex.PlugIn.IPlugBI objSourcePlugIn, int iFormID, object objData, DalleRex.PlugIn.PlugInFormFlags ePlugInFormFlags)
 		{
 			DalleRex.PlugIn.IPlugInForm	objPlugInForm = ((DalleRex.PlugIn.IHostBI)this).GetPlugInForm(objSourcePlugIn, iFormID);

@@ -1,7 +1,5 @@
 using System;
 
-using PlugIn;
-
 namespace QuateNex
 {
 	/// <summary>
@@ -54,12 +52,11 @@ namespace QuateNex
 		}
 
 		/// <summary>
-		/// Uses the type name of the argument itself, not of its Instance, so sorting two PlugItem
-		/// objects compares "PlugItem" with each item's own short name.
+		/// Compares the short type names of the two instances.
 		/// </summary>
 		public int CompareTo(Object aobjCmp)
 		{
-			string strCmp = aobjCmp.GetType().ToString();
+			string strCmp = aobjCmp.ToString();
 			int intPos = strCmp.LastIndexOf('.');
 			if (intPos >= 0)
 			{

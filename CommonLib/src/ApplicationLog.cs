@@ -1,0 +1,26 @@
+using System.IO;
+using System.Threading;
+
+namespace DalleRex.CommonLib
+{
+	/// <summary>The application's message log folder and the lock that guards its files.</summary>
+	public class ApplicationLog
+	{
+		private static readonly ApplicationLog m_Instance = new ApplicationLog();
+		public static readonly ReaderWriterLock LogFileLock = new ReaderWriterLock();
+		private string m_Location;
+
+		public static ApplicationLog Instance { get { return m_Instance; } }
+
+		/// <summary>The log folder; it is created when set.</summary>
+		public string Location
+		{
+			get { return m_Location; }
+			set
+			{
+				m_Location = value;
+				Directory.CreateDirectory(value);
+			}
+		}
+	}
+}

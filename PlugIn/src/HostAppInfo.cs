@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+
+namespace DalleRex.PlugIn
+{
+	/// <summary>What the host tells a plug-in about the application: its main form and database.</summary>
+	public class HostAppInfo
+	{
+		private Form m_FormTop;
+		private IPlugBI m_Database;
+
+		public HostAppInfo(Form formTop, IPlugBI database)
+		{
+			m_FormTop = formTop;
+			m_Database = database;
+		}
+
+		public Form FormTop { get { return m_FormTop; } }
+		public IPlugBI Database { get { return m_Database; } }
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Forms;
+
+namespace DalleRex.PlugIn
+{
+	/// <summary>
+	/// A menu item of a plug-in; Title is the text of the host's top-level menu it is filed under.
+	/// </summary>
+	public class PWMenuItem : MenuItem
+	{
+		private string m_Title;
+		private IPlugBI m_Source;
+
+		public PWMenuItem(string text, string title, IPlugBI source) : base(text)
+		{
+			m_Title = title;
+			m_Source = source;
+		}
+
+		public PWMenuItem(string text, string title, IPlugBI source, EventHandler click) : base(text, click)
+		{
+			m_Title = title;
+			m_Source = source;
+		}
+
+		public string Title { get { return m_Title; } }
+	}
+}
