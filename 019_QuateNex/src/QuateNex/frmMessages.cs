@@ -164,11 +164,11 @@ namespace QuateNex
             this.listView.Font = null;
             this.listView.FullRowSelect = true;
             this.listView.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView.Groups"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView.Groups1"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView.Groups2"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView.Groups3"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView.Groups4")))});
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView.Groups")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView.Groups1")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView.Groups2")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView.Groups3")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView.Groups4"))});
             this.listView.Name = "listView";
             this.listView.ShowGroups = false;
             this.listView.ShowItemToolTips = true;
