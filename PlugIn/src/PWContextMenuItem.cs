@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using DalleRex.CommonData;
 
 namespace DalleRex.PlugIn
@@ -23,25 +22,22 @@ namespace DalleRex.PlugIn
 	/// Click is a plain delegate that the browser calls with the selected object; without one
 	/// (OldStyleTrigger) the browser sends "sentpwobject" to the source plug-in.
 	/// </summary>
-	public class PWContextMenuItem : MenuItem
+	public class PWContextMenuItem : PWMenuItem
 	{
 		private ObjectType m_Types;
-		private IPlugBI m_Source;
 		public new PWContextMenuClickedEventHandler Click;
 
 		public PWContextMenuItem(string text, ObjectType types, IPlugBI source) : this(text, types, source, null)
 		{
 		}
 
-		public PWContextMenuItem(string text, ObjectType types, IPlugBI source, PWContextMenuClickedEventHandler click) : base(text)
+		public PWContextMenuItem(string text, ObjectType types, IPlugBI source, PWContextMenuClickedEventHandler click) : base(text, null, source)
 		{
 			m_Types = types;
-			m_Source = source;
 			Click = click;
 		}
 
 		public ObjectType ObjectType { get { return m_Types; } }
-		public IPlugBI SourcePlugIn { get { return m_Source; } }
 		public bool OldStyleTrigger { get { return Click == null; } }
 	}
 }

@@ -24,5 +24,6 @@ namespace DalleRex.PlugIn
 		}
 
 		public string Title { get { return m_Title; } }
+		public IPlugBI SourcePlugIn { get { return m_Source; } }
 	}
 }
