@@ -225,16 +225,31 @@ namespace DalleRex.CommonData
 			return block;
 		}
 
-		/// <summary>Adds the other data's events to the blocks of their kind and channel, and its parameters.</summary>
+		/// <summary>
+		/// Adds the other data's events to the blocks of their kind and channel (leaving out those
+		/// already there: same class, time and description), and its parameters.
+		/// </summary>
 		public void Merge(EventData other)
 		{
 			foreach (EventDataBlock block in other.m_Blocks)
 			{
 				EventDataBlock own = Block(block.Type, block.Channel);
-				own.EventDataEntries.AddRange(block.EventDataEntries);
+				HashSet<string> held = new HashSet<string>();
+				foreach (EventEntry entry in own.EventDataEntries)
+					held.Add(Key(entry));
+				foreach (EventEntry entry in block.EventDataEntries)
+				{
+					if (held.Add(Key(entry)))
+						own.AddEvent(entry);
+				}
 				foreach (KeyValuePair<string, object> parameter in block.ExtraParameters)
 					own.ExtraParameters[parameter.Key] = parameter.Value;
 			}
+		}
+
+		private static string Key(EventEntry entry)
+		{
+			return entry.GetType().Name + entry.EventTime.Ticks + entry.Description;
 		}
 
 		/// <summary>The number of entries of the block in the given state from 'from' up to (not including) 'to'.</summary>

@@ -279,7 +279,7 @@ namespace DalleRex.CommonData
 		/// <summary>
 		/// Adds readings at this function's interval from start on. They are converted from the
 		/// given units to this function's units (a function without units takes them); a reading
-		/// at a time already held replaces the one there.
+		/// at a time already held replaces the one there, and readings just after a block join it.
 		/// </summary>
 		public void AddLoggedDataBlock(DateTime start, double[] values, DataUnitsEnum units)
 		{
@@ -295,6 +295,8 @@ namespace DalleRex.CommonData
 					run = null;
 					continue;
 				}
+				if (run == null)
+					run = m_Blocks.Find(delegate(LoggedDataBlock block) { return m_DataInterval > TimeSpan.Zero && block.TimeOf(block.List.Count) == time; });
 				if (run == null)
 				{
 					run = new LoggedDataBlock(this, time);

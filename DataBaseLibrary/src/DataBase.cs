@@ -268,11 +268,14 @@ namespace DalleRex.DataBaseLibrary
 
 		/// <summary>
 		/// Adds a node under the parent (the root without one) and raises the add event. A site's
-		/// name is unique in the database: asking for an existing one gives that site.
+		/// name is unique in the database: asking for an existing one gives that site. An illegal
+		/// name throws.
 		/// </summary>
 		public PWObject AddPWObject(string name, ObjectType type, PWObject parent, bool a_blnExpanded)
 		{
 			PWObject obj;
+			if (!IsLegalPWObjectName(ref name))
+				throw new ArgumentException("Not a legal name: '" + name + "'");
 			lock (m_Lock)
 			{
 				parent = parent ?? m_Root;
@@ -335,7 +338,7 @@ namespace DalleRex.DataBaseLibrary
 					Save();
 					string oldPath = GetSitePath(obj);
 					obj.Name = newName;
-					if (Directory.Exists(oldPath) && !string.Equals(oldPath, GetSitePath(obj), StringComparison.OrdinalIgnoreCase))
+					if (Directory.Exists(oldPath) && oldPath != GetSitePath(obj))
 						Directory.Move(oldPath, GetSitePath(obj));
 					RenameSiteFiles(obj, oldName);
 				}
@@ -388,7 +391,7 @@ namespace DalleRex.DataBaseLibrary
 					m_EventData[site].EventDataBlocks.Remove(m_EventData[site].GetEventDataBlock((EventDataBlockTypes)obj.CustomValues["EventDataType"], (string)obj.CustomValues["Channel"]));
 				if (site != null && site != obj)
 					m_Unsaved.Add(site);
-				foreach (PWObject removedSite in Sites(obj))
+				foreach (PWObject removedSite in Nodes(obj, ObjectType.Site))
 				{
 					Forget(removedSite);
 					if (Directory.Exists(GetSitePath(removedSite)))
@@ -400,15 +403,6 @@ namespace DalleRex.DataBaseLibrary
 				OnRemovePWObjectEventHandler(this, new PWObjectEventArgs(obj));
 			if (obj.IsSite())
 				UpdateViewMatches(obj);
-		}
-
-		/// <summary>The node itself if it is a site, and every site below it.</summary>
-		private static List<PWObject> Sites(PWObject obj)
-		{
-			List<PWObject> sites = obj.Select(delegate(PWObject o) { return o.IsSite(); }, true);
-			if (obj.IsSite())
-				sites.Add(obj);
-			return sites;
 		}
 
 		/// <summary>Drops what the database holds of a site that left the tree.</summary>
@@ -910,27 +904,37 @@ namespace DalleRex.DataBaseLibrary
 
 		#region Views and the PDA
 
-		/// <summary>Takes the views the user edited: raises removed, added and renamed events, then fills each view's sites.</summary>
+		/// <summary>
+		/// Takes the views the user edited and fills each with its sites. A view whose name is
+		/// gone raises the removed event; a new name in the place of a gone one the name changed
+		/// event; any other new name the added event.
+		/// </summary>
 		public void UpdateViews(List<DynamicGroup> views)
 		{
 			List<DynamicGroup> old = m_Views;
 			m_Views = views;
-			foreach (DynamicGroup view in old)
+			Predicate<DynamicGroup> kept = delegate(DynamicGroup view) { return views.Exists(delegate(DynamicGroup v) { return v.Name == view.Name; }); };
+			foreach (DynamicGroup view in old.FindAll(delegate(DynamicGroup v) { return !kept(v); }))
 			{
-				if (!views.Exists(delegate(DynamicGroup v) { return v.Name == view.Name; }) && OnViewRemoved != null)
+				if (OnViewRemoved != null)
 					OnViewRemoved(this, new ViewEventArgs(view));
 			}
 			for (int i = 0; i < views.Count; i++)
 			{
 				MatchSites(views[i]);
-				DynamicGroup before = old.Find(delegate(DynamicGroup v) { return v.Name == views[i].Name; });
-				if (before == null && i < old.Count && !views.Exists(delegate(DynamicGroup v) { return v.Name == old[i].Name; }) && OnViewNameChanged != null)
-					OnViewNameChanged(this, new RenamedEventArgs(WatcherChangeTypes.Renamed, m_Location, views[i].Name, old[i].Name));
-				else if (before == null && OnViewAdded != null)
+				if (old.Exists(delegate(DynamicGroup v) { return v.Name == views[i].Name; }))
+					continue;
+				if (i < old.Count && !kept(old[i]))
+				{
+					if (OnViewNameChanged != null)
+						OnViewNameChanged(this, new RenamedEventArgs(WatcherChangeTypes.Renamed, m_Location, views[i].Name, old[i].Name));
+				}
+				else if (OnViewAdded != null)
+				{
 					OnViewAdded(this, new ViewEventArgs(views[i]));
+				}
 			}
-			lock (m_Lock)
-				Save();
+			Save();
 		}
 
 		private void MatchSites(DynamicGroup view)
