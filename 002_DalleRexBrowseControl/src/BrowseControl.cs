@@ -133,7 +133,7 @@ namespace DalleRex.BrowseControl
             // The sorter is set before any node is added.
             m_objBrowseControl.TreeViewNodeSorter = new CommonData.PWObjectNodeSorter();
 
-            m_trnViews = new TreeNode(string.Format(DalleRex.Language.srViews));
+            m_trnViews = new TreeNode(string.Format(Language.srViews));
             m_trnRootNode = new System.Windows.Forms.TreeNode(Language.srDataBase);
 
             // Reading Handle forces the window handle to exist now. Without a handle,
@@ -1044,7 +1044,7 @@ namespace DalleRex.BrowseControl
                         }
                         catch (Exception ex)
                         {
-                            MessageBox.Show(ex.Message, DalleRex.Language.srDalleRex);
+                            MessageBox.Show(ex.Message, Language.srDalleRex);
                         }
                     }
                     else
@@ -1609,7 +1609,7 @@ namespace DalleRex.BrowseControl
                     }
                     else
                     {
-                        MessageBox.Show(DalleRex.Language.srNoSuitableDataFound);
+                        MessageBox.Show(Language.srNoSuitableDataFound);
                     }
                 }
             }
@@ -2203,7 +2203,7 @@ namespace DalleRex.BrowseControl
             }
             catch (Exception exception)
             {
-                MessageBox.Show(exception.Message, DalleRex.Language.srDalleRex);
+                MessageBox.Show(exception.Message, Language.srDalleRex);
             }
             // This is true only when RemovePWObject was called and did not throw.
             return blDeleted;
@@ -2318,7 +2318,7 @@ namespace DalleRex.BrowseControl
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, DalleRex.Language.srDalleRex);
+                MessageBox.Show(ex.Message, Language.srDalleRex);
             }
         }
 
@@ -3040,29 +3040,29 @@ namespace DalleRex.BrowseControl
             {
                 // New items are created on every call, and GreyButtons works on whichever were
                 // created last.
-                m_mniDelete = new PWMenuItem(Language.srDelete, DalleRex.Language.srDataBase, this);
+                m_mniDelete = new PWMenuItem(Language.srDelete, Language.srDataBase, this);
                 m_mniDelete.Click += new EventHandler(mniDeleteMenuItem_Click);
                 m_mniBulkDelete = new PWMenuItem(Language.srBulkDelete,
-                    DalleRex.Language.srDataBase, this);
+                    Language.srDataBase, this);
                 m_mniBulkDelete.Click += new EventHandler(mniBulkDeleteMenuItem_Click);
 
-                m_mniViews = new PWMenuItem(Language.srViews, DalleRex.Language.srDataBase, this);
+                m_mniViews = new PWMenuItem(Language.srViews, Language.srDataBase, this);
                 m_mniViews.Click += new EventHandler(m_mniViews_Click);
 
 
-                m_mniBulkMove = new PWMenuItem(Language.srBulkMove, DalleRex.Language.srDataBase, this);
+                m_mniBulkMove = new PWMenuItem(Language.srBulkMove, Language.srDataBase, this);
                 m_mniBulkMove.Click += new EventHandler(mniBulkMoveMenuItem_Click);
 
 
-                m_mniRename = new PWMenuItem(Language.srRename, DalleRex.Language.srDataBase, this);
+                m_mniRename = new PWMenuItem(Language.srRename, Language.srDataBase, this);
                 m_mniRename.Click += new EventHandler(mniRenameMenuItem_Click);
-                mniSeparator = new PWMenuItem("-", DalleRex.Language.srDataBase, this);
+                mniSeparator = new PWMenuItem("-", Language.srDataBase, this);
                 // The separator is only returned together with the format data type entry.
                 if (m_bShowFormatDataMenu)
                 {
                     // This might occasionally need to be hidden.
                     m_mniChangeType = new PWMenuItem(Language.srFormatDataType,
-                        DalleRex.Language.srDataBase, this);
+                        Language.srDataBase, this);
                     m_mniChangeType.Click += new EventHandler(m_mniChangeTypeMenuItem_Click);
                 }
                 if (m_bShowFormatDataMenu)
@@ -3264,7 +3264,7 @@ namespace DalleRex.BrowseControl
             }
             catch (Exception exception)
             {
-                MessageBox.Show(exception.Message, DalleRex.Language.srDalleRex);
+                MessageBox.Show(exception.Message, Language.srDalleRex);
             }
             finally
             {
