@@ -35,7 +35,7 @@ namespace DalleRex.Reporting
 		{
 			if (db != null)
 			{
-				BasePWObject site = DataBase.GetAssociatedSite((PWObject)pwChild);
+				BasePWObject site = DataBase.GetAssociatedSite(pwChild as PWObject);
 				if (site != null)
 				{
 					if (SiteName.Length > 0)

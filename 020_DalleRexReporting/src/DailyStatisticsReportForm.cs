@@ -8,7 +8,6 @@ using Valmebex.Utilities;
 
 using DalleRex.CommonLib;
 using DalleRex.CommonData;
-using DalleRex.DataBase;
 
 namespace DalleRex.Reporting
 {
@@ -739,8 +738,8 @@ namespace DalleRex.Reporting
 		/// <summary>
 		/// The first Totalized, Minimum or Maximum reader decides the units and ends the scan.
 		/// Otherwise the last TotalizedVolumeCalculated or MeterReading reader seen decides them,
-		/// and the result is null if there is none. AddLegendItem reads ShortDescription from the
-		/// result, so each channel needs at least one of these readers.
+		/// and the result is null if there is none: such a channel has no daily statistics and is
+		/// left out of the report.
 		/// </summary>
 		DataUnitsType GetDataUnits(ArrayList a_arReadingInfo)
 		{
@@ -1041,14 +1040,16 @@ namespace DalleRex.Reporting
 					}
 
 					DataUnitsType duData = GetDataUnits(arReadingInfo);
+					if (duData == null)
+						continue;
 		
 					arLegendList.Add(AddLegendItem(duData, objChannelInfo.SiteName, objChannelInfo.ChannelDesc));
 
 					// Days start at midnight of the start date, and EndDate is compared with <=,
 					// so an EndDate of 15:00 still includes that day.
 					DateTime dtCurrent = new DateTime(objReportInfo.StartDate.Year, objReportInfo.StartDate.Month, objReportInfo.StartDate.Day, 0, 0, 0, 0);
-					// Reset for each channel.
-					double dLastMeterReading = 0;
+					// Reset for each channel; no volume is given until a previous meter reading is known.
+					double dLastMeterReading = LoggingFunction.NO_VALUE;
 					for (; dtCurrent <= objReportInfo.EndDate; dtCurrent = dtCurrent.AddDays(1.0))
 					{
 						bool	blnDayFound = false;

@@ -8,7 +8,6 @@ using Valmebex.Win32;
 using System.Collections;
 using System.Drawing.Printing;
 using Valmebex.Utilities;
-using EventsReport;
 using System.Reflection;
 
 namespace DalleRex.Reporting
@@ -555,7 +554,7 @@ namespace DalleRex.Reporting
 			return iReturnWidth;
 		}
 
-		private void PopulateReportList(ReportInfo objReportInfo, bool bResizeWindow)
+		private void PopulateReportList(EventsReport.ReportInfo objReportInfo, bool bResizeWindow)
 		{
 			lsvReport.Items.Clear();
 
@@ -564,7 +563,7 @@ namespace DalleRex.Reporting
 				ListViewItem objItem;
 				ArrayList arRows = new ArrayList();
 
-				foreach(EventInfo objEventInfo in objReportInfo.Events)
+				foreach(EventsReport.EventInfo objEventInfo in objReportInfo.Events)
 				{
 					foreach (EventDataBlock objEventDataBlock in objEventInfo.EventData.EventDataBlocks)
 					{

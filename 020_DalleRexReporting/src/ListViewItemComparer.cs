@@ -43,10 +43,10 @@ namespace DalleRex.Reporting
                 sComp = DateTime.Compare(dt1, dt2);
             }
 
-            if (Ascending == true)
+            if (Ascending == false)
             {
-                // Negating reverses the order, so Ascending == true yields descending text or date
-                // order; the default constructor therefore sorts column 0 descending.
+                // Negating reverses the order, so Ascending == false yields descending text or
+                // date order.
                 sComp = -sComp;
             }
 

@@ -239,10 +239,11 @@ namespace DalleRex.Reporting
                     repInfo.ReadingInterval = (ReadingInterval)(ReadingIntervalEnum)(int)lf.DataInterval.TotalSeconds;
                 }
 
-                // Each call overwrites these, so the report keeps the range of the last loaded
-                // series, not the overall minimum and maximum.
-                repInfo.MinDate = start;
-                repInfo.MaxDate = end;
+                // The report covers the earliest start and latest end of the series loaded.
+                if (start < repInfo.MinDate)
+                    repInfo.MinDate = start;
+                if (end > repInfo.MaxDate)
+                    repInfo.MaxDate = end;
             }
         }
 

@@ -545,15 +545,14 @@ namespace DalleRex.Reporting
 			int nBlockWidth = GetBlockWidth(objGraphics, rcBounds);
 			int nBlockHeight = GetBlockHeight();
 
-			int nBlocksPerRow = (rcBounds.Width)/ nBlockWidth;
-			int nBlocksPerColumn = rcBounds.Height/ nBlockHeight;
+			// The blocks are counted as GetBlocksPerPage counts them (the last block needs no
+			// trailing gap); on the first page rcBounds is already the space above the legend.
+			int nBlocksPerRow = (rcBounds.Width + BLOCK_GAP_X)/ nBlockWidth;
+			int nBlocksPerColumn = (rcBounds.Height + BLOCK_GAP_Y)/ nBlockHeight;
 
-			// StartItemIndex stays 0 only until the first page's table has been laid out, so only
-			// that page counts the legend's space.
-			int nReadingsPerPage = GetBlocksPerPage(
-				objGraphics, rcBounds, m_objPrintHelpers.StartItemIndex == 0) * NUM_READINGS_PER_BLOCK;
-			// CurrentPage is used as 1-based here, so page 1 starts at item 0.
-			int nStartItem = m_objPrintHelpers.CurrentPage * nReadingsPerPage - nReadingsPerPage;
+			int nReadingsPerPage = nBlocksPerRow * nBlocksPerColumn * NUM_READINGS_PER_BLOCK;
+			// The page starts after the readings of the pages before it.
+			int nStartItem = m_objPrintHelpers.StartItemIndex;
 
 			// Centres the grid of blocks on the page. The trailing gap is added back because the
 			// last block's gap is left blank.
@@ -569,7 +568,7 @@ namespace DalleRex.Reporting
 					Rectangle rcBlockBounds = new Rectangle ( 
 						ptOffset.X + rcBounds.Left + nBlockWidth * j, 
 						ptOffset.Y + rcBounds.Top + nBlockHeight * i, 
-						nBlockWidth - BLOCK_GAP_Y, 
+						nBlockWidth - BLOCK_GAP_X, 
 						nBlockHeight - BLOCK_GAP_Y);
 
 					// In measure-only mode nothing is drawn, but the item index still advances so
@@ -583,8 +582,7 @@ namespace DalleRex.Reporting
 				}
 			}
 
-			// Moves StartItemIndex past this page, so later pages are no longer treated as the
-			// first.
+			// Moves StartItemIndex past this page, where the next page starts.
 			m_objPrintHelpers.StartItemIndex += nReadingsPerPage;
 		}
 

@@ -695,9 +695,7 @@ namespace DalleRex.Reporting
 				}
 				else
 				{
-					// The channel named here comes from the first event data block, not from
-					// m_strChannel.
-					DalleRex.CommonLib.ModelessMessageBox.Show(string.Format("{0} {1}", (string)resourceManager.GetString("srNoDataToDisplay"), ((EventDataBlock)objReportInfo.EventData.EventDataBlocks[0]).ExtraParameters["Channel"]));
+					DalleRex.CommonLib.ModelessMessageBox.Show(string.Format("{0} {1}", (string)resourceManager.GetString("srNoDataToDisplay"), m_strChannel));
 					m_blnNoData = true;
 				}
 			}

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Valmebex.Win32;
 using DalleRex.CommonData;
 using DalleRex.CommonLib;
-using DalleRex.CommonPlugInInterface;
 using DalleRex.DataBaseLibrary;
 using DalleRex.PlugIn;
 using IWin32Window = System.Windows.Forms.IWin32Window;
@@ -777,11 +776,11 @@ namespace DalleRex.Reporting
 
             // NaN marks a flow rate not yet read. The stored parameter is used only on the first
             // population, and later runs keep the edited value. With no "FlowRate" key the rate is
-            // 0.
+            // 1, as the derived function takes it.
             if (double.IsNaN(m_dFlowRate))
             {
                 double fFlowRate = m_objEventDataBlock.ExtraParameters.ContainsKey("FlowRate") ?
-                    double.Parse(m_objEventDataBlock.ExtraParameters["FlowRate"], objLanguageConverter.NumberFormat) : 0;
+                    double.Parse(m_objEventDataBlock.ExtraParameters["FlowRate"], objLanguageConverter.NumberFormat) : 1;
                 m_dOriginalFlowRate = fFlowRate;
                 m_dFlowRate = fFlowRate;
             }

@@ -4,16 +4,10 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Valmebex.Utilities;
-using DalleRex.Common;
-using DalleRex.DataControlLibrary;
 using DalleRex.PlugIn;
 using DalleRex.DataBaseLibrary;
 using DalleRex.CommonData;
-using DalleRex.Messaging;
-using DalleRex.Languages;
 using System.Reflection;
-using DalleRex.Data;
-using DalleRex.DataControlLibrary.Designers;
 using Microsoft.Win32;
 using DalleRex.CommonLib;
 using DalleRex.Reporting;
@@ -258,11 +252,9 @@ namespace DalleRex.Reporting
 					EventDataBlock eventDataBlock = eventData.GetEventDataBlock(EventDataBlockTypes.ChangedOfState, channel);
 					if (eventDataBlock != null && eventDataBlock.EventDataEntries.Count > 0)
 					{
-						// A block counts as in range when its start or its end falls inside the
-						// selected dates. A block that begins before the range and ends after it
-						// matches neither test and is skipped.
-						if ((eventData.StartDate >= a_objPWObject.SelectedDataStart && eventData.StartDate <= a_objPWObject.SelectedDataEnd) ||
-							(eventData.EndDate >= a_objPWObject.SelectedDataStart && eventData.EndDate <= a_objPWObject.SelectedDataEnd))
+						// The events count as in range when their span and the selected dates
+						// overlap.
+						if (eventData.StartDate <= a_objPWObject.SelectedDataEnd && eventData.EndDate >= a_objPWObject.SelectedDataStart)
 						{
 							bool bExist = false;
 							ArrayList arr = new ArrayList();
@@ -321,10 +313,9 @@ namespace DalleRex.Reporting
 				EventDataBlock eventDataBlock = eventData.GetEventDataBlock(EventDataBlockTypes.ChangedOfState, channel);
 				if (eventDataBlock != null && eventDataBlock.EventDataEntries.Count > 0)
 				{
-					// Uses the same start-or-end overlap test as the local path, applied once per
-					// channel of the remote event data.
-					if ((eventData.StartDate >= rpw.SelectedDataStart && eventData.StartDate <= rpw.SelectedDataEnd) ||
-						(eventData.EndDate >= rpw.SelectedDataStart && eventData.EndDate <= rpw.SelectedDataEnd))
+					// Uses the same overlap test as the local path, applied once per channel of the
+					// remote event data.
+					if (eventData.StartDate <= rpw.SelectedDataEnd && eventData.EndDate >= rpw.SelectedDataStart)
 					{
 						// Here the channel list is shared across all channels of the remote
 						// object, so a name found under several blocks is reported only once.

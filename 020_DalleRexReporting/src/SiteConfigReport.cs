@@ -262,9 +262,10 @@ namespace DalleRex.Reporting
 				if (objReportNativeArg.Ranges.Count > 0)
 				{
 					ReportInfo objReportInfo = new ReportInfo();
-					foreach (PWObject objPWObject in objReportNativeArg.Ranges) // iterate over ranges
+					foreach (BasePWObject objPWObject in objReportNativeArg.Ranges) // iterate over ranges
 					{
-						m_objDatabase.RecurseObjects(new RecurseObjectsHandler(AddSite), objPWObject, objReportInfo);
+						if (objPWObject is PWObject)
+							m_objDatabase.RecurseObjects(new RecurseObjectsHandler(AddSite), (PWObject)objPWObject, objReportInfo);
 					}
 					// m_iReportCount keeps rising across calls, so each report form gets a new ID.
 					if (objReportInfo.Sites.Count > 0) // at least one site

@@ -49,13 +49,13 @@ namespace SamRange
 				{
 					this.calSel.SelectionStart = this.calSel.MinDate;
 					this.calSel.SelectionEnd = this.calSel.MinDate;
-					this.dtpSel.Text = this.calSel.MinDate.ToString();
+					this.dtpSel.Value = this.calSel.MinDate;
 				}
 				else
 				{
 					this.calSel.SelectionStart = this.ItemData;
 					this.calSel.SelectionEnd = this.ItemData;
-					this.dtpSel.Text = this.ItemData.ToString();
+					this.dtpSel.Value = this.ItemData;
 				}
 				this.Text = astrTitle;
 				this.grpCal.Text = String.Format("  {0}  -  {1}", mobjItem.DataStart.ToString("dd MMM yyyy"),

@@ -46,6 +46,9 @@ namespace DalleRex.CommonData
 			get { return m_Parent == null || m_Parent.m_Parent == null ? m_Name : m_Parent.FullName + "\\" + m_Name; }
 		}
 
+		/// <summary>The full name, for messages and lists.</summary>
+		public string LongName { get { return FullName; } }
+
 		internal BasePWObject ParentObject { get { return m_Parent; } }
 
 		/// <summary>The site this node is or belongs to; null above sites.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Xml;
 
@@ -56,7 +57,7 @@ namespace DalleRex.CommonData
 		private EventDataBlockTypes m_Type;
 		private string m_Channel;
 		private ArrayList m_Entries = new ArrayList();
-		private Dictionary<string, object> m_ExtraParameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+		private StringDictionary m_ExtraParameters = new StringDictionary();
 
 		public EventDataBlock(EventDataBlockTypes type)
 		{
@@ -65,7 +66,8 @@ namespace DalleRex.CommonData
 
 		public EventDataBlockTypes Type { get { return m_Type; } }
 		public ArrayList EventDataEntries { get { return m_Entries; } }
-		public Dictionary<string, object> ExtraParameters { get { return m_ExtraParameters; } }
+		/// <summary>The block's parameters as text, by name in any case ("HeightPerTip", "FlowRate", "activeHigh", "Channel").</summary>
+		public StringDictionary ExtraParameters { get { return m_ExtraParameters; } }
 
 		/// <summary>The channel given, else the "Channel" parameter, else "".</summary>
 		public string Channel
@@ -74,8 +76,7 @@ namespace DalleRex.CommonData
 			{
 				if (m_Channel != null)
 					return m_Channel;
-				object channel;
-				return m_ExtraParameters.TryGetValue("Channel", out channel) ? Convert.ToString(channel) : "";
+				return m_ExtraParameters["Channel"] ?? "";
 			}
 			set { m_Channel = value; }
 		}
@@ -87,7 +88,7 @@ namespace DalleRex.CommonData
 
 		public void AddParameter(string name, object value)
 		{
-			m_ExtraParameters[name] = value;
+			m_ExtraParameters[name] = Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>The block type named by the text; None if none matches.</summary>
@@ -242,8 +243,8 @@ namespace DalleRex.CommonData
 					if (held.Add(Key(entry)))
 						own.AddEvent(entry);
 				}
-				foreach (KeyValuePair<string, object> parameter in block.ExtraParameters)
-					own.ExtraParameters[parameter.Key] = parameter.Value;
+				foreach (DictionaryEntry parameter in block.ExtraParameters)
+					own.ExtraParameters[(string)parameter.Key] = (string)parameter.Value;
 			}
 		}
 
@@ -353,8 +354,8 @@ namespace DalleRex.CommonData
 
 		private static double Parameter(EventDataBlock block, string name)
 		{
-			object value;
-			return block.ExtraParameters.TryGetValue(name, out value) ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : 1;
+			string value = block.ExtraParameters[name];
+			return value != null ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : 1;
 		}
 
 		/// <summary>One reading per event of the block, at the event's time: a threshold event's value, else its state number.</summary>
@@ -390,11 +391,11 @@ namespace DalleRex.CommonData
 				XmlElement blockElement = (XmlElement)element.AppendChild(element.OwnerDocument.CreateElement("Block"));
 				blockElement.SetAttribute("Type", EnumText.Name(block.Type));
 				blockElement.SetAttribute("Channel", block.Channel);
-				foreach (KeyValuePair<string, object> parameter in block.ExtraParameters)
+				foreach (DictionaryEntry parameter in block.ExtraParameters)
 				{
 					XmlElement parameterElement = (XmlElement)blockElement.AppendChild(element.OwnerDocument.CreateElement("Parameter"));
-					parameterElement.SetAttribute("Name", parameter.Key);
-					parameterElement.SetAttribute("Value", Convert.ToString(parameter.Value, CultureInfo.InvariantCulture));
+					parameterElement.SetAttribute("Name", (string)parameter.Key);
+					parameterElement.SetAttribute("Value", (string)parameter.Value);
 				}
 				foreach (EventEntry entry in block.EventDataEntries)
 					entry.WriteXml((XmlElement)blockElement.AppendChild(element.OwnerDocument.CreateElement("Event")));

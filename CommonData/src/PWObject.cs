@@ -72,9 +72,6 @@ namespace DalleRex.CommonData
 		public string SerialNumber { get { return m_SerialNumber; } set { m_SerialNumber = value ?? ""; } }
 		public string SiteID { get { return m_SiteID; } set { m_SiteID = value ?? ""; } }
 
-		/// <summary>The full name, for messages.</summary>
-		public string LongName { get { return FullName; } }
-
 		/// <summary>The full name, and for a site its logger family, phone and serial number where known.</summary>
 		public string ToolTipText
 		{

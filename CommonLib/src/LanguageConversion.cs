@@ -16,5 +16,11 @@ namespace DalleRex.CommonLib
 		{
 			get { return CultureInfo.InvariantCulture.NumberFormat; }
 		}
+
+		/// <summary>A number typed by a user, with either a point or a comma as its decimal separator.</summary>
+		public static double NumberSeparatorDouble(string text)
+		{
+			return double.Parse(text.Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+		}
 	}
 }

@@ -21,7 +21,7 @@ namespace DalleRex.DataBaseLibrary
 	/// written when it changes; logged and event data when "savedatabase" arrives (on exit) or
 	/// the tree next changes.
 	/// </summary>
-	public class DataBase : IPlugBI
+	public class DataBase : IDatabase
 	{
 		/// <summary>How the browse tree orders its nodes.</summary>
 		public enum NodeSortType

@@ -6,15 +6,15 @@ namespace DalleRex.PlugIn
 	public class HostAppInfo
 	{
 		private Form m_FormTop;
-		private IPlugBI m_Database;
+		private IDatabase m_Database;
 
 		public HostAppInfo(Form formTop, IPlugBI database)
 		{
 			m_FormTop = formTop;
-			m_Database = database;
+			m_Database = database as IDatabase;
 		}
 
 		public Form FormTop { get { return m_FormTop; } }
-		public IPlugBI Database { get { return m_Database; } }
+		public IDatabase Database { get { return m_Database; } }
 	}
 }

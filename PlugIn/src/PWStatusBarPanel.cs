@@ -8,13 +8,15 @@ namespace DalleRex.PlugIn
 	/// </summary>
 	public class PWStatusBarPanel : StatusBarPanel
 	{
+		internal StatusBarDrawItemEventHandler m_DrawItem;
+
 		public PWStatusBarPanel()
 		{
 		}
 
 		public virtual StatusBarDrawItemEventHandler OnStatusBarDrawItemEventHandler
 		{
-			get { return null; }
+			get { return m_DrawItem; }
 		}
 	}
 }
