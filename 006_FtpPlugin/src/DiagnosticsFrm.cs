@@ -730,6 +730,13 @@ namespace FtpPlugin
 
         protected override void Dispose(bool disposing)
         {
+            // The download form disposes this window without closing it: stop the timer and the
+            // log events here too, or they reach the disposed window.
+            if (disposing && timer != null)
+            {
+                timer.Dispose();
+                DiagnosticsFrm_FormClosing(this, null);
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
