@@ -357,11 +357,10 @@ namespace TelbeNo
 
         private GALNOZOFile GetFile(DateTime fileTime, string siteName, ref bool isExistingFile)
         {
-            DateTime yesterday = DateTime.Now;
             GALNOZOFile galnozoFile = null;
-            // The file gets the current time, not fileTime, and is always new; isExistingFile is
-            // left as it was.
-            galnozoFile = new GALNOZOFile() { TimeStamp = yesterday, SiteName = siteName };
+            // The file is stamped with the end of its window, so the windows of one export get
+            // files of their own; it is always new, and isExistingFile is left as it was.
+            galnozoFile = new GALNOZOFile() { TimeStamp = fileTime, SiteName = siteName };
 
             return galnozoFile;
         }

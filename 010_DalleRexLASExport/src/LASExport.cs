@@ -36,7 +36,7 @@ namespace DalleRex.LASExport
 		{
 			get
 			{
-				return "Geremi";
+				return "LAS";
 			}
 		}
 
@@ -195,8 +195,7 @@ namespace DalleRex.LASExport
 				//call the RecurseObjects function.  This will go through our LoggingFunction objects and call ExportObject(LoggingFunction, paramater),
 				//which we implement to actually create and write our LAS files.
 				objPWObject.RecurseObjects(new PWObject.RecurseObjectsHandler(ExportObject), objExportInfo);
-				// SuccessfulExportCount is never incremented in the shown code, so this adds the
-				// zero set on the line above.
+				// LASFile counts each series it writes in SuccessfulExportCount.
 				nObjectsExported += objExportInfo.SuccessfulExportCount;
 			} finally {
 				System.Threading.Thread.CurrentThread.CurrentCulture = ci;

@@ -7,6 +7,9 @@ using System.Reflection;
 using System.Resources;
 using System.Text;
 using DalleRex.DataBaseLibrary;
+using DalleRex.PlugIn;
+using System.Xml;
+using Valmebex.Utilities;
 
 namespace DalleRex.LASExport
 {
@@ -30,7 +33,8 @@ namespace DalleRex.LASExport
         public static ArrayList m_arlPermissibleSites = new ArrayList();
         #endregion
 
-        public static string DataBaseFilePath = "";
+        /// <summary>The folder of meters.db (ending with a separator), from the settings; "" until set there.</summary>
+        public static string DataBaseFilePath = new ConfigFile().GetString("LASExport", "DataBaseFilePath", "");
 
         public LASFile(Encoding textEncoding)
 		{
@@ -106,6 +110,7 @@ namespace DalleRex.LASExport
 
 							}while(objLoggingFunction.GetNextReading(out dDatum,out dtTime,dtFinishTime,ref bFirst));
 						}
+						a_objExportInfo.SuccessfulExportCount++;
 					} else {
 						bWriteSuccessful = false;
 					}
@@ -127,9 +132,17 @@ namespace DalleRex.LASExport
         }
         #endregion
 
+        /// <summary>Reads the permissible sites, the Name of each Site element of meters.db.</summary>
         private static void LoadSiteNamesFromLASDatabase()
         {
-            FileStream xmlStream = File.OpenRead(DataBaseFilePath + LAS_DATABASE_FILE);
+            using (FileStream xmlStream = File.OpenRead(DataBaseFilePath + LAS_DATABASE_FILE))
+            {
+                XmlDocument document = new XmlDocument();
+                document.Load(xmlStream);
+                m_arlPermissibleSites.Clear();
+                foreach (XmlElement site in document.GetElementsByTagName("Site"))
+                    m_arlPermissibleSites.Add(site.GetAttribute("Name"));
+            }
         }
 
         private string FormatLine(DateTime a_objDateTime)

@@ -21,7 +21,7 @@ namespace Valmebex.Export.SchneiderCitectFormat
 
         public static string GetFileName(string sitename)
         {
-            return string.Format("{0} {1:yyyyMMdd hhmmss}.csv", sitename, DateTime.Now);
+            return string.Format("{0} {1:yyyyMMdd HHmmss}.csv", sitename, DateTime.Now);
         }
 
         public SchneiderCitectFile(Encoding encoding)

@@ -92,12 +92,12 @@ namespace Valmebex.Export.SchneiderCitectFormat
 
         public bool EnableSelectedLocationExportOption
         {
-            get { throw new NotSupportedException(); }
+            get { return false; }
         }
 
         public bool EnableFrequencyExportOption
         {
-            get { throw new NotSupportedException(); }
+            get { return false; }
         }
 
         FileAction m_FileAction = FileAction.Append | FileAction.Overwrite;

@@ -53,8 +53,7 @@ namespace DalleRex.DalriVik
 			{
 				objStreamWriter = new StreamWriter(strFileName, true, this.TextEncoding);
 				
-				// The alarm time header shows ExportInfo.StartTime, not the entry's own time.
-				PopulateObject(a_objExportInfo.StartTime);
+				PopulateObject(a_objEventEntry.EventTime);
 
 				m_strDescription = a_objEventEntry.Description;
 

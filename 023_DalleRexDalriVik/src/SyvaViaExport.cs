@@ -200,8 +200,7 @@ namespace DalleRex.DalriVik
 		}
 
 		/// <summary>
-		/// Every entry is written with no time filter. StartTime moves to each entry's time, so the
-		/// next alarm's time header shows the previous entry's time.
+		/// Every entry is written with no time filter; StartTime moves to each entry's time.
 		/// </summary>
 		void IPlugInFileFormat.ExportObject(EventData evt, object data)
 		{
@@ -304,13 +303,10 @@ namespace DalleRex.DalriVik
 								{
 									foreach (EventEntry entry in block.EventDataEntries)
 									{
-										// Entries older than the running start time are skipped.
-										// StartTime then moves forward, so entries have to arrive
-										// in time order or later ones are lost.
+										// Entries before the selected start time are skipped.
 										if (entry.EventTime >= objExportInfo.StartTime)
 										{
 											sla.WriteFile((IPlugInFileFormat)this, a_objPWObject, objExportInfo, objEventData, entry);
-											objExportInfo.StartTime = entry.EventTime;
 										}
 									}
 								}
@@ -320,8 +316,7 @@ namespace DalleRex.DalriVik
 						}
 				}
 
-			    // Recurses with the same ExportInfo, so start-time changes made by event exports
-			    // carry into sibling objects.
+			    // Recurses with the same ExportInfo.
 			    foreach (PWObject objPWObject in a_objPWObject.Children)
 			    {
 			        ExportObject(objPWObject, objExportInfo);

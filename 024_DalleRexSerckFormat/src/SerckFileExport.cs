@@ -329,12 +329,12 @@ namespace DalleRex.SerckFormat
 				// else is ignored quietly.
 				if (objLoggedFunction.ReadingsType.ToString() == ReadingsTypeEnum.Reading.ToString())
 				{
-					if ((objLoggedFunction.Type.ToString() == LoggingFunctionEnum.AnalogueInput.ToString()) ||
-						(objLoggedFunction.Type.ToString() == LoggingFunctionEnum.DigitalInput.ToString()))
+					if ((objLoggedFunction.Type.LoggingFunctionEnum == LoggingFunctionEnum.AnalogueInput) ||
+						(objLoggedFunction.Type.LoggingFunctionEnum == LoggingFunctionEnum.DigitalInput))
 					{
                         // Analogue values are later converted to milliamps and map to the "D…a"
                         // channel IDs.
-                        bDiagnostics = objLoggedFunction.Type.ToString() == LoggingFunctionEnum.AnalogueInput.ToString();
+                        bDiagnostics = objLoggedFunction.Type.LoggingFunctionEnum == LoggingFunctionEnum.AnalogueInput;
 
                         int nStationAddress    = 0;
                         int nWellFieldAddress  = 0;
@@ -394,6 +394,8 @@ namespace DalleRex.SerckFormat
 							}
 							
 
+						    // The ExportInfo is shared by the whole selection, so its start time is given back after this channel.
+						    DateTime dtSelectedStart = objExportInfo.StartTime;
 						    SerckFile objSerckFile	    = new SerckFile(nStationAddress, nWellFieldAddress, nChannelNumber);
 						    string    strFilename		= objSerckFile.GetFileName(this);
 						    // check the end time of a previous export if it exists
@@ -447,6 +449,7 @@ namespace DalleRex.SerckFormat
 						            objExportInfo.SuccessfulExportCount ++;
 						        }
 						    }
+						    objExportInfo.StartTime = dtSelectedStart;
 						} 
 						else
 						{

@@ -56,6 +56,9 @@ namespace DalleRex.DataBaseLibrary
 		public event OnMoveDelegate OnMove;
 		public event OnAddLoggingFunctionDelegate OnAddLoggingFunction;
 		public event OnPreUpdateLoggingFunctionDelegate OnPreUpdateLoggingFunction;
+		/// <summary>Raised once new readings were kept: their logging function node and the function they came in (for automatic export).</summary>
+		public event OnAddLoggingFunctionDelegate OnSaveLoggedData;
+		public event OnSaveEventDataDelegate OnSaveEventData;
 		public event OnSetConfigEventHandler OnSetConfigEventHandler;
 		public event BuildDatabaseStartEventHandler OnBuildDatabaseStartEventHandler;
 		public event BuildDatabaseFinishEventHandler OnBuildDatabaseFinishEventHandler;
@@ -503,7 +506,8 @@ namespace DalleRex.DataBaseLibrary
 		/// Keeps the function under the site of its SiteName (a new site goes to the root; with
 		/// mainSite it is that site's virtual companion). The site's function of the same full
 		/// description takes in the readings (and labels), after OnPreUpdateLoggingFunction; a
-		/// function new to the site becomes a node of it, and the add events are raised.
+		/// function new to the site becomes a node of it, and the add events are raised; then
+		/// OnSaveLoggedData.
 		/// </summary>
 		private void AddLoggingFunction(LoggingFunction function, string mainSite)
 		{
@@ -547,6 +551,8 @@ namespace DalleRex.DataBaseLibrary
 			added.ForEach(RaiseAdded);
 			if (added.Count > 0 && OnAddLoggingFunction != null)
 				OnAddLoggingFunction(this, node, stored);
+			if (OnSaveLoggedData != null)
+				OnSaveLoggedData(this, node, function);
 		}
 
 		/// <summary>All the event data of the node's site; null when it has none.</summary>
@@ -583,14 +589,15 @@ namespace DalleRex.DataBaseLibrary
 		/// Keeps the events under the site of their SiteName (a new site goes to the root): merged
 		/// into the site's blocks, or with a_blnReplaceBlocks each block taking the place of the
 		/// site's block of its kind and channel (to keep changed parameters). Each block has an
-		/// event node under the site.
+		/// event node under the site. Merged events raise OnSaveEventData.
 		/// </summary>
 		public void AddEventData(EventData data, bool a_blnReplaceBlocks)
 		{
 			List<PWObject> added = new List<PWObject>();
+			PWObject site;
 			lock (m_Lock)
 			{
-				PWObject site = FindOrAddSite(data.SiteName, added);
+				site = FindOrAddSite(data.SiteName, added);
 				bool newSite = added.Count > 0;
 				EventData stored;
 				if (!m_EventData.TryGetValue(site, out stored))
@@ -616,6 +623,8 @@ namespace DalleRex.DataBaseLibrary
 					Save();
 			}
 			added.ForEach(RaiseAdded);
+			if (!a_blnReplaceBlocks && OnSaveEventData != null)
+				OnSaveEventData(this, site, data);
 		}
 
 		/// <summary>Makes the event node of each block the site lacks; returns the new nodes.</summary>

@@ -14,6 +14,8 @@ namespace DalleRex.DataBaseLibrary
 	public delegate void OnMoveDelegate(object sender, PWObject obj, PWObject newParent);
 	public delegate void OnAddLoggingFunctionDelegate(object sender, PWObject obj, LoggingFunction loggingFunction);
 	public delegate void OnPreUpdateLoggingFunctionDelegate(object sender, PWObject obj);
+	/// <summary>Raised once new event data of a site was kept: the site and the data that came in.</summary>
+	public delegate void OnSaveEventDataDelegate(object sender, PWObject site, EventData data);
 	public delegate void OnSetConfigEventHandler(object sender, PWObjectEventArgs e);
 	public delegate void BuildDatabaseStartEventHandler(object sender, DataBaseBuildEventArgs e);
 	public delegate void BuildDatabaseFinishEventHandler(object sender, DataBaseBuildEventArgs e);
