@@ -178,9 +178,7 @@ namespace DalleRex.Graph {
 
 			cboInterval.Items.Clear();
 			this.PopulateTimeScaleCombo();
-			// This cast treats the GraphRange value as the item's position in the combo. The 7-day
-			// and month items are only present for longer data, so positions shift.
-			cboTimeScale.SelectedIndex = (int)m_objGraphWindow.GraphRange;
+			cboTimeScale.SelectedIndex = TimeScaleIndex();
 
 			ReadingInterval defaultReadingInterval = null;
 			Array readingIntervals = ReadingInterval.GetAvailableReadingIntervals(ReadingIntervalEnum.OneWeek);
@@ -1029,7 +1027,7 @@ namespace DalleRex.Graph {
 				string strUnitType = objUnit.ToString();
 
 				this.ValueStatusBarPanel.Text = String.Format(" {0}: {1} {2}", 
-					m_LastQueryPointEventArgs.QueryPointType,
+					resourceManager.GetString(m_LastQueryPointEventArgs.QueryPointType == QueryPointType.Zoom ? "srCurrentCursorPosition" : "srQueryPointValue"),
 					strPointData, strUnitType);
 			}
 
@@ -1124,7 +1122,7 @@ namespace DalleRex.Graph {
 				if (this.dtpStart.Value > this.dtpEnd.Value)
 				{
 					TimeSpan tsMinDuration = this.GraphWindow.CurrentTrace != null ?
-						new TimeSpan(0, 0, (int)((this.GraphWindow.CurrentTrace.LoggingFunction.DataStart - this.GraphWindow.CurrentTrace.LoggingFunction.DataFinish).TotalSeconds * 0.01), 00) :
+						new TimeSpan(0, 0, 0, (int)((this.GraphWindow.CurrentTrace.LoggingFunction.DataFinish - this.GraphWindow.CurrentTrace.LoggingFunction.DataStart).TotalSeconds * 0.01)) :
 						TimeSpan.Zero;
 					TimeSpan tsDefaultDuration = new TimeSpan(1, 0, 0, 0);
 					TimeSpan tsDuration = this.GraphWindow.CurrentTrace != null ? tsMinDuration : tsDefaultDuration;
@@ -1259,7 +1257,7 @@ namespace DalleRex.Graph {
 				dtpStart.MaxDate = dtpStart.MaxDate + e.DeltaTime;
 			}
 			
-			if (dtpStart.MinDate > new DateTime(1900, 1, 1))
+			if (dtpEnd.MinDate > new DateTime(1900, 1, 1))
 			{
 				dtpEnd.MinDate = dtpEnd.MinDate + e.DeltaTime;
 			}
@@ -1379,7 +1377,7 @@ namespace DalleRex.Graph {
 						objGraphTrace.TagPW = pw.GetAssociatedSite();
 						LegendItem objLegendItem = new LegendItem(objGraphTrace);
 						PopulateTimeScaleCombo();
-						this.cboTimeScale.SelectedIndex = (int)m_objGraphWindow.GraphRange;
+						this.cboTimeScale.SelectedIndex = TimeScaleIndex();
 						this.m_arLegendItems.Add(objLegendItem);
 						m_objGraphWindow.Initialising = false;
 						this.dgLegend.SetDataBinding(this.m_arLegendItems, string.Empty);
@@ -1662,6 +1660,20 @@ namespace DalleRex.Graph {
 		}
 
 		/// <summary>
+		/// The position in cboTimeScale of the graph's range: the 7-day and month items are only
+		/// there for longer data, so it is looked up. The first item when the range is not there.
+		/// </summary>
+		private int TimeScaleIndex()
+		{
+			for (int i = 0; i < cboTimeScale.Items.Count; i++)
+			{
+				if (((RangeObject)cboTimeScale.Items[i]).Range == m_objGraphWindow.GraphRange)
+					return i;
+			}
+			return 0;
+		}
+
+		/// <summary>
 		/// A DateTimePicker throws if Value is set outside MinDate..MaxDate. The limits are opened
 		/// fully, the value is set, and the old limits are restored. Restoring them can pull the
 		/// value back inside. The flag keeps all of these changes out of
@@ -1923,10 +1935,9 @@ namespace DalleRex.Graph {
 
 				//If user has more then one selected trace, time scale
 				//will read user defined
-				if (cboTimeScale.Items.Count > (int)m_objGraphWindow.GraphRange
-					&& m_objGraphWindow.GraphRange == GraphRange.grUserDefined)
+				if (m_objGraphWindow.GraphRange == GraphRange.grUserDefined)
 				{
-					cboTimeScale.SelectedIndex = (int)m_objGraphWindow.GraphRange;
+					cboTimeScale.SelectedIndex = TimeScaleIndex();
 				}
 				// Visibility is reapplied because ShowExclusively depends on which trace is
 				// current.

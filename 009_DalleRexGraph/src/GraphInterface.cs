@@ -10,7 +10,6 @@ using DalleRex.PlugIn;
 
 using DalleRex.CommonLib;
 using Valmebex.Utilities;
-using DalleRex.WinCE;
 
 namespace DalleRex.Graph
 {

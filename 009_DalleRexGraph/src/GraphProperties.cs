@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Valmebex.Utilities;
 using DalleRex.CommonData;
 using DalleRex.PlugIn;
-using DalleRex.IO;
 using System.Globalization;
 using System.Resources;
 using Azuria.Controls.ColorPicker;

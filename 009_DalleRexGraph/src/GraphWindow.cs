@@ -882,7 +882,7 @@ namespace DalleRex.Graph
 							foreach (GraphTrace objGraphTrace in GraphTraces)
 							{
 								ScaleAxis objScaleAxis = FindScaleAxis(objGraphTrace);
-								if (Axis.GraphOrientation == GraphOrientation.Upright)
+								if (Axis.GraphOrientation == GraphOrientation.Portrait)
 								{
 									objScaleAxis.ScaleMin += objScaleAxis.CurrentAutoScaleTableItem.Round;
 									objScaleAxis.ScaleMax += objScaleAxis.CurrentAutoScaleTableItem.Round;
@@ -898,7 +898,7 @@ namespace DalleRex.Graph
 							foreach (GraphTrace objGraphTrace in GraphTraces)
 							{
 								ScaleAxis objScaleAxis = FindScaleAxis(objGraphTrace);
-								if (Axis.GraphOrientation == GraphOrientation.Upright)
+								if (Axis.GraphOrientation == GraphOrientation.Portrait)
 								{
 									objScaleAxis.ScaleMin -= objScaleAxis.CurrentAutoScaleTableItem.Round;
 									objScaleAxis.ScaleMax -= objScaleAxis.CurrentAutoScaleTableItem.Round;
@@ -1612,7 +1612,7 @@ namespace DalleRex.Graph
 					}
 
 					LeftRectangle = new System.Drawing.Rectangle(rcGraph.Left, objScaleAxisPrimary.Start, objScaleAxisPrimary.Position, objScaleAxisPrimary.Length);
-					RightRectangle = new System.Drawing.Rectangle((m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Start + (m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Length, objScaleAxisPrimary.Start, rcGraph.Width - (m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Start + (m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Length, objScaleAxisPrimary.Length);
+					RightRectangle = new System.Drawing.Rectangle((m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Start + (m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Length, objScaleAxisPrimary.Start, rcGraph.Width - ((m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Start + (m_TimeAxes[m_TimeAxes.Count - 1] as TimeAxis).Length), objScaleAxisPrimary.Length);
 					TopRectangle = new System.Drawing.Rectangle(0, rcGraph.Top, Width, objScaleAxisPrimary.Start);
 					BottomRectangle = new System.Drawing.Rectangle(0, objScaleAxisPrimary.Start + objScaleAxisPrimary.Length, Width, rcGraph.Height - objScaleAxisPrimary.Length - objScaleAxisPrimary.Start);
 				}

@@ -321,6 +321,11 @@ namespace DalleRex.CommonData
 			AddLoggedDataBlock(start, values, units);
 		}
 
+		public void AddLoggedDataBlock(DateTime start, ArrayList values, DataUnitsEnum units, bool[] filled)
+		{
+			AddLoggedDataBlock(start, values, units);
+		}
+
 		/// <summary>Adds the readings of a block of any function (in this function's units).</summary>
 		public void AddDataBlock(LoggedDataBlock block)
 		{
