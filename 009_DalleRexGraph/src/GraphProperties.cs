@@ -230,7 +230,7 @@ namespace DalleRex.Graph
 			objFile.SetBoolean("Graph","showGrid",Axis.ShowGrid);
 			objFile.SetBoolean("Graph","TraceThickness",chkThickness.Checked);
 			
-			m_objGraphControl.GraphWindow.Invalidate();
+			m_objGraphControl.GraphWindow.UpdateGraph();
 		}
 
 		public TabPage AddScaleAxisTab(ScaleAxis a_objScaleAxis)
