@@ -1,3 +1,4 @@
+// Stand-in for the third-party Azuria ColorPicker control (no package serves it): only what the graph uses.
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
