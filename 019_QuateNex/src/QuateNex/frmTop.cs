@@ -947,6 +947,8 @@ this.ResumeLayout(false);
 					X = X + toolbar.Width + 3;
 			}
 
+			// Placed before joining: Mono leaves a strip joined to a shown panel where it was.
+			objToolBar.Location = new Point(X, 1);
 			m_toolStripContainer.TopToolStripPanel.Join(objToolBar, X, 1);
 
 			if (bPermanent)
