@@ -3,24 +3,6 @@ using System.Collections.Generic;
 
 namespace DalleRex.CommonData
 {
-	/// <summary>A period of time from m_Start up to m_End.</summary>
-	public class DateRange
-	{
-		public DateTime m_Start;
-		public DateTime m_End;
-
-		public DateRange(DateTime start, DateTime end)
-		{
-			m_Start = start;
-			m_End = end;
-		}
-
-		public bool Includes(DateTime time)
-		{
-			return time >= m_Start && time <= m_End;
-		}
-	}
-
 	/// <summary>The periods with no readings of one logging function, which gap filling asks the logger for.</summary>
 	public class Gaps
 	{

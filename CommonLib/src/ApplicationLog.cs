@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 
@@ -20,6 +21,21 @@ namespace DalleRex.CommonLib
 			{
 				m_Location = value;
 				Directory.CreateDirectory(value);
+			}
+		}
+
+		/// <summary>Adds the error to today's message log file, in the host's "date, type, message" form.</summary>
+		public void Error(Exception error)
+		{
+			LogFileLock.AcquireWriterLock(10000);
+			try
+			{
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"),
+					string.Format("{0}\tError\t{1}", DateTime.Now, error.Message) + Environment.NewLine);
+			}
+			finally
+			{
+				LogFileLock.ReleaseWriterLock();
 			}
 		}
 	}
