@@ -9,5 +9,17 @@ namespace Valmebex.Logger
         SMS = 1,
         InternetSMS = 2,
         SMSPWNet = 3,
+        /// <summary>
+        /// No link: nothing is transmitted.
+        /// </summary>
+        NONE = 4,
+        /// <summary>
+        /// Names other parts use for the links above; they share those links' numbers.
+        /// </summary>
+        Direct = Serial,
+        ptCommunicationCable = Serial,
+        GSM = SMS,
+        GPRS = InternetSMS,
+        Internet = InternetSMS,
     }
 }

@@ -423,7 +423,8 @@ namespace Valmebex.Logger
 							Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
 							(logResponse.LastResponseEventArgs as ILoggerResponseEventArgs).Clear();
 							bRes = (logResponse.LastResponseEventArgs as ILoggerResponseEventArgs).ParseResponse(loggerResponseEventArgs, this);
-							TriggerLoggerResponseEvent(logResponse.OnLoggerResponseReceivedHandler, this, logResponse.LastResponseEventArgs);
+							if(!m_bSupressEvents)
+								TriggerLoggerResponseEvent(logResponse.OnLoggerResponseReceivedHandler, this, logResponse.LastResponseEventArgs);
 
 							break;
 						}

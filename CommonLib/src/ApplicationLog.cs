@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 
@@ -20,6 +21,23 @@ namespace DalleRex.CommonLib
 			{
 				m_Location = value;
 				Directory.CreateDirectory(value);
+			}
+		}
+
+		/// <summary>Adds the error to today's log file (as the message window keeps it), if the folder is set.</summary>
+		public void Error(Exception ex)
+		{
+			if (m_Location == null)
+				return;
+			LogFileLock.AcquireWriterLock(10000);
+			try
+			{
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString("dd MMMM yyyy") + ".log"),
+					string.Format("{0}\t{1}\t{2}{3}", DateTime.Now, "Error", ex.Message, Environment.NewLine));
+			}
+			finally
+			{
+				LogFileLock.ReleaseWriterLock();
 			}
 		}
 	}

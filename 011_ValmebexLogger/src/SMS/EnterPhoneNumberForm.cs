@@ -375,7 +375,7 @@ namespace Valmebex.Logger.SMS
 						}
 					}
 
-					m_objReturn = new PhoneNumberReturnObject(m_intReturnID, obj);
+					m_objReturn = obj != null ? new PhoneNumberReturnObject(m_intReturnID, obj) : new PhoneNumberReturnObject(m_intReturnID, m_txtPhoneNumber.Text);
 				}
 				else
 				{
@@ -416,7 +416,7 @@ namespace Valmebex.Logger.SMS
 				controlPressed = false;
 				return;
 			}
-			PWKeyPress.ValidatePhoneNumber(e.KeyChar);
+			e.Handled = PWKeyPress.ValidatePhoneNumber(e.KeyChar);
 		}
 		#endregion
 

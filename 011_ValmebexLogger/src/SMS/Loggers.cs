@@ -142,14 +142,15 @@ namespace Valmebex.Logger.SMS
                     case CommsType.SMS:
                         {
                             string strSMSMessage = Logger.ArrayToString(arBuffer);
+                            // The message goes out once: through OnSendSMS when it is subscribed,
+                            // else to the SMS service through SendMessage.
                             if (OnSendSMS != null)
                             {
-                                OnSendSMS(LoggerPhoneNumber, strSMSMessage);
+                                OnSendSMS(strSMSMessage, LoggerPhoneNumber);
                                 blnSentData = true;
                             }
-                            // The result comes from FireMessageForSMSServer alone, so the send
-                            // counts as done only when a SendMessage handler is attached.
-                            blnSentData = FireMessageForSMSServer(strSMSMessage, LoggerPhoneNumber);
+                            else
+                                blnSentData = FireMessageForSMSServer(strSMSMessage, LoggerPhoneNumber);
                             break;
                         }
                     default:

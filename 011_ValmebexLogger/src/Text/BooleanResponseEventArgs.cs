@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using Microsoft.Win32;
 using System.Resources;
-using PluginManager.PlugIn;
-using PluginManager.Logger;
 
 namespace Valmebex.Logger.Text
 {

@@ -401,7 +401,7 @@ namespace Valmebex.Logger.Text
 							SerialPort.SendString(LastCommandSent);
 							if (objTimeoutFlag != null)
 							{
-								objTimeoutFlag.Start(SerialPort.TimeoutPeriod);
+								objTimeoutFlag.Start(SerialPort.TimeoutPeriod * 1000);
 							}
 							// The response string is set to a non-empty value so the while
 							// condition keeps looping after a resend.
@@ -491,6 +491,14 @@ namespace Valmebex.Logger.Text
 		protected override LoggerResponseEventArgs CreateLoggerResponseEventArgs(string strSiteName, DalleRex.CommonLib.PhoneNumber a_objPhoneNumber, byte[] arResponse, DateTime dtReceived)
 		{
 			return new TextLoggerResponseEventArgs(strSiteName, a_objPhoneNumber, ArrayToString(arResponse), (this as ITextLogger).LoggerResponsePrefix, dtReceived);
+		}
+
+		/// <summary>
+		/// EnglishDoubleParse, with an empty value not allowed.
+		/// </summary>
+		public static double EnglishDoubleParse(string strValue)
+		{
+			return EnglishDoubleParse(strValue, false);
 		}
 
 		/// <summary>

@@ -277,7 +277,7 @@ namespace Valmebex.Logger.Text {
 				MaxSamples = Convert.ToInt32(objTextLoggerResponseEventArgs.Parameters[2].Trim());
 			}
 			else { 
-				throw new LoggerException(Logger.ResourceManager.GetString("srIncorrectCommandFormat"), objTextLoggerResponseEventArgs.TextResponse);
+				throw new TextLoggerException(objTextLoggerResponseEventArgs.SiteDesc, Logger.ResourceManager.GetString("srIncorrectCommandFormat"), objTextLoggerResponseEventArgs.TextResponse);
 			}
 
 			return bSucceeded;
@@ -337,7 +337,7 @@ namespace Valmebex.Logger.Text {
 						string strSignalValue = objTextLoggerResponseEventArgs.Parameters[i].Substring(1, objTextLoggerResponseEventArgs.Parameters[i].Length - 1);
 						// A value that does not start with a digit, such as the empty value after
 						// "-", is stored as NO_READING.
-						byte cReading = (char.IsDigit(strSignalValue[0])?Convert.ToByte(strSignalValue):SignalTestResult.NO_READING);
+						byte cReading = (strSignalValue.Length > 0 && char.IsDigit(strSignalValue[0])?Convert.ToByte(strSignalValue):SignalTestResult.NO_READING);
 						SignalResults[nSignalResultIndex++] = new SignalTestResult(cType, cReading);
 						if(SignalResults[nSignalResultIndex-1].Prefix == 'R') {
 							nRegisteredTotal += SignalResults[nSignalResultIndex-1].Reading;
@@ -359,7 +359,7 @@ namespace Valmebex.Logger.Text {
 				}
 			}
 			else { 
-				throw new LoggerException("Incorrect Command Format", objTextLoggerResponseEventArgs.TextResponse);
+				throw new TextLoggerException(objTextLoggerResponseEventArgs.SiteDesc, Logger.ResourceManager.GetString("srIncorrectCommandFormat"), objTextLoggerResponseEventArgs.TextResponse);
 			}
 
 			return bSucceeded;

@@ -26,7 +26,7 @@ namespace Valmebex.Logger.Text
         /// <param name="strLoggerName">Name of the STR logger.</param>
         /// <param name="eLoggerError">The e logger error.</param>
 		public TextLoggerResponseException(string strLoggerName, LoggerResponseError eLoggerError) : 
-			this(string.Format(Logger.ResourceManager.GetString("srLoggerErrorFormat"),strLoggerName, ((int)eLoggerError).ToString(), GetLoggerErrorDescription(eLoggerError)))
+			this(string.Format(Logger.ResourceManager.GetString("srLoggerErrorFormat"),strLoggerName, ((int)eLoggerError).ToString() + " " + GetLoggerErrorDescription(eLoggerError)))
 		{
 			// Set after the chained constructor has built the message. The constructors that take
 			// only a message leave LoggerError at the enum's default value. The int overloads cast
@@ -48,7 +48,7 @@ namespace Valmebex.Logger.Text
         /// <param name="eLoggerError">The e logger error.</param>
         /// <param name="innerException">The inner exception.</param>
 		public TextLoggerResponseException(string strLoggerName, LoggerResponseError eLoggerError, System.Exception innerException) : 
-			this(string.Format(Logger.ResourceManager.GetString("srLoggerErrorFormat"), strLoggerName, ((int)eLoggerError).ToString(), GetLoggerErrorDescription(eLoggerError)), innerException)
+			this(string.Format(Logger.ResourceManager.GetString("srLoggerErrorFormat"), strLoggerName, ((int)eLoggerError).ToString() + " " + GetLoggerErrorDescription(eLoggerError)), innerException)
 		{
 			// As in the constructor without an inner exception, only the overloads given an error
 			// code set this field.

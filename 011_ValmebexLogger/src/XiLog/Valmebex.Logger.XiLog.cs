@@ -15,7 +15,7 @@ namespace Valmebex.Logger.XiLog {
 
       //***********************************************************************
 
-      public BinaryReportResponse( MessageTypeEnum eMessageType, SMSLogger.SMSLoggerCommandFlags eCommandFlag, string strResponseDescription, System.Type typResponseArgs ) : base( null, (LoggerResponse.LoggerCommandFlags)eCommandFlag, strResponseDescription, typResponseArgs ) {
+      public BinaryReportResponse( MessageTypeEnum eMessageType, SMSLogger.SMSLoggerCommandFlags eCommandFlag, string strResponseDescription, System.Type typResponseArgs ) : base( null, (LoggerCommandFlags)eCommandFlag, strResponseDescription, typResponseArgs ) {
          MessageType = eMessageType;
       }
 

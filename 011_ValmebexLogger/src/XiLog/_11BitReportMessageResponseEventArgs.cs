@@ -9,10 +9,17 @@ namespace Valmebex.Logger.XiLog
 	{
 		public enum LoggerChannelEnum : int
 		{
-			Digital1 = 0,
-			Analogue1,
-			Digital2,
-			Analogue2
+			DigitalChannel1 = 0,
+			AnalogueChannel1,
+			DigitalChannel2,
+			AnalogueChannel2,
+			/// <summary>
+			/// The same channels by number, as the serial readback files them.
+			/// </summary>
+			Channel0 = DigitalChannel1,
+			Channel1 = AnalogueChannel1,
+			Channel2 = DigitalChannel2,
+			Channel3 = AnalogueChannel2
 		}
 
 		public enum _11BitMessageReportType : int
@@ -115,7 +122,7 @@ namespace Valmebex.Logger.XiLog
 		void ILoggerResponseEventArgs.Clear()
 		{
 			ReportType		=	_11BitMessageReportType.ProprietaryMessage;
-			LoggerChannel = LoggerChannelEnum.Digital1;
+			LoggerChannel = LoggerChannelEnum.DigitalChannel1;
 			StartDateTime	=	DateTime.MinValue;
 			DataValues		=	null;
 			FlowTotal		=	int.MinValue;
@@ -270,26 +277,26 @@ namespace Valmebex.Logger.XiLog
 			{
 				case _11BitMessageReportType.Channel1DailyFlowMessage:
 				case _11BitMessageReportType.Channel1FlowResponse:
-					retVal = LoggerChannelEnum.Digital1;
+					retVal = LoggerChannelEnum.DigitalChannel1;
 					break;
 				case _11BitMessageReportType.Channel1DailyMessage:
 				case _11BitMessageReportType.Channel1DailyPressureMessage:
 				case _11BitMessageReportType.Channel1PressureResponse:
 				case _11BitMessageReportType.Channel1ResponseMessage:
-					retVal = LoggerChannelEnum.Analogue1;
+					retVal = LoggerChannelEnum.AnalogueChannel1;
 					break;
 				case _11BitMessageReportType.Channel2DailyFlowMessage:
 				case _11BitMessageReportType.Channel2FlowResponse:
-					retVal = LoggerChannelEnum.Digital2;
+					retVal = LoggerChannelEnum.DigitalChannel2;
 					break;
 				case _11BitMessageReportType.Channel2DailyMessage:
 				case _11BitMessageReportType.Channel2ResponseMessage:
 				case _11BitMessageReportType.Channel2DailyPressureMessage:
 				case _11BitMessageReportType.Channel2PressureResponse:
-					retVal = LoggerChannelEnum.Analogue2;
+					retVal = LoggerChannelEnum.AnalogueChannel2;
 					break;
 				default:
-					retVal = LoggerChannelEnum.Digital1;
+					retVal = LoggerChannelEnum.DigitalChannel1;
 					break;
 			}
 			return retVal;

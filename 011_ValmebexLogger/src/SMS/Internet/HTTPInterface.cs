@@ -109,8 +109,7 @@ namespace Valmebex.Logger.SMS.Internet
 
 		protected string ConvertToString(byte[] bytes)
 		{
-			UTF7Encoding utf7Decoder = new UTF7Encoding();
-			String strConvert = utf7Decoder.GetString(bytes);
+			String strConvert = Encoding.GetEncoding(28591).GetString(bytes);
 			return strConvert;
 		}
 
@@ -296,9 +295,8 @@ namespace Valmebex.Logger.SMS.Internet
 
 		private string FormatURL(string url)
 		{
-			url = url.ToLower();
-			if (!(url.StartsWith("http://"))
-				&& !(url.StartsWith("https://")))
+			if (!(url.ToLower().StartsWith("http://"))
+				&& !(url.ToLower().StartsWith("https://")))
 			{
 				url = "http://" + url;
 			}

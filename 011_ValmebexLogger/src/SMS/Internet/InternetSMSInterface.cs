@@ -395,7 +395,7 @@ namespace Valmebex.Logger.SMS.Internet
 				Connect();
 			}
 
-			return false;
+			return true;
 		}
 		private bool SendMessage( DalleRex.CommonData.InternetMessage message)
 		{
@@ -660,7 +660,7 @@ namespace Valmebex.Logger.SMS.Internet
 					{
 
 						string[] subStrings = stringMessage.Split(',');
-						if (subStrings.Length >= 3)
+						if (subStrings.Length >= 4)
 						{
 							string strPhoneNumber = subStrings[0];
 							if(strPhoneNumber.Length == 0)

@@ -245,7 +245,7 @@ namespace Valmebex.Logger.SMS.Internet
 					SMSProperties properties=new SMSProperties();
 					if (properties.EnableSMS)
 					{
-						bool connection=properties.Connection==SMSProperties.ConnectionType.SMTP;
+						bool connection=properties.Internet;
 						Cmd.ArgOut=connection;
 						success=true;
 					}
@@ -308,7 +308,7 @@ namespace Valmebex.Logger.SMS.Internet
 		{
 			if (m_Traffic != null)
 			{ 
-				m_Traffic.Log(InternetTrafficFrm.MessageType.Error,msg);
+				m_Traffic.Log((int)InternetTrafficFrm.MessageType.Error,msg);
 				m_objHost.WarningMessage(msg);
 			}
 		}
@@ -316,7 +316,7 @@ namespace Valmebex.Logger.SMS.Internet
 		public void Message(string msg)
 		{
 			if (m_Traffic != null)
-				m_Traffic.Log(InternetTrafficFrm.MessageType.Information,msg);
+				m_Traffic.Log((int)InternetTrafficFrm.MessageType.Information,msg);
 		}
 
 		public void SentMessage(DateTime time, string number, string message)
@@ -347,6 +347,8 @@ namespace Valmebex.Logger.SMS.Internet
 					if (c != null && c.ArgOut != null)
 					{ 
 						bool.TryParse(c.ArgOut.ToString(), out read);
+						if (read)
+							break;
 					}
 				}
 			}

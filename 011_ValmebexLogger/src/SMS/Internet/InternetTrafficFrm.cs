@@ -20,6 +20,11 @@ namespace Valmebex.Logger.SMS.Internet
         delegate void ReceivedDelegate( DateTime time, string number, string message );
 
         /// <summary>
+        /// The tab a Log line goes to.
+        /// </summary>
+        public enum MessageType { Information = 0, Error = 1 }
+
+        /// <summary>
         /// Both add paths trim at 99 entries by literal index or count, not by this constant.
         /// </summary>
         const int m_nMaxMessages = 100;
@@ -61,9 +66,10 @@ namespace Valmebex.Logger.SMS.Internet
 		private System.ComponentModel.Container components = null;
         private DalleRexHeader dalleRexHeader1;
         /// <summary>
-        /// Used by the resend and forward menu items.
+        /// Used by the resend and forward menu items: the shared interface, whose clients and
+        /// send thread do the work.
         /// </summary>
-        private InternetSMSInterface m_Internet = new InternetSMSInterface();
+        private InternetSMSInterface m_Internet = InternetSMSInterface.Instance;
 
         #region IPlugInForm Members
         void DalleRex.PlugIn.IPlugInForm.ApplyProperties(object sender, DalleRex.PlugIn.PlugInPropertiesEventArgs e)

@@ -1,14 +1,9 @@
 using System;
 
 using Valmebex.Logger.SMS;
-using Valmebex.General;
-using Valmebex.Loggers;
-using Valmebex.GeneralUI;
 
 using System.Web;
 
-using Valmebex.Dynamic.Settings;
-using Valmebex.ValmebexServices;
 
 namespace Valmebex.Logger.SMS.Internet
 {

@@ -29,6 +29,6 @@ namespace Valmebex.Logger.SMS.Internet
 		[MarshalAs(UnmanagedType.ByValTStr,SizeConst =260)]
 		public string szPhonebook;
 		public int dwSubEntry;
-		public GUID guidEntry;
+		public Guid guidEntry;
 	}
 }

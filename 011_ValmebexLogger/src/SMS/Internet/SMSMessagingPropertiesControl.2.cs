@@ -517,7 +517,6 @@ namespace Valmebex.Logger.SMS.Internet {
 
         private void m_btnCheckMessages_Click(object sender, System.EventArgs e)
         {
-            this.plugin.CreateForm(0, null);
             CheckNewMessagesForm f = new CheckNewMessagesForm( this.plugin );
             f.ShowDialog();
         }

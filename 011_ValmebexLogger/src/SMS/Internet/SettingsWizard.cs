@@ -3,7 +3,6 @@ using DalleRex.CommonData;
 using DalleRex.CommonLib;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using Valmebex.Logger.Internet.ISquare;
 
 namespace Valmebex.Logger.SMS.Internet {
 	public class SettingsWizard {

@@ -63,6 +63,14 @@ namespace Valmebex.Logger.SMS.SMSMobile
             get { return "SMS Mobile"; }
         }
 
+        /// <summary>
+        /// Only queries, which start with the transmit prefix, are this logger's.
+        /// </summary>
+        protected override string GetReglularExpressionFromLogger()
+        {
+            return "^" + System.Text.RegularExpressions.Regex.Escape(LoggerTransmitPrefix);
+        }
+
         public delegate void SMSMMsgReceived(string phoneNumber, string message);
 
         public event SMSMMsgReceived OnSMSMsgReceived;

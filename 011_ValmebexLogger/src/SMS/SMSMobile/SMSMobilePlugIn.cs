@@ -82,6 +82,13 @@ namespace Valmebex.Logger.SMS.SMSMobile
 
 		public bool Exec(PlugCmd Cmd)
 		{
+			// The SMS service asks each plug-in for its SMS handler: the query logger, while SMS
+			// over GSM is on.
+			if (Cmd.Cmd == "atsmsserviceplugin" && m_Logger != null)
+			{
+				Cmd.ArgOut = m_Logger;
+				return true;
+			}
 			return false;
 		}
 

@@ -1,0 +1,18 @@
+using System.Threading;
+using System.Windows.Forms;
+
+namespace DalleRex.CommonLib
+{
+	/// <summary>A message box that does not hold up its caller: it is shown on a thread of its own.</summary>
+	public static class ModelessMessageBox
+	{
+		public static DialogResult Show(string text)
+		{
+			Thread thread = new Thread(delegate() { MessageBox.Show(text); });
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			return DialogResult.None;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Starts the stand-ins as a program for trying DalleRex by hand (the tests start them in process):
+//   mono DalleRexStubs.exe gateway [port]   the Internet SMS gateway on 127.0.0.1 (default 8090),
+//                                           with a simulated logger answering SMS on 447700900001
+//   mono DalleRexStubs.exe logger [port]    a simulated text logger as a serial device server on
+//                                           127.0.0.1 (default 5010)
+using System;
+using System.Threading;
+
+namespace DalleRex.Stubs
+{
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			string what = args.Length > 0 ? args[0] : "gateway";
+			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : 8090;
+			if (what == "logger")
+			{
+				Console.WriteLine("Simulated text logger on 127.0.0.1:{0}", new SimulatedTextLogger().Listen(port));
+			}
+			else
+			{
+				InternetSMSGateway gateway = new InternetSMSGateway();
+				gateway.Loggers["447700900001"] = new SimulatedTextLogger();
+				Console.WriteLine("Internet SMS gateway at {0} (user {1})", gateway.Start(port), gateway.UserName);
+			}
+			Thread.Sleep(Timeout.Infinite);
+		}
+	}
+}
