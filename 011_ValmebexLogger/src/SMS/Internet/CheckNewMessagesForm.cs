@@ -47,7 +47,7 @@ namespace Valmebex.Logger.SMS.Internet
 			m_lblTo.SetBounds(12, 62, 60, 20);
 			m_dtpTo.Format = DateTimePickerFormat.Custom;
 			m_dtpTo.CustomFormat = "dd/MM/yyyy HH:mm";
-			m_dtpTo.Value = DateTime.Now;
+			m_dtpTo.Value = DateTime.Today.AddDays(1);
 			m_dtpTo.SetBounds(80, 60, 160, 20);
 			m_lblStatus.SetBounds(12, 92, 336, 34);
 			m_prgProgress.SetBounds(12, 128, 336, 18);
