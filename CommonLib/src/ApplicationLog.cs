@@ -24,14 +24,16 @@ namespace DalleRex.CommonLib
 			}
 		}
 
-		/// <summary>Adds the error to today's message log file, in the host's "date, type, message" form.</summary>
-		public void Error(Exception error)
+		/// <summary>Adds the error to today's log file (as the message window keeps it), if the folder is set.</summary>
+		public void Error(Exception ex)
 		{
+			if (m_Location == null)
+				return;
 			LogFileLock.AcquireWriterLock(10000);
 			try
 			{
-				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"),
-					string.Format("{0}\tError\t{1}", DateTime.Now, error.Message) + Environment.NewLine);
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString("dd MMMM yyyy") + ".log"),
+					string.Format("{0}\t{1}\t{2}{3}", DateTime.Now, "Error", ex.Message, Environment.NewLine));
 			}
 			finally
 			{
