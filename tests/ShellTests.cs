@@ -158,7 +158,7 @@ namespace DalleRex.Tests
 		public void HostMessagesGoToTodaysLogAndErrorsToTheErrorLog()
 		{
 			Singleton.Instance.Host.Message("hello from a test");
-			string log = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Valmebex\DalleRex\Log"),
+			string log = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Path.Combine("Valmebex", "DalleRex", "Log")),
 				DateTime.Today.ToString("dd MMMM yyyy") + ".log");
 			Assert.EndsWith("\tMessage\thello from a test", File.ReadAllLines(log)[File.ReadAllLines(log).Length - 1]);
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Valmebex.Utilities;
 using DalleRex.CommonData;
 using DalleRex.PlugIn;
-using DalleRex.IO;
 using System.Globalization;
 using System.Resources;
 using Azuria.Controls.ColorPicker;
@@ -231,7 +230,7 @@ namespace DalleRex.Graph
 			objFile.SetBoolean("Graph","showGrid",Axis.ShowGrid);
 			objFile.SetBoolean("Graph","TraceThickness",chkThickness.Checked);
 			
-			m_objGraphControl.GraphWindow.Invalidate();
+			m_objGraphControl.GraphWindow.UpdateGraph();
 		}
 
 		public TabPage AddScaleAxisTab(ScaleAxis a_objScaleAxis)

@@ -110,7 +110,7 @@ namespace QuateNex
 		public				frmTop()
 		{
 			// The log location is set before anything can write to the log.
-			m_MessageLogDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), MESSAGELOG_DIRECTORY);
+			m_MessageLogDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), MESSAGELOG_DIRECTORY.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 			ApplicationLog.Instance.Location = m_MessageLogDirectory;
 
 			// Set before InitializeComponent so the resources are applied in the user's culture.
@@ -947,6 +947,8 @@ this.ResumeLayout(false);
 					X = X + toolbar.Width + 3;
 			}
 
+			// Placed before joining: Mono leaves a strip joined to a shown panel where it was.
+			objToolBar.Location = new Point(X, 1);
 			m_toolStripContainer.TopToolStripPanel.Join(objToolBar, X, 1);
 
 			if (bPermanent)
