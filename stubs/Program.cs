@@ -3,6 +3,8 @@
 //                                           with a simulated logger answering SMS on 447700900001
 //   mono DalleRexStubs.exe logger [port]    a simulated text logger as a serial device server on
 //                                           127.0.0.1 (default 5010)
+//   mono DalleRexStubs.exe delta [port]     a simulated DeltaSeries logger on its USB cable's
+//                                           serial device server on 127.0.0.1 (default 5020)
 using System;
 using System.Threading;
 
@@ -13,8 +15,12 @@ namespace DalleRex.Stubs
 		public static void Main(string[] args)
 		{
 			string what = args.Length > 0 ? args[0] : "gateway";
-			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : 8090;
-			if (what == "logger")
+			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : what == "delta" ? 5020 : 8090;
+			if (what == "delta")
+			{
+				Console.WriteLine("Simulated DeltaSeries logger on 127.0.0.1:{0}", new SimulatedDeltaLogger().Listen(port));
+			}
+			else if (what == "logger")
 			{
 				Console.WriteLine("Simulated text logger on 127.0.0.1:{0}", new SimulatedTextLogger().Listen(port));
 			}

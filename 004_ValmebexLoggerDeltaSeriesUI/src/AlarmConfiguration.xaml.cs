@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Valmebex.Logger.DeltaSeries.Commands;
 using DalleRex.CommonData;
-using Valmebex.Logger.DeltaSeries.Data;
 using Valmebex.Logger.DeltaSeries.Fields;
 using Valmebex.Logger.DeltaSeries.UI.Alarms;
 

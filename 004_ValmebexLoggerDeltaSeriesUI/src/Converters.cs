@@ -3,11 +3,7 @@ using System.Globalization;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Data;
-using Valmebex.LoggerGraph;
 using DalleRex.CommonData;
-using UILibrary;
-using UILibrary.Export;
-using CommonData;
 namespace Valmebex.Logger.DeltaSeries.UI
 {
     // Allows for bar channels and line channels to have different styles on the graph

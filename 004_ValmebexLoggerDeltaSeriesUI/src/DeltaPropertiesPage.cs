@@ -147,7 +147,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
       FolderBrowserDialog folderDialog = new FolderBrowserDialog();
       folderDialog.ShowNewFolderButton = true;
       folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-      if (folderDialog.ShowDialog(this) == DialogResult.OK)
+      if (folderDialog.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
       {
         path = folderDialog.SelectedPath;
         return true;

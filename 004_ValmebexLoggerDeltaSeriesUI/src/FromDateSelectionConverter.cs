@@ -2,7 +2,7 @@ using System;
 using System.Windows.Data;
 using DalleRex.CommonData;
 using DalleRex.PlugIn;
-using Valmebex.Logger.DeltaSeries.Additions.ReadbackOptions;
+using Valmebex.Logger.DeltaSeries.Additions;
 
 namespace Valmebex.Logger.DeltaSeries.UI
 {

@@ -167,7 +167,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
 			if (loggerVm != null)
 			{
 				// Any error report marks the logger as Error.
-				loggerVm.State = e.ErrorReports.Any() ? ProgramState.Error : ProgramState.Successful;
+				loggerVm.State = e.ErrorReports.Any() ? ProgramState.Failed : ProgramState.Success;
 				loggerVm.Populate();
 				if (LoggerProgrammed != null) { LoggerProgrammed(this, new ProgrammedLoggedArgs(e.Logger)); }
 			}
@@ -310,7 +310,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
 				{
 					ProgramLogger(sender as DeltaLogger);
 				}
-				else if (vm != null && vm.DisconnectedWhileBusy)
+				else if (vm != null && vm.DisconnectedWhileProgramming)
 				{
 					ProgramLogger(sender as DeltaLogger);
 				}

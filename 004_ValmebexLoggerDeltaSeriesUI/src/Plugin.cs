@@ -5,7 +5,6 @@ using System.Text;
 using System.Collections;
 using System.Windows.Forms;
 using DalleRex.PlugIn;
-using DalleRex.Graph;
 using DalleRex.CommonData;
 using System.Threading;
 using Valmebex.Logger.DeltaSeries.Commands;
@@ -393,8 +392,9 @@ namespace Valmebex.Logger.DeltaSeries.UI
                     }
 
                     // Each non-null record is saved on its own, and a database error on one record
-                    // does not stop the others.
-                    foreach (LoggingFunction func in new LoggingFunction[] { function, maximumLog, minimumLog, averageLog })
+                    // does not stop the others. Min, max and a digital channel's totaliser were
+                    // saved when they were made.
+                    foreach (LoggingFunction func in new LoggingFunction[] { function, block.Channel.ChannelType == ChannelType.Digital ? null : averageLog })
                     {
                         if (func != null)
                         {
@@ -493,18 +493,9 @@ namespace Valmebex.Logger.DeltaSeries.UI
            
             SaveLoggerConfig(logger.Config);
 
-            LoggingFunction temp = null;
-            // SaveMinOrMax already adds its function to the database, so this saves the record a
-            // second time.
-            if ((temp = SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMin), ReadingsTypeEnum.Minimum)) != null)
-            {
-                database.AddLoggingFunction(temp);
-            }
-
-            if ((temp = SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMax), ReadingsTypeEnum.Maximum)) != null)
-            {
-                database.AddLoggingFunction(temp);
-            }
+            // SaveMinOrMax adds its function to the database itself.
+            SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMin), ReadingsTypeEnum.Minimum);
+            SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMax), ReadingsTypeEnum.Maximum);
 
             database.AddLoggingFunction(function);
 
@@ -1404,11 +1395,6 @@ namespace Valmebex.Logger.DeltaSeries.UI
           
 
             m_Host.MainForm.Shown += new EventHandler(MainForm_Shown);
-            m_Form = new DeltaUIForm(this, m_Manager);
-
-
-            ApplySiteIDMask();
-            AttachControlPanelEvents(m_Form.ControlPanel);
            
             DataBase database = (DataBase)Host.GetAppInfo().Database;
 

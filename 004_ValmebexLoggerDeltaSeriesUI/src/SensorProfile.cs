@@ -2,7 +2,6 @@ using System;
 using DalleRex.CommonData;
 using Valmebex.MVVM;
 using Valmebex.UILibrary;
-using Valmebex.MVVM.Commands;
 using System.Windows.Threading;
 
 namespace Valmebex.Logger.DeltaSeries.UI

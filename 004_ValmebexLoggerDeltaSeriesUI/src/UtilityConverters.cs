@@ -2,7 +2,6 @@
 
 using System;
 using System.Windows.Data;
-using Valmebex.Logger.DeltaSeries.Types.Analog;
 
 #endregion
 

@@ -16,5 +16,8 @@ namespace DalleRex.PlugIn
 
 		public Form FormTop { get { return m_FormTop; } }
 		public IPlugBI Database { get { return m_Database; } }
+
+		/// <summary>The title of the host's menu the logger plug-ins put their device items under.</summary>
+		public string DevicesHeader { get { return "Devices"; } }
 	}
 }

@@ -965,6 +965,28 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// An unprogrammed external channel reports the internal battery as its sensor, which the
+        /// logger refuses; it is given the first sensor its hardware can take (as OnPopulate
+        /// chooses the channel type) before populating.
+        /// </summary>
+        private bool ChangeInvalidValues()
+        {
+            bool returnResults = false;
+            if (!_Channel.AnalogueType.IsInternal && _Channel.AnalogueCommand.SensorType.Value == AnalogueSensorTypes.Internal_Battery)
+            {
+                if (_Channel.AnalogueType.HasCurrent)
+                    _Channel.AnalogueCommand.SensorType.Value = AnalogueSensorTypes.BoostedCurrent4to20mA;
+                else if (_Channel.AnalogueType.HasMilliVolt)
+                    _Channel.AnalogueCommand.SensorType.Value = AnalogueSensorTypes.Current4to20mADC;
+                else
+                    _Channel.AnalogueCommand.SensorType.Value = AnalogueSensorTypes.Voltage0to5_5000mVdc;
+                _HasMadeUnProgrammedChanged = returnResults = true;
+            }
+
+            return returnResults;
+        }
+
         public void SelectVoltageSensor()
         {
             // Bands are matched by exact decimal equality on both ends. Any pair not in the table

@@ -4,16 +4,13 @@ using System.Linq;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Threading;
 using Valmebex.Logger.DeltaSeries.UI.ViewModels;
-using Valmebex.MVVM.UI.CoreCommands;
 using DalleRex.CommonData;
 using System.ComponentModel;
 using Valmebex.Logger.DeltaSeries.Fields;
 using System.Runtime.CompilerServices;
-using Valmebex.MVVM.UI.Services;
 using Valmebex.Logger.DeltaSeries.Commands;
 using System.Windows;
 using System.Linq.Expressions;
-using Valmebex.Logger.DeltaSeries.Exceptions;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Threading;
-using Valmebex.Logger.DeltaSeries.UI.Services;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 {

@@ -1,7 +1,7 @@
 using System;
 using Valmebex.MVVM;
 using Valmebex.Logger.DeltaSeries.Commands;
-using Valmebex.Logger.DeltaSeries.UI.Services;
+using DalleRex.CommonData;
 using System.ComponentModel;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels

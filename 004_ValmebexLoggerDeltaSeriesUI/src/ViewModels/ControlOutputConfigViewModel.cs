@@ -335,7 +335,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             // setup command.
             IsPopulating = true;
             OutputState = OutputConfig.SetupCommand.CurrentState.Value.Value;
-            OutputType = OutputConfig.SetupCommand.OutputType.Value.Value ? ControlOutputType.Changeover : ControlOutputType.Latching;
+            OutputType = OutputConfig.SetupCommand.OutputType.Value.Value ? ControlOutputType.Changeover : ControlOutputType.PulseTrain;
 
             bool x = OutputConfig.SetupCommand.ReportEnableMask.Flags[0].Value.Value;
 

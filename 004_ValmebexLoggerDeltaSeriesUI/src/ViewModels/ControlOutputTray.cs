@@ -5,7 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Valmebex.MVVM;
 
-using Valmebex.Logger.DeltaSeries.Types.ControlOutput;
+using Valmebex.MVVM.Threading;
 
 #endregion
 

@@ -6,9 +6,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
     using System.Linq;
     using System.Linq.Expressions;
     using System.Windows.Data;
-    using Valmebex.CommonLib;
     using Valmebex.Logger.DeltaSeries.Additions;
-    using Valmebex.Logger.DeltaSeries.Additions.TotaliserUnits;
     using Valmebex.Logger.DeltaSeries.Commands;
     using Valmebex.Logger.DeltaSeries.Fields;
     using Valmebex.MVVM;
@@ -2156,11 +2154,11 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             if (this.DisplayEventLoggingA)
             {
                 // Sub-model errors are included only for displayed panels, matching IsValid.
-                errors.AddRange(GetValidationErrors(this.EventLoggingAModel));
+                errors.AddRange(TrayModuleViewModelBase.GetValidationErrors(this.EventLoggingAModel));
             }
             if (this.DisplayEventLoggingB)
             {
-                errors.AddRange(GetValidationErrors(this.EventLoggingBModel));
+                errors.AddRange(TrayModuleViewModelBase.GetValidationErrors(this.EventLoggingBModel));
             }
 
             return errors;

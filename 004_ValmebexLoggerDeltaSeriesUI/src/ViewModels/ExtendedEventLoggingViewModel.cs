@@ -6,10 +6,7 @@ using Valmebex.MVVM;
 using DalleRex.CommonData;
 using Valmebex.Logger.DeltaSeries.Additions;
 using Valmebex.Logger.DeltaSeries.Commands;
-using Valmebex.Logger.DeltaSeries.UI.Metadata;
 using System.ComponentModel;
-using Valmebex.Logger.DeltaSeries.MVVM;
-using Valmebex.Logger.DeltaSeries.UI.Extensions;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 {

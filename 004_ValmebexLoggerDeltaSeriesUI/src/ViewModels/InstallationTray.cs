@@ -5,11 +5,7 @@ using System.Text;
 using System.Threading;
 using Valmebex.Logger.DeltaSeries;
 using Valmebex.Logger.DeltaSeries.Commands;
-using Valmebex.Logger.DeltaSeries.UI.Controls;
-using Valmebex.Logger.DeltaSeries.UI.Models;
 using DalleRex.CommonData;
-using Valmebex.Logger.XiLog.UI;
-using DeltaSeriesUI.Models;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Threading;
 using System.Diagnostics;
@@ -126,6 +122,23 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                     Logger.RequestImmediateValuesStop();
                 }
             }
+        }
+
+        /// <summary>
+        /// The tray of the logger shown by viewModel: a row of live values for each of its
+        /// channels, its signal test, and the auto-zero and set-clock commands.
+        /// </summary>
+        public InstallationTray(DeltaLogger logger, DeltaLoggerViewModel viewModel, IDialogHost dialogHost, IContext context)
+            : base(logger, context)
+        {
+            m_ViewModel = viewModel;
+            m_DialogHost = dialogHost;
+            SignalTestViewModel = new SignalTestViewModel(logger, context);
+            AutoCalCommand = new RelayCommand(AutoCalExecuted, CanAutoCalExecute);
+            UpdateTimeCommand = new RelayCommand(UpdateTimeExecuted, CanUpdateTimeExecute);
+            ChannelValues = new ContextCollection<ChannelValueViewModel>(context);
+            foreach (Channel channel in logger.Config.Channels)
+                ChannelValues.Add(new ChannelValueViewModel(context) { AutoCalCommand = AutoCalCommand });
         }
 
         /// <summary>

@@ -108,12 +108,12 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         {
           if (!m_IsPopulating)
           {
-            // When a mask exists the masked text is written first and then overwritten by the line
-            // below, so the stored ID is always the raw trimmed entry.
+            // With a mask the masked text is stored, otherwise the trimmed entry.
             if (provider != null)
               //Store the site id using the text entered in a mask, if the mask is empty the text typed in will be stored
               Logger.Config.SiteID = provider.ToString();
-            Logger.Config.SiteID = m_SiteID;
+            else
+              Logger.Config.SiteID = m_SiteID;
           }
         }
         OnPropertyChanged("SiteID");

@@ -1,4 +1,3 @@
-using Valmebex.MVVM.Commands;
 using Valmebex.MVVM;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels

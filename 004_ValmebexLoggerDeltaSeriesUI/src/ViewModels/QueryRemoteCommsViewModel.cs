@@ -1,4 +1,3 @@
-using Valmebex.MVVM.Commands;
 using Valmebex.MVVM;
 using DalleRex.CommonData;
 using Valmebex.Logger.DeltaSeries;

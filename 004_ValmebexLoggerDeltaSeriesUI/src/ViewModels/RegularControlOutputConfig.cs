@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Valmebex.Logger.DeltaSeries.Commands;
 using Valmebex.MVVM;
-using Valmebex.Logger.DeltaSeries.UI.Services;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 {
