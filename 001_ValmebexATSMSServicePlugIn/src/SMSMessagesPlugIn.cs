@@ -424,21 +424,26 @@ namespace Valmebex.ATSMSServicePlugIn {
 
 					m_Host.ExecuteReturn(cmd, out ret);
 					// The query and the handler list are rebuilt from the host's replies on each
-					// connect. The handler list is not cleared here, so each Start adds the same
-					// handlers again and subscribes SendMessage again.
+					// connect, so the handlers of an earlier start are dropped first.
 					m_XPathLoggerQuery = "";
+					lock (m_SMSLoggerClients) {
+						foreach (IATSMSClient oldSMSLoggerClient in m_SMSLoggerClients) {
+							oldSMSLoggerClient.SendMessage -= new System.EventHandler<SendMessageEventArgs>(newSMSLoggerClient_SendMessage);
+						}
+						m_SMSLoggerClients.Clear();
+					}
 
 					foreach (PlugCmd c in ret) {
 						if (c.ArgOut != null) {
 							IATSMSClient newSMSLoggerClient = (IATSMSClient)c.ArgOut;
 
 							// With two handlers of types A and B the query becomes: LoggerType =
-							// "A"or LoggerType = "B". The OR is placed before every item except
-							// the last, found by IndexOf.
-							m_XPathLoggerQuery += string.Format("{0} \"{1}\"", m_XPathLoggerType, newSMSLoggerClient.GetSMSType());
-							if (ret.IndexOf(c) < (ret.Count - 1)) {
-								m_XPathLoggerQuery += string.Format("{0} ", m_XPathOR);
+							// "A" or LoggerType = "B". The OR goes before every handler's item but
+							// the first.
+							if (m_XPathLoggerQuery.Length > 0) {
+								m_XPathLoggerQuery += string.Format(" {0} ", m_XPathOR);
 							}
+							m_XPathLoggerQuery += string.Format("{0} \"{1}\"", m_XPathLoggerType, newSMSLoggerClient.GetSMSType());
 							
 							newSMSLoggerClient.SendMessage += new System.EventHandler<SendMessageEventArgs>(newSMSLoggerClient_SendMessage);
 							m_SMSLoggerClients.Add(newSMSLoggerClient);
@@ -567,11 +572,11 @@ namespace Valmebex.ATSMSServicePlugIn {
 
 		private void GetMessages(object state) {
 			PageInfo unsentPage = new PageInfo(ATSMSMessage.MessageType.Received, 1, int.MaxValue, PageInfo.SortBy.DateTime, true);
-			// The query ORs every registered handler's type with two more LoggerType values, then
-			// restricts to Status "Received", so messages left unprocessed while disconnected are
-			// picked up. The page size of int.MaxValue fetches them all in one call.
+			// The query ORs every registered handler's type (if any) with two more LoggerType
+			// values, then restricts to Status "Received", so messages left unprocessed while
+			// disconnected are picked up. The page size of int.MaxValue fetches them all in one call.
 			List<ATSMSMessage> msgs = m_Client.GetMessagesSync(unsentPage, "(" + m_XPathLoggerQuery + 
-                string.Format(" or {0}\"{1}\"", m_XPathLoggerType, "\r\n    ") + 
+                string.Format("{0}{1}\"{2}\"", m_XPathLoggerQuery.Length > 0 ? " or " : "", m_XPathLoggerType, "\r\n    ") + 
                 string.Format(" or {0}\"{1}\") and Status = \"{2}\"", m_XPathLoggerType, "", "Received"));
 			int msgCount = 0;
 
@@ -764,6 +769,7 @@ namespace Valmebex.ATSMSServicePlugIn {
 							// Only a changed modem port causes the properties to be sent back to
 							// the service.
 							if (properties.Port != frmSettings.ModemPort) {
+								properties.Port = frmSettings.ModemPort;
 								m_Client.SaveProperties(properties);
 							}
 						}

@@ -6,8 +6,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 
-using Valmebex.Messaging.Utilities;
-
 namespace Valmebex.SMSMessaging
 {
 	/// <summary>
@@ -109,7 +107,7 @@ namespace Valmebex.SMSMessaging
 		public TimeSpan ExpirationPeriod
 		{
 			get { return (TimeSpan)_expirationPeriod; }
-			set { _expirationPeriod = value; CancelExpiry(); }
+			set { _expirationPeriod = value; if (m_objTimer != null) m_objTimer.Change(Timeout.Infinite, Timeout.Infinite); }
 		}
 
 		public bool IsExpirable

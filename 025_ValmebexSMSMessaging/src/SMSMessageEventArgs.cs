@@ -1,5 +1,4 @@
 using System;
-using Valmebex.Messaging.Utilities;
 
 namespace Valmebex.SMSMessaging
 {

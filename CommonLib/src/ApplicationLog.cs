@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 
@@ -21,6 +22,25 @@ namespace DalleRex.CommonLib
 				m_Location = value;
 				Directory.CreateDirectory(value);
 			}
+		}
+
+		/// <summary>Adds an error line to today's message log, in the form the message window reads back.</summary>
+		public void Error(string message)
+		{
+			LogFileLock.AcquireWriterLock(10000);
+			try
+			{
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"), string.Format("{0}\tError\t{1}", DateTime.Now, message) + Environment.NewLine);
+			}
+			finally
+			{
+				LogFileLock.ReleaseWriterLock();
+			}
+		}
+
+		public void Error(Exception error)
+		{
+			Error(error.Message);
 		}
 	}
 }

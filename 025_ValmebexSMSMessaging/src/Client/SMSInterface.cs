@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Threading;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Serialization.Formatters;
@@ -171,6 +172,8 @@ namespace Valmebex.SMSMessaging.Client
 			if (!m_objInterfaces.Contains(smsinterface)) {
 				m_objInterfaces.Add(smsinterface);
 			}
+			// Dropped first, so a reconnect does not subscribe it a second time.
+			SendSMSEvent -= new SendSMSEventHandler(OnSendSMSEvent);
 			SendSMSEvent += new SendSMSEventHandler(OnSendSMSEvent);
 
 			try {
@@ -272,7 +275,8 @@ namespace Valmebex.SMSMessaging.Client
 			StopRemoting();
 			try {
 				ErrorLogger.LogError(Assembly.GetExecutingAssembly().Location.ToString());
-				ErrorLogger.LogError(System.Reflection.Assembly.GetEntryAssembly().Location.ToString());
+				// A process started by no exe (a test runner, an unmanaged host) has no entry assembly.
+				ErrorLogger.LogError((System.Reflection.Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location.ToString());
 				ErrorLogger.LogError(string.Format("Attempting to configure SMS remote using {0}...", CLIENT_CONFIGURATION_FILENAME));
 
 				m_objSMSInterface = objSMSInterface;
@@ -300,7 +304,7 @@ namespace Valmebex.SMSMessaging.Client
 					
 					// The client counts as connected only with exactly one SMSServer process and a
 					// proxy found. Zero processes or more than one both count as disconnected.
-					Process[] aobjProcesses = System.Diagnostics.Process.GetProcessesByName(SMS_SERVER_NAME) ;
+					Process[] aobjProcesses = GetSMSServerProcesses() ;
 					m_bConnectedToServer = (aobjProcesses.Length == 1 && m_objSMSRemote != null) ;
 					if (ConnectedToServer) {
 						ErrorLogger.LogError(string.Format("{0} process is active.", SMS_SERVER_NAME));
@@ -343,6 +347,28 @@ namespace Valmebex.SMSMessaging.Client
 			m_objSMSInterface = null ;
 			StopListeningForRemoteCalls() ;
 			m_bConnectedToServer = false ;
+		}
+
+		/// <summary>
+		/// The running SMS servers. Under Mono a server runs as a "mono" (or "mono-sgen") process
+		/// that has SMSServer.exe among its modules.
+		/// </summary>
+		static Process[] GetSMSServerProcesses()
+		{
+			List<Process> aobjProcesses = new List<Process>(Process.GetProcessesByName(SMS_SERVER_NAME));
+			foreach (Process objProcess in Process.GetProcesses()) {
+				try {
+					if (objProcess.ProcessName.StartsWith("mono")) {
+						foreach (ProcessModule objModule in objProcess.Modules) {
+							if (objModule.ModuleName == SMS_SERVER_NAME + ".exe") {
+								aobjProcesses.Add(objProcess);
+							}
+						}
+					}
+				}catch (Exception) {
+				}
+			}
+			return aobjProcesses.ToArray();
 		}
 
 		/// <summary>

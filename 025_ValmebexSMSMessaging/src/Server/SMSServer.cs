@@ -3,9 +3,6 @@ using System.Xml.Serialization;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 
-using Valmebex.Messaging;
-using Valmebex.Messaging.Utilities;
-
 namespace Valmebex.SMSMessaging.Server
 {
 	/// <summary>
@@ -14,9 +11,11 @@ namespace Valmebex.SMSMessaging.Server
 	/// create an instance of this class and specify
 	/// an interface or abstract class which handles the
 	/// callback from the server.
+	/// It is handed to SMSRemote by reference: under Mono a serialized copy cannot be read back,
+	/// as its SMSRemote proxy fails to deserialize.
 	/// </summary>
 	[Serializable]
-	public class SMSServer : ISMSServer, ISMSRemoteObject
+	public class SMSServer : MarshalByRefObject, ISMSServer, ISMSRemoteObject
 	{
 		#region private variables
 		private const string SERVER_CONFIGURATION_FILENAME = "SMSServer.config.xml";
