@@ -24,21 +24,25 @@ namespace DalleRex.CommonLib
 			}
 		}
 
-		/// <summary>Adds the error to today's log file (as the message window keeps it), if the folder is set.</summary>
-		public void Error(Exception ex)
+		/// <summary>Adds an error line to today's message log, in the form the message window reads back.</summary>
+		public void Error(string message)
 		{
 			if (m_Location == null)
 				return;
 			LogFileLock.AcquireWriterLock(10000);
 			try
 			{
-				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString("dd MMMM yyyy") + ".log"),
-					string.Format("{0}\t{1}\t{2}{3}", DateTime.Now, "Error", ex.Message, Environment.NewLine));
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"), string.Format("{0}\tError\t{1}", DateTime.Now, message) + Environment.NewLine);
 			}
 			finally
 			{
 				LogFileLock.ReleaseWriterLock();
 			}
+		}
+
+		public void Error(Exception error)
+		{
+			Error(error.Message);
 		}
 	}
 }

@@ -3,18 +3,15 @@ using System;
 namespace DalleRex.PlugIn
 {
 	/// <summary>
-	/// A handler of SMS messages that the SMS service plug-in hands incoming messages to, and that
-	/// asks it to send messages through its SendMessage event.
+	/// A logger plug-in's SMS handler, handed to the SMS service plug-in in answer to
+	/// "atsmsserviceplugin": it claims and processes incoming messages and raises SendMessage for
+	/// outgoing ones.
 	/// </summary>
 	public interface IATSMSClient
 	{
-		/// <summary>The logger type the handler's messages are filed under.</summary>
 		string GetSMSType();
 		bool CanProcessSMSMessage(string message);
-		bool ProcessSMSMessage(string id, string phoneNumber, byte[] bytesMessage, DateTime dt);
-		bool IsSendMessage(string message);
-		bool IsBinary(byte[] message);
-		bool ConnectedToServer { get; }
+		bool ProcessSMSMessage(string id, string phoneNumber, byte[] message, DateTime time);
 		event EventHandler<SendMessageEventArgs> SendMessage;
 	}
 }
