@@ -7,6 +7,9 @@ using DalleRex.PlugIn;
 using QuateNex;
 using Xunit;
 
+// The tests share the user's settings file and the shell's one host: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DalleRex.Tests
 {
 	/// <summary>A plug-in for the shell tests: records Init and the commands it receives.</summary>
