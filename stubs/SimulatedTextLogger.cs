@@ -1,9 +1,11 @@
 // Stand-in for a text-protocol data logger (the device at the far end of the serial cable or of
 // an SMS link). It answers the text protocol that Valmebex.Logger's TextLogger and command
 // builders speak, keeps what it is programmed with (clock, EEPROM, RAM, commissioning mode, name,
-// notes, modem echo, message receive/transmit times) and makes its logged data (an 11-bit daily
-// report SMS) from its settings. Over a cable it is reached as a serial device server on
-// 127.0.0.1 (the [SerialComms] COMn setting names host:port).
+// notes, modem echo, message receive/transmit times, and a XiLog's host and alarm numbers,
+// standby and event windows, channels of two boards with their alarm triggers and flow totals)
+// and makes its logged data from its settings: current values, daily reports over the cable and
+// 11-bit daily report SMS. Over a cable it is reached as a serial device server on 127.0.0.1 (the
+// [SerialComms] COMn setting names host:port).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,7 +20,7 @@ namespace DalleRex.Stubs
 	public class SimulatedTextLogger
 	{
 		public string TransmitPrefix = "#", ResponsePrefix = "!", ErrorPrefix = "!ERR";
-		public string Description = "Simulated XiLog", SerialNumber = "SIM00042";
+		public string Description = "XiLog 2D2A", SerialNumber = "SIM00042";
 		public double PressureRating = 16, HardwareVersion = 2.1, SoftwareVersion = 3.04;
 		public TimeSpan ClockOffset = TimeSpan.Zero;
 		public byte[] EEPROM = new byte[1024];
@@ -37,6 +39,39 @@ namespace DalleRex.Stubs
 		public int LoggingFunction = 1, Units = 9, IntervalMinutes = 15;
 		public double BaseValue = 10, Amplitude = 4;
 		public int Resets;
+		/// <summary>The XiLog settings by command (and board or board and kind): what a query answers and a set command changes.</summary>
+		public Dictionary<string, string> Settings = new Dictionary<string, string>();
+		/// <summary>The flow totals of the boards (m3).</summary>
+		public Dictionary<string, double> FlowTotals = new Dictionary<string, double>();
+		/// <summary>Pressure readings of the daily curve: around PressureBase (m).</summary>
+		public double PressureBase = 40, PressureAmplitude = 5;
+		public double MainBattery = 3.6, AuxBattery = 3.4;
+		public int LoggedDays = 30;
+		public bool Blanked;
+
+		public SimulatedTextLogger()
+		{
+			SetDefaults();
+		}
+
+		/// <summary>The XiLog settings a new (or blanked) logger has.</summary>
+		private void SetDefaults()
+		{
+			Settings.Clear();
+			Settings["HN1"] = "";
+			Settings["SBY"] = "22:00,06:00,0000000";
+			Settings["EVW"] = "00:00,06:00,1111111";
+			Settings["AN1"] = Settings["AN2"] = "";
+			Settings["ASD"] = "60";
+			foreach (string board in new string[] { "1", "2" })
+			{
+				Settings["CCD=" + board] = board + ",1,1,1,1,9,10,10,0,0,0";
+				Settings["CCA=" + board] = board + ",1,1,1,2,31,0,0,1,100";
+				foreach (string kind in new string[] { "D", "A" })
+					Settings["DET=" + board + "," + kind] = Settings["WET=" + board + "," + kind] = board + "," + kind + ",0,0,0,0,0,0,0,0,0,0";
+				FlowTotals[board] = 1000;
+			}
+		}
 
 		private TcpListener m_Listener;
 
@@ -190,6 +225,47 @@ namespace DalleRex.Stubs
 						return Reply("MTT", TransmitTime);
 					case "QRS":
 						return Reply("QRS", RAMSize.ToString());
+					case "HN1":
+					case "SBY":
+					case "EVW":
+					case "AN1":
+					case "AN2":
+					case "ASD":
+						return Setting(name, name, args);
+					case "CCD":
+					case "CCA":
+						return Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
+					case "DET":
+					case "WET":
+						return Setting(name, name + "=" + p[0] + "," + p[1], p.Length > 2 ? args : null);
+					case "FT":
+						if (p.Length > 1)
+							FlowTotals[p[0]] = double.Parse(p[1], CultureInfo.InvariantCulture);
+						return Reply("FT", p[0] + "," + FlowTotals[p[0]].ToString(CultureInfo.InvariantCulture));
+					case "CV":
+						int now = (int)(Now.TimeOfDay.TotalMinutes / 15);
+						return Reply("CV", string.Format(CultureInfo.InvariantCulture, "{0},\"{1}\",{2},l/s,{3},m,Pressure,{4},{5},{6}", p[0], Name, LoggedValue(now), PressureValue(now), MainBattery, AuxBattery, SignalStrength));
+					case "SS":
+						return Reply("SS", SignalStrength.ToString());
+					case "CADJ":
+						ClockOffset += TimeSpan.FromMinutes(int.Parse(args));
+						return Reply("CADJ", args);
+					case "BLANK":
+						SetDefaults();
+						Name = Notes = "";
+						Blanked = true;
+						return Reply("BLANK", "1");
+					case "ACAL":
+						return Reply("ACAL", "12");
+					case "LDR":
+						return Reply("LDR", Now.Date.AddDays(-LoggedDays).ToString("dd/MM/yy", CultureInfo.InvariantCulture) + "," + Now.ToString("dd/MM/yy", CultureInfo.InvariantCulture));
+					case "DR":
+						return Reply("DR", DailyReport(p[0], DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture)));
+					case "RDRF":
+					case "RDRP":
+						int board = int.Parse(p[0]);
+						int type = name == "RDRF" ? (board == 1 ? 5 : 13) : (board == 1 ? 6 : 14);
+						return Encoding.GetEncoding(28591).GetString(DailyReport11Bit(DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture), type));
 				}
 			}
 			catch (Exception)
@@ -202,6 +278,44 @@ namespace DalleRex.Stubs
 		private string Reply(string command, string parameters)
 		{
 			return ResponsePrefix + command + "=" + parameters;
+		}
+
+		/// <summary>Answers a setting's query (values null) or set command with what it holds under key.</summary>
+		private string Setting(string command, string key, string values)
+		{
+			if (values != null)
+				Settings[key] = values;
+			return Reply(command, Settings[key]);
+		}
+
+		/// <summary>The pressure of the day's reading index: the daily curve of the settings, in quarters.</summary>
+		public double PressureValue(int index)
+		{
+			return Math.Round((PressureBase + PressureAmplitude * Math.Cos(index * 2 * Math.PI / 96)) * 4) / 4;
+		}
+
+		/// <summary>A board's day as the cable reads it: board,date,min pressure,max pressure,flow total, 96 flows, 96 pressures.</summary>
+		private string DailyReport(string board, DateTime day)
+		{
+			StringBuilder flows = new StringBuilder(), pressures = new StringBuilder();
+			double min = double.MaxValue, max = double.MinValue;
+			for (int i = 0; i < 96; i++)
+			{
+				flows.Append(",").Append(LoggedValue(i).ToString(CultureInfo.InvariantCulture));
+				pressures.Append(",").Append(PressureValue(i).ToString(CultureInfo.InvariantCulture));
+				min = Math.Min(min, PressureValue(i));
+				max = Math.Max(max, PressureValue(i));
+			}
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},{2},{3},{4}{5}{6}", board, day, min, max, DailyTotal(), flows, pressures);
+		}
+
+		/// <summary>The day's flow total (m3) of the flow curve (l/s over 15 minutes).</summary>
+		private int DailyTotal()
+		{
+			double total = 0;
+			for (int i = 0; i < 96; i++)
+				total += LoggedValue(i) * 900 / 1000;
+			return (int)Math.Round(total);
 		}
 
 		/// <summary>Reads (or writes, then reads back) len bytes at the hex address.</summary>
@@ -234,18 +348,48 @@ namespace DalleRex.Stubs
 		/// </summary>
 		public byte[] DailyReport11Bit(DateTime day)
 		{
+			return DailyReport11Bit(day, 1);
+		}
+
+		/// <summary>
+		/// The day's report of the type: 1 (a daily message, as above), a flow report (3, 5, 11,
+		/// 13: the flow curve, with the day's total in m3 in bytes 5-7) or a pressure report (4, 6,
+		/// 12, 14: the pressure curve, with its minimum and maximum in bytes 5-7, 12 bits each).
+		/// </summary>
+		public byte[] DailyReport11Bit(DateTime day, int type)
+		{
+			bool pressure = type == 4 || type == 6 || type == 12 || type == 14;
 			byte[] report = new byte[140];
-			report[0] = (byte)(0x10 | day.Month);
+			report[0] = (byte)((type << 4) | day.Month);
 			report[1] = (byte)((day.Day & 0x07) << 5);
 			report[2] = (byte)(day.Day >> 3);
 			report[3] = 0x1E;
 			report[5] = (byte)LoggingFunction;
 			report[6] = (byte)Units;
 			report[7] = (byte)IntervalMinutes;
+			if (type != 1 && !pressure)
+			{
+				int total = DailyTotal();
+				report[5] = (byte)total;
+				report[6] = (byte)(total >> 8);
+				report[7] = (byte)(total >> 16);
+			}
+			if (pressure)
+			{
+				int min = int.MaxValue, max = 0;
+				for (int i = 0; i < 96; i++)
+				{
+					min = Math.Min(min, (int)Math.Round(PressureValue(i) * 4));
+					max = Math.Max(max, (int)Math.Round(PressureValue(i) * 4));
+				}
+				report[5] = (byte)(min >> 4);
+				report[6] = (byte)(((min & 0x0F) << 4) | (max >> 8));
+				report[7] = (byte)max;
+			}
 			int bit = 64;
 			for (int i = 0; i < 96; i++)
 			{
-				int raw = (int)Math.Round(LoggedValue(i) * 4);
+				int raw = (int)Math.Round((pressure ? PressureValue(i) : LoggedValue(i)) * 4);
 				for (int b = 10; b >= 0; b--, bit++)
 					if ((raw & (1 << b)) != 0)
 						report[bit / 8] |= (byte)(0x80 >> (bit % 8));

@@ -27,7 +27,7 @@ namespace DalleRex.Tests
 	/// <summary>A text logger of the XiLog kind with the simulated logger's prefixes (the real ones are in the XiLog parts).</summary>
 	public class TestTextLogger : XiLogBaseLogger, ILogger, ITextLogger
 	{
-		public TestTextLogger(CommsType type) : base(type) { LoggerPhoneNumber = "07700900001"; }
+		public TestTextLogger(CommsType type) : base(type) { LoggerPhoneNumber = "07700900001"; UseMultiThreadingForResponseEvents = false; }
 		public string LoggerDescription { get { return "Test"; } }
 		public string LoggerFamilyName { get { return "Test"; } }
 		public string SiteDesc { get { return "Test site"; } }
@@ -80,14 +80,27 @@ namespace DalleRex.Tests
 			}
 		}
 
-		private static void WaitFor(Func<bool> condition)
+		internal static void WaitFor(Func<bool> condition)
 		{
 			for (int i = 0; i < 100 && !condition(); i++)
 				Thread.Sleep(100);
 			Assert.True(condition());
 		}
 
-		private static int FreePort()
+		/// <summary>Starts the gateway and saves Internet SMS settings that point at it.</summary>
+		internal static void UseGateway(InternetSMSGateway gateway)
+		{
+			SMSProperties props = new SMSProperties();
+			props.EnableSMS = true;
+			props.Connection = SMSProperties.ConnectionType.Internet;
+			props.UserName = "user";
+			props.Password = "secret";
+			props.TargetURL = gateway.Start(FreePort());
+			props.Save();
+			InternetSMSInterface.Instance.LoadSettings();
+		}
+
+		internal static int FreePort()
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -158,14 +171,7 @@ namespace DalleRex.Tests
 			InternetSMSGateway gateway = new InternetSMSGateway();
 			SimulatedTextLogger device = new SimulatedTextLogger();
 			gateway.Loggers["447700900001"] = device;
-			SMSProperties props = new SMSProperties();
-			props.EnableSMS = true;
-			props.Connection = SMSProperties.ConnectionType.Internet;
-			props.UserName = "user";
-			props.Password = "secret";
-			props.TargetURL = gateway.Start(FreePort());
-			props.Save();
-			InternetSMSInterface.Instance.LoadSettings();
+			UseGateway(gateway);
 
 			InternetSMSPlugIn plugIn = new InternetSMSPlugIn();
 			RecordingPlug other = new RecordingPlug();
@@ -278,11 +284,11 @@ namespace DalleRex.Tests
 				// Two-digit year and no seconds; a quoted value keeps its comma.
 				DateTime clock = DateTime.MinValue;
 				logger.LoggerDateTimeResponseReceived += delegate(object sender, LoggerDateTimeResponseEventArgs e) { clock = e.LoggerDateTime; };
-				logger.ProcessCommand("site", null, Logger.StringToArray("!DT=05/03/24,14:30"), DateTime.Now);
+				logger.ProcessCommand("site", null, Valmebex.Logger.Logger.StringToArray("!DT=05/03/24,14:30"), DateTime.Now);
 				Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 0), clock);
 				string name = null;
 				logger.NameResponseReceived += delegate(object sender, StringResponseEventArgs e) { name = e.Value; };
-				logger.ProcessCommand("site", null, Logger.StringToArray("!NAME=\"NORTH, 2\",x"), DateTime.Now);
+				logger.ProcessCommand("site", null, Valmebex.Logger.Logger.StringToArray("!NAME=\"NORTH, 2\",x"), DateTime.Now);
 				Assert.Equal("NORTH, 2", name);
 
 				// 10-bit daily flow report: flow total in bytes 8-10, start after the first interval,

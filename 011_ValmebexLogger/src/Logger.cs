@@ -220,11 +220,16 @@ namespace Valmebex.Logger
 
 		protected void TriggerLoggerResponseEvent(System.Delegate ResponseReceived, Object sender, LoggerResponseEventArgs e)
 		{
-			// DynamicInvoke runs the handler on the calling thread and wraps handler exceptions in
-			// TargetInvocationException.
+			// With UseMultiThreadingForResponseEvents the handlers run on a pool thread, after the
+			// command that got the reply has returned; otherwise DynamicInvoke runs them on the
+			// calling thread and wraps handler exceptions in TargetInvocationException.
 			if (ResponseReceived != null)
-	            ResponseReceived.DynamicInvoke(sender,e);
-
+			{
+				if (UseMultiThreadingForResponseEvents)
+					Valmebex.Utilities.EventTriggerThread.Trigger(ResponseReceived, sender, e);
+				else
+					ResponseReceived.DynamicInvoke(sender, e);
+			}
 		}
 
 		/// <summary>

@@ -134,13 +134,12 @@ namespace DalleRex.Logger.XiLog.DB
             }
 
             // Date is read day/month/year and time hour:minute; seconds are always zero. For
-            // "05/03/24" and "14:30" the fields are day 5, month 3 and year text "24".
+            // "05/03/24" and "14:30" the fields are day 5, month 3 and year 2024.
             string[] strDates = m_strParameters[2].Split('/');
             string[] strTimes = m_strParameters[3].Split(':');
             int nYear = Int32.Parse(strDates[2]);
-            // Now.Year - n + n always equals the current year, so the year in the message has no
-            // effect and only day and month are kept.
-            nYear = DateTime.Now.Year - nYear + nYear;
+            // Two-digit years are taken as 2000s: "24" gives 2024.
+            if (nYear < 2000) nYear += 2000;
 
             m_dtDateTime = new DateTime(nYear, Int32.Parse(strDates[1]),
                    Int32.Parse(strDates[0]), Int32.Parse(strTimes[0]),

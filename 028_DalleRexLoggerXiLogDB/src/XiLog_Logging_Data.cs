@@ -149,8 +149,8 @@ namespace DalleRex.Logger.XiLog.DB
                     {
                         log.Name = string.Format("{0} {1}", name, chanNumber);
                         // This can happen if one pressure float fails
-                        if (args11Bit.PressureMin != float.MinValue ||
-                           args11Bit.PressureMax != float.MaxValue)
+                        if (!double.IsNaN(args11Bit.PressureMin) ||
+                           !double.IsNaN(args11Bit.PressureMax))
                         {
                             args11Bit.MinMaxPressureUnits = DataUnitsEnum.kPa;
                         }

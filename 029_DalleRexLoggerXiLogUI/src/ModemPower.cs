@@ -25,8 +25,8 @@ namespace DalleRex.Logger.XiLog.UI
 		private XiLogLoggerPlugIn			 m_plugin;
 		private XiLogLogger					 m_Logger;
 		/// <summary>
-		/// One properties instance is shared by both buttons, and Load overwrites it with the
-		/// chosen site's setup.
+		/// Each button starts from a new properties instance (so the handlers of an earlier click
+		/// are not run again), and Load fills it with the chosen site's setup.
 		/// </summary>
 		private XiLogProperties				 m_LoggerProperties = new XiLogProperties();
 		private Valmebex.Utilities.ProgressForm	m_objProgressDialog;
@@ -282,6 +282,7 @@ namespace DalleRex.Logger.XiLog.UI
 						this.SetupProgressDialog();
 						m_objProgressDialog.Title = XiLogRes.GetResourceString("srDownloading");
 
+						m_LoggerProperties = new XiLogProperties();
 						XiLogConfig.Load(m_LoggerProperties, XiLogLoggerPlugIn.Database, oSite);
 
 						m_LoggerProperties.evtFailed += new FailEvent(m_LoggerProperties_evtFailed);
@@ -321,6 +322,7 @@ namespace DalleRex.Logger.XiLog.UI
 					this.SetupProgressDialog();
 					m_objProgressDialog.Title = XiLogRes.GetResourceString("srUploading");
 
+					m_LoggerProperties = new XiLogProperties();
 					m_LoggerProperties.evtFailed += new FailEvent(m_LoggerProperties_evtFailed);
 					m_LoggerProperties.evtUploadComplete += new UploadEvent(m_LoggerProperties_evtUploadComplete);
 					m_LoggerProperties.evtUploadStep += new MessageEvent(m_LoggerProperties_evtUploadStep);

@@ -189,7 +189,7 @@ namespace DalleRex.Logger.XiLog.UI
                         string append = "";
                         if( i > 1)
                             append = " (" + i.ToString() + ")";
-                        filename = string.Format("{0}_{1}{2}.txt", GetFileNamePart(data.SiteName), t.ToString("ddMMyyyy_hhmmss"), append);
+                        filename = string.Format("{0}_{1}{2}.txt", GetFileNamePart(data.SiteName), t.ToString("ddMMyyyy_HHmmss"), append);
                         fileInfo = new FileInfo( Path.Combine(info.FullName, filename));
                         i++;
                     }
@@ -395,7 +395,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 					foreach (DalleRex.CommonData.LoggingFunction loggingFunc in loggingFunctions)
 					{
-						DalleRex.Logger.XiLog.XiLogLoggerPlugIn.Database.AddLoggingFunction(loggingFunc);
+						DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.Database.AddLoggingFunction(loggingFunc);
 					}
 					XiLogSettings settings = new XiLogSettings();
 					if (settings.WINSExportEnabled)
@@ -414,8 +414,9 @@ namespace DalleRex.Logger.XiLog.UI
 		}
 
 		/// <summary>
-		/// Builds one export channel for each data block of every Average logging function. Other
-		/// reading types are only picked up as the matching Total. The channel label is "D" or "A"
+		/// Builds one export channel for each data block of every General (interval) logging
+		/// function. Other reading types are only picked up as the matching Cumulative (daily
+		/// total). The channel label is "D" or "A"
 		/// followed by the channel number, for example analogue channel 2 gives "A2". A failed
 		/// export is logged and not thrown, so the report is still saved.
 		/// </summary>
@@ -426,15 +427,15 @@ namespace DalleRex.Logger.XiLog.UI
 			data.Notes = xiLogProperties.Notes;
 			foreach (XilogLoggingFunction loggingFunction in loggingFunctions)
 			{
-				if (loggingFunction.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.Average)
+				if (loggingFunction.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.General)
 				{
 					foreach (LoggedDataBlock ldb in loggingFunction.GetDataBlocks())
 					{
 						XiLogExportChannelData expData = new XiLogExportChannelData(ldb.DataStart, ldb.DataFinish);
 						expData.Average = loggingFunction;
-						// Pairs the average with the Total of the same function type. This is null
-						// when the report has none.
-						expData.Total = FindLoggingFunction(loggingFunctions, loggingFunction.Type.LoggingFunctionEnum, ReadingsTypeEnum.Total);
+						// Pairs the readings with the Cumulative total of the same function type.
+						// This is null when the report has none.
+						expData.Total = FindLoggingFunction(loggingFunctions, loggingFunction.Type.LoggingFunctionEnum, ReadingsTypeEnum.Cumulative);
 						expData.Type = loggingFunction.Type.LoggingFunctionEnum;
 						expData.DetailedTime = false;
 						expData.Channel = loggingFunction.m_IsDigitalChannel ? "D" : "A";
@@ -507,7 +508,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 					foreach (DalleRex.CommonData.LoggingFunction loggingFunc in loggingFunctions)
 					{
-						DalleRex.Logger.XiLog.XiLogLoggerPlugIn.Database.AddLoggingFunction(loggingFunc);
+						DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.Database.AddLoggingFunction(loggingFunc);
 					}
 					XiLogSettings settings = new XiLogSettings();
 					if (settings.WINSExportEnabled)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DalleRex.CommonData;
-using DalleRex.Logger.Table;
 using DalleRex.PlugIn;
 using DalleRex.Logger.XiLog.DB;
 using DalleRex.Logger.XiLog.UI.Program;
@@ -19,7 +18,6 @@ using Valmebex.Logger;
 using System.IO;
 using System.Globalization;
 using System.Threading;
-using Valmebex.Database;
 
 
 namespace DalleRex.Logger.XiLog.UI
@@ -41,7 +39,10 @@ namespace DalleRex.Logger.XiLog.UI
         public enum ConnectionMode
         {
             Local,
-            Remote
+            Remote,
+            // The same modes by link: the cable, or the SMS network.
+            Serial = Local,
+            SMSNetwork = Remote
         }
 
         private static SMSListener						m_SMSListener = null;
@@ -98,7 +99,8 @@ namespace DalleRex.Logger.XiLog.UI
             }
             else
             {
-                DisplayProgramForm(doc, XiLogLoggerPlugIn.ConnectionMode.Remote, true, true);
+                // A remote form has no logger to read, so its pages are loaded from the document.
+                DisplayProgramForm(doc, XiLogLoggerPlugIn.ConnectionMode.Remote, false, true);
             }
             return true;
         }
@@ -658,7 +660,7 @@ namespace DalleRex.Logger.XiLog.UI
 				XiLogLogger objLogger = CreateLogger(a_enMode);
                 
 				XiLogLoggerSiteStatus objSiteStatus = new XiLogLoggerSiteStatus(this,a_enMode,objLogger,objXiLogProperties,bNew);
-				if (m_objHost.CreatePlugInForm(this, 0, objSiteStatus)!=null)
+				if (m_objHost.CreatePlugInForm(this, (int)FormID.XiLogLoggerSiteStatusm, objSiteStatus)!=null)
 				{
 					// The phone number is set after the form is accepted and before upload, as
 					// remote readback needs it.

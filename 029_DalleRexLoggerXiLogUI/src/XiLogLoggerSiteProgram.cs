@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 
-using Valmebex.Logger.Exceptions;
 using Valmebex.Logger;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
@@ -14,7 +13,6 @@ using DalleRex.Logger.XiLog.UI.Interfaces;
 using DalleRex.PlugIn;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
-using DalleRex.Utilities;
 using DalleRex.CommonLib;
 using Valmebex.Utilities;
 

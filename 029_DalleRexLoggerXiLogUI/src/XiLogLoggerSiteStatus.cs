@@ -16,7 +16,6 @@ using DalleRex.Logger.XiLog.UI.Interfaces;
 using DalleRex.Logger.XiLog.DB;
 using DalleRex.CommonData;
 using DalleRex.CommonLib;
-using DalleRex.DataBase;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
 using Valmebex.Logger.XiLog.HW.Sensors;

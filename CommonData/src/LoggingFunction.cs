@@ -63,9 +63,9 @@ namespace DalleRex.CommonData
 	/// A logged data series of a site: what it measures, how its readings were formed, their
 	/// units and interval, and the readings themselves in data blocks. A missing reading holds
 	/// NO_VALUE. The readings are read in time order with GetFirstReading/GetNextReading, or
-	/// one at a time with GetReading.
+	/// one at a time with GetReading. Functions sort by the start of their readings.
 	/// </summary>
-	public class LoggingFunction
+	public class LoggingFunction : IComparable
 	{
 		/// <summary>The reading stored where the logger had no value.</summary>
 		public const double NO_VALUE = -9999.99;
@@ -634,6 +634,12 @@ namespace DalleRex.CommonData
 		public override string ToString()
 		{
 			return FullDescription;
+		}
+
+		public int CompareTo(object other)
+		{
+			LoggingFunction function = other as LoggingFunction;
+			return function == null ? 1 : DataStart.CompareTo(function.DataStart);
 		}
 	}
 }

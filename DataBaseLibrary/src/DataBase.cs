@@ -34,7 +34,7 @@ namespace DalleRex.DataBaseLibrary
 		private const string TREE_FILE = "DataBase.xml";
 		private const string LOGGED_DATA_FILE = "LoggedData.xml";
 		private const string EVENT_DATA_FILE = "EventData.xml";
-		private const string SETUP_EXTENSION = ".setup.xml";
+		internal const string SETUP_EXTENSION = ".setup.xml";
 		private const string VIRTUAL_SETUP_EXTENSION = ".virtual.setup.xml";
 
 		private static bool m_Initialising;

@@ -5,6 +5,7 @@ namespace DalleRex.PlugIn
 {
 	/// <summary>
 	/// A menu item of a plug-in; Title is the text of the host's top-level menu it is filed under.
+	/// Its Name is "" until set (as in .NET; Mono's MenuItem gives null).
 	/// </summary>
 	public class PWMenuItem : MenuItem
 	{
@@ -13,12 +14,14 @@ namespace DalleRex.PlugIn
 
 		public PWMenuItem(string text, string title, IPlugBI source) : base(text)
 		{
+			Name = "";
 			m_Title = title;
 			m_Source = source;
 		}
 
 		public PWMenuItem(string text, string title, IPlugBI source, EventHandler click) : base(text, click)
 		{
+			Name = "";
 			m_Title = title;
 			m_Source = source;
 		}

@@ -102,6 +102,8 @@ namespace Valmebex.SerialComms
 
 		public bool IsOpen { get { return m_Stream != null; } }
 
+		public bool IsConnected { get { return IsOpen; } }
+
 		/// <summary>Opens port number portNo (see SerialPortSettings for the device it names).</summary>
 		public bool Connect(IWin32Window owner, int portNo)
 		{
@@ -119,7 +121,7 @@ namespace Valmebex.SerialComms
 			}
 			else
 			{
-				m_Port = new System.IO.Ports.SerialPort(name, m_Settings.BaudRate, m_Settings.Parity, m_Settings.DataBits, m_Settings.StopBits);
+				m_Port = new System.IO.Ports.SerialPort(name, (int)m_Settings.BaudRate, m_Settings.Parity, m_Settings.DataBits, m_Settings.StopBits);
 				m_Port.ReadTimeout = 200;
 				m_Port.Open();
 				m_Stream = m_Port.BaseStream;

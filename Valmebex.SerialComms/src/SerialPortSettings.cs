@@ -12,10 +12,22 @@ namespace Valmebex.SerialComms
 	public class SerialPortSettings
 	{
 		public int PortNumber = 1;
-		public int BaudRate = 9600;
+		public BaudRate BaudRate = BaudRate.Baud9600;
 		public int DataBits = 8;
 		public System.IO.Ports.Parity Parity = System.IO.Ports.Parity.None;
 		public System.IO.Ports.StopBits StopBits = System.IO.Ports.StopBits.One;
+
+		public SerialPortSettings()
+		{
+		}
+
+		public SerialPortSettings(byte port)
+		{
+			PortNumber = port;
+		}
+
+		/// <summary>The port number as the setup pages keep it.</summary>
+		public byte Port { get { return (byte)PortNumber; } set { PortNumber = value; } }
 
 		public string PortName
 		{

@@ -115,8 +115,9 @@ namespace Valmebex.Logger.SMS
         //
         public override bool SendCommand(byte[] arCommand, string strDescription, LoggerCommandFlags eCommandToWaitFor, bool a_blnKnownResponseSize)
         {
-            // With CommsType.NONE nothing is transmitted, so an empty number is allowed only then.
-            if (CommsType != CommsType.NONE && LoggerPhoneNumber.Length == 0)
+            // Only a message needs a number: with CommsType.NONE nothing is transmitted, and over
+            // the cable the logger is at the other end of it.
+            if (CommsType != CommsType.NONE && CommsType != CommsType.Serial && LoggerPhoneNumber.Length == 0)
                 throw new SMSLoggerException("No logger phone number specified");
 
             return base.SendCommand(arCommand, strDescription, eCommandToWaitFor, a_blnKnownResponseSize);

@@ -133,7 +133,7 @@ namespace Valmebex.Logger.XiLog
 			MessageTimeStamp = TimeSpan.FromSeconds(0);
 			Interval = TimeSpan.FromMinutes(15);
 			FlowTotalUnits = DataUnitsEnum.NG;
-			MinMaxPressureUnits = DataUnitsEnum.NG;
+			MinMaxPressureUnits = DataUnitsEnum.Unspecified;
 		}
 
 		public _11BitReportMessageResponseEventArgs()
@@ -156,7 +156,8 @@ namespace Valmebex.Logger.XiLog
 		public LoggingFunctionEnum LoggingFunction	= LoggingFunctionEnum.LOGGINGFUNCTION_NOTSET;
 		public DataUnitsEnum Units = DataUnitsEnum.NG;
 		public DataUnitsEnum FlowTotalUnits = DataUnitsEnum.NG;
-		public DataUnitsEnum MinMaxPressureUnits = DataUnitsEnum.NG;
+		/// <summary>Unspecified while the report carries no daily minimum and maximum.</summary>
+		public DataUnitsEnum MinMaxPressureUnits = DataUnitsEnum.Unspecified;
 		public TimeSpan MessageTimeStamp = TimeSpan.FromSeconds(0);  // when the message was transmitted.
 
 		#region Private Helper Functions

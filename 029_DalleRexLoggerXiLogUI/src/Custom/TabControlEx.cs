@@ -36,8 +36,10 @@ namespace DalleRex.Logger.XiLog.UI.Custom
             page.TabIndex = 1;
             page.Text = ctrl.Text;
 
-            tabCtrl.TabPages.Add(page);
+            // The control goes on the page first: Mono selects the first page added, raising
+            // SelectedIndexChanged, whose handlers read the page's control.
             page.Controls.Add(ctrl);
+            tabCtrl.TabPages.Add(page);
 
             // The 4 pixel offset keeps the control clear of the page border.
             ctrl.Location = new System.Drawing.Point(4, 4);

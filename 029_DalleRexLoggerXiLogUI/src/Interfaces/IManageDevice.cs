@@ -1,6 +1,6 @@
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
-using XiLogLoggerPlugIn;
+using ConnectionMode = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode;
 
 namespace DalleRex.Logger.XiLog.UI.Interfaces
 {
@@ -14,6 +14,13 @@ namespace DalleRex.Logger.XiLog.UI.Interfaces
         bool IsSerialOnly { get; }
         object ParentObject { get; set; }
         ConnectionMode ConnectionMode { get; set; }
+    }
+
+    /// <summary>
+    /// A page of the program form; it is given the same logger, settings and mode as a device page.
+    /// </summary>
+    internal interface IProgram : IManageDevice
+    {
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-using XiLogLoggerPlugIn;
+using ConnectionMode = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using DalleRex.Logger.XiLog.UI.Custom;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
-using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerPlugIn;
+using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn;
 using DalleRex.Logger.XiLog.UI.Interfaces;
 using System.Drawing;
 using System.ComponentModel;

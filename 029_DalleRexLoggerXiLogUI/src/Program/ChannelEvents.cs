@@ -5,7 +5,7 @@ using DalleRex.Logger.XiLog.UI.Custom;
 using DalleRex.Logger.XiLog.UI.Interfaces;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
-using XiLogLoggerPlugIn;
+using ConnectionMode = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode;
 
 namespace DalleRex.Logger.XiLog.UI.Program
 {

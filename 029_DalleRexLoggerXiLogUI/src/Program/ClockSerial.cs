@@ -363,8 +363,9 @@ namespace DalleRex.Logger.XiLog.UI.Program
             m_pnlAdvanceRetard.Top = m_rbAdvance.Top;
             
             if (m_udMinutes.DataBindings.Count == 0) m_udMinutes.DataBindings.Add("Text", this, "Minutes");
-            if (m_dtSetDate.DataBindings.Count == 0) m_dtSetDate.DataBindings.Add("Text", this, "Date");
-            if (m_dtSetTime.DataBindings.Count == 0) m_dtSetTime.DataBindings.Add("Text", this, "Time");
+            // The pickers' Value is bound (Mono's DateTimePicker cannot take a date and time as its Text).
+            if (m_dtSetDate.DataBindings.Count == 0) m_dtSetDate.DataBindings.Add("Value", this, "Date");
+            if (m_dtSetTime.DataBindings.Count == 0) m_dtSetTime.DataBindings.Add("Value", this, "Time");
 
             SetCurrentTime();
 

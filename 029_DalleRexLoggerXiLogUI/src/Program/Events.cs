@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using XiLogLoggerPlugIn;
+using ConnectionMode = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode;
 using Valmebex.Logger.XiLog.HW;
 
 namespace DalleRex.Logger.XiLog.UI.Program

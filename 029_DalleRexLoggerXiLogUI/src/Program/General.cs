@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DalleRex.CommonData;
 using Valmebex.Logger.XiLog.HW;
 using DalleRex.CommonLib;
-using XiLogLoggerPlugIn;
+using ConnectionMode = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode;
 
 namespace DalleRex.Logger.XiLog.UI.Program
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
-using DalleRex.Logger.XiLog.DLL.Util;
 using DalleRex.Logger.XiLog.UI.Interfaces;
 using Valmebex.Logger.XiLog.HW;
 namespace DalleRex.Logger.XiLog.UI.Program

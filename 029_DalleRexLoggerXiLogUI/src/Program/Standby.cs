@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DalleRex.Logger.XiLog.DLL.Util;
 using DalleRex.Logger.XiLog.UI.Interfaces;
 using Valmebex.Logger.XiLog.HW.Properties;
 using DalleRex.Logger.XiLog.UI.Util;

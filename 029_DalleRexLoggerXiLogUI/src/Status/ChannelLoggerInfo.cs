@@ -271,7 +271,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
             this.m_lblPressureUnits.Visible = bShow;
 
 
-            bShow = ((m_ShowValues & (int)XiLogProperties.FlowValues.Pressure) > 0) ? true : false;
+            bShow = ((m_ShowValues & (int)XiLogProperties.FlowValues.Flow) > 0) ? true : false;
             // Flow is hidden when the logger has no digital channels.
             if (this.XiLog.LoggerType.NumberDigitalChannels == 0)
             {

@@ -1,7 +1,7 @@
 using System;
 using Valmebex.Logger.XiLog.HW;
 using Valmebex.Logger.XiLog.HW.Properties;
-using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerPlugIn;
+using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn;
 using DalleRex.Logger.XiLog.UI.Interfaces;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -1,6 +1,6 @@
 using System;
 using DalleRex.Logger.XiLog.UI.Interfaces;
-using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerPlugIn;
+using XiLogLoggerPlugIn = DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -241,9 +241,9 @@ namespace DalleRex.Logger.XiLog.UI.Status
                     {
                         // Over SMS, the signal strength held in Properties is passed to the site
                         // status form that hosts this control.
-                        if (ConnectionMode == DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerPlugIn.ConnectionMode.SMSNetwork)
+                        if (ConnectionMode == DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode.SMSNetwork)
                         {
-                            DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerSiteStatus  f = ParentForm as DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerSiteStatus;
+                            DalleRex.Logger.XiLog.UI.XiLogLoggerSiteStatus  f = ParentForm as DalleRex.Logger.XiLog.UI.XiLogLoggerSiteStatus;
                             if (f != null)
                             {
                                 f.SignalStrength = Properties.SignalStrength;
@@ -381,7 +381,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
         /// </summary>
         public void ShowResult()
         {
-            if (ConnectionMode == DalleRex.Logger.XiLog.UI.Plugin.XiLogLoggerPlugIn.ConnectionMode.SMSNetwork)
+            if (ConnectionMode == DalleRex.Logger.XiLog.UI.XiLogLoggerPlugIn.ConnectionMode.SMSNetwork)
             {
                 m_cbCurrentValues.Enabled = true;
                 m_cbLoggerInfo.Enabled = true;

@@ -87,6 +87,11 @@ namespace DalleRex.Logger.XiLog.UI.Status
         public void PostInit() {
             // Channels are loaded here, after Properties has been set, and all start checked.
             this.AddChannels();
+            // The site form calls Upload only on a serial connection; without one the page is
+            // set up for SMS requests here.
+            if (ConnectionMode != XiLogLoggerPlugIn.ConnectionMode.Serial) {
+                this.UploadData();
+            }
         }
 
         #endregion
@@ -121,11 +126,12 @@ namespace DalleRex.Logger.XiLog.UI.Status
 
         public void Run(){
             // The two checks test the same condition, so only the first can throw; the pickers'
-            // handlers normally keep From at or before To.
-            if(this.m_dtpFrom.Value > this.m_dtpTo.Value){
+            // handlers normally keep From at or before To. Whole days are compared: both pickers
+            // start at the moment they were created, so From can be a few ticks after To.
+            if(this.m_dtpFrom.Value.Date > this.m_dtpTo.Value.Date){
                 throw new Exception(string.Format(XiLogRes.GetResourceString("srErrLowHigh"),this.m_dtpFrom.Value.ToShortDateString(), this.m_dtpTo.Value.ToShortDateString()));
             }
-            if(this.m_dtpTo.Value < this.m_dtpFrom.Value){
+            if(this.m_dtpTo.Value.Date < this.m_dtpFrom.Value.Date){
                 throw new Exception(string.Format(XiLogRes.GetResourceString("srErrHighLow"), this.m_dtpTo.Value.ToShortDateString(), this.m_dtpFrom.Value.ToShortDateString()));
             }
             DateTime[] dates = GetDates();
@@ -459,13 +465,13 @@ namespace DalleRex.Logger.XiLog.UI.Status
         }
 
         private DateTime[] GetDates(){
-            System.TimeSpan s = this.m_dtpTo.Value.Subtract(this.m_dtpFrom.Value);
-            // Inclusive count: 1 Mar to 3 Mar gives 2 days + 1 = 3 dates; any fraction of a day in
-            // the difference is dropped.
+            System.TimeSpan s = this.m_dtpTo.Value.Date.Subtract(this.m_dtpFrom.Value.Date);
+            // Inclusive count of whole days: 1 Mar to 3 Mar gives 2 days + 1 = 3 dates, whatever
+            // the pickers' times of day.
             int days = (int)s.TotalDays + 1; // first day to the log off day
             DateTime[] dates = new DateTime[days];
             for(int i = 0;i < dates.Length;i++){
-                dates[i] = this.m_dtpFrom.Value.AddDays(i);
+                dates[i] = this.m_dtpFrom.Value.Date.AddDays(i);
             }
             return dates;
         }
