@@ -135,6 +135,43 @@ namespace DalleRex.CommonLib
 			return node == null ? new ArrayList() : new ArrayList((ArrayList)node.Tag);
 		}
 
+		/// <summary>Removes the category with its pages.</summary>
+		public void RemoveCategory(TreeNode category)
+		{
+			foreach (Control page in (ArrayList)category.Tag)
+			{
+				m_Pages.Remove(page);
+				m_PagePanel.Controls.Remove(page);
+			}
+			category.Remove();
+		}
+
+		/// <summary>Removes the page from its category and the control.</summary>
+		public void RemovePage(Control page)
+		{
+			TreeNode node = FindPageNode(m_Tree.Nodes, page);
+			if (node != null)
+			{
+				((ArrayList)node.Parent.Tag).Remove(page);
+				node.Remove();
+			}
+			m_Pages.Remove(page);
+			m_PagePanel.Controls.Remove(page);
+			if (m_SelectedPage == page)
+				m_SelectedPage = null;
+		}
+
+		/// <summary>The page whose Text is the given one; null when there is none.</summary>
+		public Control GetPageNode(string text)
+		{
+			foreach (Control page in m_Pages)
+			{
+				if (page.Text == text)
+					return page;
+			}
+			return null;
+		}
+
 		private static TreeNode FindPageNode(TreeNodeCollection nodes, Control page)
 		{
 			foreach (TreeNode node in nodes)
