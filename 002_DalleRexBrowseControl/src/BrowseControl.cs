@@ -601,7 +601,7 @@ namespace DalleRex.BrowseControl
             System.Collections.Generic.List<TreeNode> relatedNodes = FindRelatedNodes(e.PWObject);
             foreach (TreeNode tn in relatedNodes)
             {
-                m_objBrowseControl.Nodes.Remove(tn);
+                tn.Remove();
             }
         }
 
@@ -1433,7 +1433,7 @@ namespace DalleRex.BrowseControl
         private void trvBrowse_ItemDrag(object objSender, ItemDragEventArgs objItemDragEvent)
         {
             PWObject tag = (objItemDragEvent.Item as TreeNode).Tag as PWObject;
-            if (tag.DataObjectType != (ObjectType.ViewRoot | ObjectType.View | ObjectType.Database | ObjectType.Group))
+            if ((tag.DataObjectType & (ObjectType.ViewRoot | ObjectType.View | ObjectType.Database | ObjectType.Group)) == 0)
             {
                 // The format string is the full name of PWObject, which is what DragDrop's
                 // GetDataPresent(typeof(PWObject)) looks for. If the string changes, drops from
@@ -2356,7 +2356,7 @@ namespace DalleRex.BrowseControl
 
                 m_objBrowseControl.SelectedNode = objTreeNode;
                 m_objBrowseControl.Focus();
-                if (!m_objSearchList.Contains(m_objcomboSearch.Text))
+                if (!m_objcomboSearch.Items.Contains(m_objcomboSearch.Text))
                 {
                     m_objbtnFindNext.Enabled = true;
                     m_objcomboSearch.Items.Insert(0, m_objcomboSearch.Text);
@@ -2384,6 +2384,7 @@ namespace DalleRex.BrowseControl
                     System.IO.File.Delete(m_strSearchFilePath);
                 }
 
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(m_strSearchFilePath));
                 System.IO.TextWriter objSearchSaveFile = new System.IO.StreamWriter(m_strSearchFilePath);
 
                 // At most the first 100 entries are saved. New searches are inserted at the top,
@@ -2939,6 +2940,8 @@ namespace DalleRex.BrowseControl
                         m_objToolBar.Items.Add(tlbrBtnRemoveSubGroup);
                         m_objToolBar.Items.Add(new ToolStripSeparator());
                         m_objToolBar.Items.Add(tlbrBtnAddSite);
+                        // Hidden rather than left out, so the positions BrowseButtonClick counts stay.
+                        tlbrBtnAddSite.Visible = false;
                         m_objToolBar.Items.Add(tlbrBtnRemoveSite);
                         m_objToolBar.Items.Add(new ToolStripSeparator());
                         m_objToolBar.Items.Add(tlbrBtnRemoveLoggingFunction);

@@ -146,6 +146,11 @@ namespace DalleRex.BrowseControl
 
 		private void AddChildren(TreeNode nodeParent, TreeNode nodeSrc)
 		{
+			// Shadow nodes (images 10 to 12) carry a site that stands elsewhere, so they are not offered.
+			if (nodeSrc.ImageIndex >= 10 && nodeSrc.ImageIndex <= 12)
+			{
+				return;
+			}
 			// Reassigned so the source's children attach under the new copy.
 			nodeParent = Add(nodeParent, nodeSrc.Text,  nodeSrc.Tag, nodeSrc.ImageIndex);
 			
