@@ -381,6 +381,12 @@ namespace DalleRex.Tests
 			Assert.Equal(new[] { "Inlet", "Outlet", "Derived Flow Average" }, Texts(node));
 			Assert.Equal(11, Node("Database", "North", "Inlet", "Derived site1").ImageIndex);
 
+			// New readings of a source are taken into the derived flow.
+			m_DB.AddLoggingFunction(Flow("Inlet", 9));
+			Application.DoEvents();
+			m_DB.GetLoggedData(site.Children[0]).GetFirstReading(out value, out time);
+			Assert.Equal(8, value, 6);
+
 			m_DB.RenamePWObject(m_DB.FindObject("Inlet", ObjectType.Site, null, false), "Main");
 			Application.DoEvents();
 			Assert.Equal("Main", new DerivedSite(m_DB, site, false).Sources[0].m_SiteName);

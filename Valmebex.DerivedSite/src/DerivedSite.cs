@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
 
@@ -33,11 +35,23 @@ namespace Valmebex.DerivedSite
 			});
 		}
 
-		/// <summary>Writes the configuration and works the data out again.</summary>
+		/// <summary>
+		/// Writes the configuration and works the data out again. On the window thread the data
+		/// is worked out once the work under way is over: the database tells of a source's new
+		/// readings before it takes them in, and the browse tree draws a new site only after its
+		/// add event. Derived sites saved one after another are worked out in that order.
+		/// </summary>
 		public void Save()
 		{
 			SaveConfig();
-			SaveData();
+			if (SynchronizationContext.Current is WindowsFormsSynchronizationContext)
+			{
+				SynchronizationContext.Current.Post(delegate { SaveData(); }, null);
+			}
+			else
+			{
+				SaveData();
+			}
 		}
 
 		/// <summary>Replaces the site's logging function with one worked out from the sources now.</summary>

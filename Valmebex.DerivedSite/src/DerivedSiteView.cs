@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
@@ -20,7 +19,6 @@ namespace Valmebex.DerivedSite
 
 		private DataBase m_DataBase;
 		private PWObject m_PWObject;
-		private IHostBI m_Host;
 		private bool m_Create;
 
 		private Label m_lblName;
@@ -61,15 +59,14 @@ namespace Valmebex.DerivedSite
 			{
 				m_Instance.Close();
 			}
-			m_Instance = new DerivedSiteView(db, pw, host, a_blnCreate);
+			m_Instance = new DerivedSiteView(db, pw, a_blnCreate);
 			m_Instance.Show(host.MainForm);
 		}
 
-		private DerivedSiteView(DataBase db, PWObject pw, IHostBI host, bool a_blnCreate)
+		private DerivedSiteView(DataBase db, PWObject pw, bool a_blnCreate)
 		{
 			m_DataBase = db;
 			m_PWObject = pw;
-			m_Host = host;
 			m_Create = a_blnCreate;
 			InitializeComponent();
 
@@ -183,17 +180,7 @@ namespace Valmebex.DerivedSite
 					derivedSite.Sources.Add(new LoggingFunctionSkeleton(source.m_SiteName, source.m_LoggingFunctionName, source.m_Factor));
 					derivedSite.Sources[derivedSite.Sources.Count - 1].m_PWObject = m_DataBase.FindObject(source.m_SiteName, ObjectType.Site, null, false);
 				}
-				derivedSite.SaveConfig();
-				if (m_Create)
-				{
-					// The browse tree draws a new site once its add event is handled, so its data
-					// is worked out after that: the new logging function then joins the site's node.
-					m_Host.GetSynchronizationContext().Post(delegate { derivedSite.SaveData(); }, null);
-				}
-				else
-				{
-					derivedSite.SaveData();
-				}
+				derivedSite.Save();
 				Close();
 			}
 			catch (Exception ex)
