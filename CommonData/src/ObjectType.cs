@@ -64,7 +64,8 @@ namespace DalleRex.CommonData
 		MemberPWObject = LoggingFunction,
 		Channel = LoggingFunction,
 		DataTypeLogging = LoggingFunction,
-		Trace = LoggingFunction,
+		/// <summary>What a graph trace can be drawn from: a site, a logging function or events.</summary>
+		Trace = Site | LoggingFunction | EventConfiguration,
 		Event = EventConfiguration,
 		EventDataBlock = EventConfiguration,
 		EventLog = EventConfiguration,
