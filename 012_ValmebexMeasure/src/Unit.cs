@@ -126,8 +126,8 @@ public class Unit
 	}
 
 	/// <summary>
-	/// A smaller base value means a larger unit, so for volumes this picks USMgal at 3785411.784
-	/// per... no, m3 at .001. Returns null when the type has no registered units.
+	/// A smaller base value means a larger unit, so for volumes this picks USMgal (1 / 3785411.784
+	/// per litre). Returns null when the type has no registered units.
 	/// </summary>
 	public static Unit GetSmallest(Type type)
 	{

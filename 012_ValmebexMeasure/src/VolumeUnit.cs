@@ -74,19 +74,19 @@ public class VolumeUnit : Unit
 					M_ResourceManager.GetString("srCubicFeet"), 
 					M_ResourceManager.GetString("srft3"),
 					Units.ft3,
-					28.316846593
+					1 / 28.316846592
 					),
 			new VolumeUnit(
 					M_ResourceManager.GetString("srUSGallons"), 
 					M_ResourceManager.GetString("srUSgal"),
 					Units.USgal,
-					3.785411784
+					1 / 3.785411784
 					),
 			new VolumeUnit(
 					M_ResourceManager.GetString("srUSMGallons"), 
 					M_ResourceManager.GetString("srUSMgal"),
 					Units.USMgal,
-					3785411.784
+					1 / 3785411.784
 					)
 		};
 		M_Instances.Add(typeof(VolumeUnit).Name, units);

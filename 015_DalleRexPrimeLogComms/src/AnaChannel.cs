@@ -1,5 +1,4 @@
 using System;
-using System.Utils;
 namespace DalleRex.PrimeLogComms
 {
 	/// <summary>

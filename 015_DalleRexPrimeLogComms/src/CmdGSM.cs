@@ -145,9 +145,8 @@ namespace DalleRex.PrimeLogComms
             {
                 SetByte(intStartIndex++, buffer[intCount]);
             }
-            // No cast here, so this field goes out as eight bytes while Decode reads only four;
-            // everything after it is shifted by four bytes relative to the read layout.
-            buffer = BitConverter.GetBytes(m_ulScheduleStartDateTime);
+            // Cast to four bytes, as Decode reads it.
+            buffer = BitConverter.GetBytes((uint)m_ulScheduleStartDateTime);
             for (intCount = 0; intCount < buffer.Length; intCount++)
             {
                 SetByte(intStartIndex++, buffer[intCount]);
@@ -157,8 +156,7 @@ namespace DalleRex.PrimeLogComms
             {
                 SetByte(intStartIndex++, buffer[intCount]);
             }
-            // Fields start at offset 4, so this is the end offset less one; with the eight-byte
-            // schedule start it comes to 33.
+            // Fields start at offset 4, so this is the end offset less one: 29.
             setcommandLength = intStartIndex - 1;
             return base.SetCommand(commandAdd);
         }

@@ -133,16 +133,15 @@ namespace DalleRex.PrimeLogComms
                 m_bytMultiPoint = data[index++];
 
                 int Count = 0;
-                // With index at 53 and the limit at 53, this loop never runs, so Scaled is not
-                // filled from the data.
-                while (index < 49 + m_chrScaled.Length)
+                // Scaled chars come from offsets 53 to 56.
+                while (index < 53 + m_chrScaled.Length)
                 {
                     m_chrScaled[Count++] = Convert.ToChar(data[index++]);
                 }
 
                 Count = 0;
-                // Spare chars come from offsets 53 to 55.
-                while (index < 53 + m_chrSpare.Length)
+                // Spare chars come from offsets 57 to 59.
+                while (index < 57 + m_chrSpare.Length)
                 {
                     m_chrSpare[Count++] = Convert.ToChar(data[index++]);
                 }

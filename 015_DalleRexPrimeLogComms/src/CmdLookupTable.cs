@@ -37,8 +37,8 @@ namespace DalleRex.PrimeLogComms
 		}
 		internal override byte[] SetCommand(CmdAddress commandAdd) 
 		{
-			// The set frame puts the section byte at index 3, but the read frame puts it at 4.
-			int i = 3;
+			// The section byte goes at index 4, as in the read frame.
+			int i = 4;
 
 			// Convert.ToByte throws if the section exceeds 255.
 			SetByte(i++,Convert.ToByte(m_intSection));

@@ -186,9 +186,8 @@ namespace DalleRex.PrimeLogComms
 			SetByte(intIndex++,m_bytAlarm);
 			SetByte(intIndex++,m_bytCVR);
 
-			// The set frame carries the volume in only 2 bytes, while the read frame has 4.
-			// Convert.ToUInt16 throws above 65535.
-			UIntToByte(ref intIndex, Convert.ToUInt16(m_untVolumeThreshold));
+			// The volume takes 4 bytes, as in the read frame.
+			ULongToByte(ref intIndex, m_untVolumeThreshold);
 
 			// Sends zeros for the reserved bytes whatever Reserved holds.
 			for (int i=0;i<4;i++)

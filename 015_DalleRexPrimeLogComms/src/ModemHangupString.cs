@@ -8,13 +8,13 @@ namespace DalleRex.PrimeLogComms
         }
         /// <summary>
         /// Builds the hang-up request by sending the hang-up command byte through the read path,
-        /// then restores the set command so later writes still set the hang-up string.
+        /// then restores the read command so later reads still read the hang-up string.
         /// </summary>
         public byte[] HangUp(CmdAddress commandAdd)
         {
-            m_SetCommand = CommandByte.Modem_HangUp;
+            m_ReadCommand = CommandByte.Modem_HangUp;
             byte[] data = base.ReadCommand(commandAdd);
-            m_SetCommand = CommandByte.Set_Modem_Hangup_String;
+            m_ReadCommand = CommandByte.Read_Modem_Hangup_String;
             return data; 
         }
     }

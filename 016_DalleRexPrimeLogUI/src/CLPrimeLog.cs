@@ -331,7 +331,7 @@ namespace DalleRex.PrimeLogUI
                 PlugCmd objPlugCommand = new PlugCmd(this, "PWAutoDial", "setmodemportsettings" , m_objModemPortSettings);
                 m_objHost.Execute(objPlugCommand);
 
-                objPlugCommand = new PlugCmd(this, "PWAutoDial", "setserialportsettings", m_objModemPortSettings);
+                objPlugCommand = new PlugCmd(this, "PWAutoDial", "setserialportsettings", m_objSerialPortSettings);
                 m_objHost.Execute(objPlugCommand);
             
                 // AutoCal is only offered over a serial connection. This needs m_objAutoCal, which
@@ -498,8 +498,8 @@ namespace DalleRex.PrimeLogUI
             get
             {
                 ConfigFile objConfigFile = new ConfigFile();
-                m_bytCommPort = objConfigFile.GetByte(resourceManager.GetString("srPrimeLog"), resourceManager.GetString("srCommPort"), m_bytCommPort);
-                m_strDeviceName = objConfigFile.GetString(resourceManager.GetString("srPrimeLog") , "Modem", m_strDeviceName);
+                m_bytCommPort = objConfigFile.GetByte(PrimeLogConfig.LOGGER_FAMILY, "CommPort", m_bytCommPort);
+                m_strDeviceName = objConfigFile.GetString(PrimeLogConfig.LOGGER_FAMILY, "Modem", m_strDeviceName);
                 // This refreshes the settings from the config file each time the page is built, so
                 // the page shows saved values.
                 m_enCommsSetting = (enCommsSettings)Enum.Parse(typeof(enCommsSettings), objConfigFile.GetString(PrimeLogConfig.LOGGER_FAMILY, "CommSettings", m_enCommsSetting.ToString()));
@@ -558,7 +558,7 @@ namespace DalleRex.PrimeLogUI
             m_objHost.Execute(objPlugCommand);
 
             // send the serial settings to autodial
-            objPlugCommand = new PlugCmd(this, "PWAutoDial", "setserialportsettings", m_objModemPortSettings);
+            objPlugCommand = new PlugCmd(this, "PWAutoDial", "setserialportsettings", m_objSerialPortSettings);
             m_objHost.Execute(objPlugCommand);
 
             // initialise autodial
@@ -567,10 +567,10 @@ namespace DalleRex.PrimeLogUI
             
 
             // save the settings
-            m_objConfigFile.SetByte(resourceManager.GetString("srPrimeLog"), "CommPort", m_objSerialPortSettings.Port);
-            m_objConfigFile.SetString(resourceManager.GetString("srPrimeLog"), "Modem", m_objModemPortSettings.DeviceName);
-            m_objConfigFile.SetString(resourceManager.GetString("srPrimeLog"), "CommSettings", m_enCommsSetting.ToString());
-            m_objConfigFile.SetBoolean(resourceManager.GetString("srPrimeLog"), "AlarmReceive", m_blnAlarmReceive);
+            m_objConfigFile.SetByte(PrimeLogConfig.LOGGER_FAMILY, "CommPort", m_objSerialPortSettings.Port);
+            m_objConfigFile.SetString(PrimeLogConfig.LOGGER_FAMILY, "Modem", m_objModemPortSettings.DeviceName);
+            m_objConfigFile.SetString(PrimeLogConfig.LOGGER_FAMILY, "CommSettings", m_enCommsSetting.ToString());
+            m_objConfigFile.SetBoolean(PrimeLogConfig.LOGGER_FAMILY, "AlarmReceive", m_blnAlarmReceive);
 
             // if the forms are open then we need to update them
             if( frmProgram != null )

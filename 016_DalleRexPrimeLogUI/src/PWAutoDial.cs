@@ -397,9 +397,12 @@ namespace DalleRex.PrimeLogUI
 								}
 							
 								// A site flagged for deletion ends the current pass so the list is
-								// not changed while it is being enumerated.
+								// not changed while it is being enumerated; it is removed below.
 								if(deleteObject == true)
+								{
+									intIndex = m_objObjects.IndexOf(objAutoDialObject);
 									break;
+								}
 								
 								if(m_blnCancelAutoDial == true)
 								{
@@ -409,6 +412,12 @@ namespace DalleRex.PrimeLogUI
 									break;
 								}
 
+							}
+
+							if(deleteObject == true)
+							{
+								m_objObjects.RemoveAt(intIndex);
+								deleteObject = false;
 							}
 							
 							if (m_blnResumeAutoDial)
@@ -534,7 +543,7 @@ namespace DalleRex.PrimeLogUI
 						//The logger configuration is not blank, now check that it has a phone number.
 						if (objLoggerConfig.PhoneNumber == "")
 						{
-							m_Activity.SaveLog(objLoggerConfig.PhoneNumber, objLoggerConfig.SiteName, enActivityMessage.NoPhoneNumber);							
+							m_Activity.SaveLog(objLoggerConfig.SiteName, objLoggerConfig.PhoneNumber, enActivityMessage.NoPhoneNumber);							
 							return objSelectedLogger;
 						}
 						else
@@ -696,7 +705,7 @@ namespace DalleRex.PrimeLogUI
               // dropped.
               m_objObjects.Clear();
               int intCount = 0; 
-              ConfigFile objConfigFile = new ConfigFile(Database.DataBaseLocation);
+              ConfigFile objConfigFile = new ConfigFile(System.IO.Path.Combine(Database.DataBaseLocation, "Settings.xml"));
               if ((strStart = objConfigFile.GetString("AutoDial", "start", strStart)) != "")
 			  {
 				  LanguageConversion objLangCon = new LanguageConversion();
@@ -752,7 +761,7 @@ namespace DalleRex.PrimeLogUI
                 // be parsed back.
                 System.Threading.Thread.CurrentThread.CurrentCulture= new CultureInfo(DEFAULT_CULTURE);
 			    AutoDialEnabled = a_blnAutoDialEnabled;
-                ConfigFile objConfigFile = new ConfigFile(Database.DataBaseLocation);
+                ConfigFile objConfigFile = new ConfigFile(System.IO.Path.Combine(Database.DataBaseLocation, "Settings.xml"));
                 System.Xml.XmlNode objNode = objConfigFile.CreateElement("AutoDial");
                 XmlAttribute objAttrib = objNode.Attributes.Append(objConfigFile.CreateAttribute("Enabled"));
                 objAttrib.Value = AutoDialEnabled.ToString();

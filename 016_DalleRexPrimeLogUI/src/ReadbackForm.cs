@@ -1119,10 +1119,10 @@ namespace DalleRex.PrimeLogUI
 					ShowFields (loggerType);
 
 					// Channel index to display mapping: 2 is analogue 1 (its flow box is
-					// textAnalogue2), 5 is textAnalogue3, 0 and 1 are digital 1a and 1b, 3 and 4
-					// are digital 2a and 2b.
-					this.UpdateAnalogueChannel(primeLog, primeLog.LoggChannel[2], textAnalogue1, labelAnalogue1Units, textAnalogue2, labelAnalogue2Units);
-					this.UpdateAnalogueChannel(primeLog, primeLog.LoggChannel[5], textAnalogue3, labelAnalogue3Units, textAnalogue3, labelAnalogue3Units);
+					// textAnalogue3), 5 is analogue 2 (textAnalogue2, flow box textAnalogue4), 0 and
+					// 1 are digital 1a and 1b, 3 and 4 are digital 2a and 2b.
+					this.UpdateAnalogueChannel(primeLog, primeLog.LoggChannel[2], textAnalogue1, labelAnalogue1Units, textAnalogue3, labelAnalogue3Units);
+					this.UpdateAnalogueChannel(primeLog, primeLog.LoggChannel[5], textAnalogue2, labelAnalogue2Units, textAnalogue4, labelAnalogue4Units);
 					this.UpdateDigitalChannel(	primeLog.LoggChannel[0], textDigital1a,
 												textDig1aTotal, labelDig1aUnits, labelDig1aTotalUnits);
 
@@ -1172,7 +1172,7 @@ namespace DalleRex.PrimeLogUI
 						//Level
 						case sAppGroup.enAppGroup.Level:
 							//Metres
-							if (objChannel.AnaSensor.ApplicationInt == (int) enAnaApp.Surcharging)
+							if (objChannel.AnaSensor.ApplicationInt == enAnaApp.Surcharging)
 							{
 								unitsLabel.Text = objChannel.m_objLoggerData[0].MeasurementUnits.ShortDescription;
 								dblValue = DataUnitsType.ConvertUnits(	dblValue, 		// Value
@@ -1187,7 +1187,7 @@ namespace DalleRex.PrimeLogUI
 						//Flow
 						case sAppGroup.enAppGroup.Flow:
 						{
-							if (objChannel.AnaSensor.ApplicationInt != (int) enAnaApp.Direct)
+							if (objChannel.AnaSensor.ApplicationInt != enAnaApp.Direct)
 							{
 								// Each analogue channel calls this, and channel 5 is processed
 								// after channel 2. A later call can therefore hide the transducer
@@ -1247,7 +1247,7 @@ namespace DalleRex.PrimeLogUI
 				dblValue	= objChannel.CurrentValue;
 			
 				//Depending on the application group of this digital channel
-				switch(objChannel.DigSensor.ApplicationInt)
+				switch((int)objChannel.DigSensor.ApplicationInt)
 				{
 					//Digital total
 					case (int) CmdHostDigitalInfo.enDigApp.Total:

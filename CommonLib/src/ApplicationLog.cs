@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 
@@ -20,6 +21,26 @@ namespace DalleRex.CommonLib
 			{
 				m_Location = value;
 				Directory.CreateDirectory(value);
+			}
+		}
+
+		/// <summary>
+		/// Adds a message to today's message log ("dd MMMM yyyy.log" in Location), as the host's
+		/// message window writes and reads it: date, type (Information, Warning, Error...) and text.
+		/// </summary>
+		public void Message(DateTime date, string type, string text)
+		{
+			if (m_Location == null)
+				return;
+			LogFileLock.AcquireWriterLock(10000);
+			try
+			{
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"),
+					string.Format("{0}\t{1}\t{2}{3}", date, type, text.Replace(Environment.NewLine, " "), Environment.NewLine));
+			}
+			finally
+			{
+				LogFileLock.ReleaseWriterLock();
 			}
 		}
 	}

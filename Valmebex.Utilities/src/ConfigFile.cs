@@ -73,6 +73,53 @@ namespace Valmebex.Utilities
 			SetString(section, key, value.ToString());
 		}
 
+		public byte GetByte(string section, string key, byte defaultValue)
+		{
+			byte value;
+			return byte.TryParse(GetString(section, key, null), out value) ? value : defaultValue;
+		}
+
+		public void SetByte(string section, string key, byte value)
+		{
+			SetString(section, key, value.ToString());
+		}
+
+		/// <summary>True when the section holds the key.</summary>
+		public bool AttributeExists(string section, string key)
+		{
+			XmlElement element = Section(section, false);
+			return element != null && element.HasAttribute(XmlConvert.EncodeLocalName(key));
+		}
+
+		/// <summary>A new element of this file's document, to be filled and given to SetXMLElement.</summary>
+		public XmlNode CreateElement(string name)
+		{
+			return m_Document.CreateElement(XmlConvert.EncodeLocalName(name));
+		}
+
+		public XmlAttribute CreateAttribute(string name)
+		{
+			return m_Document.CreateAttribute(XmlConvert.EncodeLocalName(name));
+		}
+
+		/// <summary>The child elements of the section; null when there is no such section.</summary>
+		public XmlNodeList GetXMLChildNodes(string section)
+		{
+			XmlElement element = Section(section, false);
+			return element == null ? null : element.ChildNodes;
+		}
+
+		/// <summary>Puts the element in place of the section of its name (or adds it) and saves the file.</summary>
+		public void SetXMLElement(XmlElement element)
+		{
+			XmlElement old = m_Document.DocumentElement[element.Name];
+			if (old != null)
+				m_Document.DocumentElement.ReplaceChild(element, old);
+			else
+				m_Document.DocumentElement.AppendChild(element);
+			m_Document.Save(m_FileName);
+		}
+
 		private XmlElement Section(string section, bool create)
 		{
 			string name = XmlConvert.EncodeLocalName(section);

@@ -16,5 +16,15 @@ namespace Valmebex.Utilities
 			foreach (Control child in control.Controls)
 				RecursiveEventAssign(child, eventName, handler);
 		}
+
+		/// <summary>Puts the first 'count' texts into the combo box in place of its items.</summary>
+		public void setComboItems(int count, string[] items, ComboBox comboBox)
+		{
+			comboBox.BeginUpdate();
+			comboBox.Items.Clear();
+			for (int i = 0; i < count && i < items.Length; i++)
+				comboBox.Items.Add(items[i]);
+			comboBox.EndUpdate();
+		}
 	}
 }

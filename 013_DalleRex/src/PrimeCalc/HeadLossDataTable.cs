@@ -4,7 +4,6 @@ using System.ComponentModel;       // Library found in assembly System.dll
 using System.Data.Common;          // Library found in assembly System.Data.dll
 using System.Data.SqlClient;       // Library found in assembly System.Data.dll
 using DalleRex.CommonData;
-using DalleRex.CommonData.ModelData;
 
 namespace DalleRex.PrimeCalc
 {

@@ -272,10 +272,9 @@ namespace DalleRex.PrimeCalc
                     objDateTimeTemp = objDateTimeStart;
                 }
 
-                // Pre-sizes the result with one zero slot per interval. The first time is pushed
-                // one step before each add, so the slot count is the number of steps from that
-                // time up to the end.
-                while (objDateTimeTemp < objDateTimeEnd)
+                // Pre-sizes the result with one zero slot per reading from that time up to the
+                // last reading (DataFinish is the time of the last reading).
+                while (objDateTimeTemp <= objDateTimeEnd)
                 {
                     objDateTimeTemp = objDateTimeTemp.AddSeconds(m_tsInterval.TotalSeconds);
                     arlReturnValueList.Add((double)0);
@@ -369,11 +368,10 @@ namespace DalleRex.PrimeCalc
                                     }
                                 }
                             }
-                            // Volumes or flows from every in-service tank are summed slot by slot.
-                            // NO_VALUE is added as a plain number, so any gap corrupts the sum
-                            // instead of marking the slot empty. If a tank gives more readings
+                            // Volumes or flows from every in-service tank are summed slot by slot; a
+                            // gap in any tank marks the slot NO_VALUE. If a tank gives more readings
                             // than there are slots, this throws into the catch.
-                            arlReturnValueList[intReturnValueListCount] = (double)arlReturnValueList[intReturnValueListCount] + dblReading;
+                            arlReturnValueList[intReturnValueListCount] = LoggingFunction.IsNoValueReading(dblReading) || LoggingFunction.IsNoValueReading((double)arlReturnValueList[intReturnValueListCount]) ? LoggingFunction.NO_VALUE : (double)arlReturnValueList[intReturnValueListCount] + dblReading;
                             intReturnValueListCount++;
                         } while (a_objLoggingFunction.GetNextReading(out dblReading, out objDateTimeTemp2, objDateTimeEnd, ref first));
                     }
@@ -493,10 +491,9 @@ namespace DalleRex.PrimeCalc
                     // reading 3 gives index 1, so the slices add (2-0)*10 = 20.
                     dblReturn += ((double)a_arlDepthList[intCount2 + 1] - (double)a_arlDepthList[intCount2]) * (double)a_arlAreaList[intCount2];
                 }
-                // The part-filled band is the whole reading depth times the area at the index, not
-                // the height above that level. In the example above this adds 3*20 = 60, for a
-                // total of 80.
-                dblReturn += a_dblDepth * (double)a_arlAreaList[intIndex];
+                // The part-filled band is the height above that level times its area. In the
+                // example above this adds (3-2)*20 = 20, for a total of 40.
+                dblReturn += (a_dblDepth - (double)a_arlDepthList[intIndex]) * (double)a_arlAreaList[intIndex];
             }
             catch
             {
@@ -519,16 +516,16 @@ namespace DalleRex.PrimeCalc
             {
                 int intCount = a_arlDepthList.Count;
                 int intIndex = GetIndexToArrayList(intCount, a_dblDepth, a_arlDepthList);
-                // At the bottom or top band the change in depth is scaled by that band's own area.
-                // In between it is scaled by CalculateAreaRatio of the bounding depths. An index
-                // of -1 throws here, and NO_VALUE is returned.
-                if (intIndex == 0 || intIndex == intCount - 1)
+                // At or above the top level the change in depth is scaled by that level's area.
+                // Below it, it is scaled by the area CalculateAreaRatio gives between the levels
+                // bounding the depth. An index of -1 throws here, and NO_VALUE is returned.
+                if (intIndex == intCount - 1)
                 {
                     dblReturn = a_dblDifference * (double)a_arlAreaList[intIndex];
                 }
                 else
                 {
-                    dblReturn = a_dblDifference * CalculateAreaRatio(a_dblDepth, Convert.ToDouble(a_arlDepthList[intIndex - 1]), Convert.ToDouble(a_arlDepthList[intIndex]));
+                    dblReturn = a_dblDifference * CalculateAreaRatio(a_dblDepth, Convert.ToDouble(a_arlDepthList[intIndex]), Convert.ToDouble(a_arlDepthList[intIndex + 1]), (double)a_arlAreaList[intIndex], (double)a_arlAreaList[intIndex + 1]);
                 }
             }
             catch
@@ -643,9 +640,8 @@ namespace DalleRex.PrimeCalc
                         {
                             if (first)
                             {
-                                // Both parts of this test check the same value against two
-                                // different values, so this branch is never entered.
-                                if (a_objLoggedData.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.AverageFlow && a_objLoggedData.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.CumulativeFlow)
+                                // An average flow input of a cumulative flow output is summed.
+                                if (a_objLoggedData.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.AverageFlow && PrimeCalcDataSet.OutputRow["ReadingsType"].ToString() == new ReadingsType(ReadingsTypeEnum.CumulativeFlow).ToString())
                                 {
                                     double dblLastTotal = 0;
                                     if (arlReturnData.Count > 0)
@@ -716,8 +712,7 @@ namespace DalleRex.PrimeCalc
 
 
             // Runs before the output gain is read, so any gain set here is replaced if the row has
-            // a gain. Its test needs two different readings types at once, so it never changes
-            // anything.
+            // a gain.
             AverageFlowToCumulitiveConversion(ref a_objLoggingFunction, ref dblGain);
 
             try
@@ -865,12 +860,13 @@ namespace DalleRex.PrimeCalc
                             // exception ends the whole export silently.
                             objHeadLossDataTable = (HeadLossDataTable)dsHeadLoss.Tables[objTemp.ToString("dd/MM/yyy HH:mm:ss")];
                             objDataRow = objHeadLossDataTable.NewRow();
-                            // intSiteID is never increased, so every row gets site ID 0.
                             objDataRow["SiteID"] = intSiteID;
                             objDataRow["Data"] = dblReading;
                             objHeadLossDataTable.Rows.Add(objDataRow);
                         } while (objLoggedData.GetNextReading(out dblReading, out objTemp, a_objDataEnd));
                     }
+                    // The head loss site table numbers the sites in the setup rows' order.
+                    intSiteID++;
                 }
 
                 frmHeadLossAnalysisTimeSelection objDataTimeSelectionForm = new frmHeadLossAnalysisTimeSelection(dsHeadLoss);
@@ -918,8 +914,8 @@ namespace DalleRex.PrimeCalc
                 string strUnits = PrimeCalcDataSet.OutputRow["DataUnits"].ToString();
                 string strDistUnits = strUnits;
 
-                // This condition is always true, so the distance units are always "m".
-                if (strDistUnits != "m" || strDistUnits != "mm")
+                // Distances are in the pressure units when those are a length, else in "m".
+                if (strDistUnits != "m" && strDistUnits != "mm")
                 {
                     strDistUnits = "m";
                 }
@@ -928,7 +924,7 @@ namespace DalleRex.PrimeCalc
                 a_objStreamWriter.WriteLine("'text','Site: " + PrimeCalcDataSet.OutputRow["Site"].ToString() + "'");
                 a_objStreamWriter.WriteLine("'text','Note:'");
                 a_objStreamWriter.WriteLine("'ch',0,'Pressure','" + strUnits + "'");
-                a_objStreamWriter.WriteLine("'time'," + a_strTime + "'");
+                a_objStreamWriter.WriteLine("'time','" + a_strTime + "'");
                 a_objStreamWriter.WriteLine("'Site','Distance (" + strDistUnits + ")','Ground Level (" + strDistUnits + ")','Head (" + strUnits + ")','Total Head (" + strUnits + ")'");
 
                 double dblData;
@@ -1284,7 +1280,7 @@ namespace DalleRex.PrimeCalc
         /// <param name="a_dblGain"></param>
         private void AverageFlowToCumulitiveConversion(ref LoggingFunction a_objLoggingFunction, ref double a_dblGain)
         {
-            if (a_objLoggingFunction.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.AverageFlow && a_objLoggingFunction.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.CumulativeFlow)
+            if (a_objLoggingFunction.ReadingsType.ReadingsTypeEnum == ReadingsTypeEnum.AverageFlow && PrimeCalcDataSet.OutputRow["ReadingsType"].ToString() == new ReadingsType(ReadingsTypeEnum.CumulativeFlow).ToString())
             {
                 if (PrimeCalcDataSet.OutputRow["DataUnits"].ToString() == new DataUnitsType(DataUnitsEnum.CubicMetresPerDay).ToString())
                 {
@@ -1410,21 +1406,23 @@ namespace DalleRex.PrimeCalc
         /// <param name="a_dblDepth">Depth</param>
         /// <param name="a_dblDepth1">Depth 1</param>
         /// <param name="a_dblDepth2">Depth 2</param>
+        /// <param name="a_dblArea1">Area at depth 1</param>
+        /// <param name="a_dblArea2">Area at depth 2</param>
         /// <returns>The ratio of area occupied between two depths</returns>
-        private double CalculateAreaRatio(double a_dblDepth, double a_dblDepth1, double a_dblDepth2)
+        private double CalculateAreaRatio(double a_dblDepth, double a_dblDepth1, double a_dblDepth2, double a_dblArea1, double a_dblArea2)
         {
 
             double dblReturn = 0;
             double dblDepthDifference1 = a_dblDepth - a_dblDepth1;
-            double dblDepthDifference2 = a_dblDepth - a_dblDepth2;
+            double dblDepthDifference2 = a_dblDepth2 - a_dblDepth;
             double dblDepthDifference0 = a_dblDepth2 - a_dblDepth1;
 
-            // Returns a depth-weighted blend of the two bounding depths, not of their areas.
-            // Example: depth 3 between 2 and 4 gives (1/2)*2 + (-1/2)*4 = -1. If depth1 equals
-            // depth2 the divisor is zero and the result is infinite or NaN, with no exception
-            // raised.
-            dblReturn = (dblDepthDifference1 / dblDepthDifference0 * a_dblDepth1);
-            dblReturn += (dblDepthDifference2 / dblDepthDifference0 * a_dblDepth2);
+            // Returns the depth-weighted blend of the two bounding areas. Example: depth 3
+            // between 2 (area 20) and 4 (area 30) gives (1/2)*20 + (1/2)*30 = 25. If depth1
+            // equals depth2 the divisor is zero and the result is infinite or NaN, with no
+            // exception raised.
+            dblReturn = (dblDepthDifference2 / dblDepthDifference0 * a_dblArea1);
+            dblReturn += (dblDepthDifference1 / dblDepthDifference0 * a_dblArea2);
             return dblReturn;
         }
 

@@ -225,7 +225,7 @@ namespace DalleRex.PrimePlant
 				  try
 				  {	
 						if (CurrentDataRowIndex != -1)
-							name = primePlantDataSet.Plant.DefaultView[CurrentDataRowIndex]["Name"].ToString();
+							name = primePlantDataSet.Plant.Rows.Find(CurrentDataRowIndex)["Name"].ToString();
 					}
 					catch
 				  {}

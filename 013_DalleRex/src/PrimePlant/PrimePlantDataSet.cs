@@ -542,7 +542,7 @@ namespace DalleRex.PrimePlant
 				foreach(DataRow row in reservoirLevel.Rows)
 				{
 					if ((int)row["TankID"] == tankID)
-						if((double)row["Level"] == level)
+						if((double)row["Depth"] == level)
 						{
 							bLevelExists = true;
 						}

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using DalleRex.PrimeCalc; 
 using DalleRex.PrimePlant; 
 using DalleRex.CommonData; 
-using DalleRex.DataBase; 
 
 namespace DalleRex.PrimePlant
 {

@@ -6,8 +6,6 @@ using System.Reflection;                // Library found in assembly mscorlib.dl
 using System.Threading;                 // Library found in assembly mscorlib.dll
 using System.Windows.Forms;             // Library found in assembly System.Windows.Forms.dll
 using DalleRex.CommonData;
-using DalleRex.CommonData.HydraulicData;
-using DalleRex.CommonData.ModelData;
 
 namespace DalleRex.PrimePlant
 {

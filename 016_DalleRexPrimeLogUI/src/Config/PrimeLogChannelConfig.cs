@@ -6,6 +6,7 @@ using System.Resources;
 using DalleRex.CommonData;
 using DalleRex.PrimeLogComms;
 using DalleRex.PrimeLogControl;
+using Sensors = DalleRex.PrimeLogControl.Sensors;
 
 namespace DalleRex.PrimeLogUI.Config
 {
@@ -399,7 +400,7 @@ namespace DalleRex.PrimeLogUI.Config
                         {
                             string strUnits = "";
 
-                            PrimeLoggingFunctionConfig    objLoggingFunctionConfig =
+                            Channel    objLoggingFunctionConfig =
                                 ((PrimeLogConfig)LoggerConfig).LoggerObject.LoggChannel [ChannelConfig.idToIndex (ID)];
                             // Units for the sensor offsets and scales come from the first logging
                             // function of the channel.
@@ -463,9 +464,11 @@ namespace DalleRex.PrimeLogUI.Config
                                     // The conversion below works in millibar and is then turned
                                     // into the stream's units. For example, 1000 millibar shown in
                                     // metres of water passes through ConvertUnits from Millibar.
+                                    // PCAL is taken to logger units (x100) for the conversion only.
                                     objAnalogueSensor.Sensor.PCAL*=100.0f;
                                     double dblFormattedValue = objAnalogueSensor.CalAnalogueValue 
                                         (Convert.ToUInt32(Math.Abs(this.objTransducerSensor.Offset)), false, false);
+                                    objAnalogueSensor.Sensor.PCAL/=100.0f;
                                     dblFormattedValue = DataUnitsType.ConvertUnits (dblFormattedValue, 
                                         DataUnitsEnum.Millibar, DataUnitsType.Parse(strUnits));
                                     arData.Add (dblFormattedValue.ToString() + " " + 

@@ -16,7 +16,7 @@ namespace DalleRex.PrimeLogUI.Config {
             return typeof(PrimeLogEventConfig);
         }
         private void PopulateOldEvent(PrimeLogEventConfig objEventConfig, Event objEvent) {
-            objEvent.EventType = objEventConfig.EventType;
+            objEvent.EventType = (enEventType)objEventConfig.EventType;
             objEvent.Output = objEventConfig.OutputIndex;
             // Config OutputIndex is one-based while Event.Output is zero-based, with -1 meaning no
             // output. Example: OutputIndex 2 becomes Output 1.
@@ -35,6 +35,10 @@ namespace DalleRex.PrimeLogUI.Config {
             enLogFuncType enFuncType = enLogFuncType.Usage;
 
             switch ((ReadingsTypeEnum)a_enReadingsType) {
+                case ReadingsTypeEnum.Average: enFuncType = enLogFuncType.Avg; break;
+                case ReadingsTypeEnum.Ave: enFuncType = enLogFuncType.Ave; break;
+                case ReadingsTypeEnum.Max: enFuncType = enLogFuncType.Max; break;
+                case ReadingsTypeEnum.FlowTotal: enFuncType = enLogFuncType.FlwT; break;
                 case ReadingsTypeEnum.Clock:
                     enFuncType = enLogFuncType.UnitTime;
                     break;
@@ -66,16 +70,16 @@ namespace DalleRex.PrimeLogUI.Config {
 
             Event evt;
             // LoggerData holds the interval as an index, and the utility converts it to seconds
-            // for the base class to write. TimeSpan(0, 0, n, 0) treats n as seconds, so a result
+            // for the base class to write. TimeSpan(0, 0, 0, n) treats n as seconds, so a result
             // of 90 gives 00:01:30.
-            DataInterval = new TimeSpan(0, 0, (int)PLUtility.Instance.IndexToMeasInt(LoggerDataObject.MeasurementInterval), 0);
+            DataInterval = new TimeSpan(0, 0, 0, (int)PLUtility.Instance.IndexToMeasInt(LoggerDataObject.MeasurementInterval));
             // Only the first three mEvent slots are copied, and NONE slots produce no event
             // config. Each non-empty slot appends a config, so Events grows on every save.
             for(enEventNum enSetNum=0; (int)enSetNum < 3;enSetNum++) {
                 evt = LoggerDataObject.mEvent[(int)enSetNum];
                 if(evt.EventType != enEventType.NONE) {
                     PrimeLogEventConfig objEventConfig = Events[Events.Add(new PrimeLogEventConfig(this))] as PrimeLogEventConfig;
-                    objEventConfig.EventType = evt.EventType;
+                    objEventConfig.EventType = (EventType)evt.EventType;
                     objEventConfig.HighThreshold = evt.HighThreshold;
                     objEventConfig.LowThreshold = evt.LowThreshold;
                     objEventConfig.Deadband = evt.DeadBand;
@@ -182,9 +186,9 @@ namespace DalleRex.PrimeLogUI.Config {
 
                         PrimeLogEventConfig objNewEventConfig = new PrimeLogEventConfig(this);
 
-                        // The attribute is parsed as enEventType and then cast to EventSetupType,
-                        // so both enums must keep matching names and values.
-                        objNewEventConfig.EventType = (EventSetupType)Enum.Parse(typeof(enEventType), LoggerConfig.GetXMLAttributeString(eventNodeList[i], "EventType", ""), true);
+                        // The attribute is parsed as enEventType and then cast to EventType,
+                        // so both enums must keep matching values.
+                        objNewEventConfig.EventType = (EventType)Enum.Parse(typeof(enEventType), LoggerConfig.GetXMLAttributeString(eventNodeList[i], "EventType", ""), true);
                         // The raw legacy Output value is stored as the one-based OutputIndex,
                         // which the loop below reduces to pick the event slot.
                         objNewEventConfig.OutputIndex = LoggerConfig.GetXMLAttributeInt(eventNodeList[i], "Output", "");
@@ -243,11 +247,11 @@ namespace DalleRex.PrimeLogUI.Config {
             if (objPrimeLogChannelConfig != null) {
                 if (objPrimeLogChannelConfig.objAnalogueSensor == null) {
                     if (objPrimeLogChannelConfig.objDigitalSensor != null) {
-                        iApplication = objPrimeLogChannelConfig.objDigitalSensor.ApplicationInt;                        
+                        iApplication = (int)objPrimeLogChannelConfig.objDigitalSensor.ApplicationInt;                        
                     }
                 }
                 else {
-                    iApplication = objPrimeLogChannelConfig.objAnalogueSensor.ApplicationInt;
+                    iApplication = (int)objPrimeLogChannelConfig.objAnalogueSensor.ApplicationInt;
                 }
             }
             return iApplication;
