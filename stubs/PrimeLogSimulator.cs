@@ -6,8 +6,8 @@
 // answers reads with it, and serves logged data and events made up from those settings.
 // A connection that starts with "ATD<number>\r" (the modem stand-in dialling) talks to the
 // logger of that number; any other connection talks to the logger of the serial port.
-//   mono PrimeLogSimulator.exe [tcp port, default 7014] [serial number, default 12345]
-//                              [hours of history a programmed function starts with, default 0]
+//   mono bin/stubs/DalleRexStubs.exe primelog [tcp port, default 7014] [serial number, default 12345]
+//                                   [hours of history a programmed function starts with, default 0]
 // The settings file redirects a COM port to it (section SerialComms, COM1="127.0.0.1:7014") and
 // gives it to the modem stand-in (section ModemComms, StandInAddress="127.0.0.1:7014").
 using System;
@@ -496,17 +496,6 @@ namespace DalleRex.Stubs
 				offset += read;
 			}
 			return bytes;
-		}
-
-		public static void Main(string[] args)
-		{
-			int port = args.Length > 0 ? int.Parse(args[0]) : 7014;
-			uint serial = args.Length > 1 ? uint.Parse(args[1]) : 12345;
-			double history = args.Length > 2 ? double.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture) : 0;
-			PrimeLogSimulator simulator = new PrimeLogSimulator(port, serial, history);
-			simulator.Start();
-			Console.WriteLine("Simulated PrimeLog logger {0} on 127.0.0.1:{1}", serial, port);
-			Thread.Sleep(Timeout.Infinite);
 		}
 	}
 }

@@ -24,6 +24,17 @@ namespace DalleRex.CommonLib
 			}
 		}
 
+		/// <summary>Adds an error line to today's message log, in the form the message window reads back.</summary>
+		public void Error(string message)
+		{
+			Message(DateTime.Now, "Error", message);
+		}
+
+		public void Error(Exception error)
+		{
+			Error(error.Message);
+		}
+
 		/// <summary>
 		/// Adds a message to today's message log ("dd MMMM yyyy.log" in Location), as the host's
 		/// message window writes and reads it: date, type (Information, Warning, Error...) and text.

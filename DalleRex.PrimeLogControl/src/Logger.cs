@@ -249,8 +249,15 @@ namespace DalleRex.PrimeLogControl
 			if (m_enComms == enCommsSettings.Serial && m_SerialSettings != null)
 			{
 				m_Port = new Valmebex.SerialComms.SerialPort();
-				if (m_Port.Connect(m_SerialSettings))
+				m_Port.Settings = m_SerialSettings;
+				try
+				{
+					m_Port.Connect(null, m_SerialSettings.PortNumber);
 					link = new Link(delegate(byte[] frame) { m_Port.Send(frame); }, m_Port.Receive, m_Port.FlushPort);
+				}
+				catch (Exception)
+				{
+				}
 			}
 			else if (m_enComms == enCommsSettings.Modem && m_ModemSettings != null)
 			{

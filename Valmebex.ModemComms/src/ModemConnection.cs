@@ -29,7 +29,23 @@ namespace Valmebex.ModemComms
 		/// <summary>Reads exactly count bytes; SCTimeoutException when they do not come in time.</summary>
 		public void Receive(byte[] buffer, int offset, int count)
 		{
-			SerialPort.Receive(m_Stream, m_TimeoutPeriod, buffer, offset, count);
+			m_Stream.ReadTimeout = m_TimeoutPeriod * 1000;
+			while (count > 0)
+			{
+				int read;
+				try
+				{
+					read = m_Stream.Read(buffer, offset, count);
+				}
+				catch (Exception)
+				{
+					throw new SCTimeoutException();
+				}
+				if (read <= 0)
+					throw new SCTimeoutException();
+				offset += read;
+				count -= read;
+			}
 		}
 
 		public void Close()

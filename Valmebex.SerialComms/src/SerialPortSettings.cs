@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using Valmebex.Utilities;
+
 namespace Valmebex.SerialComms
 {
 	public enum BaudRate
@@ -12,38 +16,51 @@ namespace Valmebex.SerialComms
 		Baud115200 = 115200
 	}
 
+	/// <summary>Line settings as the PrimeLog parts name them; the values are System.IO.Ports'.</summary>
 	public enum Parity { None, Odd, Even, Mark, Space }
 
-	public enum StopBits { One, OnePointFive, Two }
+	public enum StopBits { One = 1, Two = 2, OnePointFive = 3 }
 
 	public enum FlowControl { None, XOnXOff, RtsCts }
 
-	/// <summary>The settings of a serial (COM) port: its number and line settings.</summary>
+	/// <summary>
+	/// Which port to open and how. Port n is the device named in the settings under [SerialComms]
+	/// "COMn"; by default COMn on Windows and /dev/ttySn-1 elsewhere. A name of the form
+	/// host:port is a serial device server reached over TCP.
+	/// </summary>
 	public class SerialPortSettings
 	{
-		private byte m_Port;
-		private BaudRate m_BaudRate;
-		private Parity m_Parity;
-		private int m_DataBits;
-		private StopBits m_StopBits;
-		private FlowControl m_FlowControl;
+		public int PortNumber = 1;
+		public int BaudRate = 9600;
+		public int DataBits = 8;
+		public System.IO.Ports.Parity Parity = System.IO.Ports.Parity.None;
+		public System.IO.Ports.StopBits StopBits = System.IO.Ports.StopBits.One;
+		public FlowControl FlowControl = FlowControl.None;
+
+		public SerialPortSettings()
+		{
+		}
 
 		public SerialPortSettings(byte port, BaudRate baudRate, Parity parity, int dataBits, StopBits stopBits, FlowControl flowControl)
 		{
-			m_Port = port;
-			m_BaudRate = baudRate;
-			m_Parity = parity;
-			m_DataBits = dataBits;
-			m_StopBits = stopBits;
-			m_FlowControl = flowControl;
+			PortNumber = port;
+			BaudRate = (int)baudRate;
+			Parity = (System.IO.Ports.Parity)parity;
+			DataBits = dataBits;
+			StopBits = (System.IO.Ports.StopBits)stopBits;
+			FlowControl = flowControl;
 		}
 
-		/// <summary>The COM port number (1 for COM1).</summary>
-		public byte Port { get { return m_Port; } set { m_Port = value; } }
-		public BaudRate BaudRate { get { return m_BaudRate; } }
-		public Parity Parity { get { return m_Parity; } }
-		public int DataBits { get { return m_DataBits; } }
-		public StopBits StopBits { get { return m_StopBits; } }
-		public FlowControl FlowControl { get { return m_FlowControl; } }
+		/// <summary>The port number as a byte, as the PrimeLog parts keep it.</summary>
+		public byte Port { get { return (byte)PortNumber; } set { PortNumber = value; } }
+
+		public string PortName
+		{
+			get
+			{
+				string device = Path.DirectorySeparatorChar == '\\' ? "COM" + PortNumber : "/dev/ttyS" + (PortNumber - 1);
+				return new ConfigFile().GetString("SerialComms", "COM" + PortNumber, device);
+			}
+		}
 	}
 }

@@ -110,7 +110,7 @@ namespace QuateNex
 		public				frmTop()
 		{
 			// The log location is set before anything can write to the log.
-			m_MessageLogDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), MESSAGELOG_DIRECTORY);
+			m_MessageLogDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), MESSAGELOG_DIRECTORY.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 			ApplicationLog.Instance.Location = m_MessageLogDirectory;
 
 			// Set before InitializeComponent so the resources are applied in the user's culture.
