@@ -27,6 +27,8 @@ using AppFlowMeter = DalleRex.PrimeLogApplications.FlowMeter;
 
 namespace DalleRex.Tests
 {
+	using Logger = DalleRex.PrimeLogControl.Logger;
+
 	/// <summary>
 	/// The PrimeLog parts in the shell's host with a database on a temporary folder, talking to a
 	/// simulated PrimeLog logger (stubs/PrimeLogSimulator.cs) on 127.0.0.1, which the settings file

@@ -672,7 +672,6 @@ namespace DalleRex.PrimeLogUI
                 frm.Text = resourceManager.GetString("srPrimeLog");
                 frm.SetTextAndLength(resourceManager.GetString("srReset"), true);
                 frm.UpdateNameOfFile(resourceManager.GetString("srPrimeLog"));
-                frm.HideAnimation();
                 frm.ShowMarquee() ;
 
                 // These handlers are added on every confirmed reset. Each callback removes its own

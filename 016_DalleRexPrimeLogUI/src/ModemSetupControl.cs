@@ -72,7 +72,7 @@ namespace DalleRex.PrimeLogUI
 		public SerialPortSettings GetNewSerialSettings()
 		{
 			SerialPortSettings settings = m_objSerialPortSettings;
-			return new SerialPortSettings((byte)numPort.Value, (BaudRate)settings.BaudRate, (Parity)settings.Parity, settings.DataBits, (StopBits)settings.StopBits, settings.FlowControl);
+			return new SerialPortSettings((byte)numPort.Value, settings.BaudRate, (Parity)settings.Parity, settings.DataBits, (StopBits)settings.StopBits, settings.FlowControl);
 		}
 
 		public ModemPortSettings GetNewModemSettings()

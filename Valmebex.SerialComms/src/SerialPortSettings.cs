@@ -4,18 +4,6 @@ using Valmebex.Utilities;
 
 namespace Valmebex.SerialComms
 {
-	public enum BaudRate
-	{
-		Baud1200 = 1200,
-		Baud2400 = 2400,
-		Baud4800 = 4800,
-		Baud9600 = 9600,
-		Baud19200 = 19200,
-		Baud38400 = 38400,
-		Baud57600 = 57600,
-		Baud115200 = 115200
-	}
-
 	/// <summary>Line settings as the PrimeLog parts name them; the values are System.IO.Ports'.</summary>
 	public enum Parity { None, Odd, Even, Mark, Space }
 
@@ -31,7 +19,7 @@ namespace Valmebex.SerialComms
 	public class SerialPortSettings
 	{
 		public int PortNumber = 1;
-		public int BaudRate = 9600;
+		public BaudRate BaudRate = BaudRate.Baud9600;
 		public int DataBits = 8;
 		public System.IO.Ports.Parity Parity = System.IO.Ports.Parity.None;
 		public System.IO.Ports.StopBits StopBits = System.IO.Ports.StopBits.One;
@@ -41,17 +29,22 @@ namespace Valmebex.SerialComms
 		{
 		}
 
+		public SerialPortSettings(byte port)
+		{
+			PortNumber = port;
+		}
+
 		public SerialPortSettings(byte port, BaudRate baudRate, Parity parity, int dataBits, StopBits stopBits, FlowControl flowControl)
 		{
 			PortNumber = port;
-			BaudRate = (int)baudRate;
+			BaudRate = baudRate;
 			Parity = (System.IO.Ports.Parity)parity;
 			DataBits = dataBits;
 			StopBits = (System.IO.Ports.StopBits)stopBits;
 			FlowControl = flowControl;
 		}
 
-		/// <summary>The port number as a byte, as the PrimeLog parts keep it.</summary>
+		/// <summary>The port number as the setup pages keep it.</summary>
 		public byte Port { get { return (byte)PortNumber; } set { PortNumber = value; } }
 
 		public string PortName

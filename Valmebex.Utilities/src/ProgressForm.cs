@@ -5,120 +5,162 @@ using System.Windows.Forms;
 namespace Valmebex.Utilities
 {
 	/// <summary>
-	/// A small window showing the progress of a long task: a title, a sub title naming the item
-	/// being worked on, a message, a progress bar (counted or marquee), a turning busy sign and a
-	/// Cancel button that raises evtCancel. CloseEx may be called from any thread.
+	/// A modal progress window for a transfer that runs on a worker thread: a title, the latest
+	/// step's text, a bar of MaxItems steps and a Cancel button. Increment and CloseEx may be
+	/// called from any thread; a close asked for before the window is shown closes it as soon as
+	/// it appears.
 	/// </summary>
 	public class ProgressForm : Form
 	{
 		public delegate void Cancel();
 
-		/// <summary>Raised when the user presses Cancel.</summary>
+		/// <summary>The user pressed Cancel (or closed the window while cancelling was allowed).</summary>
 		public event Cancel evtCancel;
 
-		private Label m_Title = new Label();
-		private Label m_SubTitle = new Label();
-		private Label m_Message = new Label();
-		private Label m_Busy = new Label();
-		private ProgressBar m_Bar = new ProgressBar();
-		private Button m_Cancel = new Button();
-		private Timer m_BusyTimer = new Timer();
-		private int m_BusyStep;
+		private Label m_lblTitle = new Label();
+		private Label m_lblMessage = new Label();
+		private ProgressBar m_Progress = new ProgressBar();
+		private Button m_btnCancel = new Button();
+		private bool m_CloseRequested;
+		private bool m_Closing;
 
-		public ProgressForm()
+		public ProgressForm() : this(100)
+		{
+		}
+
+		public ProgressForm(int max)
 		{
 			FormBorderStyle = FormBorderStyle.FixedDialog;
-			StartPosition = FormStartPosition.CenterParent;
-			ControlBox = false;
-			ShowInTaskbar = false;
-			ClientSize = new Size(360, 150);
-			m_Title.SetBounds(10, 8, 310, 20);
-			m_Title.Font = new Font(Font, FontStyle.Bold);
-			m_Busy.SetBounds(330, 8, 20, 20);
-			m_SubTitle.SetBounds(10, 30, 340, 20);
-			m_Message.SetBounds(10, 52, 340, 20);
-			m_Bar.SetBounds(10, 78, 340, 20);
-			m_Cancel.SetBounds(275, 112, 75, 25);
-			m_Cancel.Text = "Cancel";
-			m_Cancel.Enabled = false;
-			m_Cancel.Click += new EventHandler(Cancel_Click);
-			Controls.AddRange(new Control[] { m_Title, m_Busy, m_SubTitle, m_Message, m_Bar, m_Cancel });
-			m_BusyTimer.Interval = 250;
-			m_BusyTimer.Tick += new EventHandler(BusyTimer_Tick);
-			m_BusyTimer.Start();
+			StartPosition = FormStartPosition.CenterScreen;
+			ControlBox = MinimizeBox = MaximizeBox = ShowInTaskbar = false;
+			ClientSize = new Size(360, 130);
+			m_lblTitle.SetBounds(10, 8, 340, 20);
+			m_lblTitle.Font = new Font(Font, FontStyle.Bold);
+			m_lblMessage.SetBounds(10, 32, 340, 34);
+			m_Progress.SetBounds(10, 70, 340, 18);
+			m_Progress.Maximum = Math.Max(1, max);
+			m_btnCancel.Text = "Cancel";
+			m_btnCancel.SetBounds(275, 97, 75, 25);
+			m_btnCancel.Click += new EventHandler(m_btnCancel_Click);
+			Controls.AddRange(new Control[] { m_lblTitle, m_lblMessage, m_Progress, m_btnCancel });
 		}
 
-		public string Title { get { return m_Title.Text; } set { m_Title.Text = value; } }
-		public string Message { get { return m_Message.Text; } set { m_Message.Text = value; } }
-		public bool SubTitleOnOff { set { m_SubTitle.Visible = value; } }
-		public bool AllowCancel { set { m_Cancel.Enabled = value; } }
-		public int MaxItems { set { m_Bar.Style = ProgressBarStyle.Blocks; m_Bar.Maximum = Math.Max(value, 1); } }
-		public int NoOfItems { set { m_Bar.Value = Math.Max(m_Bar.Minimum, Math.Min(value, m_Bar.Maximum)); } }
-
-		/// <summary>Shows the task's text; with a_blnFitWidth the window widens so the whole text shows.</summary>
-		public void SetTextAndLength(string text, bool a_blnFitWidth)
+		public string Title
 		{
-			m_Title.Text = text;
-			if (a_blnFitWidth)
-			{
-				int width = TextRenderer.MeasureText(text, m_Title.Font).Width + 60;
-				if (width > ClientSize.Width)
-					ClientSize = new Size(width, ClientSize.Height);
-			}
+			get { return m_lblTitle.Text; }
+			set { m_lblTitle.Text = value; Text = value; }
 		}
 
-		/// <summary>Names the item (file, logger) being worked on in the sub title.</summary>
+		/// <summary>Shows the line under the title that tells the current step.</summary>
+		public bool SubTitleOnOff
+		{
+			set { m_lblMessage.Visible = value || m_lblMessage.Text.Length > 0; }
+		}
+
+		public bool AllowCancel
+		{
+			set { Invoke(delegate { m_btnCancel.Enabled = value; }); }
+		}
+
+		/// <summary>The number of steps the bar counts.</summary>
+		public int MaxItems
+		{
+			set { Invoke(delegate { m_Progress.Maximum = Math.Max(1, value); m_Progress.Value = Math.Min(m_Progress.Value, m_Progress.Maximum); }); }
+		}
+
+		/// <summary>The position of the bar, in steps.</summary>
+		public int NoOfItems
+		{
+			set { Invoke(delegate { m_Progress.Value = Math.Max(0, Math.Min(value, m_Progress.Maximum)); }); }
+		}
+
+		/// <summary>The line under the title that tells the current step (or the item worked on).</summary>
+		public string Message
+		{
+			get { return m_lblMessage.Text; }
+			set { Invoke(delegate { m_lblMessage.Text = value ?? ""; m_lblMessage.Visible = true; }); }
+		}
+
+		/// <summary>One step done; message tells what.</summary>
+		public void Increment(string message)
+		{
+			Increment();
+			Message = message;
+		}
+
+		/// <summary>One step done.</summary>
+		public void Increment()
+		{
+			Invoke(delegate
+			{
+				if (m_Progress.Value < m_Progress.Maximum)
+					m_Progress.Value++;
+			});
+		}
+
+		/// <summary>Names the item (file, logger) being worked on, on the line under the title.</summary>
 		public void UpdateNameOfFile(string name)
 		{
-			m_SubTitle.Text = name;
+			Message = name;
 		}
 
-		public void HideAnimation()
+		/// <summary>Shows the task as the title; with fitWidth the window widens so the whole text shows.</summary>
+		public void SetTextAndLength(string text, bool fitWidth)
 		{
-			m_BusyTimer.Stop();
-			m_Busy.Visible = false;
+			m_lblTitle.Text = text;
+			int width = TextRenderer.MeasureText(text, m_lblTitle.Font).Width + 20;
+			if (fitWidth && width > m_lblTitle.Width)
+			{
+				ClientSize = new Size(ClientSize.Width + width - m_lblTitle.Width, ClientSize.Height);
+				m_lblTitle.Width = m_lblMessage.Width = m_Progress.Width = width;
+				m_btnCancel.Left = ClientSize.Width - m_btnCancel.Width - 10;
+			}
 		}
 
 		/// <summary>Makes the bar run without a count, for a task of unknown length.</summary>
 		public void ShowMarquee()
 		{
-			m_Bar.Style = ProgressBarStyle.Marquee;
+			Invoke(delegate { m_Progress.Style = ProgressBarStyle.Marquee; });
 		}
 
-		public void Increment()
-		{
-			if (m_Bar.Value < m_Bar.Maximum)
-				m_Bar.Value++;
-		}
-
-		/// <summary>Closes the window, from the thread that made it.</summary>
+		/// <summary>Closes the window from any thread, also before it has been shown.</summary>
 		public void CloseEx()
+		{
+			m_CloseRequested = true;
+			Invoke(delegate
+			{
+				if (Visible && !m_Closing)
+				{
+					m_Closing = true;
+					Close();
+				}
+			});
+		}
+
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			if (m_CloseRequested)
+				BeginInvoke(new MethodInvoker(Close));
+		}
+
+		private void m_btnCancel_Click(object sender, EventArgs e)
+		{
+			if (evtCancel != null)
+				evtCancel();
+			else
+				CloseEx();
+		}
+
+		/// <summary>Runs the action on the window's thread when called from another one (once it has a window handle).</summary>
+		private void Invoke(MethodInvoker action)
 		{
 			if (IsDisposed)
 				return;
-			if (InvokeRequired)
-				BeginInvoke(new MethodInvoker(Close));
+			if (InvokeRequired && IsHandleCreated)
+				base.Invoke(action);
 			else
-				Close();
-		}
-
-		private void Cancel_Click(object sender, EventArgs e)
-		{
-			Cancel handler = evtCancel;
-			if (handler != null)
-				handler();
-		}
-
-		private void BusyTimer_Tick(object sender, EventArgs e)
-		{
-			m_Busy.Text = "|/-\\".Substring(m_BusyStep++ % 4, 1);
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing)
-				m_BusyTimer.Dispose();
-			base.Dispose(disposing);
+				action();
 		}
 	}
 }
