@@ -5,6 +5,9 @@
 //                                           127.0.0.1 (default 5010)
 //   mono DalleRexStubs.exe delta [port]     a simulated DeltaSeries logger on its USB cable's
 //                                           serial device server on 127.0.0.1 (default 5020)
+//   mono DalleRexStubs.exe primelog [port] [serial number] [hours of history]
+//                                           a simulated PrimeLog logger on 127.0.0.1 (default 7014),
+//                                           also answering the modem stand-in's calls
 using System;
 using System.Threading;
 
@@ -15,8 +18,16 @@ namespace DalleRex.Stubs
 		public static void Main(string[] args)
 		{
 			string what = args.Length > 0 ? args[0] : "gateway";
-			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : what == "delta" ? 5020 : 8090;
-			if (what == "delta")
+			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : what == "delta" ? 5020 : what == "primelog" ? 7014 : 8090;
+			if (what == "primelog")
+			{
+				uint serial = args.Length > 2 ? uint.Parse(args[2]) : 12345;
+				double history = args.Length > 3 ? double.Parse(args[3], System.Globalization.CultureInfo.InvariantCulture) : 0;
+				PrimeLogSimulator simulator = new PrimeLogSimulator(port, serial, history);
+				simulator.Start();
+				Console.WriteLine("Simulated PrimeLog logger {0} on 127.0.0.1:{1}", serial, simulator.Port);
+			}
+			else if (what == "delta")
 			{
 				Console.WriteLine("Simulated DeltaSeries logger on 127.0.0.1:{0}", new SimulatedDeltaLogger().Listen(port));
 			}

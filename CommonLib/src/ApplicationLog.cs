@@ -27,22 +27,32 @@ namespace DalleRex.CommonLib
 		/// <summary>Adds an error line to today's message log, in the form the message window reads back.</summary>
 		public void Error(string message)
 		{
-			if (m_Location == null)
-				return;
-			LogFileLock.AcquireWriterLock(10000);
-			try
-			{
-				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"), string.Format("{0}\tError\t{1}", DateTime.Now, message) + Environment.NewLine);
-			}
-			finally
-			{
-				LogFileLock.ReleaseWriterLock();
-			}
+			Message(DateTime.Now, "Error", message);
 		}
 
 		public void Error(Exception error)
 		{
 			Error(error.Message);
+		}
+
+		/// <summary>
+		/// Adds a message to today's message log ("dd MMMM yyyy.log" in Location), as the host's
+		/// message window writes and reads it: date, type (Information, Warning, Error...) and text.
+		/// </summary>
+		public void Message(DateTime date, string type, string text)
+		{
+			if (m_Location == null)
+				return;
+			LogFileLock.AcquireWriterLock(10000);
+			try
+			{
+				File.AppendAllText(Path.Combine(m_Location, DateTime.Today.ToString(@"dd MMMM yyyy") + ".log"),
+					string.Format("{0}\t{1}\t{2}{3}", date, type, text.Replace(Environment.NewLine, " "), Environment.NewLine));
+			}
+			finally
+			{
+				LogFileLock.ReleaseWriterLock();
+			}
 		}
 	}
 }

@@ -245,6 +245,14 @@ namespace Valmebex.SerialComms
 			}
 		}
 
+		/// <summary>Reads exactly count bytes of a binary reply; SCTimeoutException when they do not come in time.</summary>
+		public void Receive(byte[] buffer, int offset, int count)
+		{
+			TimeoutFlag timeout = new TimeoutFlag(m_TimeoutPeriod * 1000);
+			for (int i = 0; i < count; i++)
+				buffer[offset + i] = ReadByte(timeout);
+		}
+
 		/// <summary>The next line from the device, without its terminator (nor a trailing CR).</summary>
 		public string ReadString()
 		{

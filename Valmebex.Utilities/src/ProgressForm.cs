@@ -68,16 +68,59 @@ namespace Valmebex.Utilities
 			set { Invoke(delegate { m_Progress.Maximum = Math.Max(1, value); m_Progress.Value = Math.Min(m_Progress.Value, m_Progress.Maximum); }); }
 		}
 
+		/// <summary>The position of the bar, in steps.</summary>
+		public int NoOfItems
+		{
+			set { Invoke(delegate { m_Progress.Value = Math.Max(0, Math.Min(value, m_Progress.Maximum)); }); }
+		}
+
+		/// <summary>The line under the title that tells the current step (or the item worked on).</summary>
+		public string Message
+		{
+			get { return m_lblMessage.Text; }
+			set { Invoke(delegate { m_lblMessage.Text = value ?? ""; m_lblMessage.Visible = true; }); }
+		}
+
 		/// <summary>One step done; message tells what.</summary>
 		public void Increment(string message)
+		{
+			Increment();
+			Message = message;
+		}
+
+		/// <summary>One step done.</summary>
+		public void Increment()
 		{
 			Invoke(delegate
 			{
 				if (m_Progress.Value < m_Progress.Maximum)
 					m_Progress.Value++;
-				m_lblMessage.Text = message ?? "";
-				m_lblMessage.Visible = true;
 			});
+		}
+
+		/// <summary>Names the item (file, logger) being worked on, on the line under the title.</summary>
+		public void UpdateNameOfFile(string name)
+		{
+			Message = name;
+		}
+
+		/// <summary>Shows the task as the title; with fitWidth the window widens so the whole text shows.</summary>
+		public void SetTextAndLength(string text, bool fitWidth)
+		{
+			m_lblTitle.Text = text;
+			int width = TextRenderer.MeasureText(text, m_lblTitle.Font).Width + 20;
+			if (fitWidth && width > m_lblTitle.Width)
+			{
+				ClientSize = new Size(ClientSize.Width + width - m_lblTitle.Width, ClientSize.Height);
+				m_lblTitle.Width = m_lblMessage.Width = m_Progress.Width = width;
+				m_btnCancel.Left = ClientSize.Width - m_btnCancel.Width - 10;
+			}
+		}
+
+		/// <summary>Makes the bar run without a count, for a task of unknown length.</summary>
+		public void ShowMarquee()
+		{
+			Invoke(delegate { m_Progress.Style = ProgressBarStyle.Marquee; });
 		}
 
 		/// <summary>Closes the window from any thread, also before it has been shown.</summary>
