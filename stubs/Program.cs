@@ -8,6 +8,9 @@
 //   mono DalleRexStubs.exe primelog [port] [serial number] [hours of history]
 //                                           a simulated PrimeLog logger on 127.0.0.1 (default 7014),
 //                                           also answering the modem stand-in's calls
+//   mono DalleRexStubs.exe primeprobe [port] [serial number] [mag]
+//                                           a simulated PrimeProbe 2 sensor (PrimeMag with "mag") as a
+//                                           serial device server on 127.0.0.1 (default 7018)
 using System;
 using System.Threading;
 
@@ -18,8 +21,14 @@ namespace DalleRex.Stubs
 		public static void Main(string[] args)
 		{
 			string what = args.Length > 0 ? args[0] : "gateway";
-			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : what == "delta" ? 5020 : what == "primelog" ? 7014 : 8090;
-			if (what == "primelog")
+			int port = args.Length > 1 ? int.Parse(args[1]) : what == "logger" ? 5010 : what == "delta" ? 5020 : what == "primelog" ? 7014 : what == "primeprobe" ? 7018 : 8090;
+			if (what == "primeprobe")
+			{
+				SimulatedPrimeProbe2 sensor = new SimulatedPrimeProbe2(port, args.Length > 2 ? args[2] : "PP2-0001", args.Length > 3 && args[3] == "mag");
+				sensor.Start();
+				Console.WriteLine("Simulated PrimeProbe 2 sensor on 127.0.0.1:{0}", sensor.Port);
+			}
+			else if (what == "primelog")
 			{
 				uint serial = args.Length > 2 ? uint.Parse(args[2]) : 12345;
 				double history = args.Length > 3 ? double.Parse(args[3], System.Globalization.CultureInfo.InvariantCulture) : 0;

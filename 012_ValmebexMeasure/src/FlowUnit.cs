@@ -19,7 +19,9 @@ public class FlowUnit : Unit
 		hlperday, hlperhour, hlperminute, hlpersecond, 
 		m3perday, m3perhour, m3perminute, m3persecond, 
 		usgalperday, usgalperhour, usgalperminute, usgalpersecond, usmegagalperday, 
-		feet3perday, feet3perhour, feet3perminute, feet3persecond, none
+		feet3perday, feet3perhour, feet3perminute, feet3persecond, none,
+		// The names the PrimeProbe 2 forms use for the same units.
+		L_S = lpersecond, LitersPerSecond = lpersecond, M3_H = m3perhour
 	}
 
 	protected FlowUnit(string a_strName, string a_strAbr, Units eIndex, double a_dblBaseValue) : base (a_strName, a_strAbr, eIndex, a_dblBaseValue)

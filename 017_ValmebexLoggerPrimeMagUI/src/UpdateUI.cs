@@ -62,10 +62,21 @@ namespace Valmebex.Logger.PrimeMag.UI {
             cmb.SelectedValue = value;
         }
 
+        public void SetChecked(CheckBox chk, bool blnChecked) {
+            if (chk.InvokeRequired)
+            {
+                SetCheckBox del = new SetCheckBox(this.SetChecked);
+                chk.BeginInvoke(del, new object[] { chk, blnChecked });
+                return;
+            }
+            chk.Checked = blnChecked;
+        }
+
         private delegate void CloseForm(Form form);
         private delegate void ShowMessageBoxForm(Form owner, string strText);
         private delegate void SetControlText(Control ctrl, string strText);
         private delegate void SetEnabled(Control ctrl, bool blnEnabled);
         private delegate void SetComboBox(ComboBox cmb, object value);
+        private delegate void SetCheckBox(CheckBox chk, bool blnChecked);
     }
 }

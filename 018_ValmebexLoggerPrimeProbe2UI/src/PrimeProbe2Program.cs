@@ -566,6 +566,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
         {
             try
             {
+                bReadbackSuccessful = false;
                 SensorModel model = SensorModel.pp2;
                 PrimeProbe2Logger.ReadBackResult result = m_PP2Logger.ReadAll(this, model);
 
@@ -630,6 +631,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
                 // readback below refills the logger's properties, so comparing the two gives the
                 // settings the device did not take as sent.
                 PP2Properties oldProperties = (PP2Properties)(m_PP2Logger.Properties.Clone());
+                bProgramSuccessful = false;
                 if (m_PP2Logger.ProgramAll(this, strCurrentSerialNummber))
                 {
                     bProgramSuccessful = true;

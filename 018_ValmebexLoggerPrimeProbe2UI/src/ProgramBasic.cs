@@ -457,6 +457,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
                     }
                     else
                     {
+                        blnReadback = false;
                         UI.ShowMessageBox(this, resMan.GetString("srDifferentSerialNumber") + strCurrentSerial);
                     }
                 }
