@@ -1,8 +1,10 @@
 // Starts the stand-ins as a program for trying DalleRex by hand (the tests start them in process):
 //   mono DalleRexStubs.exe gateway [port]   the Internet SMS gateway on 127.0.0.1 (default 8090),
-//                                           with a simulated logger answering SMS on 447700900001
-//   mono DalleRexStubs.exe logger [port]    a simulated text logger as a serial device server on
-//                                           127.0.0.1 (default 5010)
+//                                           with simulated loggers answering SMS on 447700900001
+//                                           (XiLog) and 447700900002 (WMR water meter reader)
+//   mono DalleRexStubs.exe logger [port] [wmr]  a simulated text logger (with wmr a WMR water meter
+//                                           reader) as a serial device server on 127.0.0.1 (default
+//                                           5010)
 //   mono DalleRexStubs.exe delta [port]     a simulated DeltaSeries logger on its USB cable's
 //                                           serial device server on 127.0.0.1 (default 5020)
 using System;
@@ -22,12 +24,13 @@ namespace DalleRex.Stubs
 			}
 			else if (what == "logger")
 			{
-				Console.WriteLine("Simulated text logger on 127.0.0.1:{0}", new SimulatedTextLogger().Listen(port));
+				Console.WriteLine("Simulated text logger on 127.0.0.1:{0}", new SimulatedTextLogger(args.Length > 2 && args[2] == "wmr").Listen(port));
 			}
 			else
 			{
 				InternetSMSGateway gateway = new InternetSMSGateway();
 				gateway.Loggers["447700900001"] = new SimulatedTextLogger();
+				gateway.Loggers["447700900002"] = new SimulatedTextLogger(true);
 				Console.WriteLine("Internet SMS gateway at {0} (user {1})", gateway.Start(port), gateway.UserName);
 			}
 			Thread.Sleep(Timeout.Infinite);

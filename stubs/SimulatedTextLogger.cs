@@ -4,8 +4,10 @@
 // notes, modem echo, message receive/transmit times, and a XiLog's host and alarm numbers,
 // standby and event windows, channels of two boards with their alarm triggers and flow totals)
 // and makes its logged data from its settings: current values, daily reports over the cable and
-// 11-bit daily report SMS. Over a cable it is reached as a serial device server on 127.0.0.1 (the
-// [SerialComms] COMn setting names host:port).
+// 11-bit daily report SMS. Made as a WMR (water meter reader) it also keeps a WMR's settings (site
+// names and numbers, meter channels, flow alarms, flow indexes, network, alarm texts) and reports
+// its meters' flows: days over the cable and 10-bit reports by SMS. Over a cable it is reached as
+// a serial device server on 127.0.0.1 (the [SerialComms] COMn setting names host:port).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -54,6 +56,16 @@ namespace DalleRex.Stubs
 			SetDefaults();
 		}
 
+		/// <summary>A WMR water meter reader (firmware 2.11), or a XiLog logger.</summary>
+		public SimulatedTextLogger(bool wmr) : this()
+		{
+			if (wmr)
+			{
+				Description = "XiLog WMR";
+				SoftwareVersion = 2.11;
+			}
+		}
+
 		/// <summary>The XiLog settings a new (or blanked) logger has.</summary>
 		private void SetDefaults()
 		{
@@ -71,6 +83,13 @@ namespace DalleRex.Stubs
 					Settings["DET=" + board + "," + kind] = Settings["WET=" + board + "," + kind] = board + "," + kind + ",0,0,0,0,0,0,0,0,0,0";
 				FlowTotals[board] = 1000;
 			}
+			Settings["BOP"] = "\"SIMULATED\",\"\",447700900100,\"M1001\",\"M1002\",447700900200,100";
+			Settings["CCW"] = "1,1,1,02:00,9,4,1,1,1,1,1,1";
+			Settings["ETD"] = "0,0,0,0,0,0,0,0";
+			Settings["NET"] = "0,0,0,0";
+			Settings["ALT"] = "1,\"Cable cut\",\"Door open\",\"Commissioning mode\"";
+			Settings["FI=A"] = "A,1000";
+			Settings["FI=B"] = "B,2000";
 		}
 
 		private TcpListener m_Listener;
@@ -225,6 +244,11 @@ namespace DalleRex.Stubs
 						return Reply("MTT", TransmitTime);
 					case "QRS":
 						return Reply("QRS", RAMSize.ToString());
+					case "BOP":
+					case "CCW":
+					case "ETD":
+					case "NET":
+					case "ALT":
 					case "HN1":
 					case "SBY":
 					case "EVW":
@@ -235,6 +259,14 @@ namespace DalleRex.Stubs
 					case "CCD":
 					case "CCA":
 						return Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
+					case "FI":
+						return Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
+					case "WDR":
+						return Reply("WDR", WmrDailyData(p[0], DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture)));
+					case "RIT":
+						// The report dated as asked for is of the day before (without a date, yesterday's).
+						DateTime dated = p.Length > 1 ? DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture) : Now.Date;
+						return Encoding.GetEncoding(28591).GetString(WmrReport10Bit(p.Length > 0 ? p[0] : "A", dated.AddDays(-1)));
 					case "DET":
 					case "WET":
 						return Setting(name, name + "=" + p[0] + "," + p[1], p.Length > 2 ? args : null);
@@ -386,14 +418,68 @@ namespace DalleRex.Stubs
 				report[6] = (byte)(((min & 0x0F) << 4) | (max >> 8));
 				report[7] = (byte)max;
 			}
-			int bit = 64;
+			Pack(report, 64, 11, delegate(int i) { return (int)Math.Round((pressure ? PressureValue(i) : LoggedValue(i)) * 4); });
+			return report;
+		}
+
+		/// <summary>Writes the 96 readings' codes of the bits each, highest bit first, from the bit on.</summary>
+		private static void Pack(byte[] report, int bit, int bits, Func<int, int> code)
+		{
 			for (int i = 0; i < 96; i++)
 			{
-				int raw = (int)Math.Round((pressure ? PressureValue(i) : LoggedValue(i)) * 4);
-				for (int b = 10; b >= 0; b--, bit++)
+				int raw = code(i);
+				for (int b = bits - 1; b >= 0; b--, bit++)
 					if ((raw & (1 << b)) != 0)
 						report[bit / 8] |= (byte)(0x80 >> (bit % 8));
 			}
+		}
+
+		/// <summary>A WMR setting's values (a setting holds its values as sent, comma separated).</summary>
+		private string[] WmrSetting(string key)
+		{
+			return Settings[key].Split(',');
+		}
+
+		/// <summary>
+		/// A WMR channel's (A or B) day as the cable reads it: channel,date,end time,meter index,
+		/// daily flow total (m3),minimum flow of 02:00-04:00,lowest flow, then the 96 flows.
+		/// </summary>
+		private string WmrDailyData(string channel, DateTime day)
+		{
+			StringBuilder flows = new StringBuilder();
+			double night = double.MaxValue, lowest = double.MaxValue;
+			for (int i = 0; i < 96; i++)
+			{
+				flows.Append(",").Append(LoggedValue(i).ToString(CultureInfo.InvariantCulture));
+				lowest = Math.Min(lowest, LoggedValue(i));
+				if (i >= 8 && i < 16)
+					night = Math.Min(night, LoggedValue(i));
+			}
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},00:00,{2},{3},{4},{5}{6}", channel, day, WmrSetting("FI=" + channel)[1], DailyTotal(), night, lowest, flows);
+		}
+
+		/// <summary>
+		/// A WMR channel's day as it reports it by SMS, a 10-bit report (140 bytes): 0xF0, the
+		/// channel (0 A, 1 B), the message format, the flow rate units, the day's start (seconds
+		/// since 2000), the flow total units, the meter index (3 bytes), the range 0 to 255.5 and
+		/// the 96 flows of 10 bits (in quarters), highest bit first.
+		/// </summary>
+		public byte[] WmrReport10Bit(string channel, DateTime day)
+		{
+			string[] channels = WmrSetting("CCW");
+			int index = int.Parse(WmrSetting("FI=" + channel)[1]);
+			byte[] report = new byte[140];
+			report[0] = 0xF0;
+			report[1] = (byte)(channel == "B" ? 1 : 0);
+			report[2] = byte.Parse(channels[1]);
+			report[3] = byte.Parse(channels[4]);
+			BitConverter.GetBytes((uint)(day - new DateTime(2000, 1, 1)).TotalSeconds).CopyTo(report, 4);
+			report[8] = byte.Parse(channels[5]);
+			report[9] = (byte)index;
+			report[10] = (byte)(index >> 8);
+			report[11] = (byte)(index >> 16);
+			BitConverter.GetBytes(255.5f).CopyTo(report, 16);
+			Pack(report, 160, 10, delegate(int i) { return (int)Math.Round(LoggedValue(i) * 4); });
 			return report;
 		}
 

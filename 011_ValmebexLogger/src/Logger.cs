@@ -31,7 +31,7 @@ namespace Valmebex.Logger
 		protected byte[]					m_arLastCommandSent		= new byte[]{};
 		protected ResponseDictionary		m_objResponses			= new ResponseDictionary();
 		public readonly SerialPort			SerialPort;
-		public readonly CommsType			CommsType;
+		public CommsType					CommsType { get; protected set; }
 		protected LoggerCommandBuilder		m_objLoggerCommandBuilder;
 
 		protected bool						m_bSupressEvents		= false;

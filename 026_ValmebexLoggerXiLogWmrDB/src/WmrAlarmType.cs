@@ -88,6 +88,39 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 				case WmrAlarmEnum.Alarm_Cleared:
 					 strReturn = resourceManager.GetString("srAlarmCleared");
 					break;
+				case WmrAlarmEnum.ClearMeterFault:
+					 strReturn = resourceManager.GetString("srMeterFaultCleared");
+					break;
+				case WmrAlarmEnum.MeterFault:
+					 strReturn = resourceManager.GetString("srMeterFault");
+					break;
+				case WmrAlarmEnum.Tamper5V:
+					 strReturn = resourceManager.GetString("srTamper5V");
+					break;
+				case WmrAlarmEnum.RadioFault:
+					 strReturn = resourceManager.GetString("srRadioFault");
+					break;
+				case WmrAlarmEnum.TamperPort:
+					 strReturn = resourceManager.GetString("srTamperPort");
+					break;
+				case WmrAlarmEnum.TamperMagnetic:
+					 strReturn = resourceManager.GetString("srTamperMagnetic");
+					break;
+				case WmrAlarmEnum.LowFlow:
+					 strReturn = resourceManager.GetString("srLowFlowA");
+					break;
+				case WmrAlarmEnum._2LowFlow:
+					 strReturn = resourceManager.GetString("srLowFlowB");
+					break;
+				case WmrAlarmEnum.HiFlow:
+					 strReturn = resourceManager.GetString("srHighFlowA");
+					break;
+				case WmrAlarmEnum._2HiFlow:
+					 strReturn = resourceManager.GetString("srHighFlowB");
+					break;
+				case WmrAlarmEnum.NowFlow:
+					 strReturn = resourceManager.GetString("srFlowNormal");
+					break;
 			}
 			return strReturn;
 		}
@@ -142,7 +175,22 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 			Credit_Alarm,
 			Ext_Power_Alarm,
 			Commissioning_Alarm,
-			Alarm_Cleared
+			Alarm_Cleared,
+			/// <summary>
+			/// The meter's own faults and tamper alarms, and the flow alarms of channel A (no prefix)
+			/// and B ("_2"); NowFlow is a flow alarm cleared.
+			/// </summary>
+			ClearMeterFault,
+			MeterFault,
+			Tamper5V,
+			RadioFault,
+			TamperPort,
+			TamperMagnetic,
+			LowFlow,
+			_2LowFlow,
+			HiFlow,
+			_2HiFlow,
+			NowFlow
 		}
 		#endregion Enumeration
 

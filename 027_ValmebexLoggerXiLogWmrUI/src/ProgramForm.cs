@@ -16,7 +16,7 @@ using DalleRex.CommonData;
 using Valmebex.Utilities;
 using Valmebex.Logger.XiLog.Wmr.DB;
 using Valmebex.Logger;
-using Valmebex.Logger.Source;
+using Valmebex.Logger.SMS.Internet;
 using Valmebex.Logger.SMS;
 
 

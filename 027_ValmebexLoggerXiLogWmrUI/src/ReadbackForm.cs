@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Globalization;
 
 using Valmebex;
-using Valmebex.CommonData;
+using Valmebex.Logger.SMS.Internet;
 using Valmebex.Logger.XiLog.Wmr.DB;
 using DalleRex.CommonLib;
 using DalleRex.PlugIn;

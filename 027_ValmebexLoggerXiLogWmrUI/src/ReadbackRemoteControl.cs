@@ -5,11 +5,6 @@ using System.Resources;
 using System.Text;
 using System.Windows.Forms;
 
-// Loggers
-using XiLog.Wmr;
-// Alarmer
-using Valmebex.Logger.Alarmers;
-
 namespace Valmebex.Logger.XiLog.Wmr.UI
 {
     /// <summary>
@@ -263,8 +258,9 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 
         public void SetChannel(ReadbackForm.ReadbackChannel a_enChannel)
         {
-            // The radio buttons are not updated to match.
             m_enChannel = a_enChannel;
+            if (a_enChannel != ReadbackForm.ReadbackChannel.Channel_UserSelect)
+                (a_enChannel == ReadbackForm.ReadbackChannel.Channel_B ? radioChannelB : radioChannelA).Checked = true;
         }
 
         private void radioChannelA_CheckedChanged(object sender, EventArgs e)

@@ -84,13 +84,15 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 		}
 
 		/// <summary>
-		/// SMS sending is forwarded only once a remote database server has registered through the
-		/// "remotedatabase" command; until then requests are dropped.
+		/// SMS go through the remote database server once one has registered through the
+		/// "remotedatabase" command, and to the SMS service until then.
 		/// </summary>
 		void m_objWmrSMSLogger_OnSendSMS(string msg, string phoneNumber)
 		{
 			if (m_RemoteDatabase != null)
 				m_RemoteDatabase.SendSMS( msg, phoneNumber );
+			else
+				m_objWmrSMSLogger.FireMessageForSMSServer( msg, phoneNumber );
 		}
 
 		/// <summary>
@@ -1152,8 +1154,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 					XiLogWMRLoggerConfig objWmrConfig = null;
 					ArrayList array = new ArrayList();
 
-					// Alarm types without a case leave evententry null, and that null is still
-					// added to the event list.
+					// Alarm types without a case of their own are saved as alarms named by their text.
 					switch(e.AlarmType)
 					{
 						case WmrAlarmType.WmrAlarmEnum.ClearMeterFault:
@@ -1203,6 +1204,9 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 								channel = XiLog.Wmr.DB.XiLogWMRChannelConfig.IndexToID( 1 );
 							}
 							evententry = new ThresholdEventEntry(e.AlarmDateTime, ThresholdEventState.FlowAboveMaximumCleared, channel, e.Value, e.Value, true);
+							break;
+						default:
+							evententry = new SystemEventEntry(e.AlarmDateTime, SystemEventState.Alarm, WmrAlarmType.GetDescription(e.AlarmType));
 							break;
 					}
 					array.Add(evententry);
@@ -1533,7 +1537,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 				{
 					storedSIMNumber = m_objWmrSMSLogger.LoggerPhoneNumber;
 					m_objWmrSMSLogger.LoggerPhoneNumber = selectedSite.PhoneNumber;
-					LanguageFormat languageFormat = new LanguageFormat();
+					LanguageConversion languageFormat = new LanguageConversion();
 					blnAllMessagesSent = true;
 					foreach(Gaps gap in selectedGaps)
 					{

@@ -91,6 +91,11 @@ namespace DalleRex.CommonLib
 			return Show(owner, text, caption, MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
 		}
 
+		public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons)
+		{
+			return Show(owner, text, caption, buttons, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
+		}
+
 		public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
 		{
 			return Show(owner, text, caption, buttons, icon, MessageBoxDefaultButton.Button1);

@@ -161,6 +161,13 @@ namespace DalleRex.CommonLib
 				m_SelectedPage = null;
 		}
 
+		/// <summary>Makes every page at least as large as the page area (a larger page scrolls).</summary>
+		public void FitPages()
+		{
+			foreach (Control page in m_Pages)
+				page.Size = new Size(Math.Max(page.Width, m_PagePanel.ClientSize.Width), Math.Max(page.Height, m_PagePanel.ClientSize.Height));
+		}
+
 		/// <summary>The page whose Text is the given one; null when there is none.</summary>
 		public Control GetPageNode(string text)
 		{

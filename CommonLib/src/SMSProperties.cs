@@ -56,6 +56,12 @@ namespace DalleRex.CommonLib
 			SelectedDialingCode = file.GetString("DialingCode", "Country", "United_Kingdom");
 		}
 
+		/// <summary>The SMS link the settings choose.</summary>
+		public static ConnectionType GetCommsType()
+		{
+			return new SMSProperties().Connection;
+		}
+
 		public bool GSM { get { return Connection == ConnectionType.GSM; } }
 		public bool Internet { get { return Connection == ConnectionType.Internet; } }
 		public bool UseDialupConnection { get { return DialUp; } }

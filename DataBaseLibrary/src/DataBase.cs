@@ -792,12 +792,13 @@ namespace DalleRex.DataBaseLibrary
 			added.ForEach(RaiseAdded);
 		}
 
-		/// <summary>The virtual site of the name, made at the root if missing (listed in added), marked as the main site's.</summary>
+		/// <summary>The virtual site of the name, made at the root if missing (listed in added), marked as the main site's and reached on its phone number.</summary>
 		private void AddVirtualSite(string name, PWObject mainSite, List<PWObject> added)
 		{
 			PWObject site = FindOrAddSite(name, added);
 			MakeVirtual(site, mainSite.Name);
 			site.LoggerFamily = mainSite.LoggerFamily;
+			site.PhoneNumber = mainSite.PhoneNumber;
 		}
 
 		private static void MakeVirtual(PWObject site, string mainSite)

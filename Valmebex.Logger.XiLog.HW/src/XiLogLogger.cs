@@ -143,17 +143,14 @@ namespace Valmebex.Logger.XiLog.HW
 		public event LoggerCurrentValuesResponseReceivedHandler LoggerCurrentValuesResponseReceived { add { Add(XiLogCommandFlags.CurrentValues, value); } remove { Remove(XiLogCommandFlags.CurrentValues, value); } }
 		public event AlarmResponseReceivedHandler AlarmResponseReceived { add { Add(XiLogCommandFlags.Alarm, value); } remove { Remove(XiLogCommandFlags.Alarm, value); } }
 
-		/// <summary>The handlers are kept on the reply's entry, which raises them when a reply of the kind comes in.</summary>
 		private void Add(XiLogCommandFlags flag, Delegate handler)
 		{
-			LoggerResponse response = m_objResponses[(LoggerCommandFlags)flag];
-			response.OnLoggerResponseReceivedHandler = Delegate.Combine(response.OnLoggerResponseReceivedHandler, handler);
+			AddResponseHandler((LoggerCommandFlags)flag, handler);
 		}
 
 		private void Remove(XiLogCommandFlags flag, Delegate handler)
 		{
-			LoggerResponse response = m_objResponses[(LoggerCommandFlags)flag];
-			response.OnLoggerResponseReceivedHandler = Delegate.Remove(response.OnLoggerResponseReceivedHandler, handler);
+			RemoveResponseHandler((LoggerCommandFlags)flag, handler);
 		}
 
 		#endregion
@@ -177,12 +174,9 @@ namespace Valmebex.Logger.XiLog.HW
 
 		private XiLogLoggerCommandBuilder Builder { get { return (XiLogLoggerCommandBuilder)m_objLoggerCommandBuilder; } }
 
-		/// <summary>Sends the command and waits (over the cable) for the reply of the kind; that reply, or null when remote or unanswered.</summary>
 		private T Ask<T>(string command, XiLogCommandFlags flag) where T : LoggerResponseEventArgs
 		{
-			if (SendCommand(command, "", (TextLoggerCommandFlags)flag) && IsSerial)
-				return m_objResponses[(LoggerCommandFlags)flag].LastResponseEventArgs as T;
-			return null;
+			return Ask<T>(command, (LoggerCommandFlags)flag);
 		}
 
 		private bool Tell(string command, string description, XiLogCommandFlags flag)

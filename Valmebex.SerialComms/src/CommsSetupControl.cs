@@ -21,6 +21,11 @@ namespace Valmebex.SerialComms
 		private ControlFlags m_ValidControlFlags;
 		private ControlFlags m_VisibleControlFlags;
 
+		public delegate void SettingsChanged();
+
+		/// <summary>The user chose another port, baud rate or number of data bits.</summary>
+		public event SettingsChanged OnSettingsChanged;
+
 		public CommsSetupControl()
 		{
 			m_lblPort.Text = "Port";
@@ -41,6 +46,8 @@ namespace Valmebex.SerialComms
 			m_cmbDataBits.DropDownStyle = ComboBoxStyle.DropDownList;
 			m_cmbDataBits.Items.AddRange(new object[] { 7, 8 });
 			Controls.AddRange(new Control[] { m_lblPort, m_cmbPort, m_lblBaudRate, m_cmbBaudRate, m_lblDataBits, m_cmbDataBits });
+			foreach (ComboBox setting in new ComboBox[] { m_cmbPort, m_cmbBaudRate, m_cmbDataBits })
+				setting.SelectedIndexChanged += delegate { if (OnSettingsChanged != null) OnSettingsChanged(); };
 			Size = new System.Drawing.Size(290, 90);
 			ShowControls();
 		}

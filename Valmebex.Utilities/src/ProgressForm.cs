@@ -68,6 +68,39 @@ namespace Valmebex.Utilities
 			set { Invoke(delegate { m_Progress.Maximum = Math.Max(1, value); m_Progress.Value = Math.Min(m_Progress.Value, m_Progress.Maximum); }); }
 		}
 
+		/// <summary>Whether the user may close the window (its control box).</summary>
+		public bool AllowClose
+		{
+			set { Invoke(delegate { ControlBox = value; }); }
+		}
+
+		/// <summary>The line under the title that tells the current step.</summary>
+		public string Message
+		{
+			set { Invoke(delegate { m_lblMessage.Text = value ?? ""; m_lblMessage.Visible = true; }); }
+		}
+
+		public int ProgressBarMaximum
+		{
+			set { MaxItems = value; }
+		}
+
+		/// <summary>The number of steps done.</summary>
+		public int NoOfItems
+		{
+			set { Invoke(delegate { m_Progress.Value = Math.Max(0, Math.Min(m_Progress.Maximum, value)); }); }
+		}
+
+		/// <summary>One step done.</summary>
+		public void Increment()
+		{
+			Invoke(delegate
+			{
+				if (m_Progress.Value < m_Progress.Maximum)
+					m_Progress.Value++;
+			});
+		}
+
 		/// <summary>One step done; message tells what.</summary>
 		public void Increment(string message)
 		{

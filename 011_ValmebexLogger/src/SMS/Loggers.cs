@@ -300,6 +300,20 @@ namespace Valmebex.Logger.SMS.Internet
 
 		#region Public Methods
 
+		/// <summary>
+		/// Moves a remote logger to another SMS link (GSM modem or Internet SMS); on the Internet
+		/// link it is registered to get its messages.
+		/// </summary>
+		public void SetCommsType(CommsType eCommsType)
+		{
+			if (eCommsType == CommsType)
+				return;
+			m_Internet.Unregister(this);
+			CommsType = eCommsType;
+			if (eCommsType == CommsType.InternetSMS)
+				m_Internet.Register(this);
+		}
+
 		[Flags]
 		public enum InternetSMSLoggerCommandFlags : ulong
 		{ 

@@ -316,6 +316,28 @@ namespace Valmebex.Logger.XiLog
 			}
 			return intNumSecondsToWait;
 		}
+
+		/// <summary>Sends the command and waits (over the cable) for the reply of the kind; that reply, or null when remote or unanswered.</summary>
+		protected T Ask<T>(string strCommand, LoggerCommandFlags eFlag) where T : LoggerResponseEventArgs
+		{
+			if (this.SendCommand(strCommand, "", (TextLoggerCommandFlags)eFlag) && this.IsSerial)
+				return m_objResponses[eFlag].LastResponseEventArgs as T;
+			return null;
+		}
+
+		/// <summary>An event's handlers are kept on the reply's entry, which raises them when a reply of the kind comes in.</summary>
+		protected void AddResponseHandler(LoggerCommandFlags eFlag, Delegate objHandler)
+		{
+			LoggerResponse objResponse = m_objResponses[eFlag];
+			objResponse.OnLoggerResponseReceivedHandler = Delegate.Combine(objResponse.OnLoggerResponseReceivedHandler, objHandler);
+		}
+
+		protected void RemoveResponseHandler(LoggerCommandFlags eFlag, Delegate objHandler)
+		{
+			LoggerResponse objResponse = m_objResponses[eFlag];
+			objResponse.OnLoggerResponseReceivedHandler = Delegate.Remove(objResponse.OnLoggerResponseReceivedHandler, objHandler);
+		}
+
 		protected TextLoggerResponse GetXiLogBaseResponse(XiLogBaseCommandFlags eFlag)
 		{
 			return m_objResponses[(LoggerCommandFlags)eFlag] as TextLoggerResponse;

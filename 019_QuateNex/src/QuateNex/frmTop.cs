@@ -1287,7 +1287,11 @@ this.ResumeLayout(false);
 		{
 			if (showErrorWindow)
 			{
-				m_ErrorsFrm.AddMsg(strMessage);
+				// Plug-ins report errors from their own threads too; the window is shown on the UI thread.
+				if (InvokeRequired)
+					BeginInvoke(new Action<string>(m_ErrorsFrm.AddMsg), strMessage);
+				else
+					m_ErrorsFrm.AddMsg(strMessage);
 			}
 
 			this.AddLogMessage(strMessage, MessageType.MessageEnum.Error);

@@ -16,5 +16,18 @@ namespace Valmebex.Logger.SMS.Internet
         PROGRESS_SETMAX,
         PROGRESS_PERFORMSTEP,
         PROGRESS_CLEAR,
+        /// <summary>
+        /// The names the WMR forms use for the same kinds.
+        /// </summary>
+        Text = PROGRESS_SETTEXT,
+        Value = PROGRESS_SETVALUE,
+        Max = PROGRESS_SETMAX,
+        Increment = PROGRESS_PERFORMSTEP,
+        Clear = PROGRESS_CLEAR,
+        SET_TEXT = PROGRESS_SETTEXT,
+        SET_VALUE = PROGRESS_SETVALUE,
+        SET_MAXVALUE = PROGRESS_SETMAX,
+        INCREMENT = PROGRESS_PERFORMSTEP,
+        ITEMS_CLEAR = PROGRESS_CLEAR,
     }
 }
