@@ -81,6 +81,17 @@ namespace Valmebex.Utilities
 			set { Invoke(delegate { m_lblMessage.Text = value ?? ""; m_lblMessage.Visible = true; }); }
 		}
 
+		/// <summary>Whether the user may close the window (its control box).</summary>
+		public bool AllowClose
+		{
+			set { Invoke(delegate { ControlBox = value; }); }
+		}
+
+		public int ProgressBarMaximum
+		{
+			set { MaxItems = value; }
+		}
+
 		/// <summary>One step done; message tells what.</summary>
 		public void Increment(string message)
 		{
