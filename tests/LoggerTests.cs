@@ -33,10 +33,6 @@ namespace DalleRex.Tests
 		public string SiteDesc { get { return "Test site"; } }
 		public LoggerResponse[] LoggerResponses { get { return new LoggerResponse[0]; } }
 		public LoggerCommandBuilder CreateCommandBuilder() { return new XiLogBaseLoggerCommandBuilder(this); }
-		public string GetEEDesc(LoggerEEMemoryLocations location) { return location.ToString(); }
-		public string LoggerTransmitPrefix { get { return "#"; } }
-		public string LoggerResponsePrefix { get { return "!"; } }
-		public string LoggerResponseErrorPrefix { get { return "!ERR"; } }
 	}
 
 	/// <summary>A plug-in that keeps the commands it is sent, with their arguments.</summary>

@@ -109,15 +109,6 @@ namespace Valmebex.Logger.XiLog.HW
 			return new XiLogLoggerCommandBuilder(this);
 		}
 
-		public string GetEEDesc(LoggerEEMemoryLocations eEEMemoryLocation)
-		{
-			return eEEMemoryLocation.ToString();
-		}
-
-		public string LoggerTransmitPrefix { get { return "#"; } }
-		public string LoggerResponsePrefix { get { return "!"; } }
-		public string LoggerResponseErrorPrefix { get { return "!ERR"; } }
-
 		public override string SMSListenerDescription { get { return LoggerFamilyName; } }
 
 		private static TextLoggerResponse Response(string prefix, XiLogCommandFlags flag, string description, Type args)

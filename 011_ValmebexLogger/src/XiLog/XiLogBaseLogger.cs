@@ -39,6 +39,19 @@ namespace Valmebex.Logger.XiLog
 
 		#endregion
 
+		#region Text protocol of the XiLog family (ITextLogger of the loggers built on this class)
+
+		public string GetEEDesc(LoggerEEMemoryLocations eEEMemoryLocation)
+		{
+			return eEEMemoryLocation.ToString();
+		}
+
+		public string LoggerTransmitPrefix { get { return "#"; } }
+		public string LoggerResponsePrefix { get { return "!"; } }
+		public string LoggerResponseErrorPrefix { get { return "!ERR"; } }
+
+		#endregion
+
 		#region Constructor
 
 		public XiLogBaseLogger(CommsType eCommsType) : this(eCommsType, true)
