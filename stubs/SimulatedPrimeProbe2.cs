@@ -16,8 +16,19 @@ namespace DalleRex.Stubs
 	{
 		/// <summary>The settings as the sensor holds them, by command name.</summary>
 		public Dictionary<string, string> Settings = new Dictionary<string, string>();
-		/// <summary>The one-shot commands received (WakeUp, Sleep, Shipping, ZeroEmptyPipe).</summary>
+		/// <summary>The one-shot commands received (WakeUp, Sleep, Shipping, ZeroEmptyPipe, ResetTotalisers).</summary>
 		public List<string> Actions = new List<string>();
+
+		private DateTime m_Started = DateTime.Now;
+		private DateTime m_LastTotalled = DateTime.Now;
+		private double m_dblTotal;
+
+		/// <summary>The flow now, in the flow units: swinging between a fifth and four fifths of full scale over two minutes.</summary>
+		private double CurrentFlow(DateTime now)
+		{
+			double fullScale = double.Parse(Settings["FullScale"], System.Globalization.CultureInfo.InvariantCulture);
+			return fullScale * (0.5 + 0.3 * Math.Sin((now - m_Started).TotalSeconds * Math.PI / 60.0));
+		}
 
 		private TcpListener m_Listener;
 
@@ -36,6 +47,18 @@ namespace DalleRex.Stubs
 			Settings["TimeConstant"] = "5";
 			Settings["EnergySaving"] = "0";
 			Settings["EmptyPipeDetection"] = "0";
+			Settings["Velocity"] = "2.83";
+			Settings["InsertionPosition"] = "0";
+			Settings["Channel1PulseTime"] = "0";
+			Settings["Output1"] = "1";
+			Settings["Output2"] = "0";
+			Settings["AutomaticFactors"] = "1";
+			Settings["ProfileFactor"] = "0.9";
+			Settings["InsertionFactor"] = "0.9";
+			Settings["DisplayUnits"] = "32";
+			Settings["MeasureProfileType"] = "0";
+			Settings["MaximumOutputFrequency"] = "0";
+			Settings["Batteries"] = "80,75";
 			m_Listener = new TcpListener(IPAddress.Loopback, port);
 		}
 
@@ -59,6 +82,14 @@ namespace DalleRex.Stubs
 		{
 			lock (Settings)
 			{
+				// The total counts the flow (taken per second) over the time since it was last counted.
+				DateTime now = DateTime.Now;
+				m_dblTotal += CurrentFlow(now) * (now - m_LastTotalled).TotalSeconds;
+				m_LastTotalled = now;
+				if (request == "CurrentFlow?")
+					return CurrentFlow(now).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+				if (request == "CurrentTotal?")
+					return m_dblTotal.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
 				if (request.EndsWith("?"))
 				{
 					string value;
@@ -68,8 +99,12 @@ namespace DalleRex.Stubs
 				if (equals < 0)
 					return "ER";
 				string name = request.Substring(0, equals);
-				if (name == "WakeUp" || name == "Sleep" || name == "Shipping" || name == "ZeroEmptyPipe")
+				if (name == "WakeUp" || name == "Sleep" || name == "Shipping" || name == "ZeroEmptyPipe" || name == "ResetTotalisers")
+				{
 					Actions.Add(name);
+					if (name == "ResetTotalisers")
+						m_dblTotal = 0;
+				}
 				else if (name == "SerialNumber" || name == "Version" || name == "SensorModel")
 					return "ER";
 				else

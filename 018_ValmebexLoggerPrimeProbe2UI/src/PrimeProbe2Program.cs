@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Valmebex.Logger.PrimeProbe2;
 using System.Threading;
 using Valmebex.CommonStuff;
+using Valmebex.Logger.PrimeMag.UI;
 using Valmebex.Utilities;
 using CommonLib;
 using DalleRex.CommonData;
@@ -31,7 +32,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
         private bool bProgramSuccessful;
         private bool bIsUpdatingValues = false;
         private Progress m_frmProgress;
-        private UIUpdater UI = new UIUpdater();
+        private UpdateUI UI = new UpdateUI();
         #endregion
         #region Ininitializations
 

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DalleRex.CommonLib;
 using DalleRex.PlugIn;
 using Valmebex.CommonStuff;
+using Valmebex.Logger.PrimeMag.UI;
 
 namespace Valmebex.Logger.PrimeProbe2.UI
 {
@@ -26,7 +27,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
     private string strCurrentSerialNummber = String.Empty;
     private System.ComponentModel.IContainer components;
     private ProfileFactors factorspage;
-	  Valmebex.CommonStuff.UIUpdater UI = new UIUpdater();
+	  UpdateUI UI = new UpdateUI();
     private Button btnBatteries;
     private ContextMenuStrip mnuBatteries;
     private List<ChangeInfo> listChanges = new List<ChangeInfo>();
@@ -265,7 +266,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
     {
       usercontrols.Add(new Sensor(m_PP2Logger));
       usercontrols.Add(new Scales(m_PP2Logger));
-      usercontrols.Add(new Measure(m_PP2Logger));
+      usercontrols.Add(new PrimeMag.UI.Measure(m_PP2Logger));
       usercontrols.Add(new OutputsCtrl(m_PP2Logger));
       usercontrols.Add(new Display(m_PP2Logger));
       // Created here but attached only after a readback reports a firmware version that supports
@@ -619,19 +620,5 @@ namespace Valmebex.Logger.PrimeProbe2.UI
       mnuBatteries.Show(MousePosition);
     }
 
-  }
-  
-  /// <summary>
-  /// Contract every page in usercontrols must meet. CheckLimits gates programming, and ShowInfo
-  /// returns true when the page holds one of the listed changes.
-  /// </summary>
-  public interface AdvInterface 
-  {
-    bool ShowInfo(List<ChangeInfo> changeList);
-    void Update(PrimeProbe2Logger a_PP2Logger);
-    void ClearInfo();
-    bool CheckLimits();
-    void ClearLimits();
-    void ClearResets();
   }
 }

@@ -7,6 +7,7 @@ using Valmebex.Logger.PrimeProbe2.UI.Basic;
 using Valmebex.Utilities;
 using Valmebex.Measure;
 using Valmebex.CommonStuff;
+using Valmebex.Logger.PrimeMag.UI;
 using System.Threading;
 
 namespace Valmebex.Logger.PrimeProbe2.UI
@@ -261,7 +262,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
 
         public event ProgressUpdateEvent UpdateProgress;
         private event ProgramCompleteEvent ProgramComplete;
-        private UIUpdater UI = new UIUpdater();
+        private UpdateUI UI = new UpdateUI();
         private IPlugBI m_SourcePlugIn;
         private PrimeProbe2Logger m_logger;
         private string strCurrentSerial = string.Empty;

@@ -200,6 +200,17 @@ namespace DalleRex.CommonData
 		}
 
 		public DataUnitsEnum DataUnitsEnum { get { return m_Value; } }
+
+		/// <summary>Two DataUnitsType of the same units are equal, so a list finds the units read from a device.</summary>
+		public override bool Equals(object obj)
+		{
+			return obj is DataUnitsType && ((DataUnitsType)obj).m_Value == m_Value;
+		}
+
+		public override int GetHashCode()
+		{
+			return m_Value.GetHashCode();
+		}
 		public string ShortDescription { get { return Find(m_Value).Short; } }
 		public string Description { get { return Find(m_Value).Long; } }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Forms;
 using CommonLib;
+using DalleRex.CommonData;
+using DalleRex.CommonLib;
 using Valmebex.Measure;
 using Valmebex.SerialComms;
 
@@ -71,6 +73,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		public List<string> ErrorMessages { get { return m_ErrorMessages; } }
 
 		public bool IsVersion3_10orGreater() { return m_Version.Version >= 3.10; }
+		public bool IsVersion3_20orGreater() { return m_Version.Version >= 3.20; }
 		public bool IsVersion3_31orGreater() { return m_Version.Version >= 3.31; }
 		public bool IsVersion3_40orGreater() { return m_Version.Version >= 3.40; }
 
@@ -109,7 +112,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		private bool Write(PrimeProbe2Commands.Commands a_Command, object a_Value)
 		{
-			string value = Convert.ToString(a_Value, CultureInfo.InvariantCulture);
+			string value = a_Value is double ? ((double)a_Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(a_Value, CultureInfo.InvariantCulture);
 			return Exchange(a_Command + "=" + value) == "OK";
 		}
 
@@ -140,55 +143,119 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		#region Single settings
 
-		public int GetPipeDiameter() { return (int)QueryDouble(PrimeProbe2Commands.Commands.PipeDiameter); }
-		public SetResult SetPipeDiameter(int a_intDiameter) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.PipeDiameter, a_intDiameter)); }
-		public int GetSensorModel() { return (int)QueryDouble(PrimeProbe2Commands.Commands.SensorModel); }
-		public Unit GetFlowUnits() { return FlowUnit.GetUnit((FlowUnit.Units)(int)QueryDouble(PrimeProbe2Commands.Commands.FlowUnits)); }
-		public SetResult SetFlowUnits(Unit a_Unit) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.FlowUnits, Convert.ToInt32(a_Unit.GetUnit()))); }
-		public bool GetEnergySaving() { return QueryDouble(PrimeProbe2Commands.Commands.EnergySaving) != 0; }
-		public SetResult SetEnergySaving(bool a_blnOn) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.EnergySaving, a_blnOn ? 1 : 0)); }
-		public SetResult SetFlowRateFullScale1(double a_dblFlow) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.FullScale, a_dblFlow)); }
-		public SetResult SetChannel1PulseValue(double a_dblFcal) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.Channel1Pulses, a_dblFcal)); }
-		public SetResult SetChannel2PulseValue(double a_dblFcal) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.Channel2Pulses, a_dblFcal)); }
-		public SetResult SetCutOffThreshold(double a_dblValue) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.CutOffThreshold, a_dblValue)); }
-		public SetResult SetSkipThreshold(double a_dblValue) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.SkipThreshold, a_dblValue)); }
-		public SetResult SetTimeConstant(double a_dblValue) { return new SetResult(this, Write(PrimeProbe2Commands.Commands.TimeConstant, a_dblValue)); }
+		private int QueryInt(PrimeProbe2Commands.Commands a_Command) { return (int)QueryDouble(a_Command); }
+		private SetResult Set(PrimeProbe2Commands.Commands a_Command, object a_Value) { return new SetResult(this, Write(a_Command, a_Value)); }
 
-		/// <summary>Wake up, sleep, shipping mode and zero empty-pipe calibration: one command each.</summary>
-		public bool Send(PrimeProbe2Commands.Commands a_Command)
+		public int GetPipeDiameter() { return QueryInt(PrimeProbe2Commands.Commands.PipeDiameter); }
+		public SetResult SetPipeDiameter(int a_intDiameter) { return Set(PrimeProbe2Commands.Commands.PipeDiameter, a_intDiameter); }
+		/// <summary>16 for a PrimeProbe 2, 32 for a PrimeMag.</summary>
+		public int GetSensorModel() { return QueryInt(PrimeProbe2Commands.Commands.SensorModel); }
+		public SensorInsertion GetSensorInsertionPosition() { return SensorInsertion.Get(QueryInt(PrimeProbe2Commands.Commands.InsertionPosition)); }
+		public SetResult SetSensorInsertionPosition(SensorInsertion.Position a_Position) { return Set(PrimeProbe2Commands.Commands.InsertionPosition, (int)a_Position); }
+		public Unit GetFlowUnits() { return FlowUnit.GetUnit((FlowUnit.Units)QueryInt(PrimeProbe2Commands.Commands.FlowUnits)); }
+		public SetResult SetFlowUnits(Unit a_Unit) { return Set(PrimeProbe2Commands.Commands.FlowUnits, Convert.ToInt32(a_Unit.GetUnit())); }
+		public bool GetEnergySaving() { return QueryInt(PrimeProbe2Commands.Commands.EnergySaving) != 0; }
+		public SetResult SetEnergySaving(bool a_blnOn) { return Set(PrimeProbe2Commands.Commands.EnergySaving, a_blnOn ? 1 : 0); }
+		public SetResult SetFlowRateFullScale1(double a_dblFlow) { return Set(PrimeProbe2Commands.Commands.FullScale, a_dblFlow); }
+		public SetResult SetChannel1PulseValue(double a_dblFcal) { return Set(PrimeProbe2Commands.Commands.Channel1Pulses, a_dblFcal); }
+		public SetResult SetChannel2PulseValue(double a_dblFcal) { return Set(PrimeProbe2Commands.Commands.Channel2Pulses, a_dblFcal); }
+		public SetResult SetCutOffThreshold(double a_dblValue) { return Set(PrimeProbe2Commands.Commands.CutOffThreshold, a_dblValue); }
+		public SetResult SetSkipThreshold(double a_dblValue) { return Set(PrimeProbe2Commands.Commands.SkipThreshold, a_dblValue); }
+		public SetResult SetTimeConstant(double a_dblValue) { return Set(PrimeProbe2Commands.Commands.TimeConstant, a_dblValue); }
+
+		public BatteryStatusEventArgs GetBatteryStatus()
 		{
-			return Write(a_Command, 1);
+			BatteryStatusEventArgs status = new BatteryStatusEventArgs();
+			foreach (string level in (Query(PrimeProbe2Commands.Commands.Batteries) ?? string.Empty).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				status.Batteries.Add(int.Parse(level, CultureInfo.InvariantCulture));
+			return status;
+		}
+
+		/// <summary>The flow now, in the sensor's flow units (connects and disconnects).</summary>
+		public double ReadCurrentFlow(Form a_Owner, out double a_dblTotal)
+		{
+			a_dblTotal = 0;
+			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
+				return double.NaN;
+			try
+			{
+				a_dblTotal = QueryDouble(PrimeProbe2Commands.Commands.CurrentTotal);
+				return QueryDouble(PrimeProbe2Commands.Commands.CurrentFlow);
+			}
+			finally
+			{
+				Disconnect();
+			}
+		}
+
+		/// <summary>Wake up, sleep, shipping mode and zero empty-pipe calibration: one command each (connects and disconnects).</summary>
+		public bool Send(Form a_Owner, PrimeProbe2Commands.Commands a_Command)
+		{
+			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
+				return false;
+			try
+			{
+				return Set(a_Command, 1).CheckReturn(a_Command.ToString());
+			}
+			finally
+			{
+				Disconnect();
+			}
 		}
 
 		#endregion
 
 		#region Whole sensor
 
-		/// <summary>Reads every setting into Properties; a_Model is the sensor the form is for.</summary>
+		/// <summary>Reads every setting into Properties; a_Model is the sensor the form is for (NONE: any).</summary>
 		public ReadBackResult ReadAll(Form a_Owner, SensorModel a_Model)
 		{
-			ProgressUpdate.SetMax(UpdateProgress, this, 12);
+			ProgressUpdate.SetMax(UpdateProgress, this, 8);
 			ProgressUpdate.SetText(UpdateProgress, this, "Reading");
 			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
 				return ReadBackResult.Failed;
 			try
 			{
-				if (a_Model != SensorModel.NONE && (SensorModel)GetSensorModelCode() != a_Model)
+				int model = GetSensorModel();
+				if (a_Model != SensorModel.NONE && (model == 16 ? SensorModel.pp2 : SensorModel.PRIMAIR) != a_Model)
 					return ReadBackResult.SNUnmatch;
 				PP2Properties p = new PP2Properties();
 				p.PipeDiameter = GetPipeDiameter();
+				p.InsertionPosition = GetSensorInsertionPosition();
 				p.FlowUnits = GetFlowUnits();
 				p.FullScale = QueryDouble(PrimeProbe2Commands.Commands.FullScale);
+				p.Velocity = QueryDouble(PrimeProbe2Commands.Commands.Velocity);
+				ProgressUpdate.Step(UpdateProgress, this);
 				p.Channel1Pulses = QueryDouble(PrimeProbe2Commands.Commands.Channel1Pulses);
 				p.Channel2Pulses = QueryDouble(PrimeProbe2Commands.Commands.Channel2Pulses);
+				p.Channel1PulseTime = p.Channel2PulseTime = PulseDuration.Durations[QueryInt(PrimeProbe2Commands.Commands.Channel1PulseTime)];
+				p.Output1 = Outputs.Get(QueryInt(PrimeProbe2Commands.Commands.Output1));
+				p.Output2 = Outputs.Get(QueryInt(PrimeProbe2Commands.Commands.Output2));
+				ProgressUpdate.Step(UpdateProgress, this);
 				p.CutOffThreshold = QueryDouble(PrimeProbe2Commands.Commands.CutOffThreshold);
 				p.SkipThreshold = QueryDouble(PrimeProbe2Commands.Commands.SkipThreshold);
 				p.TimeConstant = QueryDouble(PrimeProbe2Commands.Commands.TimeConstant);
 				p.EnergySaving = GetEnergySaving();
-				p.EmptyPipeDetection = QueryDouble(PrimeProbe2Commands.Commands.EmptyPipeDetection) != 0;
-				p.Velocity = CalculateVelocity(p.PipeDiameter, p.FlowUnits.ConvertTo(p.FullScale, FlowUnit.GetUnit(FlowUnit.Units.L_S)));
+				ProgressUpdate.Step(UpdateProgress, this);
+				if (IsVersion3_10orGreater())
+				{
+					p.AutomaticFactors = QueryInt(PrimeProbe2Commands.Commands.AutomaticFactors) != 0;
+					p.ProfileFactor = QueryDouble(PrimeProbe2Commands.Commands.ProfileFactor);
+					p.InsertionFactor = QueryDouble(PrimeProbe2Commands.Commands.InsertionFactor);
+				}
+				ProgressUpdate.Step(UpdateProgress, this);
+				if (IsVersion3_31orGreater())
+					p.EmptyPipeDetection = QueryInt(PrimeProbe2Commands.Commands.EmptyPipeDetection) != 0;
+				if (IsVersion3_40orGreater())
+				{
+					p.PipeDiameterDisplayUnits = new DataUnitsType((DataUnitsEnum)QueryInt(PrimeProbe2Commands.Commands.DisplayUnits));
+					p.MeasureProfile = MeasureProfile.Get(QueryInt(PrimeProbe2Commands.Commands.MeasureProfileType));
+					p.MaximumOutputFrequency = new LoggerType((LoggerInfo.eType)QueryInt(PrimeProbe2Commands.Commands.MaximumOutputFrequency));
+				}
+				ProgressUpdate.Step(UpdateProgress, this);
+				p.Batteries = GetBatteryStatus().Batteries;
 				m_Properties = p;
-				ProgressUpdate.SetValue(UpdateProgress, this, 12);
+				ProgressUpdate.SetValue(UpdateProgress, this, 8);
 				return m_ErrorMessages.Count == 0 ? ReadBackResult.Success : ReadBackResult.Failed;
 			}
 			finally
@@ -197,15 +264,10 @@ namespace Valmebex.Logger.PrimeProbe2
 			}
 		}
 
-		private int GetSensorModelCode()
-		{
-			return GetSensorModel() == 16 ? (int)SensorModel.pp2 : (int)SensorModel.PRIMAIR;
-		}
-
 		/// <summary>Writes Properties to the sensor, only if it is still the one with serial number a_strSerial.</summary>
 		public bool ProgramAll(Form a_Owner, string a_strSerial)
 		{
-			ProgressUpdate.SetMax(UpdateProgress, this, 10);
+			ProgressUpdate.SetMax(UpdateProgress, this, 4);
 			ProgressUpdate.SetText(UpdateProgress, this, "Programming");
 			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
 				return false;
@@ -218,16 +280,35 @@ namespace Valmebex.Logger.PrimeProbe2
 				}
 				PP2Properties p = m_Properties;
 				bool ok = SetPipeDiameter(p.PipeDiameter).CheckReturn("Pipe diameter")
+					& SetSensorInsertionPosition(p.InsertionPosition.Value).CheckReturn("Sensor insertion")
 					& SetFlowUnits(p.FlowUnits).CheckReturn("Flow units")
 					& SetFlowRateFullScale1(p.FullScale).CheckReturn("Full scale")
-					& SetChannel1PulseValue(p.Channel1Pulses).CheckReturn("Channel 1 pulse value")
+					& Set(PrimeProbe2Commands.Commands.Velocity, p.Velocity).CheckReturn("Velocity");
+				ProgressUpdate.Step(UpdateProgress, this);
+				ok &= SetChannel1PulseValue(p.Channel1Pulses).CheckReturn("Channel 1 pulse value")
 					& SetChannel2PulseValue(p.Channel2Pulses).CheckReturn("Channel 2 pulse value")
-					& SetCutOffThreshold(p.CutOffThreshold).CheckReturn("Cut off threshold")
+					& Set(PrimeProbe2Commands.Commands.Channel1PulseTime, p.Channel1PulseTime.Index).CheckReturn("Pulse duration")
+					& Set(PrimeProbe2Commands.Commands.Output1, (int)p.Output1.Funct).CheckReturn("Output 1")
+					& Set(PrimeProbe2Commands.Commands.Output2, (int)p.Output2.Funct).CheckReturn("Output 2");
+				ProgressUpdate.Step(UpdateProgress, this);
+				ok &= SetCutOffThreshold(p.CutOffThreshold).CheckReturn("Cut off threshold")
 					& SetSkipThreshold(p.SkipThreshold).CheckReturn("Skip threshold")
 					& SetTimeConstant(p.TimeConstant).CheckReturn("Time constant")
-					& SetEnergySaving(p.EnergySaving).CheckReturn("Energy saving")
-					& new SetResult(this, Write(PrimeProbe2Commands.Commands.EmptyPipeDetection, p.EmptyPipeDetection ? 1 : 0)).CheckReturn("Empty pipe detection");
-				ProgressUpdate.SetValue(UpdateProgress, this, 10);
+					& SetEnergySaving(p.EnergySaving).CheckReturn("Energy saving");
+				if (p.ResetTotalisers)
+					ok &= Set(PrimeProbe2Commands.Commands.ResetTotalisers, 1).CheckReturn("Reset totalisers");
+				ProgressUpdate.Step(UpdateProgress, this);
+				if (IsVersion3_10orGreater())
+					ok &= Set(PrimeProbe2Commands.Commands.AutomaticFactors, p.AutomaticFactors ? 1 : 0).CheckReturn("Automatic factors")
+						& Set(PrimeProbe2Commands.Commands.ProfileFactor, p.ProfileFactor).CheckReturn("Profile factor")
+						& Set(PrimeProbe2Commands.Commands.InsertionFactor, p.InsertionFactor).CheckReturn("Insertion factor");
+				if (IsVersion3_31orGreater())
+					ok &= Set(PrimeProbe2Commands.Commands.EmptyPipeDetection, p.EmptyPipeDetection ? 1 : 0).CheckReturn("Empty pipe detection");
+				if (IsVersion3_40orGreater())
+					ok &= Set(PrimeProbe2Commands.Commands.DisplayUnits, (int)(p.PipeDiameterDisplayUnits == null ? DataUnitsEnum.mm : p.PipeDiameterDisplayUnits.DataUnitsEnum)).CheckReturn("Display units")
+						& Set(PrimeProbe2Commands.Commands.MeasureProfileType, (int)p.MeasureProfile.Value).CheckReturn("Measure profile")
+						& Set(PrimeProbe2Commands.Commands.MaximumOutputFrequency, (int)p.MaximumOutputFrequency.CurrentLogger.CurrentType).CheckReturn("Maximum output frequency");
+				ProgressUpdate.SetValue(UpdateProgress, this, 4);
 				return ok;
 			}
 			finally
@@ -259,10 +340,21 @@ namespace Valmebex.Logger.PrimeProbe2
 			return perVelocity == 0 ? 0 : a_dblFlow / perVelocity;
 		}
 
-		/// <summary>Litres per pulse so that a_dblFlow l/s gives a_dblFrequency pulses per second.</summary>
-		public double CalculateFcal(double a_dblFlow, double a_dblFrequency)
+		/// <summary>Litres per pulse so that a_dblFlow l/s gives the logger's greatest pulse rate.</summary>
+		public double CalculateFcal(double a_dblFlow, LoggerInfo a_Logger)
 		{
-			return a_dblFrequency == 0 ? 0 : a_dblFlow / a_dblFrequency;
+			return a_Logger.MaxFrequency == 0 ? 0 : a_dblFlow / a_Logger.MaxFrequency;
+		}
+
+		/// <summary>The sensor keeps the low-flow cut-off as a percentage of its 5 m/s range; a_dblMmPerSecond in mm/s.</summary>
+		public double CalculateCutOffThreshold(double a_dblMmPerSecond)
+		{
+			return a_dblMmPerSecond / 50.0;
+		}
+
+		public double UnCalculateCutOffThreshold(double a_dblPercent)
+		{
+			return a_dblPercent * 50.0;
 		}
 
 		#endregion

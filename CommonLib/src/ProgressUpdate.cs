@@ -1,11 +1,11 @@
 using System;
 
-namespace CommonLib
+namespace DalleRex.CommonLib
 {
 	public delegate void ProgressUpdateEvent(object sender, ProgressUpdate e);
 
 	/// <summary>
-	/// A step of a sensor transfer for the progress dialog. UpdateType holds the one set of kinds
+	/// A step of a sensor transfer for the progress dialog (raised by the PrimeProbe 2 library). UpdateType holds the one set of kinds
 	/// under each spelling the forms use (Header = SetText = Text = headertext, and so on).
 	/// </summary>
 	public class ProgressUpdate : EventArgs
