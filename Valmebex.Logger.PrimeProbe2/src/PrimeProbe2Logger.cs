@@ -105,6 +105,21 @@ namespace Valmebex.Logger.PrimeProbe2
 			m_SerialPort.Disconnect();
 		}
 
+		/// <summary>Connects, runs a_Work on the open link and disconnects; a_Failed when the sensor cannot be reached.</summary>
+		private T OnLink<T>(Form a_Owner, T a_Failed, Func<T> a_Work)
+		{
+			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
+				return a_Failed;
+			try
+			{
+				return a_Work();
+			}
+			finally
+			{
+				Disconnect();
+			}
+		}
+
 		private string Query(PrimeProbe2Commands.Commands a_Command)
 		{
 			return Exchange(a_Command + "?");
@@ -174,33 +189,23 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// <summary>The flow now, in the sensor's flow units (connects and disconnects).</summary>
 		public double ReadCurrentFlow(Form a_Owner, out double a_dblTotal)
 		{
-			a_dblTotal = 0;
-			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
-				return double.NaN;
-			try
+			double total = 0;
+			double flow = OnLink(a_Owner, double.NaN, delegate
 			{
-				a_dblTotal = QueryDouble(PrimeProbe2Commands.Commands.CurrentTotal);
+				total = QueryDouble(PrimeProbe2Commands.Commands.CurrentTotal);
 				return QueryDouble(PrimeProbe2Commands.Commands.CurrentFlow);
-			}
-			finally
-			{
-				Disconnect();
-			}
+			});
+			a_dblTotal = total;
+			return flow;
 		}
 
 		/// <summary>Wake up, sleep, shipping mode and zero empty-pipe calibration: one command each (connects and disconnects).</summary>
 		public bool Send(Form a_Owner, PrimeProbe2Commands.Commands a_Command)
 		{
-			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
-				return false;
-			try
+			return OnLink(a_Owner, false, delegate
 			{
 				return Set(a_Command, 1).CheckReturn(a_Command.ToString());
-			}
-			finally
-			{
-				Disconnect();
-			}
+			});
 		}
 
 		#endregion
@@ -212,9 +217,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		{
 			ProgressUpdate.SetMax(UpdateProgress, this, 8);
 			ProgressUpdate.SetText(UpdateProgress, this, "Reading");
-			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
-				return ReadBackResult.Failed;
-			try
+			return OnLink(a_Owner, ReadBackResult.Failed, delegate
 			{
 				int model = GetSensorModel();
 				if (a_Model != SensorModel.NONE && (model == 16 ? SensorModel.pp2 : SensorModel.PRIMAIR) != a_Model)
@@ -257,11 +260,7 @@ namespace Valmebex.Logger.PrimeProbe2
 				m_Properties = p;
 				ProgressUpdate.SetValue(UpdateProgress, this, 8);
 				return m_ErrorMessages.Count == 0 ? ReadBackResult.Success : ReadBackResult.Failed;
-			}
-			finally
-			{
-				Disconnect();
-			}
+			});
 		}
 
 		/// <summary>Writes Properties to the sensor, only if it is still the one with serial number a_strSerial.</summary>
@@ -269,9 +268,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		{
 			ProgressUpdate.SetMax(UpdateProgress, this, 4);
 			ProgressUpdate.SetText(UpdateProgress, this, "Programming");
-			if (!Connect(a_Owner, m_SerialPort.Settings.PortNumber))
-				return false;
-			try
+			return OnLink(a_Owner, false, delegate
 			{
 				if (m_strSerialNumber != a_strSerial)
 				{
@@ -310,11 +307,7 @@ namespace Valmebex.Logger.PrimeProbe2
 						& Set(PrimeProbe2Commands.Commands.MaximumOutputFrequency, (int)p.MaximumOutputFrequency.CurrentLogger.CurrentType).CheckReturn("Maximum output frequency");
 				ProgressUpdate.SetValue(UpdateProgress, this, 4);
 				return ok;
-			}
-			finally
-			{
-				Disconnect();
-			}
+			});
 		}
 
 		#endregion

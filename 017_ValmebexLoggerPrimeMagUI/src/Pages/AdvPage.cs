@@ -44,14 +44,20 @@ namespace Valmebex.Logger.PrimeMag.UI
 			infoProvider.Icon = SystemIcons.Information;
 		}
 
-		private T Add<T>(string a_strLabel, T a_Control, int a_intWidth) where T : Control
+		/// <summary>Puts a_Control, labelled on its left, in the row at a_intTop of a_Page (also the basic wizard's pages).</summary>
+		public static void AddRow(Control a_Page, int a_intTop, string a_strLabel, Control a_Control, int a_intWidth)
 		{
 			Label label = new Label();
 			label.Text = a_strLabel;
-			label.SetBounds(8, m_intTop + 3, 170, 20);
-			a_Control.SetBounds(184, m_intTop, a_intWidth, 22);
-			Controls.Add(label);
-			Controls.Add(a_Control);
+			label.SetBounds(8, a_intTop + 3, 170, 20);
+			a_Control.SetBounds(184, a_intTop, a_intWidth, 22);
+			a_Page.Controls.Add(label);
+			a_Page.Controls.Add(a_Control);
+		}
+
+		private T Add<T>(string a_strLabel, T a_Control, int a_intWidth) where T : Control
+		{
+			AddRow(this, m_intTop, a_strLabel, a_Control, a_intWidth);
 			m_intTop += 28;
 			return a_Control;
 		}

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Resources;
 using System.Windows.Forms;
+using Valmebex.Logger.PrimeMag.UI;
 using Valmebex.Measure;
 
 namespace Valmebex.Logger.PrimeProbe2.UI.Basic
@@ -37,14 +38,10 @@ namespace Valmebex.Logger.PrimeProbe2.UI.Basic
 			txtPipeDiameter.TextChanged += delegate { if (UpdateMaxFlow != null) UpdateMaxFlow(txtPipeDiameter.Text); };
 		}
 
+		/// <summary>The row a_intRow of the page, under AdvPage's layout.</summary>
 		internal static void AddRow(Control a_Page, int a_intRow, string a_strLabel, Control a_Control)
 		{
-			Label label = new Label();
-			label.Text = a_strLabel;
-			label.SetBounds(12, 16 + a_intRow * 32, 180, 20);
-			a_Control.SetBounds(200, 13 + a_intRow * 32, 180, 22);
-			a_Page.Controls.Add(label);
-			a_Page.Controls.Add(a_Control);
+			AdvPage.AddRow(a_Page, 13 + a_intRow * 32, a_strLabel, a_Control, 180);
 		}
 
 		public TextBox PipeDiameterBox { get { return txtPipeDiameter; } }
