@@ -191,6 +191,8 @@ namespace DalleRex.Tests
 		{
 			PrimeProbe2Program form = (PrimeProbe2Program)ClickMenu("Full setup...");
 			Assert.Equal("150", Field<TextBox>(form, "txtPipeDiameter").Text);
+			// Each output list keeps its own choice: output 1 gives forward pulses, output 2 is off.
+			Assert.Equal(new[] { "Forward flow pulses", "Off" }, new[] { Field<ComboBox>(form, "cmbOutput1").Text, Field<ComboBox>(form, "cmbOutput2").Text });
 			Field<TextBox>(form, "txtPipeDiameter").Text = "250";
 			Field<TextBox>(form, "txtVelocity").Text = "1";
 			Click(form, "btnProgram_Click");

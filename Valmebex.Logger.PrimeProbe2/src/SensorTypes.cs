@@ -25,7 +25,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		private static SensorInsertion[] m_Positions = { new SensorInsertion(Position.Centre, "Centre line"), new SensorInsertion(Position.OneEighth, "1/8 of the diameter") };
 
-		public static SensorInsertion[] GetPositions() { return m_Positions; }
+		public static SensorInsertion[] GetPositions() { return (SensorInsertion[])m_Positions.Clone(); }
 		public static SensorInsertion Get(int a_intValue) { return m_Positions[a_intValue]; }
 	}
 
@@ -49,7 +49,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		private static MeasureProfile[] m_Profiles = { new MeasureProfile(Characteristic.Normal, "Normal"), new MeasureProfile(Characteristic.Every15Seconds, "Every 15 s"), new MeasureProfile(Characteristic.Every60Seconds, "Every 60 s") };
 
-		public static MeasureProfile[] GetCharacteristics() { return m_Profiles; }
+		public static MeasureProfile[] GetCharacteristics() { return (MeasureProfile[])m_Profiles.Clone(); }
 		public static MeasureProfile Get(int a_intValue) { return m_Profiles[a_intValue]; }
 	}
 
@@ -79,8 +79,11 @@ namespace Valmebex.Logger.PrimeProbe2
 		private static Outputs[] m_Outputs = { new Outputs(Function.Off, "Off"), new Outputs(Function.ForwardPulses, "Forward flow pulses"),
 			new Outputs(Function.ReversePulses, "Reverse flow pulses"), new Outputs(Function.FlowDirection, "Flow direction"), new Outputs(Function.EmptyPipeAlarm, "Empty pipe alarm") };
 
-		/// <summary>The output functions of firmware 3.40.</summary>
-		public static Outputs[] GetOutputs3_40() { return m_Outputs; }
+		/// <summary>
+		/// The output functions of firmware 3.40: a new array each call (the items are shared), so two
+		/// lists bound to it keep their own selection, as FlowUnit.GetUnits does.
+		/// </summary>
+		public static Outputs[] GetOutputs3_40() { return (Outputs[])m_Outputs.Clone(); }
 		public static Outputs Get(int a_intFunct) { return m_Outputs[a_intFunct]; }
 	}
 
