@@ -37,14 +37,16 @@ namespace DalleRex.Stubs
 		public int SignalStrength = 23;
 		public int SignalSamples;
 		public DateTime SignalTestStart = DateTime.MinValue;
-		/// <summary>What it logs: function (CommonData number, FLOW = 1), units (l/s = 9), interval, and a daily curve.</summary>
-		public int LoggingFunction = 1, Units = 9, IntervalMinutes = 15;
+		/// <summary>What it logs: every interval, the daily curve of its input (a channel's readings are made from it by the channel's settings).</summary>
+		public int IntervalMinutes = 15;
 		public double BaseValue = 10, Amplitude = 4;
 		public int Resets;
 		/// <summary>The XiLog settings by command (and board or board and kind): what a query answers and a set command changes.</summary>
 		public Dictionary<string, string> Settings = new Dictionary<string, string>();
 		/// <summary>The flow totals of the boards (m3).</summary>
 		public Dictionary<string, double> FlowTotals = new Dictionary<string, double>();
+		/// <summary>When a WMR's meter indexes were set (FI), by the PC's clock (not the logger's): from then on they grow with the flow.</summary>
+		public Dictionary<string, DateTime> IndexSet = new Dictionary<string, DateTime>();
 		/// <summary>Pressure readings of the daily curve: around PressureBase (m).</summary>
 		public double PressureBase = 40, PressureAmplitude = 5;
 		public double MainBattery = 3.6, AuxBattery = 3.4;
@@ -90,6 +92,7 @@ namespace DalleRex.Stubs
 			Settings["ALT"] = "1,\"Cable cut\",\"Door open\",\"Commissioning mode\"";
 			Settings["FI=A"] = "A,1000";
 			Settings["FI=B"] = "B,2000";
+			IndexSet["A"] = IndexSet["B"] = DateTime.Now;
 		}
 
 		private TcpListener m_Listener;
@@ -260,7 +263,10 @@ namespace DalleRex.Stubs
 					case "CCA":
 						return Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
 					case "FI":
-						return Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
+						if (p.Length > 1)
+							IndexSet[p[0]] = DateTime.Now;
+						Setting(name, name + "=" + p[0], p.Length > 1 ? args : null);
+						return Reply("FI", p[0] + "," + MeterIndex(p[0], DateTime.Now));
 					case "WDR":
 						return Reply("WDR", WmrDailyData(p[0], DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture)));
 					case "RIT":
@@ -275,8 +281,7 @@ namespace DalleRex.Stubs
 							FlowTotals[p[0]] = double.Parse(p[1], CultureInfo.InvariantCulture);
 						return Reply("FT", p[0] + "," + FlowTotals[p[0]].ToString(CultureInfo.InvariantCulture));
 					case "CV":
-						int now = (int)(Now.TimeOfDay.TotalMinutes / 15);
-						return Reply("CV", string.Format(CultureInfo.InvariantCulture, "{0},\"{1}\",{2},l/s,{3},m,Pressure,{4},{5},{6}", p[0], Name, LoggedValue(now), PressureValue(now), MainBattery, AuxBattery, SignalStrength));
+						return Reply("CV", string.Format(CultureInfo.InvariantCulture, "{0},\"{1}\",{2},l/s,{3},m,Pressure,{4},{5},{6}", p[0], Name, Flow(p[0], Quarter), Pressure(p[0], Quarter), MainBattery, AuxBattery, SignalStrength));
 					case "SS":
 						return Reply("SS", SignalStrength.ToString());
 					case "CADJ":
@@ -288,7 +293,8 @@ namespace DalleRex.Stubs
 						Blanked = true;
 						return Reply("BLANK", "1");
 					case "ACAL":
-						return Reply("ACAL", "12");
+						// The offset measured (the transducer in open air): its input's reading above the base value.
+						return Reply("ACAL", ((int)Math.Round(Pressure(p[0], Quarter) - Numbers("CCA=" + p[0])[6])).ToString());
 					case "LDR":
 						return Reply("LDR", Now.Date.AddDays(-LoggedDays).ToString("dd/MM/yy", CultureInfo.InvariantCulture) + "," + Now.ToString("dd/MM/yy", CultureInfo.InvariantCulture));
 					case "DR":
@@ -326,6 +332,29 @@ namespace DalleRex.Stubs
 			return Math.Round((PressureBase + PressureAmplitude * Math.Cos(index * 2 * Math.PI / 96)) * 4) / 4;
 		}
 
+		/// <summary>The reading index of the time of day now.</summary>
+		private int Quarter { get { return (int)(Now.TimeOfDay.TotalMinutes / 15); } }
+
+		/// <summary>A setting's numbers.</summary>
+		private double[] Numbers(string key)
+		{
+			return Array.ConvertAll(WmrSetting(key), delegate(string text) { return double.Parse(text, CultureInfo.InvariantCulture); });
+		}
+
+		/// <summary>A board's flow reading (CCD): its meter's pulses (the flow curve at 10 litres a pulse) times its FCAL A; 0 with the channel off.</summary>
+		public double Flow(string board, int index)
+		{
+			double[] ccd = Numbers("CCD=" + board);
+			return ccd[1] == 1 ? LoggedValue(index) * ccd[6] / 10 : 0;
+		}
+
+		/// <summary>A board's pressure reading (CCA): the base value plus its input (the pressure curve) less the zero offset, times the sensitivity and the span (per 100); 0 with the channel off.</summary>
+		public double Pressure(string board, int index)
+		{
+			double[] cca = Numbers("CCA=" + board);
+			return cca[1] == 1 ? cca[6] + (PressureValue(index) - cca[7]) * cca[8] * cca[9] / 100 : 0;
+		}
+
 		/// <summary>A board's day as the cable reads it: board,date,min pressure,max pressure,flow total, 96 flows, 96 pressures.</summary>
 		private string DailyReport(string board, DateTime day)
 		{
@@ -333,20 +362,20 @@ namespace DalleRex.Stubs
 			double min = double.MaxValue, max = double.MinValue;
 			for (int i = 0; i < 96; i++)
 			{
-				flows.Append(",").Append(LoggedValue(i).ToString(CultureInfo.InvariantCulture));
-				pressures.Append(",").Append(PressureValue(i).ToString(CultureInfo.InvariantCulture));
-				min = Math.Min(min, PressureValue(i));
-				max = Math.Max(max, PressureValue(i));
+				flows.Append(",").Append(Flow(board, i).ToString(CultureInfo.InvariantCulture));
+				pressures.Append(",").Append(Pressure(board, i).ToString(CultureInfo.InvariantCulture));
+				min = Math.Min(min, Pressure(board, i));
+				max = Math.Max(max, Pressure(board, i));
 			}
-			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},{2},{3},{4}{5}{6}", board, day, min, max, DailyTotal(), flows, pressures);
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},{2},{3},{4}{5}{6}", board, day, min, max, DailyTotal(delegate(int i) { return Flow(board, i); }), flows, pressures);
 		}
 
-		/// <summary>The day's flow total (m3) of the flow curve (l/s over 15 minutes).</summary>
-		private int DailyTotal()
+		/// <summary>The day's flow total (m3) of the flows (l/s over 15 minutes).</summary>
+		private static int DailyTotal(Func<int, double> flow)
 		{
 			double total = 0;
 			for (int i = 0; i < 96; i++)
-				total += LoggedValue(i) * 900 / 1000;
+				total += flow(i) * 900 / 1000;
 			return (int)Math.Round(total);
 		}
 
@@ -384,24 +413,28 @@ namespace DalleRex.Stubs
 		}
 
 		/// <summary>
-		/// The day's report of the type: 1 (a daily message, as above), a flow report (3, 5, 11,
-		/// 13: the flow curve, with the day's total in m3 in bytes 5-7) or a pressure report (4, 6,
-		/// 12, 14: the pressure curve, with its minimum and maximum in bytes 5-7, 12 bits each).
+		/// The day's report of the type: 1 (a daily message, as above: the flows of board 1, with
+		/// its digital channel's function and units), a flow report (3, 5, 11, 13: the board's
+		/// flows, with the day's total in m3 in bytes 5-7) or a pressure report (4, 6, 12, 14: the
+		/// board's pressures, with their minimum and maximum in bytes 5-7, 12 bits each); types from
+		/// 8 on are of board 2.
 		/// </summary>
 		public byte[] DailyReport11Bit(DateTime day, int type)
 		{
 			bool pressure = type == 4 || type == 6 || type == 12 || type == 14;
+			string board = type < 8 ? "1" : "2";
+			Func<int, double> reading = delegate(int i) { return pressure ? Pressure(board, i) : Flow(board, i); };
 			byte[] report = new byte[140];
 			report[0] = (byte)((type << 4) | day.Month);
 			report[1] = (byte)((day.Day & 0x07) << 5);
 			report[2] = (byte)(day.Day >> 3);
 			report[3] = 0x1E;
-			report[5] = (byte)LoggingFunction;
-			report[6] = (byte)Units;
+			report[5] = (byte)Numbers("CCD=" + board)[4];
+			report[6] = (byte)Numbers("CCD=" + board)[5];
 			report[7] = (byte)IntervalMinutes;
 			if (type != 1 && !pressure)
 			{
-				int total = DailyTotal();
+				int total = DailyTotal(reading);
 				report[5] = (byte)total;
 				report[6] = (byte)(total >> 8);
 				report[7] = (byte)(total >> 16);
@@ -411,14 +444,14 @@ namespace DalleRex.Stubs
 				int min = int.MaxValue, max = 0;
 				for (int i = 0; i < 96; i++)
 				{
-					min = Math.Min(min, (int)Math.Round(PressureValue(i) * 4));
-					max = Math.Max(max, (int)Math.Round(PressureValue(i) * 4));
+					min = Math.Min(min, (int)Math.Round(reading(i) * 4));
+					max = Math.Max(max, (int)Math.Round(reading(i) * 4));
 				}
 				report[5] = (byte)(min >> 4);
 				report[6] = (byte)(((min & 0x0F) << 4) | (max >> 8));
 				report[7] = (byte)max;
 			}
-			Pack(report, 64, 11, delegate(int i) { return (int)Math.Round((pressure ? PressureValue(i) : LoggedValue(i)) * 4); });
+			Pack(report, 64, 11, delegate(int i) { return (int)Math.Round(reading(i) * 4); });
 			return report;
 		}
 
@@ -434,7 +467,7 @@ namespace DalleRex.Stubs
 			}
 		}
 
-		/// <summary>A WMR setting's values (a setting holds its values as sent, comma separated).</summary>
+		/// <summary>A setting's values (a setting holds its values as sent, comma separated).</summary>
 		private string[] WmrSetting(string key)
 		{
 			return Settings[key].Split(',');
@@ -450,12 +483,26 @@ namespace DalleRex.Stubs
 			double night = double.MaxValue, lowest = double.MaxValue;
 			for (int i = 0; i < 96; i++)
 			{
-				flows.Append(",").Append(LoggedValue(i).ToString(CultureInfo.InvariantCulture));
-				lowest = Math.Min(lowest, LoggedValue(i));
+				flows.Append(",").Append(WmrFlow(channel, i).ToString(CultureInfo.InvariantCulture));
+				lowest = Math.Min(lowest, WmrFlow(channel, i));
 				if (i >= 8 && i < 16)
-					night = Math.Min(night, LoggedValue(i));
+					night = Math.Min(night, WmrFlow(channel, i));
 			}
-			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},00:00,{2},{3},{4},{5}{6}", channel, day, WmrSetting("FI=" + channel)[1], DailyTotal(), night, lowest, flows);
+			return string.Format(CultureInfo.InvariantCulture, "{0},{1:dd/MM/yy},00:00,{2},{3},{4},{5}{6}", channel, day, MeterIndex(channel, day.AddDays(1)), DailyTotal(delegate(int i) { return WmrFlow(channel, i); }), night, lowest, flows);
+		}
+
+		/// <summary>A WMR channel's (A or B) flow: its meter's pulses (the flow curve at FRM 1) times its FRM (CCW; 0 taken as 1, as XiLogWmrCalculations.GetFCal does).</summary>
+		public double WmrFlow(string channel, int index)
+		{
+			double frm = double.Parse(WmrSetting("CCW")[channel == "B" ? 11 : 8], CultureInfo.InvariantCulture);
+			return LoggedValue(index) * (frm == 0 ? 1 : frm);
+		}
+
+		/// <summary>A WMR channel's meter index (m3) at the time: the index set (FI) and the volume its flow gave since.</summary>
+		public long MeterIndex(string channel, DateTime time)
+		{
+			double days = Math.Max(0, (time - IndexSet[channel]).TotalDays);
+			return long.Parse(WmrSetting("FI=" + channel)[1]) + (long)Math.Round(DailyTotal(delegate(int i) { return WmrFlow(channel, i); }) * days);
 		}
 
 		/// <summary>
@@ -467,7 +514,7 @@ namespace DalleRex.Stubs
 		public byte[] WmrReport10Bit(string channel, DateTime day)
 		{
 			string[] channels = WmrSetting("CCW");
-			int index = int.Parse(WmrSetting("FI=" + channel)[1]);
+			long index = MeterIndex(channel, day.AddDays(1));
 			byte[] report = new byte[140];
 			report[0] = 0xF0;
 			report[1] = (byte)(channel == "B" ? 1 : 0);
@@ -479,7 +526,7 @@ namespace DalleRex.Stubs
 			report[10] = (byte)(index >> 8);
 			report[11] = (byte)(index >> 16);
 			BitConverter.GetBytes(255.5f).CopyTo(report, 16);
-			Pack(report, 160, 10, delegate(int i) { return (int)Math.Round(LoggedValue(i) * 4); });
+			Pack(report, 160, 10, delegate(int i) { return (int)Math.Round(WmrFlow(channel, i) * 4); });
 			return report;
 		}
 

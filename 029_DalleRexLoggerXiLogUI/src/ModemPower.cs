@@ -274,7 +274,7 @@ namespace DalleRex.Logger.XiLog.UI
 			{
 				PWObject oSite = lvXilogSites.SelectedItems[0].Tag as PWObject; 
 
-				if (MessageBox.Show(this, XiLogRes.GetResourceString("srProgam") + oSite.Name,
+				if (MessageBox.Show(this, XiLogRes.GetResourceString("srProgam") + " " + oSite.Name,
 					XiLogRes.GetResourceString("srReload"), MessageBoxButtons.OKCancel) == DialogResult.OK)
 				{
 					if (XiLogLoggerPlugIn.Connect(m_Logger, this))

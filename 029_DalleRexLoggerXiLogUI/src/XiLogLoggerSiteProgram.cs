@@ -207,6 +207,8 @@ namespace DalleRex.Logger.XiLog.UI {
                 if (m_trnRoot == null) {
                     m_trnRoot = m_objPropertiesControl.AddCategory("Logger");
                 }
+                // The first page added is shown (and loads) at once, so the pages get Properties first.
+                SetupPages();
                 foreach (Control objLC in m_arlPages) {
                     m_objPropertiesControl.AddPage(m_trnRoot, objLC);
                 }
