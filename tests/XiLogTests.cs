@@ -146,6 +146,31 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void TheProgramFormsGeneralPageShowsTheLoggerAndANewNameAndPhoneAreProgrammed()
+		{
+			XiLogProperties props = new XiLogProperties();
+			using (XiLogLogger logger = Cable())
+			using (XiLogLoggerSiteProgram form = new XiLogLoggerSiteProgram(m_PlugIn, XiLogLoggerPlugIn.ConnectionMode.Local, logger, props))
+			{
+				int steps = 0;
+				props.Upload(logger, false, ref steps);
+				form.Show();
+				form.LoadPages();
+				TextBox name = (TextBox)form.Controls.Find("m_tbName", true).Single();
+				Assert.Equal("SIMULATED", name.Text);
+				name.Text = "RIVER2";
+				Control phone = form.Controls.Find("m_tbPhoneNumber", true).Single();
+				phone.Text = PHONE;
+				name.DataBindings[0].WriteValue();
+				phone.DataBindings[0].WriteValue();
+				Assert.True(props.DownloadChanges(logger, ref steps, false));
+			}
+			Assert.Equal("RIVER2", m_Device.Name);
+			XiLogConfig.Save(props, m_DataBase);
+			Assert.Equal(PHONE, Load("RIVER2").PhoneNumber);
+		}
+
+		[Fact]
 		public void ProgramRemoteSendsOneSMSPerChangeAndTheLoggersRepliesUpdateTheSite()
 		{
 			InternetSMSGateway gateway = new InternetSMSGateway();
