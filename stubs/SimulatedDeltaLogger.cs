@@ -7,7 +7,8 @@
 // blocks, a binary SMS) from its channel settings: a daily curve at each enabled channel's logging
 // interval. The positions of the values it reads are those of the library's commands: INF
 // (serial, model, firmware, modem, digital, analogue, control outputs), DCn/ACn (enabled, data
-// type, units, log interval, ...), DAT (date, time), RLD (start, end, channels, file).
+// type, units, log interval, ...), DAT (date, time), RLD (start, end, channels, file), SST (delay,
+// samples, interval).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,6 +41,8 @@ namespace DalleRex.Stubs
 
 		private TcpListener m_Listener;
 		private List<TcpClient> m_Clients = new List<TcpClient>();
+		/// <summary>When the last signal test (SST) took its first sample.</summary>
+		private DateTime m_TestStart;
 
 		public SimulatedDeltaLogger()
 		{
@@ -140,12 +143,16 @@ namespace DalleRex.Stubs
 						return Reply(code, Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
 					case "RLD":
 						DateTime start = Time(values[0]), end = Time(values[1]);
-						return Reply(code, values[0], values[1], values[2], Hex(MakeLogFile(start, end)));
+						return Reply(code, values[0], values[1], values[2], Hex(MakeLogFile(start, end, values[2])));
 					case "IMV":
 					case "DRV":
 						return Reply(code, LiveValues(code == "DRV").ToArray());
+					case "SST":
+						if (values != null)
+							m_TestStart = Now.AddSeconds(values[0].Length > 0 ? int.Parse(values[0]) : 0);
+						return Reply(code, Store(code, values));
 					case "SSR":
-						return Reply(code, Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture), "2", "10", Number(Signal), Network);
+						return Reply(code, m_TestStart.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), m_TestStart.ToString("HH:mm:ss", CultureInfo.InvariantCulture), "2", Value("SST", 1, "0"), Number(Signal), Network);
 					case "NTR":
 						return Reply(code, "2", Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture), Network, Number(Signal * 100 / 31), "1");
 				}
@@ -221,18 +228,19 @@ namespace DalleRex.Stubs
 
 		/// <summary>
 		/// The log file from start to end: a data block for each enabled channel (DCn and ACn: enabled,
-		/// data type, units, interval), with the block's minimum and maximum (and for a digital
-		/// channel its meter reading) in the footer.
+		/// data type, units, interval) of those listed (names separated by ';', none for all), with
+		/// the block's minimum and maximum (and for a digital channel its meter reading) in the footer.
 		/// </summary>
-		public byte[] MakeLogFile(DateTime start, DateTime end)
+		public byte[] MakeLogFile(DateTime start, DateTime end, string channels)
 		{
+			string[] asked = channels.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(c => c.TrimEnd('a', 'b', 's')).ToArray();
 			List<byte> file = new List<byte>();
 			for (int n = 1; n <= DigitalChannels + AnalogueChannels; n++)
 			{
 				bool digital = n <= DigitalChannels;
 				int number = digital ? n : n - DigitalChannels;
 				string code = (digital ? "DC" : "AC") + number;
-				if (Value(code, 0, "0") != "1")
+				if (Value(code, 0, "0") != "1" || asked.Length > 0 && !asked.Contains(code.Substring(0, 1) + number))
 					continue;
 				int interval = int.Parse(Value(code, 3, "30"));
 				double seconds = IntervalSeconds(interval);

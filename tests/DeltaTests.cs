@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -101,8 +102,8 @@ namespace DalleRex.Tests
 			byte[] content = Encoding.ASCII.GetBytes("05/03/24 14:30:00 D1a High flow\r\n05/03/24 14:45:00 D1a Flow normal\r\n");
 			FTPMessage message = new FTPMessage("123456", content, "Delta", FTPMessage.FtpDataType.Alarms, "Delta/123456/ALARM_1.txt", Path.Combine(m_Folder, "ALARM_1.txt"), "ALARM");
 			message.Details = new List<string> { "Reservoir", "RES1" };
-			// The plug-in's Exec also opens the WPF panel, which Mono cannot compile, so its
-			// handler of "newftpfile" is called as Exec calls it.
+			// The plug-in's Exec names the WPF panel (for "createnewsite"), which Mono cannot
+			// compile, so its handler of "newftpfile" is called as Exec calls it.
 			typeof(Plugin).GetMethod("GotNewFtpFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_PlugIn, new object[] { message });
 
 			PWObject site = Site("Reservoir");
@@ -165,6 +166,45 @@ namespace DalleRex.Tests
 				Assert.Equal(TimeInterval.EveryFiveMinutes, flow.Header.Interval);
 				Assert.Equal(13, flow.Values.Count);
 				Assert.Equal(device.Reading(1, Day.AddMinutes(5)), flow.Values[1], 3);
+			}
+			finally
+			{
+				manager.Stop();
+				device.Stop();
+			}
+		}
+
+		[Fact]
+		public void DataSmsIsExportedForWinsWithTheDaysMinimumAndMaximum()
+		{
+			DeltaSettings settings = (DeltaSettings)typeof(Plugin).GetField("m_Settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_PlugIn);
+			settings.IsExportEnabled = true;
+			settings.ExportLocation = Path.Combine(m_Folder, "wins");
+			Assert.True(m_PlugIn.ProcessSMSMessage("1", "07700900123", new SimulatedDeltaLogger().MakeDataSMS(1, Day.AddHours(6), 8), DateTime.Now));
+
+			LoggingFunction stored = m_DataBase.GetLoggedData(m_DataBase.FindObject("Flow D1a Average", ObjectType.LoggingFunction, Site("07700900123"), false));
+			string wins = File.ReadAllText(Path.Combine(settings.ExportLocation, "07700900123.wins"));
+			Assert.Contains("Min=" + ((double)(float)stored.RangeMin).ToString(CultureInfo.InvariantCulture) + " ", wins);
+			Assert.Contains("Max=" + ((double)(float)stored.RangeMax).ToString(CultureInfo.InvariantCulture) + " ", wins);
+		}
+
+		[Fact]
+		public void ReadBackOverTheCableKeepsEveryControlOutputsSwitching()
+		{
+			SimulatedDeltaLogger device = new SimulatedDeltaLogger { ControlOutputs = 2 };
+			new ConfigFile().SetString("USB", "Devices", "127.0.0.1:" + device.Listen(0));
+			DeltaManager manager = new DeltaManager(new DeltaProperties(), false);
+			DeltaLogger logger = null;
+			manager.LocalLoggerDetected += (sender, e) => logger = e.ChangedLogger;
+			ControlOutputDataFile outputs = null;
+			manager.LoggedDataRecieved += (sender, e) => outputs = e.ControlOutputData;
+			manager.Start();
+			try
+			{
+				WaitFor(() => logger != null);
+				Assert.True(logger.ReadBack(new ReadbackOptions(ReadbackOptions.ReadbackType.UserSpecified, Day, Day.AddDays(1)), new List<EventReport>()));
+				Assert.Contains(outputs.Data, o => o.Description.Contains("output 1 "));
+				Assert.Contains(outputs.Data, o => o.Description.Contains("output 2 "));
 			}
 			finally
 			{

@@ -166,7 +166,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
 			MultiProgramLoggerViewModel loggerVm = ViewModel.Loggers.FirstOrDefault(p => p.Logger == e.Logger);
 			if (loggerVm != null)
 			{
-				// Any error report marks the logger as Error.
+				// Any error report marks the logger as Failed.
 				loggerVm.State = e.ErrorReports.Any() ? ProgramState.Failed : ProgramState.Success;
 				loggerVm.Populate();
 				if (LoggerProgrammed != null) { LoggerProgrammed(this, new ProgrammedLoggedArgs(e.Logger)); }

@@ -237,8 +237,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
             function.Type = averageLog.Type;
 
             // The totaliser is stored here only for digital channels. For other channel types it
-            // is returned unsaved, and SaveLoggedData(ReadLogDataFile) stores it as a fourth
-            // record.
+            // is returned unsaved, and SaveLoggedData(ReadLogDataFile) stores it with the average.
             if (channel.ChannelType == ChannelType.Digital)
             {
                 (Host.GetAppInfo().Database as DataBase).AddLoggingFunction(function);
@@ -494,8 +493,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
             SaveLoggerConfig(logger.Config);
 
             // SaveMinOrMax adds its function to the database itself.
-            SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMin), ReadingsTypeEnum.Minimum);
-            SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMax), ReadingsTypeEnum.Maximum);
+            LoggingFunction minimum = SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMin), ReadingsTypeEnum.Minimum);
+            LoggingFunction maximum = SaveMinOrMax(smsMessage.ChannelNumber, function, Convert.ToSingle(function.RangeMax), ReadingsTypeEnum.Maximum);
 
             database.AddLoggingFunction(function);
 
@@ -518,6 +517,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
             XiLogExportChannelData channelExport = GetChannelExportData(logger.Config, smsMessage.ChannelNumber, smsMessage.TimeStamp, end);
             channelExport.Average = function;
             channelExport.Total = totaliser;
+            channelExport.Minimum = minimum;
+            channelExport.Maximum = maximum;
 
             channelExport.Type = function.Type;
             siteData.Channels.Add(channelExport);
@@ -1443,7 +1444,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
                         if (loggerType.Equals(Resources.String_DeltaSeries))
                         {
                             DeltaUIForm newForm = m_Host.CreatePlugInForm(this, 0, null, 0) as DeltaUIForm;
-                            newForm.ControlPanel.Controller.OpenCreateSiteDialog();
+                            // The dialog waits for its answer, so it is asked for off the UI thread.
+                            ThreadPool.QueueUserWorkItem(s => newForm.ControlPanel.Controller.OpenCreateSiteDialog());
                         }
                     }
                     break;
@@ -1763,15 +1765,9 @@ namespace Valmebex.Logger.DeltaSeries.UI
                 return;
             }
 
-            // The error dialog is shown only when this call creates the form.
-            bool showNew = (m_Form == null);
-
             Host.CreatePlugInForm(this, 0, null, 0);
 
-            if (showNew)
-            {
-                m_Form.DisplayErrorsOccuredDialog(sender as DeltaLogger, e.Errors);
-            }
+            m_Form.DisplayErrorsOccuredDialog(sender as DeltaLogger, e.Errors);
         }
 
         void m_Manager_SignalStrengthResultsReceived(object sender, SignalStrengthResultsEventArgs e)

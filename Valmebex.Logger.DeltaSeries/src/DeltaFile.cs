@@ -340,7 +340,7 @@ namespace Valmebex.Logger.DeltaSeries
 		public string Description { get; private set; }
 	}
 
-	/// <summary>The switching file of a control output: per switch its time and the new state (1 on, 0 off).</summary>
+	/// <summary>The switching files of the control outputs read back (Index: the first): per switch its time and the new state (1 on, 0 off).</summary>
 	public class ControlOutputDataFile
 	{
 		private List<ControlOutputEvent> m_Data = new List<ControlOutputEvent>();
@@ -348,6 +348,12 @@ namespace Valmebex.Logger.DeltaSeries
 		public ControlOutputDataFile(int index, List<byte> bytes)
 		{
 			Index = index;
+			Add(index, bytes);
+		}
+
+		/// <summary>Takes in the switching of a further output; each event names its output.</summary>
+		public void Add(int index, List<byte> bytes)
+		{
 			DeltaFile file = new DeltaFile(bytes, bytes.Count);
 			while (file.Remaining >= 7)
 			{

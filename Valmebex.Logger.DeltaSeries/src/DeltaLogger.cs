@@ -395,7 +395,12 @@ namespace Valmebex.Logger.DeltaSeries
 				readOutput.Start.Value = read.Start.Value;
 				readOutput.End.Value = read.End.Value;
 				if (SendCommand(readOutput, reports))
-					outputs = new ControlOutputDataFile(output.Index, DeltaFile.FromHex(readOutput.Data.Value));
+				{
+					if (outputs == null)
+						outputs = new ControlOutputDataFile(output.Index, DeltaFile.FromHex(readOutput.Data.Value));
+					else
+						outputs.Add(output.Index, DeltaFile.FromHex(readOutput.Data.Value));
+				}
 			}
 			Config.HostBlock.LastRead.Value = DateTime.Now;
 			SendCommand(Config.HostBlock, CommandFormat.Middle, reports);

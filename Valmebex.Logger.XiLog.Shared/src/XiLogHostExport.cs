@@ -40,9 +40,11 @@ namespace Valmebex.Logger.XiLog.Shared
 				}
 				if (channel.Total != null && channel.Total.GetReadingContaining(channel.End, out export.Total))
 					export.TotalUnits = channel.Total.DataUnits;
-				if (channel.Minimum != null && channel.Minimum.GetReadingContaining(channel.Start, out export.Min))
+				// A day's minimum and maximum are stamped, as its total is, at the midnight that ends it.
+				DateTime firstDayEnd = channel.Start.Date.AddDays(1);
+				if (channel.Minimum != null && channel.Minimum.GetReadingContaining(firstDayEnd, out export.Min))
 					export.MinUnits = channel.Minimum.DataUnits;
-				if (channel.Maximum != null && channel.Maximum.GetReadingContaining(channel.Start, out export.Max))
+				if (channel.Maximum != null && channel.Maximum.GetReadingContaining(firstDayEnd, out export.Max))
 					export.MaxUnits = channel.Maximum.DataUnits;
 				file.Channels.Add(export);
 			}
