@@ -138,13 +138,14 @@ namespace DalleRex.Tests
 		[Fact]
 		public void LoggerOnTheCableIsReadProgrammedAndReadBack()
 		{
-			SimulatedDeltaLogger device = new SimulatedDeltaLogger();
+			SimulatedDeltaLogger device = new SimulatedDeltaLogger { ControlOutputs = 2 };
 			new ConfigFile().SetString("USB", "Devices", "127.0.0.1:" + device.Listen(0));
 			DeltaManager manager = new DeltaManager(new DeltaProperties(), false);
 			DeltaLogger logger = null;
 			manager.LocalLoggerDetected += (sender, e) => logger = e.ChangedLogger;
 			ReadLogDataFile data = null;
-			manager.LoggedDataRecieved += (sender, e) => data = e.DataFile;
+			ControlOutputDataFile outputs = null;
+			manager.LoggedDataRecieved += (sender, e) => { data = e.DataFile; outputs = e.ControlOutputData; };
 			Assert.Equal(DeltaManagerStartResult.Success, manager.Start());
 			try
 			{
@@ -166,6 +167,9 @@ namespace DalleRex.Tests
 				Assert.Equal(TimeInterval.EveryFiveMinutes, flow.Header.Interval);
 				Assert.Equal(13, flow.Values.Count);
 				Assert.Equal(device.Reading(1, Day.AddMinutes(5)), flow.Values[1], 3);
+				// Every control output's switching is kept.
+				Assert.Contains(outputs.Data, o => o.Description.Contains("output 1 "));
+				Assert.Contains(outputs.Data, o => o.Description.Contains("output 2 "));
 			}
 			finally
 			{
@@ -186,31 +190,6 @@ namespace DalleRex.Tests
 			string wins = File.ReadAllText(Path.Combine(settings.ExportLocation, "07700900123.wins"));
 			Assert.Contains("Min=" + ((double)(float)stored.RangeMin).ToString(CultureInfo.InvariantCulture) + " ", wins);
 			Assert.Contains("Max=" + ((double)(float)stored.RangeMax).ToString(CultureInfo.InvariantCulture) + " ", wins);
-		}
-
-		[Fact]
-		public void ReadBackOverTheCableKeepsEveryControlOutputsSwitching()
-		{
-			SimulatedDeltaLogger device = new SimulatedDeltaLogger { ControlOutputs = 2 };
-			new ConfigFile().SetString("USB", "Devices", "127.0.0.1:" + device.Listen(0));
-			DeltaManager manager = new DeltaManager(new DeltaProperties(), false);
-			DeltaLogger logger = null;
-			manager.LocalLoggerDetected += (sender, e) => logger = e.ChangedLogger;
-			ControlOutputDataFile outputs = null;
-			manager.LoggedDataRecieved += (sender, e) => outputs = e.ControlOutputData;
-			manager.Start();
-			try
-			{
-				WaitFor(() => logger != null);
-				Assert.True(logger.ReadBack(new ReadbackOptions(ReadbackOptions.ReadbackType.UserSpecified, Day, Day.AddDays(1)), new List<EventReport>()));
-				Assert.Contains(outputs.Data, o => o.Description.Contains("output 1 "));
-				Assert.Contains(outputs.Data, o => o.Description.Contains("output 2 "));
-			}
-			finally
-			{
-				manager.Stop();
-				device.Stop();
-			}
 		}
 
 		[Fact]
