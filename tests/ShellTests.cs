@@ -27,7 +27,8 @@ namespace DalleRex.Tests
 		public virtual bool Exec(PlugCmd cmd) { Received.Add(cmd.Cmd); cmd.ArgOut = PlugID; return true; }
 		public IPlugInForm CreateForm(int formID, object data) { return new FakeForm(this); }
 		public PWStatusBarPanel[] StatusBarPanels { get { return null; } }
-		public PWToolBar[] ToolBars { get { return null; } }
+		public PWToolBar[] Bars;
+		public PWToolBar[] ToolBars { get { return Bars; } }
 		public PWMenuItem[] MenuItems { get { return null; } }
 		public PWTabPage[] PropertyPages { get { return null; } }
 		public PWContextMenuItem[] ContextMenuItems(string family, PWObject obj) { return null; }
@@ -186,6 +187,46 @@ namespace DalleRex.Tests
 			Assert.False(next.GetBrowserPanel().Visible);
 			next.SetDatabaseMenuItem(true);
 			next.Close();
+		}
+	
+		[Fact]
+		public void PlugInToolBarsJoinedAtStartStandSideBySideOnceShown()
+		{
+			FakePlug[] plugs = new FakePlug[3];
+			for (int i = 0; i < 3; i++)
+			{
+				plugs[i] = new FakePlug();
+				plugs[i].Bars = new PWToolBar[] { new PWToolBar() };
+				plugs[i].Bars[0].Items.Add(new ToolStripButton("Button " + i));
+				plugs[i].Bars[0].Visible = i != 1;
+			}
+			Register(plugs);
+			frmTop top = new frmTop();
+			top.SetupPlugInResources();
+			top.Show();
+			Application.DoEvents();
+			PWToolBar first = plugs[0].Bars[0], third = plugs[2].Bars[0];
+			Assert.True(first.Visible && third.Visible);
+			Assert.Equal(first.Right + 3, third.Left);
+			top.Close();
+		}
+
+		[Fact]
+		public void APropertiesOnlyFormIsNeverShown()
+		{
+			FakePlug plug = new FakePlug();
+			Register(plug);
+			IHostBI host = Singleton.Instance.Host;
+			Singleton.Instance.FormTop.SetupPlugInResources();
+			Form alone = (Form)host.CreatePlugInForm(plug, 5, null, PlugInFormFlags.PropertiesOnly);
+			Assert.True(alone.MdiParent == null && host.GetPlugInForm(plug, 5) == null);
+
+			Form open = (Form)host.CreatePlugInForm(plug, 5);
+			Form front = (Form)host.CreatePlugInForm(plug, 6);
+			Assert.Same(open, host.CreatePlugInForm(plug, 5, null, PlugInFormFlags.PropertiesOnly));
+			Assert.Equal(0, front.Parent.Controls.GetChildIndex(front));
+			open.Close();
+			front.Close();
 		}
 	}
 }

@@ -309,6 +309,9 @@ namespace QuateNex
 			{
 				// Create plugin form
 				objPlugInForm = objSourcePlugIn.CreateForm(iFormID, objData);
+				// A properties-only form only serves a property page: it is neither kept nor shown.
+				if((ePlugInFormFlags & PlugInFormFlags.PropertiesOnly) != 0)
+					return objPlugInForm;
 				if(objPlugInForm != null)
 				{
 					// New plugin form created, now integrate it.
@@ -359,7 +362,7 @@ namespace QuateNex
 			}
 
 			// Show the plugin that was just created.
-			if(objPlugInForm != null && (ePlugInFormFlags & PlugInFormFlags.DONT_DISPLAY_FORM) != PlugInFormFlags.DONT_DISPLAY_FORM)
+			if(objPlugInForm != null && (ePlugInFormFlags & (PlugInFormFlags.DONT_DISPLAY_FORM | PlugInFormFlags.PropertiesOnly)) == 0)
 			{
 				// For a new form IntegrateForm has already shown it; this second Show also brings
 				// a reused form to the front.

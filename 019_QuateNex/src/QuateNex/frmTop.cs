@@ -476,6 +476,7 @@ this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
 this.Closed += new System.EventHandler(this.frmTop_Closed);
 this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.frmTop_FormClosed);
 this.Load += new System.EventHandler(this.frmTop_Load);
+this.Shown += new System.EventHandler(this.frmTop_Shown);
 this.MdiChildActivate += new System.EventHandler(this.frmTop_MdiChildActivate);
 m_toolStripContainer.ResumeLayout(false);
 m_toolStripContainer.PerformLayout();
@@ -798,6 +799,14 @@ this.ResumeLayout(false);
 			}
 		}
 
+		private void frmTop_Shown(object sender, EventArgs args)
+		{
+			// Before the window is shown every toolbar reads as hidden, so the toolbars joined at
+			// start all went to one place; they are placed again now that their widths are known.
+			foreach (PWToolBar toolbar in new ArrayList(m_toolStripContainer.TopToolStripPanel.Controls))
+				AddToolBar(toolbar, false);
+		}
+
 		private void frmTop_Load(object sender, EventArgs args)
 		{
 			if (!this.DesignMode)
@@ -940,9 +949,12 @@ this.ResumeLayout(false);
 			if (objToolBar.Name == "")
 				objToolBar.Name = "Plugin Toolbar";
 			// The new toolbar is placed after the visible toolbars (and tlbrBrowse even when
-			// hidden), each taking its width plus 3 pixels, on row 1.
+			// hidden), each taking its width plus 3 pixels, on row 1. A toolbar already joined
+			// is placed after those before it.
 			foreach (PWToolBar toolbar in m_toolStripContainer.TopToolStripPanel.Controls)
 			{
+				if (toolbar == objToolBar)
+					break;
 				if (toolbar.Visible || (toolbar.Name == "tlbrBrowse"))
 					X = X + toolbar.Width + 3;
 			}
