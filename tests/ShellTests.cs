@@ -228,5 +228,18 @@ namespace DalleRex.Tests
 			open.Close();
 			front.Close();
 		}
+
+		[Fact]
+		public void AListMessageBoxClosesWithItsOKButton()
+		{
+			Valmebex.Utilities.ListMsgBox box = new Valmebex.Utilities.ListMsgBox(new string[] { "3 files imported" }, "Import PSS files");
+			box.Show();
+			box.AcceptButton.PerformClick();
+			Assert.False(box.Visible);
+
+			Valmebex.Utilities.ListMsgBox modal = new Valmebex.Utilities.ListMsgBox(new string[] { "3 files imported" }, "Import PSS files");
+			modal.Shown += delegate { modal.AcceptButton.PerformClick(); };
+			Assert.Equal(DialogResult.OK, modal.ShowDialog());
+		}
 	}
 }

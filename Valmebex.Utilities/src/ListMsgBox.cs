@@ -4,7 +4,7 @@ namespace Valmebex.Utilities
 {
 	/// <summary>
 	/// A window listing messages, newest last. One made to be kept (keepOnClose) hides when the
-	/// user closes it and shows again with the next AddMsg.
+	/// user closes it and shows again with the next AddMsg. Its OK button closes it.
 	/// </summary>
 	public class ListMsgBox : Form
 	{
@@ -20,6 +20,14 @@ namespace Valmebex.Utilities
 			m_List.Dock = DockStyle.Fill;
 			m_List.HorizontalScrollbar = true;
 			Controls.Add(m_List);
+			Button ok = new Button();
+			ok.Text = "OK";
+			ok.Dock = DockStyle.Bottom;
+			ok.DialogResult = DialogResult.OK;
+			ok.Click += delegate { Close(); };
+			Controls.Add(ok);
+			AcceptButton = ok;
+			CancelButton = ok;
 		}
 
 		public ListMsgBox(string[] lines, string caption) : this(false, caption)

@@ -749,10 +749,11 @@ this.ResumeLayout(false);
 							int orgMarginRight = dlgPageSetup.PageSettings.Margins.Right;
 
 							// In metric regions the margins are multiplied by 2.54 before the
-							// dialog opens, e.g. 100 becomes 254. On cancel the original values
-							// are written back, because the dialog works on the form's own
-							// PageSettings object.
-							if (RegionInfo.CurrentRegion.IsMetric)
+							// Windows dialog opens, e.g. 100 becomes 254, as it converts them on
+							// return; Mono's dialog converts both ways itself. On cancel the
+							// original values are written back, because the dialog works on the
+							// form's own PageSettings object.
+							if (RegionInfo.CurrentRegion.IsMetric && Type.GetType("Mono.Runtime") == null)
 							{
 								dlgPageSetup.PageSettings.Margins.Top = (int)(dlgPageSetup.PageSettings.Margins.Top * 2.54);
 								dlgPageSetup.PageSettings.Margins.Bottom = (int)(dlgPageSetup.PageSettings.Margins.Bottom * 2.54);
