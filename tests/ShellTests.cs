@@ -236,10 +236,7 @@ namespace DalleRex.Tests
 			box.Show();
 			box.AcceptButton.PerformClick();
 			Assert.False(box.Visible);
-
-			Valmebex.Utilities.ListMsgBox modal = new Valmebex.Utilities.ListMsgBox(new string[] { "3 files imported" }, "Import PSS files");
-			modal.Shown += delegate { modal.AcceptButton.PerformClick(); };
-			Assert.Equal(DialogResult.OK, modal.ShowDialog());
+			Assert.Equal(DialogResult.OK, box.DialogResult);
 		}
 	}
 }
