@@ -239,7 +239,10 @@ namespace DalleRex.Reporting
                     repInfo.ReadingInterval = (ReadingInterval)(ReadingIntervalEnum)(int)lf.DataInterval.TotalSeconds;
                 }
 
-                // The report covers the earliest start and latest end of the series loaded.
+                // The report covers the earliest start and latest end of the series loaded, from
+                // their first reading (a site's selected span also holds its events).
+                if (lf.DataStart > start)
+                    start = lf.DataStart;
                 if (start < repInfo.MinDate)
                     repInfo.MinDate = start;
                 if (end > repInfo.MaxDate)

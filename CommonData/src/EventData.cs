@@ -45,9 +45,9 @@ namespace DalleRex.CommonData
 
 		Unknown = None,
 		edtUnknown = None,
-		ChangedOfState = ChangeOfState,
-		ChangeOfStateEventData = ChangeOfState,
-		ChangeOfStateEvents = ChangeOfState,
+		ChangedOfState = Rain,
+		ChangeOfStateEventData = Pump,
+		ChangeOfStateEvents = Rain,
 		OFR = Overflow
 	}
 

@@ -134,6 +134,7 @@ namespace DalleRex.PrimeLogUI.Config
                             enTemp = new ChangeOfStateEventEntry();
                             (enTemp as ChangeOfStateEventEntry).Channel = ChannelConfig.IndexToID(objSingleEventLogEntry.m_intChannel);
                             (enTemp as ChangeOfStateEventEntry).EventState = (ChangeOfStateEventState)objSingleEventLogEntry.EventState;
+                            (enTemp as ChangeOfStateEventEntry).Active = (enTemp as ChangeOfStateEventEntry).EventState == ChangeOfStateEventState.InitialState;
                             break;
                         }
                     case EventType.System:
