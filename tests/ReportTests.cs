@@ -8,6 +8,9 @@ using DalleRex.CommonData;
 using DalleRex.CommonLib;
 using DalleRex.DataBaseLibrary;
 using DalleRex.PlugIn;
+using DalleRex.PrimeLogComms;
+using DalleRex.PrimeLogControl;
+using DalleRex.PrimeLogUI.Config;
 using DalleRex.Reporting;
 using QuateNex;
 using Xunit;
@@ -63,8 +66,9 @@ namespace DalleRex.Tests
 			AddReadings(db, "Tank", "Level 1", ReadingsTypeEnum.Average, TimeSpan.FromMinutes(15), Day.AddHours(2), 1, 2, 3, 4, 5);
 			AddEvents(db, EventDataBlockTypes.User, "", new ThresholdEventEntry(Day.AddHours(6), ThresholdEventState.High, "A1", 12.5, 12, true),
 				new SystemEventEntry(Day.AddDays(1), SystemEventState.RemoteOutputOn) { OutputIndex = 1 });
-			AddEvents(db, EventDataBlockTypes.ChangeOfState, "D1a", Switch(Day.AddHours(2), 30, "D1a"), Switch(Day.AddHours(7), 45, "D1a"))
+			AddEvents(db, EventDataBlockTypes.Rain, "D1a", Switch(Day.AddHours(2), 30, "D1a"), Switch(Day.AddHours(7), 45, "D1a"))
 				.AddParameter("HeightPerTip", "0.2");
+			AddEvents(db, EventDataBlockTypes.Pump, "D1b", Switch(Day.AddHours(2), 30, "D1b"), Switch(Day.AddHours(7), 45, "D1b"));
 			AddEvents(db, EventDataBlockTypes.OFR, "D2a", Switch(Day.AddHours(3), 20, "D2a"));
 			ReportConfig config = new ReportConfig { SiteName = "Reservoir", SerialNumber = "SN-1" };
 			ChannelConfig channel = new ChannelConfig(config) { ID = "A1", Description = "Flow" };
@@ -185,11 +189,11 @@ namespace DalleRex.Tests
 		{
 			Form form = Report(m_Reports[2], "Reservoir");
 			ListView list = Find<ListView>(form, "lsvReport");
-			Assert.Equal(8, list.Items.Count);
+			Assert.Equal(12, list.Items.Count);
 			Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.SubItems[2].Text == "A1 High" && i.SubItems[4].Text == "12.00");
 			Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.SubItems[3].Text == "Output 1");
 			Find<CheckBox>(form, "chkThresholdEvents").Checked = false;
-			Assert.Equal(7, list.Items.Count);
+			Assert.Equal(11, list.Items.Count);
 			Find<CheckBox>(form, "chkThresholdEvents").Checked = true;
 		}
 
@@ -202,6 +206,31 @@ namespace DalleRex.Tests
 			Assert.Equal("5.000", grid.Rows[0].Cells[1].Value);
 			Assert.Equal("5.000", grid.Rows[12].Cells[2].Value);
 			Assert.Equal(new[] { "Reservoir", "Average Flow 2 (l/s)", "5.000", "9.000", "7.000" }, Row(Find<ListView>(form, "lsvReportLegend"), 0));
+		}
+
+		[Fact]
+		public void LoggedDataRowsStartAtTheFirstReadingNotAtTheSitesFirstEvent()
+		{
+			m_Db.AddEventData(new EventData(new ArrayList { new DataLoggingEventEntry { EventTime = Day.AddHours(1).AddSeconds(-134) } }, EventDataBlockTypes.Sensor, "") { SiteName = "Tank" });
+			DataGridView grid = Find<DataGridView>(Report(m_Reports[3], "Tank"), "dgReport");
+			Assert.Equal(new object[] { Day.AddHours(2), "1.000" }, new[] { grid.Rows[0].Cells[0].Value, grid.Rows[0].Cells[1].Value });
+		}
+
+		[Fact]
+		public void PrimeLogOverflowCountsEachTimeTheInputComesOn()
+		{
+			DalleRex.PrimeLogControl.Logger logger = new DalleRex.PrimeLogControl.Logger();
+			logger.SetLoggerType(enLoggerType.PressureFlowloggerPL2OCM);
+			logger.LoggChannel[4].DigSensor.ApplicationInt = CmdHostDigitalInfo.enDigApp.OverflowSensor;
+			logger.LoggChannel[4].DigSensor.Application = new OverflowSensor(true);
+			EventLog log = new EventLog();
+			foreach (int state in new[] { 1, 0 })
+				log.EventLogEntries.Add(new EventLogEntry { EventType = EventType.ChangeOfState, EventState = state, m_intChannel = 4, m_dtDateTime = Day.AddMinutes(20 - 20 * state) });
+			EventData data = (EventData)PrimeLogEventConfig.GetEventData(log, logger)[0];
+			double reading;
+			DateTime time;
+			Assert.True(data.CreateDerivedLoggingFunction(TimeSpan.FromHours(1), EventDataBlockTypes.OFR, "D2b").GetFirstReading(out reading, out time, Day));
+			Assert.Equal(4294967296.0 + 1200, reading);
 		}
 
 		[Fact]
