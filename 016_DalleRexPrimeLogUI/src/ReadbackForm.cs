@@ -694,6 +694,7 @@ namespace DalleRex.PrimeLogUI
 			}
 			
 			SiteName.Text	= primeLog.SiteName;
+			txtPhoneNumber.Text = primeLog.ThisPhoneNumber;
 		}
 
 		//------------------------------------------------------------------------------------

@@ -347,10 +347,10 @@ namespace Valmebex.Logger.PrimeMag.UI
                     SetProgramButton(true);
                 }
 
-                if (result == PrimeProbe2Logger.ReadBackResult.SNUnmatch)
+                if (result == PrimeProbe2Logger.ReadBackResult.WrongSensor)
                 {
-                    // On a serial mismatch the pages are not updated and the window closes after
-                    // the warning.
+                    // On another model of sensor the pages are not updated; the warning shows
+                    // once the progress dialog is closed.
                     WrongSensorWarning();
                 }
             }
@@ -369,7 +369,7 @@ namespace Valmebex.Logger.PrimeMag.UI
 
         private delegate void WrongSensorWarningDelegate();
         /// <summary>
-        /// Marshals to the UI thread. The form closes only after the user dismisses the message.
+        /// Marshals to the UI thread. The form stays open for another readback.
         /// </summary>
         private void WrongSensorWarning()
         {
@@ -381,8 +381,6 @@ namespace Valmebex.Logger.PrimeMag.UI
             else
             {
                 MessageBox.Show(this, resourceManager.GetString("srWrongSensor"));
-
-                Close();
             }
         }
 

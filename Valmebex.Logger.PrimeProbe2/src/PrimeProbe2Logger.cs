@@ -19,9 +19,9 @@ namespace Valmebex.Logger.PrimeProbe2
 	{
 		public enum ReadBackResult
 		{
-			Success, Failed, SNUnmatch,
+			Success, Failed, SNUnmatch, WrongSensor,
 			// The spellings the 018 forms use for the same results.
-			Ok = Success, ReadBackOK = Success, WrongSensor = SNUnmatch
+			Ok = Success, ReadBackOK = Success
 		}
 
 		/// <summary>The sensor's model and firmware version, as it reports them.</summary>
@@ -221,7 +221,7 @@ namespace Valmebex.Logger.PrimeProbe2
 			{
 				int model = GetSensorModel();
 				if (a_Model != SensorModel.NONE && (model == 16 ? SensorModel.pp2 : SensorModel.PRIMAIR) != a_Model)
-					return ReadBackResult.SNUnmatch;
+					return ReadBackResult.WrongSensor;
 				PP2Properties p = new PP2Properties();
 				p.PipeDiameter = GetPipeDiameter();
 				p.InsertionPosition = GetSensorInsertionPosition();

@@ -390,15 +390,16 @@ namespace DalleRex.PrimeCalc
 			{
 				if(this.DataSource == PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable)
 				{
-					if((hitTestData.Type == HitTestType.Cell) && (base[row,col].GetType() == typeof(System.Boolean))
+					// the grid's new row is no data row to select
+					if((hitTestData.Type == HitTestType.Cell) && (row < SelectionDataTable.DefaultView.Count) && !SelectionDataTable.DefaultView[row].IsNew
+						&& (base[row,col].GetType() == typeof(System.Boolean))
 						&& (e.Button == MouseButtons.Left)
 						&& (this.TableStyles[0].GridColumnStyles[col].MappingName == "Select"))
 					{
 
 
-						// Finds the row by the current row index used as primary key value, so the
-						// key must equal the grid row index.
-						DataRow dataRow = PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable.Rows.Find(this.CurrentDataRowIndex);
+						// The row ticked, by its place in the (filtered) view.
+						DataRow dataRow = SelectionDataTable.DefaultView[row].Row;
 
 						string siteName = dataRow["Site"].ToString();
 						string readingsType = dataRow["ReadingsType"].ToString();
@@ -434,8 +435,7 @@ namespace DalleRex.PrimeCalc
 
 						// testing rows with same function type selected
 						if(messageBoxResult == DialogResult.OK
-							&& PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable.Rows.Find(
-							this.CurrentDataRowIndex)["Type"].ToString() 
+							&& dataRow["Type"].ToString() 
 							!= new LoggingFunctionType(LoggingFunctionEnum.LoggedDataTypeDefault).ToString()
 							)
 						{
