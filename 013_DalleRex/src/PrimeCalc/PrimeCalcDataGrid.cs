@@ -390,9 +390,7 @@ namespace DalleRex.PrimeCalc
 			{
 				if(this.DataSource == PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable)
 				{
-					// the grid's new row is no data row to select
-					if((hitTestData.Type == HitTestType.Cell) && (row < SelectionDataTable.DefaultView.Count) && !SelectionDataTable.DefaultView[row].IsNew
-						&& (base[row,col].GetType() == typeof(System.Boolean))
+					if((hitTestData.Type == HitTestType.Cell) && (base[row,col].GetType() == typeof(System.Boolean))
 						&& (e.Button == MouseButtons.Left)
 						&& (this.TableStyles[0].GridColumnStyles[col].MappingName == "Select"))
 					{

@@ -55,6 +55,8 @@ namespace DalleRex.PrimeCalc
 			Tables.Add(setupDataTable);
 			Tables.Add(outputDataTable);
 			Tables.Add(manualReadings);
+			// The selection lists the database's data: its grid's new row is no data row to select.
+			selectionDataTable.DefaultView.AllowNew = false;
 		}
 		/// <summary>
 		/// Commits pending edits, then writes the whole data set with its schema to one file per
