@@ -88,7 +88,8 @@ namespace DalleRex.Stubs
 					case 0x22:
 						return Reply(command, CurrentValues());
 					case 0x24:
-						return Reply(command, Concat(new byte[] { payload[0] }, BitConverter.GetBytes((ushort)(2048 + 37 * payload[0])), BitConverter.GetBytes((short)0)));
+						// an open transducer reads a few counts above the input's zero, mid-scale 2048
+						return Reply(command, Concat(new byte[] { payload[0] }, BitConverter.GetBytes((ushort)(2048 + 3 + payload[0])), BitConverter.GetBytes((short)0)));
 					case 0x40:
 						Functions[payload[0]] = Slice(payload, 0, 32);
 						FunctionStart[payload[0]] = Now.AddHours(-HistoryHours);

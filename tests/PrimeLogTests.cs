@@ -176,7 +176,8 @@ namespace DalleRex.Tests
 			Assert.Equal(enComms.Comms_OK, Configure(new Logger(m_Serial), "East").Program());
 			float offset;
 			Assert.Equal(enComms.Comms_OK, new Logger(m_Serial).AutoCalibrate(0, out offset));
-			Assert.Equal(2048 * 10000.0 / 4096 / 2.5 * 10 * 1000, offset, 0);
+			// The open transducer reads 3 counts above its mid-scale zero: 3 x 10 V / 4096 of 250 mV at 10 bar.
+			Assert.Equal(3 * 10000.0 / 4096 / 250 * 10 * 1000, offset, 1);
 			Logger read = new Logger(m_Serial);
 			Assert.Equal(enComms.Comms_OK, read.ReadConfig(true, false));
 			Assert.Equal(offset, read.LoggChannel[2].AnaSensor.Sensor.Offset);

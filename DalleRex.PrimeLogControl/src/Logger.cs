@@ -890,7 +890,7 @@ namespace DalleRex.PrimeLogControl
 				pressure.Input = (byte)analogueInput;
 				if (!channel.ChannelAvailable || !Read(pressure))
 					return enComms.Comms_Failed;
-				offset = (float)channel.AnaSensor.CalAnalogueValue((uint)Math.Max(0, pressure.AtoDCount - pressure.ZeroCorrection), false, false);
+				offset = (float)Millibar(channel, pressure.AtoDCount - pressure.ZeroCorrection);
 				channel.AnaSensor.Sensor.Offset = offset;
 				return WriteAnalogueInput(analogueInput == 0 ? 2 : 5) ? enComms.Comms_OK : enComms.Comms_Failed;
 			}
@@ -1144,7 +1144,18 @@ namespace DalleRex.PrimeLogControl
 		/// <summary>The transducer value (head in metres above the sensor) of an analogue input's A/D count.</summary>
 		public double CalibrateValue(Channel channel, int cvr, uint count)
 		{
-			return channel.AnaSensor.CalAnalogueValue(count, true, false) / 98.0665;
+			return (Millibar(channel, (int)count) - channel.AnaSensor.Sensor.Offset) / 98.0665;
+		}
+
+		/// <summary>
+		/// The millibar of a raw A/D count of an analogue input, whose zero is mid-scale (2048 of the
+		/// 12 bits). CalAnalogueValue converts a count from 0 with PCAL in logger units (x100, as
+		/// 016's channel report hands it), so the sensor's PCAL in mV gives a hundredth.
+		/// </summary>
+		private static double Millibar(Channel channel, int count)
+		{
+			count -= 2048;
+			return Math.Sign(count) * channel.AnaSensor.CalAnalogueValue((uint)Math.Abs(count), false, false) / 100;
 		}
 
 		#endregion
