@@ -369,7 +369,9 @@ namespace Valmebex.Logger.PrimeMag.UI
 
         private delegate void WrongSensorWarningDelegate();
         /// <summary>
-        /// Marshals to the UI thread. The form stays open for another readback.
+        /// Marshals to the UI thread. The progress dialog is closed once the user dismisses the
+        /// message (a close posted while the message shows leaves it open), and the form stays
+        /// open for another readback.
         /// </summary>
         private void WrongSensorWarning()
         {
@@ -381,6 +383,8 @@ namespace Valmebex.Logger.PrimeMag.UI
             else
             {
                 MessageBox.Show(this, resourceManager.GetString("srWrongSensor"));
+
+                CloseProgress();
             }
         }
 
