@@ -167,10 +167,11 @@ namespace DalleRex.PrimeCalc
                     pcdgsSetupStyle.GridColumnStyles.Add(
                         PrimeCalcModule.PrimeCalcDataSet.SetupDataTable.ColumnStyleFunction);
                 }
-                if (PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.CorrosionPotential)
+                if (PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.CorrosionPotential
+                    || PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.HeadLoss)
                 {
-                    // Under corrosion potential, Gain and Offset take other meanings, and a
-                    // distance column is appended after them.
+                    // Under corrosion potential and head loss, Gain and Offset take other
+                    // meanings, and a distance column is appended after them.
                     pcdgsSetupStyle.GridColumnStyles["Gain"].HeaderText = "PCal";
                     pcdgsSetupStyle.GridColumnStyles["Offset"].HeaderText = resourceManager.GetString("srGroundOffset");
                     pcdgsSetupStyle.GridColumnStyles.Add(
@@ -218,10 +219,11 @@ namespace DalleRex.PrimeCalc
 						PrimeCalcModule.PrimeCalcDataSet.OutputDataTable.ColumnStyleType);
 					pcdgsOutputDataStyle.GridColumnStyles.Add(
 						PrimeCalcModule.PrimeCalcDataSet.OutputDataTable.ColumnStyleReadingsType);
-					if(PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.CorrosionPotential)
+					if(PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.CorrosionPotential
+						|| PrimeCalcModule.PrimeCalcDataSet.OutputLoggingFunction == LoggingFunctionEnum.HeadLoss)
 					{
 						// The Select column from the setup table is reused here as the head loss
-						// analysis tick box, only for corrosion potential output.
+						// analysis tick box, for corrosion potential and head loss output.
 						pcdgsOutputDataStyle.GridColumnStyles.Add(
 							PrimeCalcModule.PrimeCalcDataSet.SetupDataTable.ColumnStyleSelect);
 						pcdgsOutputDataStyle.GridColumnStyles["Select"].HeaderText = resourceManager.GetString("srHeadLossAnalysis");

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
@@ -29,6 +30,7 @@ namespace DalleRex.PrimeCalc
 		private ComboBox comboType = new ComboBox();
 		private CheckBox chkSaveSetup = new CheckBox();
 		private CheckBox chkOverwrite = new CheckBox();
+		private Button btnOpen = new Button();
 		private Button btnCalculate = new Button();
 
 		public PrimeCalcForm(IPlugBI a_objSourcePlugIn, DataBase a_objDataBase)
@@ -61,10 +63,13 @@ namespace DalleRex.PrimeCalc
 			chkSaveSetup.SetBounds(290, 443, 160, 22);
 			chkOverwrite.Text = resourceManager.GetString("srOverwrite");
 			chkOverwrite.SetBounds(455, 443, 200, 22);
+			btnOpen.Text = resourceManager.GetString("srOpenSetup");
+			btnOpen.SetBounds(540, 466, 100, 28);
+			btnOpen.Click += new EventHandler(btnOpen_Click);
 			btnCalculate.Text = resourceManager.GetString("srCalculate");
 			btnCalculate.SetBounds(650, 466, 100, 28);
 			btnCalculate.Click += new EventHandler(btnCalculate_Click);
-			Controls.AddRange(new Control[] { label, comboType, chkSaveSetup, chkOverwrite, btnCalculate });
+			Controls.AddRange(new Control[] { label, comboType, chkSaveSetup, chkOverwrite, btnOpen, btnCalculate });
 		}
 
 		/// <summary>Puts every logging function of the database with readings into the selection table.</summary>
@@ -131,6 +136,19 @@ namespace DalleRex.PrimeCalc
 		private void comboType_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			PrimeCalcModule.PrimeCalcDataSet.OutputRow["Type"] = comboType.SelectedItem.ToString();
+			RefreshGrids();
+		}
+
+		/// <summary>Reloads a setup that Calculate saved (Save the setup), from the PrimeCalc folder beside the database.</summary>
+		private void btnOpen_Click(object sender, EventArgs e)
+		{
+			OpenFileDialog dialog = new OpenFileDialog();
+			dialog.Filter = "PrimeCalc (*.primecalc.xml)|*.primecalc.xml";
+			dialog.InitialDirectory = Path.Combine(new DirectoryInfo(PrimeCalcModule.GetDatabaseDirectory()).Parent.FullName, "PrimeCalc");
+			if (dialog.ShowDialog(this) != DialogResult.OK)
+				return;
+			PrimeCalcModule.PrimeCalcDataSet.Read(dialog.FileName);
+			PrimeCalcModule.PrimeCalcDataSet.SetRowFilter();
 			RefreshGrids();
 		}
 
