@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Reflection;
+using System.Windows.Forms;
 
 namespace DalleRex.CommonData
 {
@@ -74,6 +76,16 @@ namespace DalleRex.CommonData
         /// </summary>
         /// <param name="rowID">ID of the requested row.</param>
         /// <returns>DataRow if found else null.</returns>
+        /// <summary>
+        /// The bool column style, drawing its first row from the data: Mono's starts as if it
+        /// were editing row 0 with no state, and draws that row unticked.
+        /// </summary>
+        protected static DataGridBoolColumn NotEditing(DataGridBoolColumn column)
+        {
+            typeof(DataGridBoolColumn).GetField("editing_row", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(column, -1);
+            return column;
+        }
+
         public DataRow GetDataRow(int rowID)
         {
             DataRow dataRow = null;

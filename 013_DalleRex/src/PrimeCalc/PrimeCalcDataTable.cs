@@ -68,7 +68,7 @@ namespace DalleRex.PrimeCalc
 				columnSelect.Width = 50; 
 				columnSelect.ReadOnly = false;
 				columnSelect.NullText = "";
-				return columnSelect;
+				return NotEditing(columnSelect);
 			}
 		}
 

@@ -148,7 +148,7 @@ namespace DalleRex.PrimeCalc
 			if (dialog.ShowDialog(this) != DialogResult.OK)
 				return;
 			PrimeCalcModule.PrimeCalcDataSet.Read(dialog.FileName);
-			PrimeCalcModule.PrimeCalcDataSet.SetRowFilter();
+			PrimeCalcModule.PrimeCalcDataSet.ShowOutputRow();
 			RefreshGrids();
 		}
 

@@ -826,7 +826,7 @@ namespace DalleRex.PrimeCalc
                 HeadLossDataTable objHeadLossData;
                 DateTime objTemp = a_objDataStart;
 
-                while (objTemp < a_objDataEnd)
+                while (objTemp <= a_objDataEnd)
                 {
                     objHeadLossData = new HeadLossDataTable();
                     // There is one table per interval, named by its timestamp. Lookups must use

@@ -87,9 +87,7 @@ namespace DalleRex.PrimePlant
 				columnInService.Alignment = HorizontalAlignment.Center;
 				columnInService.Width = 85;
 				columnInService.ReadOnly = false;
-				// Mono's bool column starts as if editing row 0 with no state and draws it unticked.
-				typeof(DataGridBoolColumn).GetField("editing_row", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(columnInService, -1);
-				return columnInService;
+				return NotEditing(columnInService);
 			}
 		}
 
