@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
+using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
 using DalleRex.PlugIn;
 
@@ -58,7 +59,19 @@ namespace DalleRex.PrimePlant
 			gridLevel.CurrentCellChanged += delegate { ShowProfile(); };
 			gridLevel.ReservoirLevelChanged += new PrimePlantDataGrid.ReservoirLevelChangedEventHandler(gridLevel_ReservoirLevelChanged);
 			gridTank.ReservoirLevelAdded += delegate { ShowLevels(); };
+			gridPlant.AllowDrop = true;
+			gridPlant.DragEnter += delegate(object sender, DragEventArgs e) { e.Effect = e.Data.GetDataPresent(typeof(PWObject)) ? DragDropEffects.Copy : DragDropEffects.None; };
+			gridPlant.DragDrop += new DragEventHandler(gridPlant_DragDrop);
 			ShowTanks();
+		}
+
+		/// <summary>A site dragged from the database tree becomes the current reservoir's site (read only in the grid), the one PrimeCalc matches with its output site.</summary>
+		private void gridPlant_DragDrop(object sender, DragEventArgs e)
+		{
+			PWObject site = (PWObject)e.Data.GetData(typeof(PWObject));
+			DataRow plant = m_objPlant.Plant.Rows.Find(gridPlant.CurrentDataRowIndex);
+			if (plant != null && site.IsSite())
+				plant["Site"] = site.Name;
 		}
 
 		/// <summary>The plants kept in the database folder (none when there is no file yet).</summary>
@@ -131,6 +144,7 @@ namespace DalleRex.PrimePlant
 				return;
 			DataRow level = m_objPlant.ReservoirLevel.NewRow();
 			level["TankID"] = tank;
+			level["SubtractArea"] = 0;
 			m_objPlant.ReservoirLevel.Rows.Add(level);
 			ShowLevels();
 		}
