@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
@@ -245,6 +247,33 @@ namespace DalleRex.Tests
 			LoggingFunction volume = Calculate(LoggingFunctionEnum.DerivedReservoirFlow, "R", "R");
 			Assert.True(volume.GetFirstReading(out value, out time));
 			Assert.Equal(40, value, 6);
+		}
+
+		/// <summary>A left click on the grid's cell (row, column 0 = Select), as the mouse gives it.</summary>
+		private static void Click(PrimeCalcDataGrid grid, int row)
+		{
+			Rectangle cell = grid.GetCellBounds(0, 0);
+			MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2 + row * cell.Height, 0);
+			foreach (string handler in new string[] { "OnMouseDown", "OnMouseUp" })
+				typeof(PrimeCalcDataGrid).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { click });
+		}
+
+		[Fact]
+		public void PrimeCalcTicksTheRowClickedAndTheNewRowPlaceIsNoRow()
+		{
+			Add("A", "Flow 1", LoggingFunctionEnum.Flow, DataUnitsEnum.lPerSecond, 1, 2);
+			Add("B", "Depth 1", LoggingFunctionEnum.Depth, DataUnitsEnum.metres, 3, 3);
+			using (PrimeCalcForm form = new PrimeCalcForm(m_PrimeLog, m_DataBase))
+			{
+				form.Show();
+				PrimeCalcDataGrid selection = form.Controls.OfType<PrimeCalcDataGrid>().First();
+				Click(selection, 1);
+				Assert.Equal("B", PrimeCalcModule.PrimeCalcDataSet.OutputRow["Site"]);
+				// B alone is left in view; below it, where the grid's new (*) row was, nothing is ticked.
+				Click(selection, 1);
+				Assert.Equal(2, PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable.Rows.Count);
+				Assert.Equal("B", PrimeCalcModule.PrimeCalcDataSet.SetupDataTable.Rows.Cast<DataRow>().Single()["Site"]);
+			}
 		}
 
 		[Fact]
