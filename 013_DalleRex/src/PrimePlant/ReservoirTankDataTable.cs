@@ -87,7 +87,7 @@ namespace DalleRex.PrimePlant
 				columnInService.Alignment = HorizontalAlignment.Center;
 				columnInService.Width = 85;
 				columnInService.ReadOnly = false;
-				return columnInService;
+				return NotEditing(columnInService);
 			}
 		}
 
