@@ -304,6 +304,27 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void AnSMSOfAXiLogSiteReachesTheXiLogListenerThoughAWmrReaderIsRegisteredFirst()
+		{
+			InternetSMSGateway gateway = new InternetSMSGateway();
+			LoggerTests.UseGateway(gateway);
+			InternetSMSPlugIn controller = new InternetSMSPlugIn();
+			((IPlugBI)controller).Host = Singleton.Instance.Host;
+			((IPlugBI)controller).Exec(new PlugCmd(null, "InternetSMSPlugIn", "PostInitAll", null));
+			LoggerTests.WaitFor(() => InternetSMSInterface.Instance.Controller == controller);
+			StoredSite("NORTH7");
+			using (Valmebex.Logger.XiLog.Wmr.WmrLogger wmr = new Valmebex.Logger.XiLog.Wmr.WmrLogger(CommsType.Internet) { Database = m_DataBase })
+			using (XiLogLogger logger = Listener(CommsType.Internet))
+			{
+				gateway.Receive("447700900001", Encoding.ASCII.GetBytes("!ALARM: \"NORTH7\" D1 31/12/25 23:50 HIGH 25.5"), DateTime.Now);
+				InternetSMSInterface.Instance.HandleResponse(InternetSMSInterface.Instance.CheckMessages());
+				Assert.Equal(new DateTime(2025, 12, 31, 23, 50, 0), m_DataBase.GetEventData(m_DataBase.FindObject("NORTH7", ObjectType.Site, null, false)).StartDate);
+			}
+			((IPlugBI)controller).Term();
+			gateway.Stop();
+		}
+
+		[Fact]
 		public void ThePlugInAnswersItsCommandsAndTheRemoteDatabaseOpensItsForms()
 		{
 			XiLogProperties props = StoredSite("MILL5");

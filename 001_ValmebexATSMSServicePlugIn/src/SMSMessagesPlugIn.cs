@@ -609,10 +609,9 @@ namespace Valmebex.ATSMSServicePlugIn {
 		private bool SaveMessage(ATSMSMessage msg, bool IsArchive, string archivefilename) {
 			bool doSave = false;
 
-			// A message goes to the first handler whose CanProcessSMSMessage accepts it. The break
-			// after a successful or declined ProcessSMSMessage stops the search; if
-			// ProcessSMSMessage throws, the loop moves on and a later handler may also try the
-			// same message.
+			// A message goes to the first handler whose CanProcessSMSMessage accepts it and whose
+			// ProcessSMSMessage takes it; a declined message (another family's, or a reply the
+			// handler does not know) or a throw moves on to a later handler.
 			lock (m_SMSLoggerClients) {
 				foreach (IATSMSClient smsClient in m_SMSLoggerClients) {
 					if (smsClient.CanProcessSMSMessage(msg.Message)) {
@@ -640,10 +639,9 @@ namespace Valmebex.ATSMSServicePlugIn {
 						try {
 							if (smsClient.ProcessSMSMessage(msg.ID, msg.PhoneNumber, msgBytes, msg.DateTime)) {
 								msgStatus = ATSMSMessage.MessageStatus.Processed;
+								break;
 							} else
 								msgStatus = ATSMSMessage.MessageStatus.Archived;
-
-							break;
 						} 
 						catch (Exception ex) {
 							m_Host.ErrorMessage(msg.PhoneNumber + " : " + ex.Message);

@@ -392,7 +392,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 					{
 						// Sends a single request for today's data. A false result means the send
 						// failed.
-						if (!m_objWmrDataManger.ReabackWmrImmediate(m_objWmrLogger))
+						if (!m_objWmrDataManger.ReabackWmrImmediate(m_objWmrLogger, m_objReadbackRemoteControl.GetChannel() == ReadbackChannel.Channel_B ? "B" : "A"))
 						{
 							MessageBox.Show(this,resourceManager.GetString("srFailedToSend"), resourceManager.GetString("srReadback"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
 						}

@@ -338,10 +338,10 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 			}
 		}
 
-		/// <summary>Asks the remote reader by SMS for its latest report.</summary>
-		public bool ReabackWmrImmediate(WmrLogger a_objLogger)
+		/// <summary>Asks the remote reader by SMS for the channel's (A or B) latest report.</summary>
+		public bool ReabackWmrImmediate(WmrLogger a_objLogger, string a_strChannel)
 		{
-			return a_objLogger.RequestImmediateTransmission();
+			return a_objLogger.RequestImmediateTransmission(a_strChannel);
 		}
 
 		/// <summary>Asks the remote reader by SMS for the channel's (A or B) reports dated from the start to the end, one SMS each.</summary>

@@ -81,6 +81,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 			m_objWmrSMSLogger.SignalTestResultsResponseReceived+=new SignalTestResultsResponseReceivedHandler(m_objWmrSMSLogger_SignalTestResultsResponseReceived); //lint !e1521
 
 			m_objWmrSMSLogger.OnSendSMS += new SMSLogger.SendSMSMessage( m_objWmrSMSLogger_OnSendSMS );
+			m_objWmrSMSLogger.Database = m_objDataBase;
 		}
 
 		/// <summary>
@@ -1344,13 +1345,13 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 
 		void IPlugBI.Init()
 		{
+			m_objDataBase = (DataBase)m_objHost.GetAppInfo().Database;
 			CreateWmrLogger();
 
 			// Port is taken from the site number the properties loader may update via ref.
 			byte siteNumber = 1;
 			m_objWmrProperties = new WmrProperties( ref siteNumber );
 			m_objWmrLogger.SerialPort.Settings.Port = siteNumber;
-			m_objDataBase = (DataBase)m_objHost.GetAppInfo().Database;
 		}
 
 		void IPlugBI.Term()

@@ -57,6 +57,7 @@ namespace DalleRex.Logger.XiLog.UI
 				this.m_Logger = value;
 				if (this.m_Logger != null)
 				{
+					this.m_Logger.Database = this.DB;
 					this.SetupLoggerEvents(this.m_Logger);
 				}
 			}

@@ -202,10 +202,10 @@ namespace Valmebex.Logger.XiLog.Wmr
 				WmrLoggerCommandBuilder.Quote(commissionModeText)), "Setting alarm details", WmrCommandFlags.AlarmDetails);
 		}
 
-		/// <summary>Asks the reader to send its latest report now.</summary>
-		public bool RequestImmediateTransmission()
+		/// <summary>Asks the reader to send the channel's (A or B) latest report now.</summary>
+		public bool RequestImmediateTransmission(string channel)
 		{
-			return SendCommand(WmrLoggerCommandBuilder.LC_IMMEDIATE_TRANSMISSION, "TX: Requesting report", (TextLoggerCommandFlags)0);
+			return SendCommand(Builder.Set(WmrLoggerCommandBuilder.LC_IMMEDIATE_TRANSMISSION, channel), "TX: Requesting report", (TextLoggerCommandFlags)0);
 		}
 
 		/// <summary>Asks the reader to send the report of the channel (A or B) dated as given (dd/MM/yy): the day up to that date.</summary>

@@ -204,8 +204,24 @@ namespace Valmebex.Logger.SMS
             if (re.IsMatch(message)) return true;
             return false;
         }
+        /// <summary>The database whose sites tell a sender's logger family (set by the family's plug-in).</summary>
+        [NonSerialized]
+        public DalleRex.DataBaseLibrary.DataBase Database;
+
+        /// <summary>
+        /// False when the first site with the number is of another logger family: the loggers of
+        /// the XiLog family share the text protocol, so its message is left to that family.
+        /// </summary>
+        public bool IsOwnNumber(string phoneNumber)
+        {
+            System.Collections.ArrayList sites = Database == null ? null : Database.Manager.LookUpPhoneNumberSites(phoneNumber);
+            return sites == null || sites.Count == 0 || ((PWObject)sites[0]).LoggerFamily == ((ILogger)this).LoggerFamilyName;
+        }
+
         public bool ProcessSMSMessage(string id, string phoneNumber, byte[] bytesMessage, DateTime dt)
         {
+            if (!IsOwnNumber(phoneNumber))
+                return false;
             // The phone number doubles as the site description. ImplementReceiveSMS runs whether
             // or not ProcessCommand handled the message.
             bool retVal = ProcessCommand(phoneNumber, new PhoneNumber(phoneNumber), bytesMessage, dt);

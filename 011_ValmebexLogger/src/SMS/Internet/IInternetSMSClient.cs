@@ -11,5 +11,7 @@ namespace Valmebex.Logger.SMS.Internet
         bool IsMessageBinary(byte[] msg);
 
         bool IsCommandResponse(byte[] msg);
+
+        bool IsOwnNumber(string phoneNumber);
     }
 }

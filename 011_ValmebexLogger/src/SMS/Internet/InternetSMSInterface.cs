@@ -728,7 +728,7 @@ namespace Valmebex.Logger.SMS.Internet
 								foreach (IInternetSMSClient x in m_InternetClients)
 								{
 									if(m_blnStopProcessing)return handlecount;
-									if( x.IsCommandResponse( rcvMessageData ) )
+									if( x.IsCommandResponse( rcvMessageData ) && x.IsOwnNumber( ism.PhoneNumber.InternationalNumber ) )
 									{
 										handlecount ++;
 										x.MessageReceived(ism);
@@ -742,7 +742,7 @@ namespace Valmebex.Logger.SMS.Internet
 									foreach (IInternetSMSClient x in m_InternetClients)
 									{
 										if(m_blnStopProcessing)return handlecount;
-										if ( x.IsMessageBinary( rcvMessageData ) )
+										if ( x.IsMessageBinary( rcvMessageData ) && x.IsOwnNumber( ism.PhoneNumber.InternationalNumber ) )
 										{
 											handlecount ++;
 											x.MessageReceived(ism);
