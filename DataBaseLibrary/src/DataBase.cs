@@ -657,13 +657,18 @@ namespace DalleRex.DataBaseLibrary
 			return a_blnVirtual && File.Exists(virtualFile) ? virtualFile : Path.Combine(folder, name + SETUP_EXTENSION);
 		}
 
-		/// <summary>Loads the configuration from the file into config; null when the file or the configuration's section is missing.</summary>
-		private static LoggerConfig Load(LoggerConfig config, string file)
+		/// <summary>
+		/// Loads the configuration from the file into config; null when the file or the
+		/// configuration's section is missing. Read under the lock SetConfigData writes it under, as
+		/// SMS replies are handled on threads of their own.
+		/// </summary>
+		private LoggerConfig Load(LoggerConfig config, string file)
 		{
 			if (config == null || !File.Exists(file))
 				return null;
 			XmlDocument document = new XmlDocument();
-			document.Load(file);
+			lock (m_Lock)
+				document.Load(file);
 			if (!config.LoadXMLData(document))
 				return null;
 			config.FileName = file;

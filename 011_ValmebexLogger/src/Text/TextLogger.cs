@@ -1109,8 +1109,8 @@ namespace Valmebex.Logger.Text
 		public virtual void GetLoggerInformation(out LoggerInformationResponseEventArgs objLoggerInformationResponseEventArgs)
 		{
 			// The reply is cloned so the caller's copy is not changed by later replies to the same
-			// flag.
-			if (SendCommand(GetLoggerCommandBuilder().QueryLoggerInformationCommand(),TextLoggerCommandFlags.LoggerInformation))
+			// flag. By SMS the command is only sent and the reply comes later through the event.
+			if (SendCommand(GetLoggerCommandBuilder().QueryLoggerInformationCommand(),TextLoggerCommandFlags.LoggerInformation) && IsSerial)
 				objLoggerInformationResponseEventArgs = (GetTextResponse(TextLoggerCommandFlags.LoggerInformation).LastResponseEventArgs.Clone()) as LoggerInformationResponseEventArgs;
 			else
 				objLoggerInformationResponseEventArgs = null;

@@ -376,8 +376,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
         }
 
         /// <summary>
-        /// Over SMS the response handlers are never attached, so all boxes are re-enabled here
-        /// instead of one by one as replies arrive.
+        /// Over SMS all boxes are re-enabled here, as a reply may never come.
         /// </summary>
         public void ShowResult()
         {
@@ -395,16 +394,14 @@ namespace DalleRex.Logger.XiLog.UI.Status
         }
 
         /// <summary>
-        /// No handlers are attached when there is no logger or the connection is over SMS. In those
-        /// cases the boxes are not re-enabled by replies.
+        /// No handlers are attached when there is no logger; over SMS the replies fill the values
+        /// window as they arrive.
         /// </summary>
         private void SetupEvents()
         {
             if (m_EventsSetup)
                 return;
             if (Logger == null)
-                return;
-            if (m_ConnectionMode == XiLogLoggerPlugIn.ConnectionMode.SMSNetwork)
                 return;
             m_EventsSetup = true;
             m_hLI = new LoggerInformationResponseReceivedHandler(Logger_LoggerInformationResponseReceived);
@@ -479,6 +476,9 @@ namespace DalleRex.Logger.XiLog.UI.Status
                     {
                         B.CurrentValues = e;
                         m_Properties.Name = e.Name;
+                        m_Properties.MainBattery = e.MainBattery;
+                        m_Properties.AuxBattery = e.AuxBattery;
+                        m_Properties.SignalStrength = e.SignalStrength;
                     }
 
                     break;
