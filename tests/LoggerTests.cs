@@ -214,7 +214,7 @@ namespace DalleRex.Tests
 		{
 			DataBase db = new DataBase(m_Folder);
 			db.Init();
-			LoggingFunction lf = new LoggingFunction("Flow total", "RESERVOIR", LoggingFunctionEnum.Flow, ReadingsTypeEnum.Total, DataUnitsEnum.m3, TimeSpan.FromMinutes(15));
+			LoggingFunction lf = new LoggingFunction("Flow total", "RESERVOIR", LoggingFunctionEnum.Flow, ReadingsTypeEnum.Cumulative, DataUnitsEnum.m3, TimeSpan.FromMinutes(15));
 			lf.AddLoggedDataBlock(new DateTime(2024, 3, 5, 0, 0, 0), new double[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, DataUnitsEnum.m3);
 			db.AddLoggingFunction(lf);
 			SMSProperties props = new SMSProperties();

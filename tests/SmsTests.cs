@@ -252,6 +252,18 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void AMessageTheFirstMatchingHandlerDeclinesGoesToTheNext()
+		{
+			SmsHandlerPlug wmr = new SmsHandlerPlug { Type = "WMR", Pattern = "^!", Result = false };
+			SmsHandlerPlug xilog = new SmsHandlerPlug { Type = "XiLog", Pattern = "^!" };
+			Start(wmr, xilog);
+			ATSMSMessage reply = m_Service.Receive("+447700900001", "!CV=1");
+			WaitFor(() => Status(reply) == ATSMSMessage.MessageStatus.Processed);
+			Assert.Equal(new[] { "!CV=1" }, xilog.Processed);
+			Assert.Equal("XiLog", m_Service.Messages.Find(m => m.ID == reply.ID).LoggerType);
+		}
+
+		[Fact]
 		public void MessageWaitingAtConnectIsRoutedWhenAPlugInAnswersWithoutAHandler()
 		{
 			ATSMSMessage waiting = m_Service.Receive("+447700900004", "#W1");

@@ -325,6 +325,18 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void AskingForTheLoggerInformationBySMSOnlySendsTheCommand()
+		{
+			List<string> sent = new List<string>();
+			using (XiLogLogger logger = new XiLogLogger(CommsType.SMS) { LoggerPhoneNumber = PHONE })
+			{
+				logger.OnSendSMS += delegate(string message, string number) { sent.Add(message); };
+				new XiLogProperties().GetLoggerInfo(logger);
+			}
+			Assert.Equal(new[] { "#LI" }, sent);
+		}
+
+		[Fact]
 		public void ThePlugInAnswersItsCommandsAndTheRemoteDatabaseOpensItsForms()
 		{
 			XiLogProperties props = StoredSite("MILL5");

@@ -2,7 +2,8 @@
 // 001 talks to. Run as a program (`mono Valmebex.ATSMS.Remote.exe [port]`, port 8082 unless
 // given) it is the service: ServerPortal on tcp://127.0.0.1:<port>/ATSMS keeps every message sent
 // through it ("sent <number> <text>" on stdout), simulates the modem (state, signal, network,
-// port) and delivers each line "<number> <text>" read from stdin as an incoming SMS. The rest is
+// port) and delivers each line "<number> <text>" read from stdin as an incoming SMS (a text of 280
+// or more hex digits as a binary SMS of those bytes, as a logger's report comes). The rest is
 // the client side: SMSClient reaches the service by .NET Remoting and raises its events, and
 // SMSMessagesCtrl is a plain viewer (a list per page, sort by column, status from the context menu).
 using System;
@@ -39,8 +40,11 @@ namespace Valmebex.ATSMS.Remote.SMS
 		public bool IsBinary { get; set; }
 		public string LoggerType { get; set; }
 
+		/// <summary>The bytes of a binary SMS, which is kept (and shown) as the hex text of its bytes.</summary>
 		public byte[] GetBinaryMessage()
 		{
+			if (IsBinary)
+				return Enumerable.Range(0, Message.Length / 2).Select(i => Convert.ToByte(Message.Substring(i * 2, 2), 16)).ToArray();
 			return System.Text.Encoding.Default.GetBytes(Message);
 		}
 	}
@@ -177,7 +181,8 @@ namespace Valmebex.ATSMS.Remote
 			ATSMSMessage message;
 			lock (m_Messages)
 			{
-				message = new ATSMSMessage { ID = (m_Messages.Count + 1).ToString(), Type = type, Status = status, PhoneNumber = phoneNumber, Message = text, DateTime = DateTime.Now, LoggerType = loggerType };
+				message = new ATSMSMessage { ID = (m_Messages.Count + 1).ToString(), Type = type, Status = status, PhoneNumber = phoneNumber, Message = text, DateTime = DateTime.Now, LoggerType = loggerType,
+					IsBinary = type == ATSMSMessage.MessageType.Received && text.Length >= 280 && text.All(Uri.IsHexDigit) };
 				m_Messages.Add(message);
 			}
 			Notify(delegate(SMSClient.Sink sink) { sink.Message(type, message); });

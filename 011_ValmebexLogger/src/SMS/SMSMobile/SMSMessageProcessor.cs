@@ -11,6 +11,8 @@ namespace Valmebex.Logger.SMS.SMSMobile
 	class SMSMessageProcessor
 	{
 		private const int MAX_SMS_SIZE=160;
+		/// <summary>The loggers keep their totals as Total (DeltaSeries), Cumulative (XiLog) or Totalized (WMR): TOT asks for any of them.</summary>
+		private static readonly ReadingsTypeEnum[] TOTALS={ReadingsTypeEnum.Total,ReadingsTypeEnum.TotalCumulative,ReadingsTypeEnum.Totalized};
 		private SMSMobileLogger m_Logger=null;
 		private DataBase m_Database=null;
 		private string m_PhoneNumber="";
@@ -167,7 +169,7 @@ namespace Valmebex.Logger.SMS.SMSMobile
                     if (o.DataObjectType == ObjectType.LoggingFunction)
                     {
 						LoggingFunction lf = m_Database.GetLoggedData(o);
-						if (lf.Type.LoggingFunctionEnum==req.LoggingFunc && lf.ReadingsType.ReadingsTypeEnum==req.Readings)
+						if (lf.Type.LoggingFunctionEnum==req.LoggingFunc && (lf.ReadingsType.ReadingsTypeEnum==req.Readings || req.Readings==ReadingsTypeEnum.Total && Array.IndexOf(TOTALS,lf.ReadingsType.ReadingsTypeEnum)>=0))
 							loggingFunctions.Add(lf);
                     }
                 }
