@@ -250,7 +250,8 @@ namespace Valmebex.ATSMS.Remote
 
 		public void RemoveListener(SMSClient.Sink sink)
 		{
-			lock (m_Sinks) m_Sinks.Remove(sink);
+			// By reference: Equals on the proxy of a client that is gone would call it and throw.
+			lock (m_Sinks) m_Sinks.RemoveAll(s => ReferenceEquals(s, sink));
 		}
 
 		/// <summary>Queues an event for every listening client; a client that cannot be reached is dropped.</summary>
