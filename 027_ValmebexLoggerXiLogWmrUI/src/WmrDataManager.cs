@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using DalleRex.CommonData;
+using DalleRex.DataBaseLibrary;
 using DalleRex.PlugIn;
 using Valmebex.Logger.SMS.Internet;
 using Valmebex.Logger.Text;
@@ -331,6 +332,10 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 				}
 				if (saved == 0)
 					throw new Exception(resourceManager.GetString("srNoLoggedData"));
+				// A site first read here takes the reader's configuration: its family and setup file.
+				DataBase database = m_objDataBase as DataBase;
+				if (database != null && database.GetConfigData(database.FindObject(bop.SiteNameA, ObjectType.Site, null, false), typeof(XiLogWMRLoggerConfig)) == null)
+					database.SetConfigData(ReadWMRConfig(a_objOwner, a_objLogger, false), true);
 			}
 			finally
 			{

@@ -1155,7 +1155,7 @@ namespace DalleRex.Logger.XiLog.UI
             iMessagesSent = 0;
             if (m_SMSListener.Logger != null)
             {
-                if (m_SMSListener.Logger.CommsType == CommsType.GSM)
+                if (m_SMSListener.Logger.CommsType == CommsType.GSM || m_SMSListener.Logger.CommsType == CommsType.Internet)
                 {
                     // The shared listener logger is pointed at the gap site's number for the
                     // duration of the requests; the previous number is saved here and put back
@@ -1176,9 +1176,11 @@ namespace DalleRex.Logger.XiLog.UI
 
                             Valmebex.Logger.XiLog.HW.Properties.BoardProperties.BoardType enumBoardType = (Valmebex.Logger.XiLog.HW.Properties.BoardProperties.BoardType)schannelNumber;
 
-                            // Only daily and pulse gaps produce requests; gaps of any other
-                            // logging function are skipped silently and still leave sentOk true.
-                            if (gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.daily)
+                            // Daily and flow gaps (a digital channel's) are asked for by flow
+                            // report, pulse and the analogue channels' by pressure report; gaps of
+                            // any other logging function are skipped silently and still leave
+                            // sentOk true.
+                            if (gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.daily || gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.Flow)
                             {
 
                                 foreach (DateTime dtDate in gap.GapDates)
@@ -1187,7 +1189,7 @@ namespace DalleRex.Logger.XiLog.UI
                                     iMessagesSent++;
                                 }
                             }
-                            else if (gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.pulse)
+                            else if (gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.pulse || gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.Pressure || gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.Level || gap.Type.LoggingFunctionEnum == LoggingFunctionEnum.ANALOGUE)
                             {
                                 foreach (DateTime dtDate in gap.GapDates)
                                 {

@@ -80,6 +80,11 @@ namespace DalleRex.CommonData
 		private string m_PhoneNumber = "";
 		private string m_LoggerDescription = "";
 		private string m_LoggerFamily = "";
+		/// <summary>
+		/// Loaded with no family or channel kind of its own (the gap list beside a logger's
+		/// configuration): writes back only its section, leaving the logger's details and channels.
+		/// </summary>
+		private bool m_SectionOnly;
 		private string m_SiteID = "";
 		private string m_VirtualSiteName = "";
 		private string m_SoftwareVersion = "";
@@ -188,7 +193,7 @@ namespace DalleRex.CommonData
 			m_XMLDocument = new XmlDocument();
 			XmlElement root = (XmlElement)m_XMLDocument.AppendChild(m_XMLDocument.CreateElement(ROOT));
 			root.SetAttribute("Version", CURRENT_CONFIG_VERSION.ToString(CultureInfo.InvariantCulture));
-			if (m_LoggerFamily.Length > 0)
+			if (m_LoggerFamily.Length > 0 && !m_SectionOnly)
 			{
 				XmlElement common = (XmlElement)root.AppendChild(m_XMLDocument.CreateElement(COMMON));
 				common.SetAttribute("SiteName", m_SiteName);
@@ -206,7 +211,7 @@ namespace DalleRex.CommonData
 			}
 			XmlElement section = (XmlElement)root.AppendChild(m_XMLDocument.CreateElement(GetCustomSectionName()));
 			SaveXMLLoggerConfigSection(section);
-			if (m_LoggerFamily.Length > 0)
+			if (m_LoggerFamily.Length > 0 && !m_SectionOnly)
 			{
 				XmlElement channels = (XmlElement)root.AppendChild(m_XMLDocument.CreateElement(CHANNELS));
 				foreach (ChannelConfig channel in m_Channels)
@@ -230,6 +235,7 @@ namespace DalleRex.CommonData
 		public bool LoadXMLData(XmlDocument document)
 		{
 			m_XMLDocument = document;
+			m_SectionOnly = m_LoggerFamily.Length == 0 && GetChannelConfigType() == typeof(ChannelConfig);
 			XmlElement root = document.DocumentElement;
 			if (root == null)
 				return false;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using DalleRex.CommonData;
@@ -262,18 +264,31 @@ namespace Valmebex.Export
 			return formats;
 		}
 
+		/// <summary>
+		/// New data is exported under en-GB, the culture the formats set for an export by hand, so
+		/// both write the same date layout.
+		/// </summary>
 		private void DataBase_OnSaveLoggedData(object sender, PWObject obj, LoggingFunction newData)
 		{
-			foreach (IPlugInFileFormat format in AutoExportFormats(obj))
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+			try
 			{
-				try
+				foreach (IPlugInFileFormat format in AutoExportFormats(obj))
 				{
-					format.ExportObject(((DataBase)sender).GetLoggedData(obj), newData, null);
+					try
+					{
+						format.ExportObject(((DataBase)sender).GetLoggedData(obj), newData, null);
+					}
+					catch (Exception ex)
+					{
+						m_Host.ErrorMessage(false, string.Format("{0}: {1} was not exported: {2}", format.DisplayName, newData.FullDescription, ex.Message));
+					}
 				}
-				catch (Exception ex)
-				{
-					m_Host.ErrorMessage(false, string.Format("{0}: {1} was not exported: {2}", format.DisplayName, newData.FullDescription, ex.Message));
-				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
 			}
 		}
 
