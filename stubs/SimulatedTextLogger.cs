@@ -264,9 +264,9 @@ namespace DalleRex.Stubs
 					case "WDR":
 						return Reply("WDR", WmrDailyData(p[0], DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture)));
 					case "RIT":
-						// The report dated as asked for is of the day before (without a date, yesterday's).
-						DateTime dated = p.Length > 1 ? DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture) : Now.Date;
-						return Encoding.GetEncoding(28591).GetString(WmrReport10Bit(p.Length > 0 ? p[0] : "A", dated.AddDays(-1)));
+						// The report of the day asked for, as gap fill asks for its gaps' days (without a date, yesterday's).
+						DateTime dated = p.Length > 1 ? DateTime.ParseExact(p[1], "dd/MM/yy", CultureInfo.InvariantCulture) : Now.Date.AddDays(-1);
+						return Encoding.GetEncoding(28591).GetString(WmrReport10Bit(p.Length > 0 ? p[0] : "A", dated));
 					case "DET":
 					case "WET":
 						return Setting(name, name + "=" + p[0] + "," + p[1], p.Length > 2 ? args : null);

@@ -1526,13 +1526,13 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 		{
 			bool blnAllMessagesSent = false;
 			iMessagesSent = 0;
-			if (m_objWmrSMSLogger.CommsType == CommsType.SMS)
+			if (m_objWmrSMSLogger.CommsType == CommsType.SMS || m_objWmrSMSLogger.CommsType == CommsType.GPRS)
 			{
 				string storedSIMNumber;
 				// The shared logger's phone number is swapped for the whole batch under the same
 				// lock the response handlers take, then restored. A request that returns false or
 				// throws clears the all-sent flag but the remaining dates are still tried; when
-				// comms are not SMS nothing is sent and false is returned.
+				// comms are neither SMS nor Internet SMS nothing is sent and false is returned.
 				lock (m_objWmrSMSLogger)
 				{
 					storedSIMNumber = m_objWmrSMSLogger.LoggerPhoneNumber;
