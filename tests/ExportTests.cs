@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
@@ -229,6 +231,27 @@ namespace DalleRex.Tests
 			}
 			finally
 			{
+				m_Export.SaveSettings(dtd, m_Out, false);
+			}
+		}
+
+		[Fact]
+		public void AutomaticExportWritesTheManualDateLayoutOnAThreadOfAnotherCulture()
+		{
+			IPlugInFileFormat dtd = new DTDFileExport();
+			Start(dtd);
+			m_Export.SaveSettings(dtd, m_Out, true);
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+			try
+			{
+				Add("Pressure 1", LoggingFunctionEnum.Pressure, ReadingsTypeEnum.Average, DataUnitsEnum.metres, 15, T0.AddDays(12), 2.5);
+				Assert.Equal("13/01/2024,00:00:00,2.5", Output("07012AveragePressure1.txt")[2]);
+				Assert.Equal("en-US", Thread.CurrentThread.CurrentCulture.Name);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
 				m_Export.SaveSettings(dtd, m_Out, false);
 			}
 		}

@@ -4,12 +4,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Xml;
 using DalleRex.CommonData;
 using DalleRex.DataBaseLibrary;
 using DalleRex.GapFill;
+using DalleRex.Logger.XiLog.DB;
+using DalleRex.Logger.XiLog.UI;
 using DalleRex.PlugIn;
+using DalleRex.Stubs;
 using QuateNex;
+using Valmebex.Logger.XiLog.HW.Properties;
+using Valmebex.Utilities;
 using Xunit;
 
 namespace DalleRex.Tests
@@ -148,6 +155,46 @@ namespace DalleRex.Tests
 			AddReadings("Flow 1a", Quarter, Day, 1, 1.5, 1.75, 1.8);
 			Click(0);
 			Assert.Equal(new string[] { "Level 1 Average" }, StoredGaps().Select(delegate(Gaps g) { return g.LoggingFunctionName; }).ToArray());
+		}
+
+		[Fact]
+		public void FillGapsAsksAXiLogSiteForItsFlowGapByInternetSmsAndKeepsItsChannels()
+		{
+			string settings = Path.Combine(ConfigFile.RoamingUserApplicationData, "Settings.xml");
+			byte[] saved = File.Exists(settings) ? File.ReadAllBytes(settings) : null;
+			InternetSMSGateway gateway = new InternetSMSGateway();
+			gateway.Loggers["447700900001"] = new SimulatedTextLogger();
+			IPlugBI xiLog = new XiLogLoggerPlugIn();
+			try
+			{
+				LoggerTests.UseGateway(gateway);
+				xiLog.Host = Singleton.Instance.Host;
+				Singleton.Instance.Host.Register(xiLog);
+				Singleton.Instance.Plugs.InitAll();
+				XiLogConfig.Save(new XiLogProperties("XiLog 1D1A") { Name = "MILL5", PhoneNumber = "07700900001" }, m_DataBase);
+				LoggingFunction lf = new LoggingFunction("Flow 1", "MILL5", LoggingFunctionEnum.Flow, ReadingsTypeEnum.General, DataUnitsEnum.lPerSecond, Quarter);
+				lf.AddLoggedDataBlock(Day, new double[] { 1, LoggingFunction.NO_VALUE, 2 }, DataUnitsEnum.lPerSecond);
+				m_DataBase.AddLoggingFunction(lf);
+				Click(1);
+
+				// The simulated logger answers the request with its flow report of the gap's day.
+				LoggerTests.WaitFor(() => gateway.Inbox.Count == 1);
+				Assert.Equal("#RDRF=1," + Day.ToString("dd/MM/yy"), Encoding.ASCII.GetString(gateway.Outbox.Single().Bytes));
+				// The gap list is saved beside the XiLog configuration, which keeps its channels.
+				XmlDocument setup = new XmlDocument();
+				setup.Load(Path.Combine(m_Folder, "MILL5", "MILL5.setup.xml"));
+				Assert.NotNull(setup.SelectSingleNode("//GapInfo/Gaps[@LoggingFunction='Flow 1 General']"));
+				Assert.NotNull(setup.SelectSingleNode("//Channels/Channel[@id='D1']"));
+			}
+			finally
+			{
+				xiLog.Term();
+				gateway.Stop();
+				if (saved != null)
+					File.WriteAllBytes(settings, saved);
+				else
+					File.Delete(settings);
+			}
 		}
 
 		[Fact]
