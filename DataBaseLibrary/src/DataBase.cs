@@ -16,8 +16,8 @@ namespace DalleRex.DataBaseLibrary
 	/// It keeps the tree of groups, sub groups and sites with their logging functions and event
 	/// data, the logger configuration of each site, and the views, as plain XML files in the
 	/// DataBaseLocation folder: DataBase.xml holds the tree and views, and each site has a folder
-	/// of its name with LoggedData.xml, EventData.xml and its configuration (name.setup.xml, which
-	/// a virtual site shares with its main site). The tree is
+	/// of its name with LoggedData.xml, EventData.xml and its configuration (name.setup.xml, or
+	/// name.virtual.setup.xml for a logger reporting to a second, virtual site too). The tree is
 	/// written when it changes; logged and event data when "savedatabase" arrives (on exit) or
 	/// the tree next changes.
 	/// </summary>
@@ -731,8 +731,9 @@ namespace DalleRex.DataBaseLibrary
 		}
 
 		/// <summary>
-		/// Writes the configuration to its site's setup file (with a_blnVirtual making the virtual
-		/// site it names: a main site has one setup file), keeping the sections other configurations wrote
+		/// Writes the configuration to its site's setup file (with a_blnVirtual, for a site with a
+		/// virtual site, the virtual setup, making the virtual site it names; a configuration of no
+		/// family to the file it is read from), keeping the sections other configurations wrote
 		/// there. A new site goes to the root; the site takes the family, phone and serial number.
 		/// </summary>
 		public bool SetConfigData(LoggerConfig config, bool a_blnVirtual)
@@ -742,7 +743,7 @@ namespace DalleRex.DataBaseLibrary
 			lock (m_Lock)
 			{
 				site = FindOrAddSite(config.SiteName, added);
-				string file = Path.Combine(GetSitePath(site), site.Name + SETUP_EXTENSION);
+				string file = config.LoggerFamily.Length == 0 ? SetupFile(site, true) : Path.Combine(GetSitePath(site), site.Name + (a_blnVirtual && config.HasVirtualSite ? VIRTUAL_SETUP_EXTENSION : SETUP_EXTENSION));
 				XmlDocument document = config.CreateXmlDoc();
 				if (File.Exists(file))
 				{
