@@ -736,8 +736,9 @@ namespace DalleRex.DataBaseLibrary
 		}
 
 		/// <summary>
-		/// Writes the configuration to its site's setup file (with a_blnVirtual the virtual setup,
-		/// making the virtual site it names), keeping the sections other configurations wrote
+		/// Writes the configuration to its site's setup file (with a_blnVirtual, for a site with a
+		/// virtual site, the virtual setup, making the virtual site it names; a configuration of no
+		/// family to the file it is read from), keeping the sections other configurations wrote
 		/// there. A new site goes to the root; the site takes the family, phone and serial number.
 		/// </summary>
 		public bool SetConfigData(LoggerConfig config, bool a_blnVirtual)
@@ -747,7 +748,7 @@ namespace DalleRex.DataBaseLibrary
 			lock (m_Lock)
 			{
 				site = FindOrAddSite(config.SiteName, added);
-				string file = Path.Combine(GetSitePath(site), site.Name + (a_blnVirtual ? VIRTUAL_SETUP_EXTENSION : SETUP_EXTENSION));
+				string file = config.LoggerFamily.Length == 0 ? SetupFile(site, true) : Path.Combine(GetSitePath(site), site.Name + (a_blnVirtual && config.HasVirtualSite ? VIRTUAL_SETUP_EXTENSION : SETUP_EXTENSION));
 				XmlDocument document = config.CreateXmlDoc();
 				if (File.Exists(file))
 				{
