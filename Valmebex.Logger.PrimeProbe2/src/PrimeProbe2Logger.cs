@@ -19,7 +19,7 @@ namespace Valmebex.Logger.PrimeProbe2
 	{
 		public enum ReadBackResult
 		{
-			Success, Failed, SNUnmatch, WrongSensor,
+			Success, Failed, WrongSensor,
 			// The spellings the 018 forms use for the same results.
 			Ok = Success, ReadBackOK = Success
 		}
