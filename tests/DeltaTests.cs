@@ -212,6 +212,9 @@ namespace DalleRex.Tests
 				target.ReplyDelay = TimeSpan.FromMilliseconds(30);
 				vm.ProgramCommand.Execute(vm.Logger);
 				WaitFor(() => vm.State == ProgramState.Working);
+				// Unplugged while the logger is waiting for an answer (not between two commands).
+				target.ReplyDelay = TimeSpan.FromSeconds(5);
+				Thread.Sleep(200);
 				target.Stop();
 				WaitFor(() => vm.State == ProgramState.Failed);
 				Assert.True(vm.DisconnectedWhileProgramming);
