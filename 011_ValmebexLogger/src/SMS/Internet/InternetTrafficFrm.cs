@@ -10,8 +10,8 @@ using DalleRex.CommonLib;
 namespace Valmebex.Logger.SMS.Internet
 {
 	/// <summary>
-	/// Monitoring window for gateway traffic. Closing it only hides it; it really closes when the
-	/// owner passed to OwnerEx closes.
+	/// Monitoring window for gateway traffic. A user closing it only hides it; it really closes when
+	/// the owner passed to OwnerEx (or its MDI parent) closes, or the application exits.
 	/// </summary>
 	public class InternetTrafficFrm : System.Windows.Forms.Form, DalleRex.PlugIn.IPlugInForm
 	{
@@ -451,7 +451,7 @@ namespace Valmebex.Logger.SMS.Internet
             this.MinimizeBox = false;
             this.Name = "InternetTrafficFrm";
             this.Load += new System.EventHandler(this.InternetTrafficFrm_Load);
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.InternetTrafficFrm_Closing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.InternetTrafficFrm_Closing);
             this.groupBox1.ResumeLayout(false);
             this.groupBox2.ResumeLayout(false);
             this.m_tabControl.ResumeLayout(false);
@@ -744,10 +744,10 @@ namespace Valmebex.Logger.SMS.Internet
             }
         }
 
-        private void InternetTrafficFrm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void InternetTrafficFrm_Closing(object sender, FormClosingEventArgs e)
         {
             // A user close only hides the window, so logging continues.
-            if( !m_bAppClosing )
+            if( !m_bAppClosing && e.CloseReason == CloseReason.UserClosing )
             {
                 e.Cancel = true;
                 Visible  = false;
