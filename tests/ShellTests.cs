@@ -188,7 +188,7 @@ namespace DalleRex.Tests
 			next.SetDatabaseMenuItem(true);
 			next.Close();
 		}
-	
+
 		[Fact]
 		public void PlugInToolBarsJoinedAtStartStandSideBySideOnceShown()
 		{

@@ -802,8 +802,8 @@ this.ResumeLayout(false);
 
 		private void frmTop_Shown(object sender, EventArgs args)
 		{
-			// Before the window is shown every toolbar reads as hidden, so the toolbars joined at
-			// start all went to one place; they are placed again now that their widths are known.
+			// Places the toolbars joined at start again, side by side, now that the window is shown
+			// and their visibility and widths can be read.
 			foreach (PWToolBar toolbar in new ArrayList(m_toolStripContainer.TopToolStripPanel.Controls))
 				AddToolBar(toolbar, false);
 		}
