@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -271,6 +272,34 @@ namespace DalleRex.Tests
 			Start(logger, new NoHandlerPlug());
 			WaitFor(() => Status(waiting) == ATSMSMessage.MessageStatus.Processed);
 			Assert.Equal(new[] { "#W1" }, logger.Processed);
+		}
+
+		[Fact]
+		public void LostServiceShowsOnTheToolbarAndInAMessage()
+		{
+			Start();
+			bool told = false;
+			System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
+			answer.Tick += delegate
+			{
+				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Text == "SMS service plug-in").ToList())
+				{
+					told = true;
+					box.Close();
+				}
+			};
+			answer.Start();
+			RemotingServices.Disconnect(m_Service);
+			try
+			{
+				WaitFor(() => told && !Connected());
+				Assert.EndsWith("Disconnected", m_Plug.ToolBars[0].Items[0].ToolTipText);
+			}
+			finally
+			{
+				answer.Stop();
+				RemotingServices.Marshal(m_Service, "ATSMS");
+			}
 		}
 	}
 }

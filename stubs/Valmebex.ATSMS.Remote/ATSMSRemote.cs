@@ -4,7 +4,9 @@
 // through it ("sent <number> <text>" on stdout), simulates the modem (state, signal, network,
 // port) and delivers each line "<number> <text>" read from stdin as an incoming SMS (a text of 280
 // or more hex digits as a binary SMS of those bytes, as a logger's report comes). The rest is
-// the client side: SMSClient reaches the service by .NET Remoting and raises its events, and
+// the client side: SMSClient reaches the service by .NET Remoting and raises its events (asking
+// the service every second whether it is still there: once it is gone, Connected turns false and
+// Disconnected is raised), and
 // SMSMessagesCtrl is a plain viewer (a list per page, sort by column, status from the context menu).
 using System;
 using System.Collections;
@@ -282,6 +284,7 @@ namespace Valmebex.ATSMS.Remote.Client
 		private ServerPortal m_Server;
 		private Sink m_Sink;
 		private bool m_Connected;
+		private System.Threading.Timer m_Watch;
 
 		public event SignalStrengthChangedHandler SignalStrengthChanged;
 		public event SMSMessageHandler SMSMessage;
@@ -327,6 +330,25 @@ namespace Valmebex.ATSMS.Remote.Client
 			m_Sink = new Sink(this);
 			m_Server.AddListener(m_Sink);
 			m_Connected = true;
+			m_Watch = new System.Threading.Timer(Watch, null, 1000, Timeout.Infinite);
+		}
+
+		/// <summary>Asks the service for its modem state; when it cannot be reached, the client lets go of it and says so.</summary>
+		private void Watch(object state)
+		{
+			try
+			{
+				string status = m_Server.ModemStatus;
+				m_Watch.Change(1000, Timeout.Infinite);
+			}
+			catch (Exception)
+			{
+				if (!m_Connected)
+					return;
+				ReleaseRemoteObjects();
+				if (Disconnected != null)
+					Disconnected();
+			}
 		}
 
 		public void ReleaseRemoteObjects()
@@ -334,6 +356,7 @@ namespace Valmebex.ATSMS.Remote.Client
 			if (m_Connected)
 			{
 				m_Connected = false;
+				m_Watch.Dispose();
 				try { m_Server.RemoveListener(m_Sink); } catch (Exception) { }
 				RemotingServices.Disconnect(m_Sink);
 			}
