@@ -329,6 +329,36 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void RepliesHandledTogetherAreAllKeptInTheSitesSetup()
+		{
+			StoredSite("EAST5");
+			using (XiLogLogger logger = new XiLogLogger(CommsType.SMS))
+			{
+				// Each reply is handled on a thread of its own, as in the program.
+				new SMSListener().Logger = logger;
+				foreach (string reply in new[] { "!AN2=447700900222", "!ASD=30", "!AN1=447700900111", "!NOTES=\"Hydrant 4\"", "!MTT=10:30,1,1" })
+					Receive(logger, Encoding.ASCII.GetBytes(reply));
+				LoggerTests.WaitFor(delegate
+				{
+					XiLogProperties site = Load("EAST5");
+					return site.AlarmNumber1 == "447700900111" && site.AlarmNumber2 == "447700900222" && site.AlarmStandby == 30 && site.Notes == "Hydrant 4" && site.TimeMTT.Hour == 10;
+				});
+			}
+		}
+
+		[Fact]
+		public void TheXiLogMenuMergedIntoAMaximisedWindowKeepsItsTitleSourceAndRemoteItems()
+		{
+			new SMSProperties { EnableSMS = false }.Save();
+			PWMenuItem program = ((IPlugBI)m_PlugIn).MenuItems[0];
+			PWMenuItem merged = (PWMenuItem)program.CloneMenu();
+			Assert.Equal(program.Title, merged.Title);
+			Assert.Same(m_PlugIn, merged.SourcePlugIn);
+			typeof(MenuItem).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(merged, new object[] { EventArgs.Empty });
+			Assert.Equal(new[] { true, true, false }, merged.MenuItems.Cast<MenuItem>().Select(m => m.Enabled).ToArray());
+		}
+
+		[Fact]
 		public void AnSMSOfAXiLogSiteReachesTheXiLogListenerThoughAWmrReaderIsRegisteredFirst()
 		{
 			InternetSMSGateway gateway = new InternetSMSGateway();

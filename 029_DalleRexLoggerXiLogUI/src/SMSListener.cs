@@ -135,8 +135,8 @@ namespace DalleRex.Logger.XiLog.UI
 			try
 			{
 				// Serialises handlers that read and save shared settings and readings, so two
-				// replies handled at once cannot interleave their saves. The handlers from the
-				// name reply onward do not take this lock.
+				// replies handled at once cannot interleave their saves; every handler that loads
+				// and saves a site's setup takes this lock.
 				lock(this)
 				{
 					XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -527,10 +527,14 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_NameResponseReceived(object sender, StringResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
-				props.Name = e.Value;
+				// The sender's site takes the logger's name, unless it is illegal or another site's.
+				PWObject site = this.DB.FindObject(props.Name, ObjectType.Site, null, false);
+				this.DB.RenamePWObject(site, e.Value);
+				props.Name = site.Name;
 				XiLogConfig.Save(props, this.DB);
 				this.LogMessage(props, e);
 			}
@@ -542,6 +546,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_CommissioningModeResponseReceived(object sender, BooleanResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -557,6 +562,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_HN1RespReceived(object sender, StringResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -572,6 +578,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_StandbyRespReceived(object sender, StartEndDaysArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -588,6 +595,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_EventWindowRespReceived(object sender, StartEndDaysArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -603,6 +611,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_AlarmNumberRespReceived(object sender, StringResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -636,6 +645,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_AlarmStandyDurRespReceived(object sender, StringResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -653,6 +663,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_CCAResponseReceived(object sender, AnalogueChannelArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -677,6 +688,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_CCDResponseReceived(object sender, DigitalChannelArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -699,6 +711,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_FlowTotalResponseReceived(object sender, FlowTotalResponseEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -722,6 +735,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_WindowedEventTriggerRespReceived(object sender, WindowedEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);
@@ -758,6 +772,7 @@ namespace DalleRex.Logger.XiLog.UI
 
 		private void logger_DailyEventTriggerRespReceived(object sender, DailyEventArgs e)
 		{
+			lock(this)
 			try
 			{
 				XiLogProperties props = this.GetXiLogProperties(e.PhoneNumber);

@@ -207,7 +207,9 @@ namespace DalleRex.Logger.XiLog.UI {
                 if (m_trnRoot == null) {
                     m_trnRoot = m_objPropertiesControl.AddCategory("Logger");
                 }
-                // The first page added is shown (and loads) at once, so the pages get Properties first.
+                // The first page added is shown (and loads) at once, so the pages get Properties,
+                // with the site's phone number from the database, first.
+                DalleRex.Logger.XiLog.DB.XiLogConfig.LoadDatabaseSpecific(Properties, XiLogLoggerPlugIn.Database);
                 SetupPages();
                 foreach (Control objLC in m_arlPages) {
                     m_objPropertiesControl.AddPage(m_trnRoot, objLC);
@@ -251,9 +253,6 @@ namespace DalleRex.Logger.XiLog.UI {
                 // channel pages included, has to implement that interface.
                 SetupPages();
                 m_objPropertiesControl.SelectedPage = objC;
-                // Database-specific settings are applied only after the pages are bound to
-                // Properties.
-                DalleRex.Logger.XiLog.DB.XiLogConfig.LoadDatabaseSpecific(Properties, XiLogLoggerPlugIn.Database);
             } catch (Exception ex) {
                 XiLogLoggerPlugIn.LogError(this, ex);
             }

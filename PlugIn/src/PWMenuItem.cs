@@ -28,5 +28,14 @@ namespace DalleRex.PlugIn
 
 		public string Title { get { return m_Title; } }
 		public IPlugBI SourcePlugIn { get { return m_Source; } }
+
+		/// <summary>A copy of this item and its sub-items (as an MDI child's merged menus are made), keeping its name, title and source.</summary>
+		public override MenuItem CloneMenu()
+		{
+			PWMenuItem clone = new PWMenuItem(Text, m_Title, m_Source);
+			clone.CloneMenu(this);
+			clone.Name = Name;
+			return clone;
+		}
 	}
 }

@@ -437,7 +437,8 @@ namespace DalleRex.Logger.XiLog.UI.Status
                 return;
             }
             m_Properties.SetLoggerInfo(e);
-            m_ValuesForm.UpdateData();
+            // The logger's type may give new boards: the window takes their tabs.
+            m_ValuesForm.Init(m_Properties);
             m_cbLoggerInfo.Enabled = true;
             this.ShowResult();
         }
