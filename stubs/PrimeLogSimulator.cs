@@ -251,15 +251,15 @@ namespace DalleRex.Stubs
 
 		/// <summary>
 		/// The events since programming, as 8-byte records [time(4), type&lt;&lt;4|state, channel, value(2)]:
-		/// logging started, then for each digital input used as a pump, overflow or rain gauge an
-		/// input change every hour (on at the hour, off 20 minutes later).
+		/// logging started (channel 0xFF: none), then for each digital input used as a pump, overflow
+		/// or rain gauge an input change every hour (on at the hour, off 20 minutes later).
 		/// </summary>
 		public List<byte[]> Events()
 		{
 			List<byte[]> events = new List<byte[]>();
 			if (Programmed == DateTime.MinValue)
 				return events;
-			events.Add(Record(Programmed, 1, 1, 0, 0));
+			events.Add(Record(Programmed, 1, 1, 0xFF, 0));
 			DateTime now = Now;
 			for (DateTime hour = Programmed.Date.AddHours(Programmed.Hour + 1); hour < now && events.Count < 400; hour = hour.AddHours(1))
 			{

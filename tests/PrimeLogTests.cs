@@ -156,6 +156,19 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void ARainGaugeOnDigital1aGetsItsOwnEventBlockBesideTheLoggingStartedEvent()
+		{
+			Logger logger = Configure(new Logger(m_Serial), "West");
+			logger.LoggChannel[0].DigSensor.ApplicationInt = CmdHostDigitalInfo.enDigApp.RainGauge;
+			logger.LoggChannel[0].DigSensor.Application = new RainGauge(0.2f);
+			Assert.Equal(enComms.Comms_OK, logger.Program());
+			Assert.Equal(enComms.Comms_OK, logger.ReadBack(false, false, true));
+			EventData data = (EventData)PrimeLogEventConfig.GetEventData(logger.EventLog, logger)[0];
+			Assert.All(data.GetEventDataBlock(EventDataBlockTypes.Rain, "D1a").EventDataEntries.Cast<EventEntry>(), e => Assert.IsType<ChangeOfStateEventEntry>(e));
+			Assert.IsType<DataLoggingEventEntry>(data.GetEventDataBlock(EventDataBlockTypes.Sensor, "").EventDataEntries[0]);
+		}
+
+		[Fact]
 		public void AutoDialReadsBackEachSiteOverTheModemAndDropsOneNoLongerInTheDatabase()
 		{
 			Logger logger = Configure(new Logger(m_Modem), "South");

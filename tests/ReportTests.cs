@@ -269,6 +269,14 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void PumpSetActiveLowRunsWhileTheInputIsOff()
+		{
+			Form form = Report(m_Reports[6], "Reservoir");
+			Find<ComboBox>(form, "cboActive").SelectedIndex = 1;
+			Assert.Equal("04:30:00", Find<TextBox>(form, "txtTotalRunTime").Text);
+		}
+
+		[Fact]
 		public void OverflowGivesEachIntervalsOverflowTimeAndCount()
 		{
 			Form form = Report(m_Reports[7], "Reservoir");

@@ -772,8 +772,8 @@ namespace DalleRex.Reporting
                 remainingEvents.AddRange((EventEntry[])newBlock.EventDataEntries.ToArray(typeof(EventEntry)));
                 TrimEventsByDate(remainingEvents, selectedStartDate, selectedEndDate);
                 // Buckets are aligned to interval boundaries. For example, with 1-hour buckets, a
-                // start of 09:20 and an end of 11:00 give 09:00–10:00 and 10:00–11:00. An event at
-                // exactly 11:00 survives trimming but lands in no bucket.
+                // start of 09:20 and an end of 11:00 give 09:00–10:00, 10:00–11:00 and 11:00–12:00,
+                // so an event at exactly 11:00, which trimming keeps, has its bucket.
                 DateTime time = DateTimeUtilities.RoundDateTimeDown(selectedStartDate, tsInterval);
                 DateTime endTime;
                 do
@@ -801,7 +801,7 @@ namespace DalleRex.Reporting
                     eventsByInterval.Add(eventsInInterval);
                     time = endTime;
                 }
-                while (endTime < selectedEndDate);
+                while (endTime <= selectedEndDate);
             }
             return eventsByInterval;            
         }

@@ -275,7 +275,9 @@ namespace DalleRex.CommonData
 		/// event to the one holding the last: for an overflow block the number of times the input
 		/// came on times 2^32 plus the seconds it was on; for a pump block the pump's "FlowRate"
 		/// times the share of the interval it ran; for a rain block the tips times "HeightPerTip";
-		/// otherwise the number of events. LoggingStartTime/LoggingEndTime hold the events' span.
+		/// otherwise the number of events. The input is on while its events are Active, or while
+		/// they are not when the block's "activeHigh" is False. LoggingStartTime/LoggingEndTime
+		/// hold the events' span.
 		/// </summary>
 		public LoggingFunction CreateDerivedLoggingFunction(TimeSpan interval, EventDataBlockTypes type, string channel)
 		{
@@ -297,11 +299,12 @@ namespace DalleRex.CommonData
 			double[] counts = new double[steps];
 			double[] onSeconds = new double[steps];
 			DateTime onSince = DateTime.MinValue;
+			bool activeHigh = block.ExtraParameters["activeHigh"] == null || bool.Parse(block.ExtraParameters["activeHigh"]);
 			foreach (EventEntry entry in entries)
 			{
 				int step = (int)((entry.EventTime - start).Ticks / interval.Ticks);
 				ChangeOfStateEventEntry change = entry as ChangeOfStateEventEntry;
-				bool active = change == null || change.Active;
+				bool active = change == null || change.Active == activeHigh;
 				if (active && onSince == DateTime.MinValue)
 				{
 					counts[step]++;

@@ -1056,14 +1056,14 @@ namespace DalleRex.PrimeLogControl
 			return true;
 		}
 
-		/// <summary>An event record: [0..3] packed time, [4] kind &lt;&lt; 4 | state, [5] input, [6..7] value (hundredths; the CVR of a system event).</summary>
+		/// <summary>An event record: [0..3] packed time, [4] kind &lt;&lt; 4 | state, [5] input (-1 for none: any number past the inputs), [6..7] value (hundredths; the CVR of a system event).</summary>
 		public EventLogEntry DecodeEvent(byte[] record)
 		{
 			EventLogEntry entry = new EventLogEntry();
 			entry.m_dtDateTime = UnpackTime(BitConverter.ToUInt32(record, 0));
 			entry.EventType = (EventType)(record[4] >> 4);
 			entry.EventState = record[4] & 0xF;
-			entry.m_intChannel = Math.Min((int)record[5], CHANNELS - 1);
+			entry.m_intChannel = record[5] < CHANNELS ? record[5] : -1;
 			short value = BitConverter.ToInt16(record, 6);
 			entry.m_dblValue = value / 100.0;
 			entry.m_bytCVR = (byte)value;

@@ -155,10 +155,8 @@ namespace DalleRex.PrimeLogUI.Config
                 enTemp.EventTime = objSingleEventLogEntry.m_dtDateTime;
                 enTemp.EventType = objSingleEventLogEntry.EventType;
                 entDataBlockTypes = EventDataBlockTypes.Sensor;
-                // Channel lookup uses the raw m_intChannel for every event type, including data
-                // logging and system events, so that index has to be valid in LoggChannel or this
-                // throws.
-                if (a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor != null)
+                // An event of no channel (index -1, such as logging started) has no digital sensor.
+                if (objSingleEventLogEntry.m_intChannel >= 0 && a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor != null)
                 {
                     // Only change-of-state entries on a digital sensor get a pump, overflow or
                     // rain block. A digital application not matched here leaves the block null, so
