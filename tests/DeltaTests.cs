@@ -78,12 +78,17 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
-		public void BinaryDataSmsIsSavedToTheSenderSiteWithItsMinimumAndMaximumOnce()
+		public void BinaryDataSmsIsSavedToTheSenderSiteWithItsMinimumAndMaximumOnceAndExportedForWins()
 		{
+			DeltaSettings settings = (DeltaSettings)typeof(Plugin).GetField("m_Settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_PlugIn);
+			settings.IsExportEnabled = true;
+			settings.ExportLocation = Path.Combine(m_Folder, "wins");
 			SimulatedDeltaLogger device = new SimulatedDeltaLogger();
 			DateTime start = Day.AddHours(6);
 			Assert.True(m_PlugIn.ProcessSMSMessage("1", "07700900123", device.MakeDataSMS(1, start, 8), DateTime.Now));
 
+			// The site made for the unknown number keeps the number.
+			Assert.Equal("07700900123", Site("07700900123").PhoneNumber);
 			PWObject flow = m_DataBase.FindObject("Flow D1a Average", ObjectType.LoggingFunction, Site("07700900123"), false);
 			LoggingFunction stored = m_DataBase.GetLoggedData(flow);
 			double value;
@@ -94,6 +99,9 @@ namespace DalleRex.Tests
 			Assert.Equal(TimeSpan.FromMinutes(15), stored.DataInterval);
 			Assert.Equal(1, m_Saved.Count(name => name.Contains("Minimum")));
 			Assert.Equal(1, m_Saved.Count(name => name.Contains("Maximum")));
+			string wins = File.ReadAllText(Path.Combine(settings.ExportLocation, "07700900123.wins"));
+			Assert.Contains("Min=" + ((double)(float)stored.RangeMin).ToString(CultureInfo.InvariantCulture) + " ", wins);
+			Assert.Contains("Max=" + ((double)(float)stored.RangeMax).ToString(CultureInfo.InvariantCulture) + " ", wins);
 		}
 
 		[Fact]
@@ -179,20 +187,6 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
-		public void DataSmsIsExportedForWinsWithTheDaysMinimumAndMaximum()
-		{
-			DeltaSettings settings = (DeltaSettings)typeof(Plugin).GetField("m_Settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_PlugIn);
-			settings.IsExportEnabled = true;
-			settings.ExportLocation = Path.Combine(m_Folder, "wins");
-			Assert.True(m_PlugIn.ProcessSMSMessage("1", "07700900123", new SimulatedDeltaLogger().MakeDataSMS(1, Day.AddHours(6), 8), DateTime.Now));
-
-			LoggingFunction stored = m_DataBase.GetLoggedData(m_DataBase.FindObject("Flow D1a Average", ObjectType.LoggingFunction, Site("07700900123"), false));
-			string wins = File.ReadAllText(Path.Combine(settings.ExportLocation, "07700900123.wins"));
-			Assert.Contains("Min=" + ((double)(float)stored.RangeMin).ToString(CultureInfo.InvariantCulture) + " ", wins);
-			Assert.Contains("Max=" + ((double)(float)stored.RangeMax).ToString(CultureInfo.InvariantCulture) + " ", wins);
-		}
-
-		[Fact]
 		public void LoggerUnpluggedWhileMultiProgrammingIsProgrammedWhenPluggedInAgain()
 		{
 			SimulatedDeltaLogger source = new SimulatedDeltaLogger(), target = new SimulatedDeltaLogger { SerialNumber = "654321" };
@@ -229,6 +223,44 @@ namespace DalleRex.Tests
 				manager.Stop();
 				source.Stop();
 				target.Stop();
+			}
+		}
+
+		[Fact]
+		public void PhoneNumberTypedInTheInformationTrayIsSavedWithTheSite()
+		{
+			LoggerInformationTray tray = new LoggerInformationTray(new DeltaLogger(), new SynchronousContext());
+			tray.Name = "East Reservoir";
+			tray.PhoneNumber = "07700900999";
+			// As the plug-in saves a configuration the manager hands it (SaveConfig).
+			typeof(Plugin).GetMethod("SaveLoggerConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_PlugIn, new object[] { tray.Logger.Config });
+
+			Assert.Equal("07700900999", Site("East Reservoir").PhoneNumber);
+		}
+
+		[Fact]
+		public void AutoZeroIsOfferedForTheAnalogueChannelsOfTheLoggerOnTheCable()
+		{
+			SimulatedDeltaLogger device = new SimulatedDeltaLogger { AnalogueChannels = 1 };
+			new ConfigFile().SetString("USB", "Devices", "127.0.0.1:" + device.Listen(0));
+			DeltaManager manager = new DeltaManager(new DeltaProperties(), false);
+			DeltaLogger logger = null;
+			manager.LocalLoggerDetected += (sender, e) => logger = e.ChangedLogger;
+			manager.Start();
+			try
+			{
+				WaitFor(() => logger != null);
+				InstallationTray tray = new InstallationTray(logger, null, null, new SynchronousContext());
+				tray.IsReadingCurrentValues = true;
+				WaitFor(() => tray.ChannelValues.Any(c => c.CanAutoCal));
+				tray.IsReadingCurrentValues = false;
+
+				Assert.Equal(new[] { "A1" }, tray.ChannelValues.Where(c => c.CanAutoCal).Select(c => c.Index.ToString()).ToArray());
+			}
+			finally
+			{
+				manager.Stop();
+				device.Stop();
 			}
 		}
 

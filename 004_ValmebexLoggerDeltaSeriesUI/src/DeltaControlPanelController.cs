@@ -32,8 +32,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
             DeltaControlPanelViewModel panel = ControlPanelViewModel;
             Predicate<object> hasLogger = p => panel.CurrentLogger != null;
             Predicate<object> idle = p => panel.CurrentLogger != null && !panel.CurrentLogger.Logger.Process.IsProcessing;
-            panel.QuickReadBackCommand = new RelayCommand(p => ReadBack(new ReadbackOptions(ReadbackOptions.ReadbackType.LastModemCall, CurrentLogger.Config.HostBlock.LastRead.Value, DateTime.Now)), idle);
-            panel.ReadBackCommand = new RelayCommand(p => ReadBack(panel.CurrentLogger.ReadbackViewModel.GetReadBackOptions()), idle);
+            panel.QuickReadBackCommand = new RelayCommand(p => panel.CurrentLogger.ReadBack(new ReadbackOptions(ReadbackOptions.ReadbackType.LastModemCall, CurrentLogger.Config.HostBlock.LastRead.Value, DateTime.Now)), idle);
+            panel.ReadBackCommand = new RelayCommand(p => panel.CurrentLogger.ReadbackViewModel.ReadbackCommand.Execute(p), idle);
             panel.CancelCommand = new RelayCommand(p => CurrentLogger.Process.IsCancelled = true, p => panel.CurrentLogger != null && CurrentLogger.Process.IsProcessing);
             panel.CreateSiteCommand = new RelayCommand(p => ThreadPool.QueueUserWorkItem(s => OpenCreateSiteDialog()));
             panel.ShowCommandOverviewCommand = new RelayCommand(p => ShowDialog(Resources.String_CommandOverview, new CommandOverviewViewModel(CurrentLogger.Config, m_Context)), hasLogger);
@@ -174,17 +174,6 @@ namespace Valmebex.Logger.DeltaSeries.UI
         {
             if (Validate())
                 CurrentLogger.Program(args);
-        }
-
-        private void ReadBack(ReadbackOptions options)
-        {
-            DeltaLogger logger = CurrentLogger;
-            logger.Process.StartProcess(options, Resources.String_TrayTitle_ProgramReadback, logger.Config.SiteName, null, (worker, state, output) =>
-            {
-                List<EventReport> reports = new List<EventReport>();
-                if (!logger.ReadBack(options, reports))
-                    LoggerErrorsOccured(logger, reports);
-            });
         }
 
         /// <summary>Shows multi-programming with the selected logger as the source; it stops when the dialog closes.</summary>

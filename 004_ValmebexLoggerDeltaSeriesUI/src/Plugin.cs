@@ -1445,7 +1445,10 @@ namespace Valmebex.Logger.DeltaSeries.UI
                         {
                             DeltaUIForm newForm = m_Host.CreatePlugInForm(this, 0, null, 0) as DeltaUIForm;
                             // The dialog waits for its answer, so it is asked for off the UI thread.
-                            ThreadPool.QueueUserWorkItem(s => newForm.ControlPanel.Controller.OpenCreateSiteDialog());
+                            ThreadPool.QueueUserWorkItem(delegate(object p)
+                            {
+                                newForm.ControlPanel.Controller.OpenCreateSiteDialog();
+                            });
                         }
                     }
                     break;

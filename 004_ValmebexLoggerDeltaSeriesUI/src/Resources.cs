@@ -113,6 +113,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
         internal static string String_SiteName { get { return ResourceManager.GetString("String_SiteName", resourceCulture); } }
         internal static string String_Status { get { return ResourceManager.GetString("String_Status", resourceCulture); } }
         internal static string String_TrayTitle_Channels { get { return ResourceManager.GetString("String_TrayTitle_Channels", resourceCulture); } }
+        internal static string String_TrayTitle_Console { get { return ResourceManager.GetString("String_TrayTitle_Console", resourceCulture); } }
         internal static string String_TrayTitle_DigitalEventLogging { get { return ResourceManager.GetString("String_TrayTitle_DigitalEventLogging", resourceCulture); } }
         internal static string String_TrayTitle_LoggerInformation { get { return ResourceManager.GetString("String_TrayTitle_LoggerInformation", resourceCulture); } }
         internal static string String_TrayTitle_Modem { get { return ResourceManager.GetString("String_TrayTitle_Modem", resourceCulture); } }

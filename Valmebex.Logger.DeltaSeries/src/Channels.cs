@@ -221,7 +221,7 @@ namespace Valmebex.Logger.DeltaSeries
 		private AnalogueChannelConfiguration m_Command;
 
 		public AnalogueChannel(int channelNumber, AnalogueChannelType type)
-			: this(new ChannelIndex(channelNumber, ChannelType.Analogue, SubChannel.NA), type)
+			: this(new ChannelIndex(channelNumber, ChannelType.Analogue, SubChannel.A), type)
 		{
 		}
 

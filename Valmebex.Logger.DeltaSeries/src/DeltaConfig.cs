@@ -32,6 +32,7 @@ namespace Valmebex.Logger.DeltaSeries
 			LoggerInformation = new LoggerInformation();
 			Name = new Name();
 			HostBlock = new HostBlock();
+			HostBlock.PhoneNumber.ValueChanged += delegate(object sender, ValueChangedEventsArgs<string> e) { base.PhoneNumber = e.NewValue; };
 			FTPFileDetails = new FTPFileDetails();
 			FTPConfiguration = new FTPConfiguration();
 			ModemPowerSchedule = new ModemPowerSchedule();
@@ -62,7 +63,7 @@ namespace Valmebex.Logger.DeltaSeries
 			set { base.SiteID = value; FTPFileDetails.SiteID.Value = base.SiteID; }
 		}
 
-		/// <summary>The logger's phone number, which it also holds itself (HostBlock).</summary>
+		/// <summary>The logger's phone number, one value with the one it holds itself (HostBlock): setting either sets both.</summary>
 		public new string PhoneNumber
 		{
 			get { return base.PhoneNumber; }
@@ -184,7 +185,7 @@ namespace Valmebex.Logger.DeltaSeries
 			int analogue = LoggerInformation.AnalogueChannels.Value;
 			for (int i = 1; i <= analogue + 1; i++)
 			{
-				ChannelIndex index = new ChannelIndex(i, ChannelType.Analogue, SubChannel.NA);
+				ChannelIndex index = new ChannelIndex(i, ChannelType.Analogue, SubChannel.A);
 				Channel channel = FindChannel(index);
 				bool isInternal = i > analogue;
 				if (channel == null || ((AnalogueChannel)channel).AnalogueType.IsInternal != isInternal)

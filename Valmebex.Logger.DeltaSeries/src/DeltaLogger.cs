@@ -373,7 +373,8 @@ namespace Valmebex.Logger.DeltaSeries
 		/// <summary>
 		/// Reads the logged data back. Over the cable the data and the control outputs' switching
 		/// come back at once (LoggedDataReceived); a remote logger is asked to send them by SMS or
-		/// FTP. False (with reports) when the request failed.
+		/// FTP, and with SendSMSDataToHost also to send each channel's data from the start to its
+		/// host by data SMS (RetrieveSMSData). False (with reports) when the request failed.
 		/// </summary>
 		public bool ReadBack(ReadbackOptions options, List<EventReport> reports)
 		{
@@ -382,7 +383,19 @@ namespace Valmebex.Logger.DeltaSeries
 			read.End.Value = options.Type == ReadbackOptions.ReadbackType.UserSpecified ? options.End : DateTime.Now;
 			read.Channels.Value = string.Join(";", options.SelectedChannels.Select(c => c.Index.ToString()).ToArray());
 			if (DetermineCommsMode(options.CommunicationMode) != CommunicationMethod.Local)
-				return SendCommands(new DeltaCommand[] { read }, reports, Resources.Readback, CommandFormat.CommandAndValues, options.CommunicationMode, null, options.FTPUri, options.FTPCredentials);
+			{
+				List<DeltaCommand> commands = new List<DeltaCommand> { read };
+				if (options.SendSMSDataToHost)
+				{
+					foreach (Channel channel in options.SelectedChannels.Length > 0 ? options.SelectedChannels : Config.Channels)
+					{
+						RetrieveSMSData sms = new RetrieveSMSData(channel.Index, "#", "d");
+						sms.Date.Value = sms.Time.Value = options.Start;
+						commands.Add(sms);
+					}
+				}
+				return SendCommands(commands, reports, Resources.Readback, CommandFormat.CommandAndValues, options.CommunicationMode, null, options.FTPUri, options.FTPCredentials);
+			}
 			if (!SendCommand(read, reports))
 				return false;
 			ReadLogDataFile dataFile = new ReadLogDataFile(Config.SiteName);

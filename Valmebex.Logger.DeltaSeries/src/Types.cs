@@ -141,7 +141,7 @@ namespace Valmebex.Logger.DeltaSeries
 		Analogue
 	}
 
-	/// <summary>The pulse input of a digital channel (A or B); NA for analogue channels.</summary>
+	/// <summary>The pulse input of a digital channel (A or B); an analogue channel's one input is A.</summary>
 	public enum SubChannel
 	{
 		NA = 0, SingleSubChannel = NA,
@@ -242,7 +242,7 @@ namespace Valmebex.Logger.DeltaSeries
 	}
 
 	/// <summary>
-	/// A logger channel: digital channels have inputs A and B, analogue ones none. Written D1a,
+	/// A logger channel: digital channels have inputs A and B, analogue ones input A alone. Written D1a,
 	/// D1b, A1 (a shadow channel, the fast-logging partner of a channel, has a trailing "s").
 	/// </summary>
 	public class ChannelIndex : IEquatable<ChannelIndex>
@@ -295,17 +295,19 @@ namespace Valmebex.Logger.DeltaSeries
 			}
 			else if (type == ChannelType.NA)
 				type = ChannelType.Analogue;
+			if (type == ChannelType.Analogue)
+				sub = SubChannel.A;
 			return new ChannelIndex(int.Parse(text, CultureInfo.InvariantCulture), type, sub, shadow);
 		}
 
 		/// <summary>
 		/// The channel of the byte the logger uses in its files and SMS: bit 7 analogue, bit 6
-		/// input B, bit 5 input A, bit 4 shadow, bits 0-3 the channel number.
+		/// input B, bit 5 input A (an analogue channel's is always A), bit 4 shadow, bits 0-3 the channel number.
 		/// </summary>
 		public static ChannelIndex FromByte(byte value)
 		{
 			ChannelType type = (value & 0x80) != 0 ? ChannelType.Analogue : ChannelType.Digital;
-			SubChannel sub = (value & 0x40) != 0 ? SubChannel.B : (value & 0x20) != 0 ? SubChannel.A : SubChannel.NA;
+			SubChannel sub = (value & 0x40) != 0 ? SubChannel.B : (value & 0x20) != 0 || type == ChannelType.Analogue ? SubChannel.A : SubChannel.NA;
 			return new ChannelIndex(value & 0x0F, type, sub, (value & 0x10) != 0);
 		}
 
@@ -315,7 +317,7 @@ namespace Valmebex.Logger.DeltaSeries
 			int value = ChannelNumber & 0x0F;
 			if (ChannelType == ChannelType.Analogue)
 				value |= 0x80;
-			if (SubChannel == SubChannel.A)
+			else if (SubChannel == SubChannel.A)
 				value |= 0x20;
 			else if (SubChannel == SubChannel.B)
 				value |= 0x40;
@@ -352,7 +354,7 @@ namespace Valmebex.Logger.DeltaSeries
 		public override string ToString()
 		{
 			string text = (ChannelType == ChannelType.Analogue ? "A" : ChannelType == ChannelType.Digital ? "D" : string.Empty) + ChannelNumber.ToString(CultureInfo.InvariantCulture);
-			if (SubChannel == SubChannel.A)
+			if (ChannelType != ChannelType.Analogue && SubChannel == SubChannel.A)
 				text += "a";
 			else if (SubChannel == SubChannel.B)
 				text += "b";

@@ -22,8 +22,12 @@ namespace Valmebex.MVVM
 			m_CanExecute = canExecute;
 		}
 
-		/// <summary>Raised by RaiseCanExecuteChanged, so a view asks CanExecute again.</summary>
-		public event EventHandler CanExecuteChanged;
+		/// <summary>Raised whenever WPF suggests that commands ask CanExecute again (CommandManager.RequerySuggested).</summary>
+		public event EventHandler CanExecuteChanged
+		{
+			add { CommandManager.RequerySuggested += value; }
+			remove { CommandManager.RequerySuggested -= value; }
+		}
 
 		public bool CanExecute(object parameter)
 		{
@@ -33,13 +37,6 @@ namespace Valmebex.MVVM
 		public void Execute(object parameter)
 		{
 			m_Execute(parameter);
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			EventHandler handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
 		}
 	}
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Win32;
+using Valmebex.Logger.DeltaSeries.Additions;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Threading;
 
@@ -12,19 +14,27 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
     /// </summary>
     public class DeltaLoggerViewModel : ViewModelBase
     {
+        private const string PUMP_FLOW_RATES_FILTER = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+
         private bool m_IsSelected;
+        private IDialogHost m_DialogHost;
+        private IContext m_Context;
 
         public DeltaLoggerViewModel(DeltaLogger logger, IDialogHost dialogHost, IContext context)
         {
             Logger = logger;
+            m_DialogHost = dialogHost;
+            m_Context = context;
             LoggerInformationTray = new LoggerInformationTray(logger, context);
             ChannelsConfigTray = new ChannelsConfigTray(logger, context);
-            ChannelsConfigTray.EditPumpFlowRatesCommand = new RelayCommand(p => dialogHost.Dialogs.Add(new DialogViewModel(new EditPumpFlowRatesViewModel(logger), Resources.String_DigiChanConfig_PumpRunningTime, DialogButtonFactory.GetOk())));
+            ChannelsConfigTray.EditPumpFlowRatesCommand = new RelayCommand(p => dialogHost.Dialogs.Add(new DialogViewModel(CreatePumpFlowRatesViewModel(), Resources.String_DigiChanConfig_PumpRunningTime, DialogButtonFactory.GetOk())));
             RemoteDataTray = new RemoteDataTray(logger, context);
             ControlOutputTray = new ControlOutputTray(logger, context);
             ReadbackViewModel = new ReadbackViewModel(logger, RemoteDataTray, context);
-            InstallationTray = new InstallationTray(logger, this, dialogHost, context);
-            ConsoleTray = new ConsoleTray(logger, context);
+            ReadbackViewModel.ReadbackCommand = new RelayCommand(p => ReadBack(ReadbackViewModel.GetReadBackOptions()), p => !logger.Process.IsProcessing);
+            ReadbackViewModel.RequestRemoteSetupCommand = new RelayCommand(p => ReadbackViewModel.RequestRemoteSetup(), p => !logger.Process.IsProcessing);
+            InstallationTray = new InstallationTray(logger, this, dialogHost, context) { DisplayName = Resources.String_Installation };
+            ConsoleTray = new ConsoleTray(logger, context) { DisplayName = Resources.String_TrayTitle_Console };
             NetworkTest = new GSMNetworkTestViewModel(logger, context, dialogHost);
             DisplayName = logger.ToString();
         }
@@ -62,6 +72,37 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 tray.HookEvents();
             }
             DisplayName = Logger.ToString();
+        }
+
+        /// <summary>Reads the logger's data as asked, on its process; the errors, if any, are shown.</summary>
+        public void ReadBack(ReadbackOptions options)
+        {
+            Logger.Process.StartProcess(options, Resources.String_TrayTitle_ProgramReadback, Logger.Config.SiteName, null, (worker, state, output) =>
+            {
+                List<EventReport> reports = new List<EventReport>();
+                if (!Logger.ReadBack(options, reports))
+                    m_DialogHost.Dialogs.Add(new DialogViewModel(new LoggerErrorListViewModel(m_Context, Logger.Config.SiteName, DeltaControlPanelController.FilterErrors(reports)), Resources.String_LoggerErrors, DialogButtonFactory.GetOk()));
+            });
+        }
+
+        /// <summary>The pump flow rates dialog's content, filled from the configuration, importing and exporting the rates by a file the user picks.</summary>
+        private EditPumpFlowRatesViewModel CreatePumpFlowRatesViewModel()
+        {
+            EditPumpFlowRatesViewModel rates = new EditPumpFlowRatesViewModel(Logger);
+            rates.Populate();
+            rates.ImportPumpFlowRatesCommand = new RelayCommand(p =>
+            {
+                OpenFileDialog dialog = new OpenFileDialog { Filter = PUMP_FLOW_RATES_FILTER };
+                if (dialog.ShowDialog() == true)
+                    rates.Import(dialog.FileName);
+            });
+            rates.ExportPumpFlowRatesCommand = new RelayCommand(p =>
+            {
+                SaveFileDialog dialog = new SaveFileDialog { Filter = PUMP_FLOW_RATES_FILTER, FileName = Logger.Config.SiteName + " pump flow rates.txt" };
+                if (dialog.ShowDialog() == true)
+                    rates.Export(dialog.FileName);
+            });
+            return rates;
         }
 
         public bool IsValid()

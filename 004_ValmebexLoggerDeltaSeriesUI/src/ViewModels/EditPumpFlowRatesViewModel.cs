@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Xml.Serialization;
 using DalleRex.CommonData;
 using Valmebex.MVVM;
 using Valmebex.Logger.DeltaSeries.Commands;
+using Valmebex.Logger.DeltaSeries.Fields;
 
 namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 {
@@ -272,6 +274,31 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             var extendedConfig = Logger.Config.DigitalChannels.SelectMany(d => new[] { d.ExtendedEventConfigurationA, d.ExtendedEventConfigurationB }, (d, ext) => new { d, ext }).Where(a => a.ext.SensorType.Value == ExtendedEventSensorType.Flow).Select(a => a.ext).FirstOrDefault();
             if (extendedConfig != null)
                 this.Units = new DataUnitsType(extendedConfig.LoggingUnits.Value);
+        }
+
+        /// <summary>
+        /// Writes the rates to a plain text file, one "name=rate" a line (D1A=1.5) in the logger's
+        /// own number format.
+        /// </summary>
+        public void Export(string fileName)
+        {
+            File.WriteAllLines(fileName, this.m_Command.Fields.Select(f => f.ToString(true)).ToArray());
+        }
+
+        /// <summary>
+        /// Takes the rates of a file Export wrote into the configuration; lines naming no rate are
+        /// passed over, and rates the file leaves out keep their value.
+        /// </summary>
+        public void Import(string fileName)
+        {
+            foreach (string line in File.ReadAllLines(fileName))
+            {
+                int equals = line.IndexOf('=');
+                FieldBase field = equals < 0 ? null : this.m_Command.Fields.FirstOrDefault(f => f.Name == line.Substring(0, equals).Trim());
+                if (field != null)
+                    field.Parse(line.Substring(equals + 1).Trim());
+            }
+            Populate();
         }
     }
 }
