@@ -286,8 +286,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         }
 
         /// <summary>
-        /// Takes the rates of a file Export wrote into the configuration; lines naming no rate are
-        /// passed over, and rates the file leaves out keep their value.
+        /// Takes the rates of a file Export wrote into the configuration; lines naming no rate, or
+        /// giving one that is no number, are passed over, and rates the file leaves out keep their value.
         /// </summary>
         public void Import(string fileName)
         {
@@ -295,8 +295,14 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             {
                 int equals = line.IndexOf('=');
                 FieldBase field = equals < 0 ? null : this.m_Command.Fields.FirstOrDefault(f => f.Name == line.Substring(0, equals).Trim());
-                if (field != null)
-                    field.Parse(line.Substring(equals + 1).Trim());
+                try
+                {
+                    if (field != null)
+                        field.Parse(line.Substring(equals + 1).Trim());
+                }
+                catch (FormatException)
+                {
+                }
             }
             Populate();
         }
