@@ -416,14 +416,14 @@ namespace DalleRex.Stubs
 		/// The day's report of the type: 1 (a daily message, as above: the flows of board 1, with
 		/// its digital channel's function and units), a flow report (3, 5, 11, 13: the board's
 		/// flows, with the day's total in m3 in bytes 5-7) or a pressure report (4, 6, 12, 14: the
-		/// board's pressures, with their minimum and maximum in bytes 5-7, 12 bits each); types from
-		/// 8 on are of board 2.
+		/// board's pressures in kPa, 9.80665 to a metre, with their minimum and maximum in bytes 5-7,
+		/// 12 bits each); types from 8 on are of board 2.
 		/// </summary>
 		public byte[] DailyReport11Bit(DateTime day, int type)
 		{
 			bool pressure = type == 4 || type == 6 || type == 12 || type == 14;
 			string board = type < 8 ? "1" : "2";
-			Func<int, double> reading = delegate(int i) { return pressure ? Pressure(board, i) : Flow(board, i); };
+			Func<int, double> reading = delegate(int i) { return pressure ? Pressure(board, i) * 9.80665 : Flow(board, i); };
 			byte[] report = new byte[140];
 			report[0] = (byte)((type << 4) | day.Month);
 			report[1] = (byte)((day.Day & 0x07) << 5);

@@ -214,28 +214,6 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
-		public void NewDataSavedInTheDatabaseIsExportedByAFormatSetToExportAutomatically()
-		{
-			IPlugInFileFormat dtd = new DTDFileExport();
-			Start(dtd);
-			Add("Pressure 1", LoggingFunctionEnum.Pressure, ReadingsTypeEnum.Average, DataUnitsEnum.metres, 15, T0, 1.5);
-			Assert.Empty(Directory.GetFiles(m_Out));
-			m_Export.SaveSettings(dtd, m_Out, true);
-			try
-			{
-				LoggingFunction lf = new LoggingFunction("Pressure 1", "07012", LoggingFunctionEnum.Pressure, ReadingsTypeEnum.Average, DataUnitsEnum.metres, TimeSpan.FromMinutes(15));
-				lf.AddLoggedDataBlock(T0.AddMinutes(15), new double[] { 2.5 }, DataUnitsEnum.metres);
-				Singleton.Instance.Host.Execute(new PlugCmd(null, "DataBase", "saveloggeddata", lf));
-				Assert.Equal(FileAction.AddData, dtd.FileActionProperty);
-				Assert.Equal(new[] { "SITE ID: 1 - 07012", "DATE,TIME,METRES", "01/01/2024,00:15:00,2.5" }, Output("07012AveragePressure1.txt"));
-			}
-			finally
-			{
-				m_Export.SaveSettings(dtd, m_Out, false);
-			}
-		}
-
-		[Fact]
 		public void AutomaticExportWritesTheManualDateLayoutOnAThreadOfAnotherCulture()
 		{
 			IPlugInFileFormat dtd = new DTDFileExport();

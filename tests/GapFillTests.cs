@@ -198,6 +198,30 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void AMainSiteAndItsVirtualSiteEachListTheirOwnGapOnceAndBothAreAsked()
+		{
+			m_DataBase.SetConfigData(new DataBaseTests.TestConfig { SiteName = "Tower", PhoneNumber = "0456", HasVirtualSite = true, VirtualSiteName = "Tower B" }, true);
+			foreach (string site in new[] { "Tower", "Tower B" })
+			{
+				LoggingFunction lf = new LoggingFunction(site == "Tower" ? "Flow D1a" : "Flow D1b", site, LoggingFunctionEnum.Flow, ReadingsTypeEnum.General, DataUnitsEnum.lPerSecond, Quarter);
+				lf.AddLoggedDataBlock(Day, new double[] { 1, LoggingFunction.NO_VALUE, 2 }, DataUnitsEnum.lPerSecond);
+				m_DataBase.AddLoggingFunction(lf);
+			}
+			int before = Messages().Count;
+			Click(0);
+
+			// Reservoir's 3, and one each.
+			List<string> listed = Messages().Skip(before).Where(m => m.Contains("Gaps in Tower")).ToList();
+			Assert.Equal(2, listed.Count);
+			Assert.Contains("Gaps in Tower, Flow D1a General", listed[0]);
+			Assert.Contains("Gaps in Tower B, Flow D1b General", listed[1]);
+			Assert.Contains(Messages().Skip(before), m => m.Contains("Check gaps: 5 gaps found"));
+			Click(1);
+			Assert.Equal(new[] { "Tower Flow D1a General", "Tower B Flow D1b General" }, m_Logger.Requests.Where(r => r.sitePWObject.Name != "Reservoir")
+				.Select(r => r.sitePWObject.Name + " " + r.gapList.Single().LoggingFunctionName).ToArray());
+		}
+
+		[Fact]
 		public void TheThreadPoolCallbackRunsTwiceOnOneThread()
 		{
 			GapFillCore core = new GapFillCore(m_DataBase);

@@ -451,9 +451,10 @@ namespace DalleRex.Tests
 			data.AddLoggingFunctions(functions);
 			LoggingFunction[] all = functions.Cast<LoggingFunction>().ToArray();
 			Assert.Equal(new[] { ReadingsTypeEnum.Minimum, ReadingsTypeEnum.Maximum, ReadingsTypeEnum.General }, all.Select(f => f.ReadingsType.ReadingsTypeEnum).ToArray());
-			Assert.Equal(m_Device.PressureBase - m_Device.PressureAmplitude, all[0].GetDataBlocks()[0].Values[0]);
+			// In kPa, to a quarter.
+			Assert.Equal(Math.Round((m_Device.PressureBase - m_Device.PressureAmplitude) * 9.80665 * 4) / 4, all[0].GetDataBlocks()[0].Values[0]);
 			Assert.Equal(day.AddMinutes(15), all[2].DataStart);
-			Assert.Equal(m_Device.PressureValue(10), all[2].GetDataBlocks()[0].Values[10]);
+			Assert.Equal(Math.Round(m_Device.PressureValue(10) * 9.80665 * 4) / 4, all[2].GetDataBlocks()[0].Values[10]);
 
 			// A level report without a daily minimum and maximum (NaN) gives only its readings.
 			_11BitReportMessageResponseEventArgs level = new _11BitReportMessageResponseEventArgs();
@@ -466,6 +467,22 @@ namespace DalleRex.Tests
 			functions.Clear();
 			data.AddLoggingFunctions(functions);
 			Assert.Single(functions);
+		}
+
+		[Fact]
+		public void APressureReportInKPaIsStoredInTheSitesFunctionInMetres()
+		{
+			StoredSite("WEST2");
+			DateTime day = DateTime.Today.AddDays(-1);
+			LoggingFunction metres = new LoggingFunction("Pressure 2", "WEST2", LoggingFunctionEnum.Pressure, ReadingsTypeEnum.General, DataUnitsEnum.metres, TimeSpan.FromMinutes(15));
+			metres.AddLoggedDataBlock(day.AddMinutes(15), new double[] { m_Device.PressureValue(0) }, DataUnitsEnum.metres);
+			m_DataBase.AddLoggingFunction(metres);
+			using (XiLogLogger logger = Listener(CommsType.SMS))
+				Receive(logger, m_Device.DailyReport11Bit(day, 14));
+			LoggingFunction stored = m_DataBase.GetLoggedData(m_DataBase.FindObject(metres.FullDescription, ObjectType.LoggingFunction, null, true));
+			Assert.Equal(DataUnitsEnum.metres, stored.DataUnits.DataUnitsEnum);
+			// The report's resolution is a quarter kPa: 0.025 m.
+			Assert.Equal(m_Device.PressureValue(10), stored.GetDataBlocks()[0].Values[10], 0.013);
 		}
 
 		[Fact]

@@ -94,7 +94,10 @@ namespace DalleRex.GapFill
 
 		#endregion
 
-		/// <summary>Checks every site of the database and reports the gaps now stored for each.</summary>
+		/// <summary>
+		/// Checks every site of the database and reports the gaps now stored for each, of its own
+		/// logging functions (a WMR site and its virtual site keep their gaps in one list).
+		/// </summary>
 		private void mnuCheckGaps_Click(object sender, EventArgs e)
 		{
 			PWObject root = m_GapFillCore.LocalDatabase.RootPWObject;
@@ -104,6 +107,8 @@ namespace DalleRex.GapFill
 			{
 				foreach (Gaps gaps in m_GapFillCore.AssignConfigData(site).GapList)
 				{
+					if (m_GapFillCore.LocalDatabase.FindObject(gaps.LoggingFunctionName, ObjectType.LoggingFunction, site, false) == null)
+						continue;
 					m_Host.Message(string.Format("Gaps in {0}, {1}", site.Name, Describe(gaps)));
 					count += gaps.GapPeriods.Count;
 				}

@@ -145,7 +145,7 @@ namespace DalleRex.DalriVik
 		}
 
 		/// <summary>
-		/// Station groups skip the stand-by lookup. The culture is switched to en-GB for the export
+		/// Station groups and the database root skip the stand-by lookup. The culture is switched to en-GB for the export
 		/// and set back in finally, even when an exception occurs.
 		/// </summary>
 		public int ExportObject(PWObject objPWObject, IPlugBI objExportPlugIn)
@@ -161,7 +161,7 @@ namespace DalleRex.DalriVik
 				ArrayList arlOut = new ArrayList();
 				ExportInfo objExportInfo = new ExportInfo();
 
-				if (objPWObject.DataObjectType != ObjectType.StationGroup)
+				if (objPWObject.DataObjectType != ObjectType.StationGroup && objPWObject.DataObjectType != ObjectType.Database)
 				{
 					PlugCmd cmd = new PlugCmd(m_exportPlugIn, "", "getstandbytimes", objPWObject);
 

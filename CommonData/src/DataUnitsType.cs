@@ -97,11 +97,15 @@ namespace DalleRex.CommonData
 
 	/// <summary>
 	/// A DataUnitsEnum value with its descriptions, and the conversions between units of the same
-	/// kind (volume, flow, length, rain rate, pressure, temperature, velocity, energy).
+	/// kind (volume, flow, length, rain rate, pressure, temperature, velocity, energy) and between
+	/// pressure and metres of water head.
 	/// </summary>
 	public class DataUnitsType
 	{
 		private enum Kind { None, Volume, Flow, Length, RainRate, Pressure, Temperature, Velocity, Energy }
+
+		/// <summary>The kilopascals of one metre of water head.</summary>
+		private const double KPA_PER_METRE_OF_HEAD = 9.80665;
 
 		/// <summary>A unit's kind, its size in the kind's base unit, and its short and long text.</summary>
 		private class Unit
@@ -232,10 +236,16 @@ namespace DalleRex.CommonData
 			return new DataUnitsType(value).ToString(a_blnShort, false);
 		}
 
-		/// <summary>True when both units are of one kind and so can be converted.</summary>
+		/// <summary>True when both units are of one kind, or are metres and a pressure, and so can be converted.</summary>
 		public static bool CanConvert(DataUnitsEnum from, DataUnitsEnum to)
 		{
-			return from == to || (Find(from).Kind != Kind.None && Find(from).Kind == Find(to).Kind);
+			return from == to || IsHead(from, to) || (Find(from).Kind != Kind.None && Find(from).Kind == Find(to).Kind);
+		}
+
+		/// <summary>True for metres (of water head) and a pressure unit, either way round.</summary>
+		private static bool IsHead(DataUnitsEnum from, DataUnitsEnum to)
+		{
+			return (from == DataUnitsEnum.metres && Find(to).Kind == Kind.Pressure) || (to == DataUnitsEnum.metres && Find(from).Kind == Kind.Pressure);
 		}
 
 		/// <summary>
@@ -248,6 +258,8 @@ namespace DalleRex.CommonData
 				return value;
 			if (Find(from).Kind == Kind.Temperature)
 				return from == DataUnitsEnum.DegreesCelsius ? value * 9 / 5 + 32 : (value - 32) * 5 / 9;
+			if (IsHead(from, to))
+				return from == DataUnitsEnum.metres ? value * KPA_PER_METRE_OF_HEAD / Find(to).Factor : value * Find(from).Factor / KPA_PER_METRE_OF_HEAD;
 			return value * Find(from).Factor / Find(to).Factor;
 		}
 
