@@ -32,6 +32,9 @@ namespace DalleRex.CommonData
 
 		internal List<double> List { get { return m_Values; } }
 
+		/// <summary>The units of the function the readings are of.</summary>
+		internal DataUnitsEnum Units { get { return m_Function.DataUnits; } }
+
 		internal DateTime TimeOf(int index)
 		{
 			return m_Start + new TimeSpan(m_Function.DataInterval.Ticks * Math.Max(index, 0));
@@ -326,10 +329,10 @@ namespace DalleRex.CommonData
 			AddLoggedDataBlock(start, values, units);
 		}
 
-		/// <summary>Adds the readings of a block of any function (in this function's units).</summary>
+		/// <summary>Adds the readings of a block of any function, converted from that function's units.</summary>
 		public void AddDataBlock(LoggedDataBlock block)
 		{
-			AddLoggedDataBlock(block.DataStart, block.Values, m_DataUnits);
+			AddLoggedDataBlock(block.DataStart, block.Values, block.Units);
 		}
 
 		public LoggedDataBlock[] GetDataBlocks()
