@@ -401,9 +401,10 @@ namespace Valmebex.ATSMS.Remote.Client
 			m_Server.UpdateStatus(messages, type, status);
 		}
 
+		/// <summary>The service's settings of the type; null once the service is gone.</summary>
 		public object GetProperties(Type type)
 		{
-			return m_Server.GetProperties(type);
+			return m_Connected ? m_Server.GetProperties(type) : null;
 		}
 
 		public void SaveProperties(object properties)
