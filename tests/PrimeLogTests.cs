@@ -249,6 +249,16 @@ namespace DalleRex.Tests
 			Assert.Equal(40, value, 6);
 		}
 
+		[Fact]
+		public void PrimeCalcDerivedFlowReachesTheLastReading()
+		{
+			Add("A", "Flow 1", LoggingFunctionEnum.Flow, DataUnitsEnum.lPerSecond, 1, 2, 3, 4);
+			LoggingFunction derived = Calculate(LoggingFunctionEnum.DerivedFlow, "A", "A");
+			DateTime last = new DateTime(2024, 1, 1, 0, 45, 0);
+			Assert.Equal(4, derived.NumPoints);
+			Assert.Equal(4, derived.GetReading(ref last), 6);
+		}
+
 		/// <summary>A left click on the grid's cell (row, column 0 = Select), as the mouse gives it.</summary>
 		private static void Click(PrimeCalcDataGrid grid, int row)
 		{

@@ -561,6 +561,9 @@ namespace DalleRex.PrimeLogUI
             objPlugCommand = new PlugCmd(this, "PWAutoDial", "setserialportsettings", m_objSerialPortSettings);
             m_objHost.Execute(objPlugCommand);
 
+            objPlugCommand = new PlugCmd(this, "PWAutoDial", "setcommssettings", m_enCommsSetting);
+            m_objHost.Execute(objPlugCommand);
+
             // initialise autodial
             objPlugCommand = new PlugCmd(this, "PWAutoDial", "initialiseautodial", m_blnAlarmReceive );
             m_objHost.Execute(objPlugCommand);

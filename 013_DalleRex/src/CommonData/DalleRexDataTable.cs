@@ -72,11 +72,6 @@ namespace DalleRex.CommonData
         }
         
         /// <summary>
-        /// Gets the DataRow with the given ID number.
-        /// </summary>
-        /// <param name="rowID">ID of the requested row.</param>
-        /// <returns>DataRow if found else null.</returns>
-        /// <summary>
         /// The bool column style, drawing its first row from the data: Mono's starts as if it
         /// were editing row 0 with no state, and draws that row unticked.
         /// </summary>
@@ -86,6 +81,11 @@ namespace DalleRex.CommonData
             return column;
         }
 
+        /// <summary>
+        /// Gets the DataRow with the given ID number.
+        /// </summary>
+        /// <param name="rowID">ID of the requested row.</param>
+        /// <returns>DataRow if found else null.</returns>
         public DataRow GetDataRow(int rowID)
         {
             DataRow dataRow = null;

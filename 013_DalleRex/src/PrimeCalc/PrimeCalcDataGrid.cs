@@ -58,6 +58,12 @@ namespace DalleRex.PrimeCalc
 			}
 		}
 
+		/// <summary>
+		/// The row OnMouseDown ticked, for OnMouseUp: the tick's AcceptChanges scrolls the grid
+		/// back to its top, so the row under the pointer at mouse-up can be another.
+		/// </summary>
+		private int tickedRow = -1;
+
 		private static ResourceManagerEx resourceManager = new ResourceManagerEx("PrimeCalc.Language", Assembly.GetExecutingAssembly()); 
 
 		/// <summary>
@@ -363,6 +369,7 @@ namespace DalleRex.PrimeCalc
 						base[row,col] = true;
 					}
 					((DataTable)this.DataSource).AcceptChanges();
+					tickedRow = row;
 					fireBase = false;
 				}
 			}
@@ -385,8 +392,9 @@ namespace DalleRex.PrimeCalc
 
 			HitTestInfo hitTestData = this.HitTest(e.X, e.Y);
 
-			int row = hitTestData.Row;
+			int row = tickedRow >= 0 ? tickedRow : hitTestData.Row;
 			int col = hitTestData.Column;
+			tickedRow = -1;
 
 			try
 			{

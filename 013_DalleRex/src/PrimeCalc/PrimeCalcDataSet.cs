@@ -55,8 +55,10 @@ namespace DalleRex.PrimeCalc
 			Tables.Add(setupDataTable);
 			Tables.Add(outputDataTable);
 			Tables.Add(manualReadings);
-			// The selection lists the database's data: its grid's new row is no data row to select.
+			// The selection lists the database's data, and the setup rows come only from its ticks:
+			// neither grid's new row is a data row.
 			selectionDataTable.DefaultView.AllowNew = false;
+			setupDataTable.DefaultView.AllowNew = false;
 		}
 		/// <summary>
 		/// Commits pending edits, then writes the whole data set with its schema to one file per

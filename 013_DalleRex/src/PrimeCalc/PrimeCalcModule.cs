@@ -745,7 +745,7 @@ namespace DalleRex.PrimeCalc
             //apply the gain
             double dblReading = 0;
             DateTime objTemp = objStart;
-            while (objTemp < objEnd)
+            while (objTemp <= objEnd)
             {
                 dblReading = a_objLoggingFunction.GetReading(ref objTemp);
                 arlValues.Add(ApplyOutPutGain(dblReading, dblGain));
@@ -787,7 +787,7 @@ namespace DalleRex.PrimeCalc
             }
 
             //apply output offset
-            while (objTemp < objEnd)
+            while (objTemp <= objEnd)
             {
                 dblReading = a_objLoggingFunction.GetReading(ref objTemp);
                 arlLoggedData.Add(ApplyOutPutOffset(dblReading, dblOffset));
@@ -855,9 +855,9 @@ namespace DalleRex.PrimeCalc
                     {
                         do
                         {
-                            // This format has a three-digit year pattern, unlike the table names
-                            // above. When the names differ, the lookup gives null and the
-                            // exception ends the whole export silently.
+                            // "yyy" writes a four-digit year as "yyyy" does, so each reading from
+                            // the start to the end finds its table above. A reading off those
+                            // times finds none, and the catch below writes no file.
                             objHeadLossDataTable = (HeadLossDataTable)dsHeadLoss.Tables[objTemp.ToString("dd/MM/yyy HH:mm:ss")];
                             objDataRow = objHeadLossDataTable.NewRow();
                             objDataRow["SiteID"] = intSiteID;
@@ -1081,7 +1081,7 @@ namespace DalleRex.PrimeCalc
                 }
             }
 
-            for (DateTime objTemp = objCalculationStart; objTemp < objCalculationFinish; objTemp = objTemp.AddSeconds(m_tsInterval.TotalSeconds))
+            for (DateTime objTemp = objCalculationStart; objTemp <= objCalculationFinish; objTemp = objTemp.AddSeconds(m_tsInterval.TotalSeconds))
             {
                 arlData.Add((double)0);
             }
@@ -1090,7 +1090,7 @@ namespace DalleRex.PrimeCalc
             {
                 DateTime objTemp = objCalculationStart;
                 int intCount = 0;
-                while (objTemp < objCalculationFinish)
+                while (objTemp <= objCalculationFinish)
                 {
                     try
                     {

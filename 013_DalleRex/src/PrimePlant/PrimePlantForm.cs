@@ -65,13 +65,13 @@ namespace DalleRex.PrimePlant
 			ShowTanks();
 		}
 
-		/// <summary>A site dragged from the database tree becomes the current reservoir's site (read only in the grid), the one PrimeCalc matches with its output site.</summary>
+		/// <summary>A site dragged from the database tree becomes the site of the reservoir it is dropped on (read only in the grid), the one PrimeCalc matches with its output site.</summary>
 		private void gridPlant_DragDrop(object sender, DragEventArgs e)
 		{
 			PWObject site = (PWObject)e.Data.GetData(typeof(PWObject));
-			DataRow plant = m_objPlant.Plant.Rows.Find(gridPlant.CurrentDataRowIndex);
-			if (plant != null && site.IsSite())
-				plant["Site"] = site.Name;
+			int row = gridPlant.HitTest(gridPlant.PointToClient(new Point(e.X, e.Y))).Row;
+			if (row >= 0 && row < m_objPlant.Plant.DefaultView.Count && site.IsSite())
+				m_objPlant.Plant.DefaultView[row].Row["Site"] = site.Name;
 		}
 
 		/// <summary>The plants kept in the database folder (none when there is no file yet).</summary>
