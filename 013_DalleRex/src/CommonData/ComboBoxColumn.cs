@@ -119,8 +119,9 @@ namespace DalleRex.CommonData
                 // Update the combobox value in the table
                 DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
                 // Writes happen only while the grid is visible, so selections made while it is
-                // hidden never reach the table.
-                if (dataGrid.Visible == true)
+                // hidden never reach the table; a combo box whose items do not hold the cell's
+                // value has no selection and leaves the cell as it is.
+                if (dataGrid.Visible == true && comboBox.SelectedItem != null)
                 {
                     // source is null until the column is attached to a grid; the catch hides that
                     // case.

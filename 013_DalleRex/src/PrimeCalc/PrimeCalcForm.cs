@@ -125,6 +125,9 @@ namespace DalleRex.PrimeCalc
 
 		private void RefreshGrids()
 		{
+			// Mono's grid over a view that offers no new row shows none of the rows added to it
+			// while it was empty until its list is refreshed, and each tick makes the setup rows anew.
+			((CurrencyManager)gridSetup.BindingContext[gridSetup.DataSource]).Refresh();
 			foreach (PrimeCalcDataGrid grid in new PrimeCalcDataGrid[] { gridSetup, gridOutput, gridSettings })
 			{
 				grid.SetTableStyle();
@@ -135,6 +138,8 @@ namespace DalleRex.PrimeCalc
 
 		private void comboType_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			if (comboType.SelectedIndex < 0)
+				return;
 			PrimeCalcModule.PrimeCalcDataSet.OutputRow["Type"] = comboType.SelectedItem.ToString();
 			RefreshGrids();
 		}
@@ -149,6 +154,7 @@ namespace DalleRex.PrimeCalc
 				return;
 			PrimeCalcModule.PrimeCalcDataSet.Read(dialog.FileName);
 			PrimeCalcModule.PrimeCalcDataSet.ShowOutputRow();
+			comboType.SelectedIndex = comboType.FindStringExact(PrimeCalcModule.PrimeCalcDataSet.OutputRow["Type"].ToString());
 			RefreshGrids();
 		}
 
