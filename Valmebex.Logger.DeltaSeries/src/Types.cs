@@ -256,7 +256,7 @@ namespace Valmebex.Logger.DeltaSeries
 		{
 			ChannelNumber = channelNumber;
 			ChannelType = channelType;
-			SubChannel = subChannel;
+			SubChannel = channelType == ChannelType.Analogue ? SubChannel.A : subChannel;
 			IsShadow = isShadow;
 		}
 
@@ -295,19 +295,17 @@ namespace Valmebex.Logger.DeltaSeries
 			}
 			else if (type == ChannelType.NA)
 				type = ChannelType.Analogue;
-			if (type == ChannelType.Analogue)
-				sub = SubChannel.A;
 			return new ChannelIndex(int.Parse(text, CultureInfo.InvariantCulture), type, sub, shadow);
 		}
 
 		/// <summary>
 		/// The channel of the byte the logger uses in its files and SMS: bit 7 analogue, bit 6
-		/// input B, bit 5 input A (an analogue channel's is always A), bit 4 shadow, bits 0-3 the channel number.
+		/// input B, bit 5 input A, bit 4 shadow, bits 0-3 the channel number.
 		/// </summary>
 		public static ChannelIndex FromByte(byte value)
 		{
 			ChannelType type = (value & 0x80) != 0 ? ChannelType.Analogue : ChannelType.Digital;
-			SubChannel sub = (value & 0x40) != 0 ? SubChannel.B : (value & 0x20) != 0 || type == ChannelType.Analogue ? SubChannel.A : SubChannel.NA;
+			SubChannel sub = (value & 0x40) != 0 ? SubChannel.B : (value & 0x20) != 0 ? SubChannel.A : SubChannel.NA;
 			return new ChannelIndex(value & 0x0F, type, sub, (value & 0x10) != 0);
 		}
 
