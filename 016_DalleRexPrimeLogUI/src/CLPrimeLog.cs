@@ -677,8 +677,8 @@ namespace DalleRex.PrimeLogUI
                 frm.UpdateNameOfFile(resourceManager.GetString("srPrimeLog"));
                 frm.ShowMarquee() ;
 
-                // These handlers are added on every confirmed reset. Each callback removes its own
-                // handler once it runs on the UI thread.
+                // These handlers are added on every confirmed reset. The callback that runs removes
+                // both on the UI thread.
                 ResetComplete += new ResetCompleteCallback( CLPrimeLog_ResetComplete );
                 ResetFailed += new ResetFailedCallback( CLPrimeLog_ResetFailed );
 
@@ -692,6 +692,7 @@ namespace DalleRex.PrimeLogUI
                 // form. The worker thread is started first, so it may finish before the dialog is
                 // shown.
                 frm.ShowDialog(m_objHost.MainForm);
+                frm.Dispose();
 
 
             }
@@ -708,9 +709,9 @@ namespace DalleRex.PrimeLogUI
             else
             {
                 ResetFailed -= new ResetFailedCallback(CLPrimeLog_ResetFailed);
-                // close progress form
-                frm.Close();
-                frm.Dispose();
+                ResetComplete -= new ResetCompleteCallback(CLPrimeLog_ResetComplete);
+                // close progress form, also when it is not shown yet
+                frm.CloseEx();
 
                 MessageBox.Show(m_objHost.MainForm, message);
             }
@@ -728,9 +729,9 @@ namespace DalleRex.PrimeLogUI
             else
             {
                 ResetComplete -= new ResetCompleteCallback(CLPrimeLog_ResetComplete);
-                // close progress form
-                frm.Close();
-                frm.Dispose();
+                ResetFailed -= new ResetFailedCallback(CLPrimeLog_ResetFailed);
+                // close progress form, also when it is not shown yet
+                frm.CloseEx();
             }
 
         }
