@@ -292,6 +292,10 @@ namespace DalleRex.Tests
 				PrimeCalcDataGrid selection = form.Controls.OfType<PrimeCalcDataGrid>().First();
 				Click(selection, 1);
 				Assert.Equal("B", PrimeCalcModule.PrimeCalcDataSet.OutputRow["Site"]);
+				// Input data, filled while it shows no new row, still moves to its Multiplier cell.
+				PrimeCalcDataGrid setup = form.Controls.OfType<PrimeCalcDataGrid>().ElementAt(1);
+				setup.CurrentCell = new DataGridCell(0, 3);
+				Assert.Equal(3, setup.CurrentCell.ColumnNumber);
 				// B alone is left in view; below it, where the grid's new (*) row was, nothing is ticked.
 				Click(selection, 1);
 				Assert.Equal(2, PrimeCalcModule.PrimeCalcDataSet.SelectionDataTable.Rows.Count);

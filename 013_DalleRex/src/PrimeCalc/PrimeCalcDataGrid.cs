@@ -121,6 +121,11 @@ namespace DalleRex.PrimeCalc
 		/// </summary>
 		public override void SetTableStyle()
 		{
+			// An edit begun under the styles about to go ends with them, or Mono's grid leaves its
+			// text box shown over the rows, also once they are gone.
+			DataGridTableStyle currentStyle = this.DataSource is DataTable ? this.TableStyles[((DataTable)this.DataSource).TableName] : null;
+			if(currentStyle != null && this.CurrentCell.ColumnNumber < currentStyle.GridColumnStyles.Count)
+				this.EndEdit(currentStyle.GridColumnStyles[this.CurrentCell.ColumnNumber], this.CurrentCell.RowNumber, false);
 			this.TableStyles.Clear();
 
 			// Reference comparison: the grid must be bound to the very table instance held by the

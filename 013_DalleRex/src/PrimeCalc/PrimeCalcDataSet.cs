@@ -59,6 +59,11 @@ namespace DalleRex.PrimeCalc
 			// neither grid's new row is a data row.
 			selectionDataTable.DefaultView.AllowNew = false;
 			setupDataTable.DefaultView.AllowNew = false;
+			// Mono's grid over a view with no new row and no rows fails on the first row added and
+			// then keeps its current cell for good (no typing in Multiplier or Offset): the view
+			// offers its new row only while a row is being added.
+			setupDataTable.RowChanging += delegate(object sender, DataRowChangeEventArgs e) { if (e.Action == DataRowAction.Add) setupDataTable.DefaultView.AllowNew = true; };
+			setupDataTable.RowChanged += delegate { setupDataTable.DefaultView.AllowNew = false; };
 		}
 		/// <summary>
 		/// Commits pending edits, then writes the whole data set with its schema to one file per

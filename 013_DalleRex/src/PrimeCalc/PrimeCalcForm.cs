@@ -125,9 +125,8 @@ namespace DalleRex.PrimeCalc
 
 		private void RefreshGrids()
 		{
-			// Mono's grid over a view that offers no new row shows none of the rows added to it
-			// while it was empty until its list is refreshed, and each tick makes the setup rows anew.
-			((CurrencyManager)gridSetup.BindingContext[gridSetup.DataSource]).Refresh();
+			// A tick sets the output's type from the data ticked, and Open setup... from the file.
+			comboType.SelectedIndex = comboType.FindStringExact(PrimeCalcModule.PrimeCalcDataSet.OutputRow["Type"].ToString());
 			foreach (PrimeCalcDataGrid grid in new PrimeCalcDataGrid[] { gridSetup, gridOutput, gridSettings })
 			{
 				grid.SetTableStyle();
@@ -154,7 +153,6 @@ namespace DalleRex.PrimeCalc
 				return;
 			PrimeCalcModule.PrimeCalcDataSet.Read(dialog.FileName);
 			PrimeCalcModule.PrimeCalcDataSet.ShowOutputRow();
-			comboType.SelectedIndex = comboType.FindStringExact(PrimeCalcModule.PrimeCalcDataSet.OutputRow["Type"].ToString());
 			RefreshGrids();
 		}
 
