@@ -169,6 +169,18 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void APumpsFlowRateReachesItsEventBlockInCubicMetresPerHour()
+		{
+			Logger logger = Configure(new Logger(m_Serial), "West");
+			logger.LoggChannel[0].DigSensor.ApplicationInt = CmdHostDigitalInfo.enDigApp.Pump;
+			logger.LoggChannel[0].DigSensor.Application = new Pump(0.02f, DataUnitsEnum.CubicMetresPerSec, true);
+			Assert.Equal(enComms.Comms_OK, logger.Program());
+			Assert.Equal(enComms.Comms_OK, logger.ReadBack(false, false, true));
+			EventData data = (EventData)PrimeLogEventConfig.GetEventData(logger.EventLog, logger)[0];
+			Assert.Equal("72.00", data.GetEventDataBlock(EventDataBlockTypes.Pump, "D1a").ExtraParameters["FlowRate"]);
+		}
+
+		[Fact]
 		public void AutoDialReadsBackEachSiteOverTheModemAndDropsOneNoLongerInTheDatabase()
 		{
 			Logger logger = Configure(new Logger(m_Modem), "South");

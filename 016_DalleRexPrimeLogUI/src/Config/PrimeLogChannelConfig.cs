@@ -648,7 +648,7 @@ namespace DalleRex.PrimeLogUI.Config
                                     arData.Add (objPump.ActiveHighText);
                                     arData.Add (PrimeLogConfig.resourceManager.GetString("srFlowRate"));
                                     arData.Add (
-                                        objPump.FlowRate.ToString() + " " + 
+                                        ((float)DataUnitsType.ConvertUnits(objPump.FlowRate, DataUnitsEnum.CubicMetresPerSec, DataUnitsEnum.CubicMetresPerHour)).ToString() + " " + 
                                         PrimeLogConfig.resourceManager.GetString("srm^3/h"));
 
 

@@ -510,7 +510,7 @@ namespace DalleRex.PrimeLogUI.Config
                             {
                                 Pump pump = (Channels[iIndex2] as PrimeLogChannelConfig).objPump = new Pump();
 
-                                pump.FlowRate = ((Pump)a_objLogger.LoggChannel[iIndex].DigSensor.Application).FlowRate;
+                                pump.FlowRate = (float)DataUnitsType.ConvertUnits(((Pump)a_objLogger.LoggChannel[iIndex].DigSensor.Application).FlowRate, ((Pump)a_objLogger.LoggChannel[iIndex].DigSensor.Application).FlowRateUnits, DataUnitsEnum.CubicMetresPerSec);
                                 pump.ActiveHigh = ((Pump)a_objLogger.LoggChannel[iIndex].DigSensor.Application).ActiveHigh;
 
                                 objDigitalSensor.Application = pump;

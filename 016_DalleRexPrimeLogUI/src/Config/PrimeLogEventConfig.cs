@@ -170,10 +170,12 @@ namespace DalleRex.PrimeLogUI.Config
                                     (enTemp as ChangeOfStateEventEntry).DataBlockType = EventDataBlockTypes.Pump;
                                     entDataBlockTypes = EventDataBlockTypes.Pump;
                                     objEventDataBlock = new EventDataBlock(entDataBlockTypes);
-                                    // FlowRate and HeightPerTip are written with two decimals in
+                                    // FlowRate (in m3/h, converted from the units the pump holds
+                                    // it in) and HeightPerTip are written with two decimals in
                                     // the LanguageConversion number format, so 12.5 becomes
                                     // "12.50" with that format's decimal separator.
-                                    objEventDataBlock.ExtraParameters.Add("FlowRate", (a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor.Application as Pump).FlowRate.ToString("F2", new LanguageConversion().NumberFormat));
+                                    Pump objPump = a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor.Application as Pump;
+                                    objEventDataBlock.ExtraParameters.Add("FlowRate", DataUnitsType.ConvertUnits(objPump.FlowRate, objPump.FlowRateUnits, DataUnitsEnum.CubicMetresPerHour).ToString("F2", new LanguageConversion().NumberFormat));
                                     objEventDataBlock.ExtraParameters.Add("ActiveHigh", (a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor.Application as Pump).ActiveHigh.ToString());
                                     objEventDataBlock.ExtraParameters.Add("Channel", ChannelConfig.IndexToID(objSingleEventLogEntry.m_intChannel));
                                     break;
