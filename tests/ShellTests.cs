@@ -192,6 +192,11 @@ namespace DalleRex.Tests
 		[Fact]
 		public void PlugInToolBarsJoinedAtStartStandSideBySideOnceShown()
 		{
+			// Starts from no saved layout (with one restored, these unnamed toolbars leave the panel); the
+			// user's layout is put back at the end.
+			string layout = Path.Combine(Valmebex.Utilities.ConfigFile.RoamingUserApplicationData, "AppSettings.dat");
+			byte[] saved = File.Exists(layout) ? File.ReadAllBytes(layout) : null;
+			File.Delete(layout);
 			FakePlug[] plugs = new FakePlug[3];
 			for (int i = 0; i < 3; i++)
 			{
@@ -206,9 +211,19 @@ namespace DalleRex.Tests
 			top.Show();
 			Application.DoEvents();
 			PWToolBar first = plugs[0].Bars[0], third = plugs[2].Bars[0];
-			Assert.True(first.Visible && third.Visible);
-			Assert.Equal(first.Right + 3, third.Left);
-			top.Close();
+			try
+			{
+				Assert.True(first.Visible && third.Visible);
+				Assert.Equal(first.Right + 3, third.Left);
+			}
+			finally
+			{
+				top.Close();
+				if (saved != null)
+					File.WriteAllBytes(layout, saved);
+				else
+					File.Delete(layout);
+			}
 		}
 
 		[Fact]
