@@ -265,6 +265,23 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void TestFtpWithAWrongPasswordTellsTheLoginFailed()
+		{
+			using (FtpServer server = new FtpServer())
+			{
+				DeltaControlPanelViewModel panel = new DeltaControlPanelViewModel(new SynchronousContext());
+				FTPDetailsViewModel details = new DeltaLoggerViewModel(new DeltaLogger(), panel, new SynchronousContext()).ReadbackViewModel.FtpDetails;
+				details.FtpAddress = "127.0.0.1:" + server.Port;
+				details.FtpUsername = "user";
+				details.FtpPassword = "wrong";
+				details.TestFTPCommand.Execute(null);
+				WaitFor(() => panel.Dialogs.Count == 1);
+
+				Assert.StartsWith("Could not log in to 127.0.0.1:" + server.Port + ". 530 ", (string)panel.Dialogs[0].Content);
+			}
+		}
+
+		[Fact]
 		public void SiteIdTypedUnderAMaskIsStoredMasked()
 		{
 			LoggerInformationTray tray = new LoggerInformationTray(new DeltaLogger(), new SynchronousContext());

@@ -112,6 +112,9 @@ namespace Valmebex.Logger.DeltaSeries.UI
         internal static string String_SiteExists { get { return ResourceManager.GetString("String_SiteExists", resourceCulture); } }
         internal static string String_SiteName { get { return ResourceManager.GetString("String_SiteName", resourceCulture); } }
         internal static string String_Status { get { return ResourceManager.GetString("String_Status", resourceCulture); } }
+        internal static string String_TestFTP { get { return ResourceManager.GetString("String_TestFTP", resourceCulture); } }
+        internal static string String_TestFTP_Failed { get { return ResourceManager.GetString("String_TestFTP_Failed", resourceCulture); } }
+        internal static string String_TestFTP_Succeeded { get { return ResourceManager.GetString("String_TestFTP_Succeeded", resourceCulture); } }
         internal static string String_TrayTitle_Channels { get { return ResourceManager.GetString("String_TrayTitle_Channels", resourceCulture); } }
         internal static string String_TrayTitle_Console { get { return ResourceManager.GetString("String_TrayTitle_Console", resourceCulture); } }
         internal static string String_TrayTitle_DigitalEventLogging { get { return ResourceManager.GetString("String_TrayTitle_DigitalEventLogging", resourceCulture); } }

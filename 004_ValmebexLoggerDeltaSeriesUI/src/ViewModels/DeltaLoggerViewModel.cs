@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using Microsoft.Win32;
+using Valmebex.Communications.FTP;
 using Valmebex.Logger.DeltaSeries.Additions;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Threading;
@@ -33,6 +36,9 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             ReadbackViewModel = new ReadbackViewModel(logger, RemoteDataTray, context);
             ReadbackViewModel.ReadbackCommand = new RelayCommand(p => ReadBack(ReadbackViewModel.GetReadBackOptions()), p => !logger.Process.IsProcessing);
             ReadbackViewModel.RequestRemoteSetupCommand = new RelayCommand(p => ReadbackViewModel.RequestRemoteSetup(), p => !logger.Process.IsProcessing);
+            RemoteDataTray.TestFTPCommand = new RelayCommand(p => TestFTP(RemoteDataTray.FtpAddress, RemoteDataTray.FtpUsername, RemoteDataTray.FtpPassword), p => !RemoteDataTray.IsTestingFTP && RemoteDataTray["FtpAddress"] == null);
+            FTPDetailsViewModel details = ReadbackViewModel.FtpDetails;
+            details.TestFTPCommand = new RelayCommand(p => TestFTP(details.FtpAddress, details.FtpUsername, details.FtpPassword), p => !RemoteDataTray.IsTestingFTP && details["FtpAddress"] == null);
             InstallationTray = new InstallationTray(logger, this, dialogHost, context) { DisplayName = Resources.String_Installation };
             ConsoleTray = new ConsoleTray(logger, context) { DisplayName = Resources.String_TrayTitle_Console };
             NetworkTest = new GSMNetworkTestViewModel(logger, context, dialogHost);
@@ -82,6 +88,25 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 List<EventReport> reports = new List<EventReport>();
                 if (!Logger.ReadBack(options, reports))
                     m_DialogHost.Dialogs.Add(new DialogViewModel(new LoggerErrorListViewModel(m_Context, Logger.Config.SiteName, DeltaControlPanelController.FilterErrors(reports)), Resources.String_LoggerErrors, DialogButtonFactory.GetOk()));
+            });
+        }
+
+        /// <summary>
+        /// Logs in to the FTP server at the address with the user name and password, off the
+        /// panel's thread (the modem tray's IsTestingFTP meanwhile), and tells whether it could.
+        /// </summary>
+        private void TestFTP(string address, string username, string password)
+        {
+            RemoteDataTray.IsTestingFTP = true;
+            ThreadPool.QueueUserWorkItem(s =>
+            {
+                string error = null;
+                FtpClient client = new FtpClient(new FtpClientSettings(address, new NetworkCredential(username, password)));
+                client.MessageLog += (settings, state, time, message) => { if (state == FtpClient.MessageState.ERROR) error = message; };
+                bool connected = client.Connect(0);
+                client.Close();
+                RemoteDataTray.IsTestingFTP = false;
+                m_DialogHost.Dialogs.Add(new DialogViewModel(connected ? string.Format(Resources.String_TestFTP_Succeeded, address) : string.Format(Resources.String_TestFTP_Failed, address, error), Resources.String_TestFTP, DialogButtonFactory.GetOk()));
             });
         }
 

@@ -417,7 +417,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         }
 
         /// <summary>
-        /// Should the test be performed
+        /// Whether the FTP connection is being tested
         /// </summary>
         public bool IsTestingFTP
         {
