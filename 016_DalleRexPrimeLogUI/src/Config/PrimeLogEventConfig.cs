@@ -176,7 +176,7 @@ namespace DalleRex.PrimeLogUI.Config
                                     // "12.50" with that format's decimal separator.
                                     Pump objPump = a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor.Application as Pump;
                                     objEventDataBlock.ExtraParameters.Add("FlowRate", DataUnitsType.ConvertUnits(objPump.FlowRate, objPump.FlowRateUnits, DataUnitsEnum.CubicMetresPerHour).ToString("F2", new LanguageConversion().NumberFormat));
-                                    objEventDataBlock.ExtraParameters.Add("ActiveHigh", (a_Logger.LoggChannel[objSingleEventLogEntry.m_intChannel].DigSensor.Application as Pump).ActiveHigh.ToString());
+                                    objEventDataBlock.ExtraParameters.Add("ActiveHigh", objPump.ActiveHigh.ToString());
                                     objEventDataBlock.ExtraParameters.Add("Channel", ChannelConfig.IndexToID(objSingleEventLogEntry.m_intChannel));
                                     break;
                                 }
