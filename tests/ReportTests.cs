@@ -277,6 +277,19 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void PumpColumnsNameTheUnitsTheirValuesAreIn()
+		{
+			m_Db.GetEventData(Node("Reservoir"), EventDataBlockTypes.Pump).GetEventDataBlock(EventDataBlockTypes.Pump, "D1b").AddParameter("FlowRate", "72");
+			Form form = Report(m_Reports[6], "Reservoir");
+			ListView list = Find<ListView>(form, "lsvReport");
+			// 72 m3/h for 1:15 is 90 m3, which averages 3.75 m3/h (1.04 l/s) over the day.
+			Assert.Equal(new[] { "Average flow (l/s)", "Volume (kl)", "1.04", "90.00" }, new[] { list.Columns[3].Text, list.Columns[4].Text, Row(list, 0)[3], Row(list, 0)[4] });
+			Find<ComboBox>(form, "cboAverageUnits").SelectedIndex = 0;
+			Assert.Equal(new[] { "Average flow (m3/h)", "3.75" }, new[] { list.Columns[3].Text, Row(list, 0)[3] });
+			Assert.Equal("90.00 kl", Find<TextBox>(form, "txtTotalVolume").Text);
+		}
+
+		[Fact]
 		public void OverflowGivesEachIntervalsOverflowTimeAndCount()
 		{
 			Form form = Report(m_Reports[7], "Reservoir");

@@ -29,8 +29,8 @@ namespace DalleRex.CommonData
 		m3PerMinute = 17,
 		m3PerHour = 18,
 		m3PerDay = 19,
-		kCubicMetresPerHour = 20,
-		kLitresPerSecond = 21,
+		ThousandCubicMetresPerHour = 20,
+		KilolitresPerSecond = 21,
 		usGalPerSecond = 22,
 		usGalPerMinute = 23,
 		usGalPerHour = 24,
@@ -86,8 +86,11 @@ namespace DalleRex.CommonData
 		LitresPerHour = lPerHour,
 		CubicMetresPerSec = m3PerSecond,
 		CubicMetresPerHour = m3PerHour,
+		// The pump report's names for the m3/h its readings are in and the l/s it shows them in.
+		kCubicMetresPerHour = m3PerHour,
+		kLitresPerSecond = lPerSecond,
 		CubicMetresPerDay = m3PerDay,
-		KLPS = kLitresPerSecond,
+		KLPS = KilolitresPerSecond,
 		METER = metres,
 		in_ = inches,
 		KPA = kPa,
@@ -139,8 +142,8 @@ namespace DalleRex.CommonData
 			Add(DataUnitsEnum.m3PerMinute, Kind.Flow, 1000.0 / 60, "m3/min", "Cubic metres per minute");
 			Add(DataUnitsEnum.m3PerHour, Kind.Flow, 1000.0 / 3600, "m3/h", "Cubic metres per hour");
 			Add(DataUnitsEnum.m3PerDay, Kind.Flow, 1000.0 / 86400, "m3/d", "Cubic metres per day");
-			Add(DataUnitsEnum.kCubicMetresPerHour, Kind.Flow, 1000000.0 / 3600, "km3/h", "Thousand cubic metres per hour");
-			Add(DataUnitsEnum.kLitresPerSecond, Kind.Flow, 1000, "kl/s", "Kilolitres per second");
+			Add(DataUnitsEnum.ThousandCubicMetresPerHour, Kind.Flow, 1000000.0 / 3600, "km3/h", "Thousand cubic metres per hour");
+			Add(DataUnitsEnum.KilolitresPerSecond, Kind.Flow, 1000, "kl/s", "Kilolitres per second");
 			Add(DataUnitsEnum.usGalPerSecond, Kind.Flow, 3.785411784, "US gal/s", "US gallons per second");
 			Add(DataUnitsEnum.usGalPerMinute, Kind.Flow, 3.785411784 / 60, "US gal/min", "US gallons per minute");
 			Add(DataUnitsEnum.usGalPerHour, Kind.Flow, 3.785411784 / 3600, "US gal/h", "US gallons per hour");
