@@ -327,6 +327,13 @@ namespace DalleRex.Tests
 			Assert.Equal("Outlet", m_Tree.SelectedNode.Text);
 			toolBar.Items[2].PerformClick();
 			Assert.Equal("Inlet", m_Tree.SelectedNode.Text);
+			// Find previous with a node selected that the search did not find, then with a found one.
+			toolBar.Items[3].PerformClick();
+			m_Tree.SelectedNode = Node("Database", "North");
+			toolBar.Items[2].PerformClick();
+			m_Tree.SelectedNode = Node("Database", "North", "Outlet");
+			toolBar.Items[2].PerformClick();
+			Assert.Equal("Inlet", m_Tree.SelectedNode.Text);
 			toolBar.Items[1].PerformClick();
 			string saved = Path.Combine(Path.Combine(Path.Combine(m_Folder, "data"), Assembly.GetEntryAssembly().GetName().Name), "browsesearch.txt");
 			Assert.Equal(new[] { "let" }, File.ReadAllLines(saved));
@@ -536,6 +543,9 @@ namespace DalleRex.Tests
 				Raise(m_Tree, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move));
 				Application.DoEvents();
 			}
+			// Dropped on the empty space below the last node: nothing moves.
+			Point below = m_Tree.PointToScreen(new Point(2, m_Tree.ClientSize.Height - 2));
+			Raise(m_Tree, "OnDragDrop", new DragEventArgs(new DataObject("DalleRex.CommonData.PWObject", tower), 0, below.X, below.Y, DragDropEffects.Move, DragDropEffects.Move));
 			Assert.Equal("North", tower.Parent.Name);
 			Assert.NotNull(Node("Database", "North", "Tower"));
 		}

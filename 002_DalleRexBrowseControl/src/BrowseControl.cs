@@ -1374,6 +1374,10 @@ namespace DalleRex.BrowseControl
             {
                 // moving or copying a PWObject to a new position
                 TreeNode objTreeNode = m_objBrowseControl.GetNodeAt(m_objBrowseControl.PointToClient(new Point(objDragEvent.X, objDragEvent.Y)));
+                if (objTreeNode == null)
+                {
+                    return;
+                }
                 PWObject objDestinationPWObject = (PWObject)objTreeNode.Tag;
 
 
@@ -2469,6 +2473,7 @@ namespace DalleRex.BrowseControl
             // That node is removed and the one before it is selected. For example, with [A, B, C]
             // and C selected, the count reaches 3, the list becomes [A, B] and index 1 (B) is
             // selected. With A selected, the count drops to 0 and the search ends.
+            m_intObjectCount = 0;
             foreach (TreeNode objNode in m_objSearchList)
             {
                 m_intObjectCount = m_intObjectCount + 1;
