@@ -248,8 +248,8 @@ namespace DalleRex.BrowseControl
 
 		}
 		/// <summary>
-		/// Only the topmost checked node of each branch goes to the database; its subtree is not
-		/// visited.
+		/// Only the topmost checked node of each branch that holds a stored object goes to the
+		/// database; its subtree is not visited.
 		/// </summary>
 		private void Delete(TreeNode node, DalleRex.DataBaseLibrary.DataBase db)
 		{
@@ -262,7 +262,18 @@ namespace DalleRex.BrowseControl
 			}
 			else
 			{
-                db.RemovePWObject(node.Tag as PWObject);
+				PWObject obj = node.Tag as PWObject;
+				if( null != obj )
+				{
+					db.RemovePWObject(obj);
+				}
+				else
+				{
+					foreach( TreeNode child in node.Nodes )
+					{
+						Delete(child, db);
+					}
+				}
 			}
 		}
 
