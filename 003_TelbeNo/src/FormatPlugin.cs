@@ -193,9 +193,12 @@ namespace TelbeNo
                     {
                         if (obj.DataObjectType == ObjectType.LOGGING_FUNCTION)
                         {
-                            // The switch dereferences the result before the null check inside it
-                            // runs.
+                            // A function with no logged data is skipped before the switch reads it.
                             LoggingFunction lf_tobeexported = (database as DataBase).GetLoggedData(obj);
+                            if (lf_tobeexported == null)
+                            {
+                                return null;
+                            }
                             switch (lf_tobeexported.ReadingsType.ReadingsTypeEnum)
                             {
                                 case ReadingsTypeEnum.RAW:
@@ -280,7 +283,7 @@ namespace TelbeNo
                 // Example: data from day 0 to day 20 with DayCount 7 gives windows ending at 20,
                 // 13, 6 and -1; the loop stops only after adding a window that ends before
                 // DataStart, so the earliest readings are covered.
-                while (end >= loggedData.DataStart)
+                while (m_Settings.DayCount > 0 && end >= loggedData.DataStart)
                 {
                     start = start.AddDays(-m_Settings.DayCount);
                     end = end.AddDays(-m_Settings.DayCount);
