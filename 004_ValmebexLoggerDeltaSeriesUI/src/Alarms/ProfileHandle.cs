@@ -216,7 +216,10 @@ namespace Valmebex.Logger.DeltaSeries.UI.Alarms
 
                     // Disabling saves the current value first, so a later enable can restore it,
                     // then marks the field with NaN.
-                    m_ValueBackup.Push(m_Field.Value.Value);
+                    if (m_Field.Value != null)
+                    {
+                        m_ValueBackup.Push(m_Field.Value.Value);
+                    }
                     m_Field.Value = Float21.NaN;
                 }
             }
@@ -240,6 +243,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.Alarms
         public ProfileHandle(AlarmProfileGraphOverlay overlay, DateTime time, HandleType type, int number)
         {
             Number = number;
+            Time = time;
             Overlay = overlay;
             Type = type;
         }
@@ -281,13 +285,19 @@ namespace Valmebex.Logger.DeltaSeries.UI.Alarms
             if (oldValue != null)
             {
                 oldValue.ValueChanged -= new Valmebex.Logger.DeltaSeries.Fields.Field<Nullable<Float21>>.ValueChangedDelegate(Field_ValueChanged);
-                ValueChanged(this);
+                if (ValueChanged != null)
+                {
+                    ValueChanged(this);
+                }
             }
             if (newValue != null)
             {
                 newValue.ValueChanged += new Valmebex.Logger.DeltaSeries.Fields.Field<Nullable<Float21>>.ValueChangedDelegate(Field_ValueChanged);
                 IsEnabled = !(m_Field.Value == Float21.NaN);
-                ValueChanged(this);
+                if (ValueChanged != null)
+                {
+                    ValueChanged(this);
+                }
             }
         }
 
