@@ -134,7 +134,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
 					// Captured before CopyFrom overwrites it and restored afterwards, so each
 					// logger keeps its own site ID.
 					string siteID = logger.Config.SiteID;
-					var loggerVm = ViewModel.Loggers.FirstOrDefault(p => p.Logger == logger);
+					MultiProgramLoggerViewModel loggerVm;
+					lock (loggerLock) { loggerVm = ViewModel.Loggers.FirstOrDefault(p => p.Logger == logger); }
 					if (loggerVm != null)
 					{
 						loggerVm.State = ProgramState.Working;
@@ -155,6 +156,11 @@ namespace Valmebex.Logger.DeltaSeries.UI
 								}
 							}
 						}
+						else
+						{
+							loggerVm.State = ProgramState.Failed;
+							loggerVm.ProcessModel.IsProcessing = false;
+						}
 					}
 				}
 			});
@@ -163,7 +169,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
 		private void logger_ProgramCompleted(object sender, ProgramCompletedEventArgs e)
 		{
 			e.Logger.ProgramCompleted -= logger_ProgramCompleted;
-			MultiProgramLoggerViewModel loggerVm = ViewModel.Loggers.FirstOrDefault(p => p.Logger == e.Logger);
+			MultiProgramLoggerViewModel loggerVm;
+			lock (loggerLock) { loggerVm = ViewModel.Loggers.FirstOrDefault(p => p.Logger == e.Logger); }
 			if (loggerVm != null)
 			{
 				// Any error report marks the logger as Failed.
@@ -256,7 +263,10 @@ namespace Valmebex.Logger.DeltaSeries.UI
 		{
 			foreach (MultiProgramLoggerViewModel loggerVm in m_ViewModel.Loggers.ToArray())
 			{
-				ProgramLogger(loggerVm.Logger);
+				if (loggerVm.State != ProgramState.Working)
+				{
+					ProgramLogger(loggerVm.Logger);
+				}
 			}
 		}
 
