@@ -955,7 +955,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                     // none was saved.
                     this.SelectedDataInterval = m_BackupDataInterval ?? TimeInterval.EveryTwoMinutes;
                 }
-                else
+                else if (!newValue)
                 {
                     // We want to to remember the existing interval if one exists
                     m_BackupDataInterval = SelectedDataInterval;
