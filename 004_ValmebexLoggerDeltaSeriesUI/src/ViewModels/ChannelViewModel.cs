@@ -506,7 +506,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             {
                 intervals.SMSDataInterval = TimeInterval.Hours1;
             }
-            else if (TimeIntervalClass.ToTimeSpan(loggingInterval) > TimeIntervalClass.ToTimeSpan(TimeInterval.Minutes15))
+            else if (TimeIntervalClass.ToTimeSpan(loggingInterval) > TimeIntervalClass.ToTimeSpan(TimeInterval.Hours1))
             {
                 intervals.SMSDataInterval = TimeInterval.Minutes15;
             }
