@@ -298,6 +298,10 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             if (sender is ExtendedEventLoggingViewModel)
             {
                 ExtendedEventLoggingViewModel vm = sender as ExtendedEventLoggingViewModel;
+                if (!vm.CombinePumpFlows || !vm.IsPump)
+                {
+                    return;
+                }
 
                 var others = from model in ChannelModules.OfType<DigitalChannelViewModel>()
                              from ext in new[] { model.EventLoggingAModel.ExtendedEventLoggingVM, model.EventLoggingBModel.ExtendedEventLoggingVM }
