@@ -986,6 +986,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
             this.EventLoggingAModel.ExtendedEventLoggingVM.LoggingIntervalChanged += this.ExtendedEventLoggingVM_LoggingIntervalChanged;
             this.EventLoggingAModel.ExtendedEventLoggingVM.EnabledChanged += this.ExtendedEventLoggingVM_EnabledChanged;
+            this.EventLoggingBModel.ExtendedEventLoggingVM.LoggingIntervalChanged += this.ExtendedEventLoggingVM_LoggingIntervalChanged;
+            this.EventLoggingBModel.ExtendedEventLoggingVM.EnabledChanged += this.ExtendedEventLoggingVM_EnabledChanged;
 
             this._AvailableEventTypes = new ContextCollection<DigitalEventType>(context);
             this._AvailablePulseDirections = new ContextCollection<DigitalSensorType>(context);
@@ -1255,7 +1257,21 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         {
             // The guard flag stops the profile setter from reapplying a profile while one is only
             // being matched to settings read from the logger.
-            if (this._SelectingMatchingProfile) return; // this prevents a recursive calling when trying to match a profile to settings pulled from logger
+            if (this._SelectingMatchingProfile) // this prevents a recursive calling when trying to match a profile to settings pulled from logger
+            {
+                // Only the controls' enabled states follow the matched profile; the settings read
+                // from the logger are kept.
+                if (_SelectedSensorProfile != null)
+                {
+                    IsVoltageDoublerEnabled = !_SelectedSensorProfile.UseVoltageDoubler.HasValue;
+                    IsPulseDirectionEnabled = !_SelectedSensorProfile.SensorType.HasValue;
+                    IsSensorTypeEnabled = !_SelectedSensorProfile.Layout.HasValue;
+                    IsCombinePulseCountsEnabled = !_SelectedSensorProfile.CombineFlows.HasValue;
+                    IsDataTypeEnabled = _SelectedSensorProfile.DataType == null || _SelectedSensorProfile.DataType.Count() > 1;
+                    IsContinuousPowerEnabled = !_SelectedSensorProfile.PoweredContinuously.HasValue;
+                }
+                return;
+            }
             if (this.IsInitialising) return;
 
             this._ApplyingSensorProfile = true;
@@ -1656,12 +1672,12 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
                 //Now convert to time-independent units
                 fcala = DataUnitsType.ConvertUnits(
-                    this.FCALA,
+                    fcala,
                     this.SelectedCalibrationUnit.DataUnit,
                     this.UnitsView.SelectedUnits);
 
                 fcalb = DataUnitsType.ConvertUnits(
-                    this.FCALB,
+                    fcalb,
                     this.SelectedCalibrationUnit.DataUnit,
                     this.UnitsView.SelectedUnits);
 
@@ -1692,7 +1708,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
                 // FCALB is rewritten from the logger-side values, which keeps the single-factor
                 // rule on the channel after the setters above have run.
-                this._Channel.DigitalCommand.FCALB.Value = Convert.ToSingle(this._DisplayTwoCalFactors ? fcalb : fcala);
+                this._Channel.DigitalCommand.FCALB.Value = Convert.ToSingle(this._DisplayTwoCalFactors ? this._Channel.DigitalCommand.FCALB.Value : this._Channel.DigitalCommand.FCALA.Value);
             }
             catch
             {
@@ -1927,8 +1943,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             this.ContinuousPower = this._Channel.DigitalCommand.ContinuousPower.Value.Value;
             // The reading is rebuilt from the stored integral and fractional parts, which reverses
             // SplitMeterReading apart from the Single precision lost on the fraction.
-            this.TotaliserReadingA = Convert.ToDecimal(this._Channel.Totaliser.CurrentValueA.Value + this._Channel.Totaliser.FractionalA.Value);
-            this.TotaliserReadingB = Convert.ToDecimal(this._Channel.Totaliser.CurrentValueB.Value + this._Channel.Totaliser.FractionalB.Value);
+            this.TotaliserReadingA = Convert.ToDecimal(this._Channel.Totaliser.CurrentValueA.Value) + Convert.ToDecimal(this._Channel.Totaliser.FractionalA.Value);
+            this.TotaliserReadingB = Convert.ToDecimal(this._Channel.Totaliser.CurrentValueB.Value) + Convert.ToDecimal(this._Channel.Totaliser.FractionalB.Value);
             
             if (this._Channel.Totaliser.VolumeUnitsA.Value != null)
             {
@@ -1966,8 +1982,10 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             this.PreferCombinePulseCounts = this._Channel.DigitalCommand.CombinePulseCounts.Value.Value;
 
             // ReSharper disable PossibleInvalidOperationException
+            this._SelectingMatchingProfile = true;
             SelectedSensorProfile = AvailableSensorProfiles.ToList().FirstOrDefault(s => Convert.ToByte(s.SensorIndex) == this._Channel.DigitalCommand.SensorIndex.Value)
                 ?? AvailableSensorProfiles.First();
+            this._SelectingMatchingProfile = false;
             // Pending edits to the FCAL unit fields made while populating are discarded, so the
             // units read from the logger decide the calibration unit chosen below.
             Logger.Config.AdditionalInformation.Digital1FCALUnits.RejectChanges();
