@@ -270,7 +270,8 @@ namespace DalleRex.Tests
 			using (FtpServer server = new FtpServer())
 			{
 				DeltaControlPanelViewModel panel = new DeltaControlPanelViewModel(new SynchronousContext());
-				FTPDetailsViewModel details = new DeltaLoggerViewModel(new DeltaLogger(), panel, new SynchronousContext()).ReadbackViewModel.FtpDetails;
+				ReadbackViewModel readback = new DeltaLoggerViewModel(new DeltaLogger(), panel, new SynchronousContext()).ReadbackViewModel;
+				FTPDetailsViewModel details = readback.FtpDetails;
 				details.FtpAddress = "127.0.0.1:" + server.Port;
 				details.FtpUsername = "user";
 				details.FtpPassword = "wrong";
@@ -278,6 +279,9 @@ namespace DalleRex.Tests
 				WaitFor(() => panel.Dialogs.Count == 1);
 
 				Assert.StartsWith("Could not log in to 127.0.0.1:" + server.Port + ". 530 ", (string)panel.Dialogs[0].Content);
+				// A readback by FTP is sent to the same address.
+				readback.SelectedCommsMethod = CommunicationMethod.FtpCall;
+				Assert.Equal(new Uri("ftp://127.0.0.1:" + server.Port), readback.GetReadBackOptions().FTPUri);
 			}
 		}
 

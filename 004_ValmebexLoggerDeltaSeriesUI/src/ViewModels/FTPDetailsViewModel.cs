@@ -217,9 +217,14 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
         public Uri GetFTPUri()
         {
-            // Builds an ftp URI with the address as host; an address that already holds a scheme
-            // or path is not split here.
-            return new UriBuilder("ftp", FtpAddress).Uri;
+            // Builds an ftp URI from the address, adding the ftp scheme when it is not already present.
+            string URL = FtpAddress;
+            if (!URL.StartsWith("ftp://"))
+            {
+                URL = "ftp://" + URL;
+            }
+
+            return new Uri(URL);
         }  
         
     }
