@@ -123,10 +123,17 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels {
                     }
                 }                
             }
-            catch (Exception) {
+            catch (Exception ex) {
+                try {
+                    Logger.SendCommand(new Abort("#", "d"));
+                }
+                catch (Exception) {
+                }
+                DialogViewModel Dvm = new DialogViewModel(ex.Message, Resources.String_NetworkTest, DialogButtonFactory.GetOk());
+                DialogHost.Dialogs.Add(Dvm);
             }
 
-            // Reached even after an exception, which is swallowed above, so the cancel command is
+            // Reached even after an exception, which is reported above, so the cancel command is
             // disabled again.
             IsTesting = false;
         }
