@@ -308,7 +308,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                             {
                                 ChannelValue totb = new ChannelValue();
                                 totb.DisplayName = Resources.String_DigitalChanConfig_TotaliserCalibrationFactorB;
-                                totb.Value = totaliser.CurrentValueB.Value + totaliser.FractionalB.Value;
+                                totb.Value = totaliser.CurrentValueB.Value + Convert.ToDouble(totaliser.FractionalB.Value);
                                 totb.Units = totaliser.VolumeUnitsB.Value.Unit;
                                 values.Add(totb);
                             }
@@ -364,8 +364,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         }
 
         /// <summary>
-        /// Disconnected and the immediate-values change event are hooked here but are not removed
-        /// in UnhookEvents.
+        /// Disconnected and the immediate-values change event are hooked here and removed in
+        /// UnhookEvents.
         /// </summary>
         public override void HookEvents()
         {
@@ -403,6 +403,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         public override void UnhookEvents()
         {
             this.Logger.SignalTest.IsTestingChanged -= SignalTest_IsTestingChanged;
+            this.Logger.IsImmediateValuesRunningChanged -= Logger_IsImmediateValuesRunningChanged;
+            this.Logger.Disconnected -= Logger_Disconnected;
             RequestingClose -= InstallationTray_RequestingClose;
             SignalTestViewModel.UnhookEvents();
         }
