@@ -99,7 +99,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         /// </summary>
         ~MultiProgramLoggerViewModel()
         {
-            ProcessModel.Dispose();
+            if (ProcessModel != null)
+                ProcessModel.Dispose();
         }
 
         #region IConfigModule Members
