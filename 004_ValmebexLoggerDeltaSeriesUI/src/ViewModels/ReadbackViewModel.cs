@@ -335,7 +335,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         {
             // Leaving a preset type does not overwrite the saved user range, because the preset
             // dates were never the user's.
-            if (oldType != ReadbackOptions.ReadbackType.UserSpecified)
+            if (oldType == ReadbackOptions.ReadbackType.UserSpecified)
             {
                 BackupUserDates();
             }
