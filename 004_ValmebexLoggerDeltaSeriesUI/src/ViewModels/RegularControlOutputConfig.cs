@@ -156,14 +156,14 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
         /// <summary>
         /// Runs with IsPopulating set, so these setters only refresh the view model;
-        /// EventGateTriggerState is always reset to false rather than read from the command.
+        /// EventGateTriggerState is read from the command's event gate.
         /// </summary>
         protected override void OnPopulate()
         {
             // Enabled.Value.Value throws if the command's enabled value is null.
             Enabled = Command.Enabled.Value.Value;
 
-            EventGateTriggerState = false;
+            EventGateTriggerState = Command.EventGate.TriggerState;
             WindowStart = Command.WindowStart.Value;
             WindowEnd = Command.WindowEnd.Value;
             RepeatInterval = Command.RepeatInterval.Value;
