@@ -35,11 +35,11 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         private CarrierNumberViewModel m_SelectedCarrierViewModel;
 
         /// <summary>
-        /// Starts true, so the first carrier selection does not take a backup; the empty initial
-        /// backups stay in place. A backup is taken only after a restore has set this flag back to
-        /// false.
+        /// Starts false, so the first carrier selection outside population backs up the current
+        /// numbers. A restore or a populate sets this flag back to false so the next selection
+        /// backs up again.
         /// </summary>
-        private bool m_BackedUpNumbers = true;
+        private bool m_BackedUpNumbers = false;
         private string m_BackupAdditionalHostNumberOne = string.Empty;
         private string m_BackupAdditionalHostNumberTwo = string.Empty;
         private string m_BackupAlarmNumber = string.Empty;
@@ -156,6 +156,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             // start + 5 minutes, and any other interval gives the backup that the end setter has
             // just stored.
             m_IsPopulating = true;
+            m_BackedUpNumbers = false;
             UseFTP = Logger.Config.ModemPowerSchedule.IsFTPEnabled.Value.Value;
             IgnoreDST = Logger.Config.TimeSync.IgnoreDST.Value.Value;
             UseClockCorrection = Logger.Config.TimeSync.DoSync.Value.Value;
@@ -221,9 +222,11 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             TransmitInterval = Logger.Config.ModemPowerSchedule.TransmitInterval.Value;
             
             // Daily means start and end have the same hour and minute and the interval is Always;
-            // the dates are ignored. Because the Always setter makes the end start + 5 minutes, a
-            // matching pair comes only from the stored config.
-            if (TransmitStart.Hour == TransmitEnd.Hour && TransmitStart.Minute == TransmitEnd.Minute && TransmitInterval == TimeInterval.Always)
+            // the dates are ignored. Because the Always setter makes the end start + 5 minutes, the
+            // stored config start and end are compared.
+            DateTime storedStart = Logger.Config.ModemPowerSchedule.TransmitWindowStart.Value;
+            DateTime storedEnd = Logger.Config.ModemPowerSchedule.TransmitWindowEnd.Value;
+            if (storedStart.Hour == storedEnd.Hour && storedStart.Minute == storedEnd.Minute && TransmitInterval == TimeInterval.Always)
             {
                 TransmitDaily = true;
             }
@@ -575,6 +578,10 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
             set
             {
                 m_SyncScriptPort = value;
+                if (!m_IsPopulating)
+                {
+                    Logger.Config.GPRSSyncDetails.Port.Value = m_SyncScriptPort;
+                }
                 OnPropertyChanged("SyncScriptPort");
             }
         }
