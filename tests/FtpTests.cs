@@ -291,6 +291,10 @@ namespace DalleRex.Tests
 			ListView directory = (ListView)Member(form, "listDirectory");
 			WaitFor(delegate { return directory.Items.Count == 1; });
 			Assert.Equal("Delta", directory.Items[0].Text);
+			// A typed directory change lists the directory it went into.
+			((TextBox)Member(form, "txtCommand")).Text = "CWD Delta";
+			((Button)Member(form, "btnSend")).PerformClick();
+			WaitFor(delegate { return directory.Items.Count == 1 && directory.Items[0].Text == "1234"; });
 			form.Close();
 		}
 

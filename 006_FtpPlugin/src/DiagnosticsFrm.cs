@@ -406,19 +406,18 @@ namespace FtpPlugin
             {
                 if (strCommand.StartsWith("CWD "))
                 {
-                    // A successful "CWD /data" is rewritten to "List /data", so the new directory
+                    // A successful "CWD /data" is rewritten to "List", so the new directory
                     // is listed straight away.
                     if (m_ftpUserClient.ChangeWorkingDirectory(strCommand.Remove(0, 4)))
-                        strCommand = "List " + strCommand.Remove(0, 4);
+                        strCommand = "List";
                 }
 
                 if (strCommand.StartsWith("List "))
                 {
-                    m_ftpUserClient.ChangeWorkingDirectory(strCommand.Remove(0, 5));
-
                     List<Valmebex.Communications.FTP.Storage.FtpStorage> store = new List<Valmebex.Communications.FTP.Storage.FtpStorage>();
 
-                    if (m_ftpUserClient.ListDirectory<Valmebex.Communications.FTP.Storage.FtpStorage>(strCommand.Remove(0, 5), out store))
+                    // The path is resolved once, by the directory change; the new working directory is listed.
+                    if (m_ftpUserClient.ChangeWorkingDirectory(strCommand.Remove(0, 5)) && m_ftpUserClient.ListDirectory(out store))
                     {
                         this.UpdateDownloadList(store);
                     }
@@ -662,12 +661,14 @@ namespace FtpPlugin
                 {
                     foreach (string strFileItem in arFiles)
                     {
-                        System.IO.FileStream fs = new System.IO.FileStream(strFileItem, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        System.IO.FileInfo fi = new System.IO.FileInfo(strFileItem);
-
-                        if (m_ftpUserClient.Store(fi.Name, fs))
+                        using (System.IO.FileStream fs = new System.IO.FileStream(strFileItem, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                         {
-                            this.ListWorkingDirectory();
+                            System.IO.FileInfo fi = new System.IO.FileInfo(strFileItem);
+
+                            if (m_ftpUserClient.Store(fi.Name, fs))
+                            {
+                                this.ListWorkingDirectory();
+                            }
                         }
                     }
 
