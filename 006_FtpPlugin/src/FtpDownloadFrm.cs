@@ -18,6 +18,7 @@ namespace FtpPlugin
         private bool m_IsDevMode;
         private DiagnosticsFrm m_Diagnosticsfrm;
         private bool m_IsDownloadingManual;
+        private int m_ManualReceived;
 
         public FtpDownloadFrm(FtpSettings a_FtpSettings, FtpManager a_ftpManager, IPlugBI a_SourcePlugIn, bool isDevMode)
         {
@@ -59,6 +60,8 @@ namespace FtpPlugin
             {
                 m_Diagnosticsfrm.Dispose();
             }
+            m_ftpManager.ManualDownloadFileReceived -= new ValmebexFtp.ManualDownloadFileReceivedEventHandler(m_ftpManager_ManualDownloadFileReceived);
+            m_ftpManager.FilesToDownload -= new FtpDownload.FilesToDownloadEventHandler(m_ftpManager_FilesToDownload);
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -305,6 +308,7 @@ namespace FtpPlugin
                     // Maximum is reset to 0 until FilesToDownload reports the real count. Marquee
                     // style shows activity until the first file switches the bar to continuous.
                     prgStatus.Maximum = 0;
+                    m_ManualReceived = 0;
                     prgStatus.Style = ProgressBarStyle.Marquee;
 
                     m_ManualErrors.Clear();
@@ -374,7 +378,8 @@ namespace FtpPlugin
             lblStatus.Text = Language.srProcessing;
             prgStatus.Style = ProgressBarStyle.Continuous;
             // Value must never exceed Maximum on a progress bar. While Maximum is still 0 from the
-            // start of the download, a file is shown but not counted.
+            // start of the download, a file is shown and counted in m_ManualReceived only.
+            m_ManualReceived++;
             if (prgStatus.Value < prgStatus.Maximum)
                 prgStatus.Value += 1;
 
@@ -386,10 +391,10 @@ namespace FtpPlugin
                 m_ManualErrors.Add(file);
             }
 
-            // Completion is detected only here: each received file adds one to Value. With Maximum
-            // 5, the fifth file brings Value to 5 and ends the download normally, failed files
+            // Completion is detected here once the total is known: each received file adds one to
+            // the count. With Maximum 5, the fifth file ends the download normally, failed files
             // included.
-            if (prgStatus.Maximum == prgStatus.Value)
+            if (prgStatus.Maximum > 0 && m_ManualReceived == prgStatus.Maximum)
                 ManualDownloadFinished(true);
         }
 
@@ -407,8 +412,11 @@ namespace FtpPlugin
             // nothing matched, so the download ends as not run to finish, which cancels it and
             // clears the queue.
             prgStatus.Maximum = fileCount;
+            prgStatus.Value = Math.Min(m_ManualReceived, fileCount);
             if (prgStatus.Maximum == 0)
                 ManualDownloadFinished(false);
+            else if (m_ManualReceived >= fileCount)
+                ManualDownloadFinished(true);
         }
 
         DalleRex.PlugIn.IPlugBI IPlugInForm.SourcePlugIn
