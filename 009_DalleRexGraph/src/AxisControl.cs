@@ -47,7 +47,7 @@ namespace DalleRex.Graph
 			this.cpAxis.SelectedColor = this.ScaleAxis.AxisColour;
 
 			this.rbtnAutoscale.Checked = (this.ScaleAxis.AxisScale == AxisScale.Auto);
-			this.rbtnFixedZero.Checked = (this.ScaleAxis.AxisScale == AxisScale.FixedZero);
+			this.rbtnFixedZero.Checked = (this.ScaleAxis.AxisScale == AxisScale.FixedZero) || (this.ScaleAxis.AxisScale == AxisScale.FixedZeroZoom);
 			this.rbtnManualScaling.Checked = (this.ScaleAxis.AxisScale == AxisScale.Manual);
 
 			// The stored manual limits are shown even when manual scaling is off, so switching to
@@ -233,7 +233,7 @@ namespace DalleRex.Graph
 			this.ScaleAxis.AxisColour = this.cpAxis.SelectedColor;
 
 			if ( (((this.ScaleAxis.AxisScale == AxisScale.Auto) && !this.rbtnAutoscale.Checked) ||
-				((this.ScaleAxis.AxisScale == AxisScale.FixedZero) && !this.rbtnFixedZero.Checked) || 
+				(((this.ScaleAxis.AxisScale == AxisScale.FixedZero) || (this.ScaleAxis.AxisScale == AxisScale.FixedZeroZoom)) && !this.rbtnFixedZero.Checked) || 
 				((this.ScaleAxis.AxisScale == AxisScale.Manual) && !this.rbtnManualScaling.Checked)) ||
 				((this.ScaleAxis.AxisScale == AxisScale.Manual) && (this.ScaleAxis.RestoreScaleMax != Convert.ToDouble(this.txtMax.Text)) ||
 				((this.ScaleAxis.AxisScale == AxisScale.Manual) && (this.ScaleAxis.RestoreScaleMin != Convert.ToDouble(this.txtMin.Text)))))
