@@ -142,7 +142,11 @@ namespace DalleRex.Graph
                     // Create a new text color bitmap
                     Graphics objGraphics = Graphics.FromImage(objImgRowColor);
                     // Fill in the image with the color for the row
-                    objGraphics.FillRectangle(new SolidBrush(objClrRowForeground), 0, 0, objImgRowColor.Width, objImgRowColor.Height);
+                    using (SolidBrush objFillBrush = new SolidBrush(objClrRowForeground))
+                    {
+                        objGraphics.FillRectangle(objFillBrush, 0, 0, objImgRowColor.Width, objImgRowColor.Height);
+                    }
+                    objGraphics.Dispose();
                     // Clear the contents of the cell
                     Rectangle objRect = new Rectangle (bounds.X, bounds.Y, bounds.Width, bounds.Height);
                     // The whole cell is filled here because base.Paint later receives narrowed
@@ -157,20 +161,19 @@ namespace DalleRex.Graph
                     {
                         // Only row 0 gets a line one pixel above its bounds, which closes the top
                         // edge of the first row.
-                        g.DrawLine (
-                            new Pen (new SolidBrush (this.DataGridTableStyle.DataGrid.GridLineColor), 1),
-                            bounds.X, bounds.Y - 1, bounds.Right, bounds.Y - 1);
+                        using (Pen objGridPen = new Pen(this.DataGridTableStyle.DataGrid.GridLineColor, 1))
+                            g.DrawLine(objGridPen, bounds.X, bounds.Y - 1, bounds.Right, bounds.Y - 1);
                     }
                             
                     // A vertical grid line is drawn on the left edge of every cell when the swatch
                     // is shown.
-                    g.DrawLine (
-                        new Pen (new SolidBrush (this.DataGridTableStyle.DataGrid.GridLineColor), 1),
-                        bounds.X, bounds.Y - 1, bounds.X, bounds.Bottom);
+                    using (Pen objGridPen = new Pen(this.DataGridTableStyle.DataGrid.GridLineColor, 1))
+                        g.DrawLine(objGridPen, bounds.X, bounds.Y - 1, bounds.X, bounds.Bottom);
 
 
                     // Draw the color cell for the text box
                     g.DrawImage(objImgRowColor, objRectColor);
+                    objImgRowColor.Dispose();
 
                     // Set the bounds for the new text field after the color cell.
                     bounds.X = bounds.X + objRectColor.Width + 4;
@@ -181,13 +184,14 @@ namespace DalleRex.Graph
                 else if( rowNum == 0)
                 {
                     // Without the swatch, row 0 gets a 2-pixel line along its top edge.
-                    g.DrawLine (
-                        new Pen (new SolidBrush (this.DataGridTableStyle.DataGrid.GridLineColor), 2),
-                        bounds.X, bounds.Y, bounds.Right, bounds.Y);
+                    using (Pen objGridPen = new Pen(this.DataGridTableStyle.DataGrid.GridLineColor, 2))
+                        g.DrawLine(objGridPen, bounds.X, bounds.Y, bounds.Right, bounds.Y);
                 }
 
                 // Paint the text column
                 base.Paint(g, bounds, source, rowNum, objRowBackground, objRowForeground, alignToRight);
+                objRowBackground.Dispose();
+                objRowForeground.Dispose();
             }
             catch
             {
