@@ -1388,7 +1388,7 @@ namespace DalleRex.Graph
 				// This line runs even when FindScaleAxis returned null. The null-then-assign pair
 				// forces the axis to redraw its units.
 				objScaleAxis.DataUnits = null;
-				objScaleAxis.DataUnits = CurrentTrace.LoggingFunction.DataUnits; // Redraw the scale axis with the right units since (0,0) is still cached
+				objScaleAxis.DataUnits = a_grTrace.DataUnitType; // Redraw the scale axis with the right units since (0,0) is still cached
 				UpdateGraph();
 			}
 			else
@@ -1569,7 +1569,7 @@ namespace DalleRex.Graph
 					if (objScaleAxisSecondary != null)
 					{
 						objScaleAxisSecondary.Alignment = AxisAlignment.After;
-						objScaleAxisSecondary.Position = ((m_TimeAxes[0] as TimeAxis).Start + (m_TimeAxes[0] as TimeAxis).Length)*2;
+						objScaleAxisSecondary.Position = (m_TimeAxes[0] as TimeAxis).Start + (m_TimeAxes[0] as TimeAxis).Length;
 					}
 
 					LeftRectangle = new System.Drawing.Rectangle(rcGraph.Left, objScaleAxisPrimary.Start, objScaleAxisPrimary.Position, objScaleAxisPrimary.Length);
