@@ -105,10 +105,9 @@ namespace DalleRex.Graph
 						RestoreScaleMax = DalleRex.CommonData.DataUnitsType.ConvertUnits(m_dRestoreScaleMaxFormDataType,(DalleRex.CommonData.DataUnitsEnum)m_objDataUnits,(DalleRex.CommonData.DataUnitsEnum)value);
 						m_dScaleMinFormDataType = ScaleMin;
 						m_dScaleMaxFormDataType = ScaleMax;
-						// The restore limits are reset to the converted current scale, not to the
-						// converted restore limits.
-						m_dRestoreScaleMinFormDataType = ScaleMin;
-						m_dRestoreScaleMaxFormDataType = ScaleMax;
+						// The restore limits are reset to the converted restore limits.
+						m_dRestoreScaleMinFormDataType = RestoreScaleMin;
+						m_dRestoreScaleMaxFormDataType = RestoreScaleMax;
 					}
 				}
 				m_objDataUnits = value;
