@@ -43,10 +43,11 @@ namespace DalleRex.Graph
 
 		public TimeAxis()
 		{
-			// Finish is set first, so ScaleMax is first measured from the default start and then
-			// recomputed once StartTime is set. The default span is the past month.
-			FinishTime=DateTime.Now;
-			StartTime=FinishTime.AddMonths(-1);
+			// Start is set before finish, so ScaleMax is measured from the new start.
+			// The default span is the past month.
+			DateTime dtNow=DateTime.Now;
+			StartTime=dtNow.AddMonths(-1);
+			FinishTime=dtNow;
 			Label=resourceManager.GetString("srTime");
 		}
 
