@@ -63,8 +63,8 @@ namespace DalleRex.LASExport
 			try
 			{
                 // Both the site approval and the output files must pass before anything is opened;
-                // a failure here still returns true.
-                if (CheckPermissibleSite(objLoggingFunction.SiteName) && CheckExportFiles(a_objIPlugInFileFormat))
+                // an unapproved site still returns true.
+                if (CheckPermissibleSite(objLoggingFunction.SiteName) && (bWriteSuccessful = CheckExportFiles(a_objIPlugInFileFormat)))
 				{
 					// Lines carry the logging function's Name, while approval is checked against
 					// its SiteName.
