@@ -52,12 +52,12 @@ namespace Valmebex.Logger
 		/// <returns></returns>
 		public virtual bool Match(byte[] arBuffer)
 		{
-			// An empty ResponseBytes matches anything. A buffer shorter than ResponseBytes throws
-			// IndexOutOfRangeException instead of failing the match.
+			// An empty ResponseBytes matches anything. A buffer shorter than ResponseBytes fails
+			// the match.
 			bool bMatch = true;
 			for (int c = 0; c < ResponseBytes.Length; c++)
 			{
-				if (ResponseBytes[c] != arBuffer[c])
+				if (c >= arBuffer.Length || ResponseBytes[c] != arBuffer[c])
 				{
 					bMatch = false;
 					break;
