@@ -491,7 +491,7 @@ namespace Valmebex.Logger.SMS.Internet
 			{
 				throw new Exception("No User name has been entered");
 			}
-            string url = string.Format("{0}{1}?username={2}&password={3}",TargetURL,	bSending?SendURI:ReceiveURI,	UserName,	Password);
+            string url = string.Format("{0}{1}?username={2}&password={3}",TargetURL,	bSending?SendURI:ReceiveURI,	HttpUtility.UrlEncode(UserName),	HttpUtility.UrlEncode(Password));
 			return url;
 		}
 		private void ShowError(string strError)
