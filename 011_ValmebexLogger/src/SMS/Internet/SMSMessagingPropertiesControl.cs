@@ -29,7 +29,7 @@ namespace Valmebex.Logger.SMS.Internet
 
 		private void ConnectionTypecomboBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			switch (m_Properties.Connection)
+			switch ((SMSProperties.ConnectionType)ConnectionTypecomboBox.SelectedIndex)
 			{
 				default:
 				case SMSProperties.ConnectionType.FileSystem:
