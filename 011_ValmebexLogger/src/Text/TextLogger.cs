@@ -526,7 +526,7 @@ namespace Valmebex.Logger.Text
 			// Digits are read right to left, each shifted 4 bits further. For example, "0x1A"
 			// gives 0xA, then 0x1<<4, which is 26. A character that is not a hex digit gives
 			// IndexOf -1, which Convert.ToUInt32 rejects with an exception. More than 8 digits
-			// wrap, because an int shift uses only its low 5 bits.
+			// wrap, because a 32-bit shift uses only its low 5 bits.
 			int baseN = 0;
 			int iFromID = 0;
 
@@ -535,7 +535,7 @@ namespace Valmebex.Logger.Text
 
 			uint iValue = 0;
 			for (int a=strHexValue.Length-1;a>=iFromID;a--,baseN += 4)
-				iValue |= Convert.ToUInt32("0123456789ABCDEF".IndexOf(strHexValue[a]) << baseN);
+				iValue |= Convert.ToUInt32("0123456789ABCDEF".IndexOf(strHexValue[a])) << baseN;
 
 			return iValue;
 		}
