@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using DalleRex.CommonLib;
 
 namespace Valmebex
@@ -361,10 +362,10 @@ namespace Valmebex
                 /// </summary>
                 public string GetSignalTestCommand(TimeSpan tsInitialDelay, TimeSpan tsSampleInterval, int iMaxSamples)
                 {
-                    // These ToString() calls take no provider, so fractional seconds use the
-                    // current culture's decimal separator.
-                    return string.Format("{0}={1},{2},{3}", LC_SIGNAL_TEST, tsInitialDelay.TotalSeconds.ToString(), 
-                        tsSampleInterval.TotalSeconds.ToString(), iMaxSamples.ToString());
+                    // These ToString() calls take the invariant culture, so fractional seconds
+                    // always use a point as the decimal separator.
+                    return string.Format("{0}={1},{2},{3}", LC_SIGNAL_TEST, tsInitialDelay.TotalSeconds.ToString(CultureInfo.InvariantCulture), 
+                        tsSampleInterval.TotalSeconds.ToString(CultureInfo.InvariantCulture), iMaxSamples.ToString(CultureInfo.InvariantCulture));
                 }
 
                 
