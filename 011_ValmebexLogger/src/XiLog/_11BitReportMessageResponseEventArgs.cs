@@ -77,8 +77,8 @@ namespace Valmebex.Logger.XiLog
 						Interval = TimeSpan.FromMinutes(iVPR);
 					}
 
-					this.PressureMin = this.GetMinPressure(arHeaderBuffer, iAlternateExponent, iAlternateOffset);
-					this.PressureMax = this.GetMaxPressure(arHeaderBuffer, iAlternateExponent, iAlternateOffset);
+					this.PressureMin = double.NaN;
+					this.PressureMax = double.NaN;
 
 					break;
 				case _11BitMessageReportType.Channel1DailyFlowMessage:
