@@ -550,6 +550,7 @@ public class FlowUnit : Unit
 			case Units.lperday:
 			case Units.m3perday:
 			case Units.usgalperday:
+			case Units.usmegagalperday:
 			case Units.feet3perday:
 				timeUnits = TimeUnit.eType.days;
 				break;
