@@ -40,14 +40,13 @@ public class Unit
 	}
 
 	/// <summary>
-	/// Needs a public parameterless constructor on the runtime type. Without one, GetConstructor
-	/// returns null and the Invoke call fails.
+	/// Makes a shallow copy of the runtime type, so no parameterless constructor is needed.
 	/// </summary>
 	public Unit Clone()
 	{
 		Type t			= this.GetType();
 
-		Unit unit		= (Unit)t.GetConstructor(new Type[]{}).Invoke(new object[]{});
+		Unit unit		= (Unit)this.MemberwiseClone();
 		
 		unit.m_strName		= this.m_strName;
 		unit.m_strAbreviation	= this.m_strAbreviation;
