@@ -77,7 +77,7 @@ namespace DalleRex.CommonData
 			DataRow newRow = null;
 			foreach (DataRow row in this.Rows)
 			{
-				if (row["Site"].ToString()== objPW.Parent.Name 
+				if (row["Site"].ToString()== (objPW.Parent != null ? objPW.Parent.Name : "") 
 					&& (row["Data"].ToString() == objPW.Name))
 				{
 					exists = true;
