@@ -129,8 +129,8 @@ namespace DalleRex.PrimeCalc
 			// clear existing tables
 			selectionDataTable.Rows.Clear();
 			outputDataTable.Rows.Clear();
-			setupDataTable.Rows.Clear();
 			manualReadings.Rows.Clear();
+			setupDataTable.Rows.Clear();
 			
 			// fill selection table
 			foreach (DataRow selectionRow in readingsSystem.Tables[selectionDataTable.TableName].Rows)
@@ -197,6 +197,8 @@ namespace DalleRex.PrimeCalc
 		{
 			OutputRow["DataStart"]	= System.DBNull.Value;
 			OutputRow["DataFinish"] = System.DBNull.Value;
+			DataTable savedReadings = manualReadings.Copy();
+			manualReadings.Rows.Clear();
 			setupDataTable.Rows.Clear();
 
 			foreach (DataRow selectedRow in SelectionDataTable.Rows)
@@ -250,6 +252,13 @@ namespace DalleRex.PrimeCalc
 					if (rowToRemove != null)
 						setupDataTable.RemoveRow(rowToRemove);
 				}
+			}
+			// put back the manual readings whose setup row is still present
+			foreach (DataRow savedReading in savedReadings.Rows)
+			{
+				if (savedReading.RowState != DataRowState.Deleted
+					&& savedReading["PlantID"] != System.DBNull.Value && setupDataTable.Rows.Find(savedReading["PlantID"]) != null)
+					manualReadings.ImportRow(savedReading);
 			}
 		}
 		/// <summary>
