@@ -256,9 +256,9 @@ namespace DalleRex.PrimePlant
 				{
 					DataRow newLevel = reservoirLevel.NewRow();
 					newLevel["TankID"] = tankID;
-					// Depth is filled only for the first level in the whole table, not per tank;
+					// Depth is filled only for the first level of this tank;
 					// later levels get the area alone.
-					if (reservoirLevel.DefaultView.Count == 0) newLevel["Depth"] = depth;
+					if (reservoirTank.Rows.Find(tankID).GetChildRows("Levels").Length == 0) newLevel["Depth"] = depth;
 					newLevel["SurfaceArea"] = area;
 					newLevel["SubtractArea"] = 0;
 					
@@ -428,7 +428,7 @@ namespace DalleRex.PrimePlant
 
 		}
 		/// <summary>
-		/// Inverse of SetArea: derives dimensions from the net area. A rectangle becomes a square
+		/// Inverse of SetArea: derives dimensions from the net area plus the subtracted area. A rectangle becomes a square
 		/// of side sqrt(area), e.g. area 16 gives 4 x 4. A circle or cone gets diameter 2 *
 		/// sqrt(area / pi). Other shapes get both dimensions cleared. Nothing changes when the area
 		/// is 0 or less.
@@ -447,7 +447,7 @@ namespace DalleRex.PrimePlant
 			double area = 0;
 			try
 			{
-				area = (double)row["SurfaceArea"] - oldsubarea;
+				area = (double)row["SurfaceArea"] + oldsubarea;
 			}
 			catch {}
 
