@@ -301,7 +301,9 @@ namespace DalleRex.PrimeLogApplications
 
          // Setting Text raises comboFCal_TextChanged, which can change chkLowFlows and so raise
          // LowFlowEventHandler before MeterChangeEventHandler fires.
-         comboFCal.Text = newFCAL.ToString("F2");
+         comboFCal.Text = (comboFCALUnits.SelectedIndex == 1
+             ? DataUnitsType.ConvertUnits(newFCAL, DataUnitsEnum.Pulses, DataUnitsEnum.Pitot_PSI_ft)
+             : newFCAL).ToString("F2");
 
 		  double actualTotalValue = m_flowMeter.FlowTotalIndex;
 		  label1.Text = m_flowMeter.FlowTotalIndexUnits.ShortDescription;
