@@ -469,12 +469,14 @@ namespace DalleRex.PrimeLogComms
 					Num = m_untCurPos - pos;
 				}
 				uint MesIntSecs;
-				// An interval index past the table uses entry 0, which is 0 seconds, and the
-				// modulo below then divides by zero. Index 0 itself does the same.
+				// An interval index past the table uses entry 0, which is 0 seconds. Index 0
+				// itself does the same, and no time can be worked out, so 0 is returned.
 				if (m_bytMeasureInt >= m_ulMesIntSeconds.Length) 
 					MesIntSecs = m_ulMesIntSeconds[0];
 				else
 					MesIntSecs = m_ulMesIntSeconds[m_bytMeasureInt];
+				if (MesIntSecs == 0)
+					return 0;
 				
 				
 				CurJul = ConvertDtToJul(m_untStopDateTime);
