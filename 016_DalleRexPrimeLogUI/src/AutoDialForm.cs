@@ -426,6 +426,10 @@ namespace DalleRex.PrimeLogUI
 			// The format string must stay equal to the full type name of PWObject, because the
 			// drop checks use GetDataPresent(typeof(PWObject)), which looks the data up by that
 			// name.
+			if (((TreeNode) (e.Item)).Tag == null)
+			{
+				return;
+			}
 			DataObject objData = new DataObject("DalleRex.CommonData.PWObject", ((TreeNode) (e.Item)).Tag);
 			this.DoDragDrop(objData, DragDropEffects.Copy | DragDropEffects.Move);
 		}
