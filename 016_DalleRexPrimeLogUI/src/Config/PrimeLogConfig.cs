@@ -685,6 +685,7 @@ namespace DalleRex.PrimeLogUI.Config
                             // For digital channels, fApp records whether the application derives
                             // this function. A derived function is saved even when its logging
                             // mode is Off.
+                            fApp = false;
                             if (a_objLogger.LoggChannel[iIndex].DigSensor != null)
                             {
                                 fApp = a_objLogger.LoggChannel[iIndex].DigSensor.Application.Derived(objLoggerData.LoggingFunctionType);
