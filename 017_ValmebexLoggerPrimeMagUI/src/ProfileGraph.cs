@@ -185,6 +185,8 @@ namespace Valmebex.Logger.PrimeMag.UI
                 return;
 
             int i;
+            if (this.bmp != null)
+                this.bmp.Dispose();
             this.bmp = new Bitmap(this.Width, this.Height);
             Graphics g = Graphics.FromImage(this.bmp);
             
@@ -253,7 +255,7 @@ namespace Valmebex.Logger.PrimeMag.UI
                 }
 
                 // Vertical lines every 5% of the plot width.
-                int nTstep = (int)(this.rcGraphClient.Width * 0.05);
+                int nTstep = Math.Max(1, (int)(this.rcGraphClient.Width * 0.05));
                 
                 for (i = this.rcGraphClient.X; i < this.rcGraphClient.X + this.rcGraphClient.Width; i+= nTstep)
                     g.DrawLine (this.penGrid, i, this.rcGraphClient.Y, i, this.rcGraphClient.Y + this.rcGraphClient.Height);
