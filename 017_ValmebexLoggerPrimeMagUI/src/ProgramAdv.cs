@@ -83,6 +83,10 @@ namespace Valmebex.Logger.PrimeMag.UI
         /// </summary>
         private List<ChangeInfo> listChanges = new List<ChangeInfo>(); 
         /// <summary>
+        /// Set while Program runs, so the nested Readback leaves the progress dialog open.
+        /// </summary>
+        private bool blnInProgram = false;
+        /// <summary>
         /// Every page in this list is cast to AdvInterface, so a page that does not implement it
         /// throws InvalidCastException.
         /// </summary>
@@ -362,8 +366,11 @@ namespace Valmebex.Logger.PrimeMag.UI
             {
                 objThread = null;
 
-                CloseProgress();
-                ShowLoggerErrors();
+                if (!blnInProgram)
+                {
+                    CloseProgress();
+                    ShowLoggerErrors();
+                }
             }
         }
 
@@ -420,6 +427,8 @@ namespace Valmebex.Logger.PrimeMag.UI
             // Reset at the start so a failed run never reports changes left over from an earlier
             // run.
             listChanges = new List<ChangeInfo>();
+            blnInProgram = true;
+            bool blnSuccess = false;
 
             try
             {
@@ -430,10 +439,10 @@ namespace Valmebex.Logger.PrimeMag.UI
                 if (m_PP2Logger.ProgramAll(this, strCurrentSerialNummber))
                 {
                     Readback();
-                    UI.ShowMessageBox(this, resourceManager.GetString("srProgramSuccess"));
                     // Lists each setting whose read-back value differs from the snapshot. The list
                     // is empty when ProgramAll returns false or throws.
                     listChanges = a_Properties.EqualTo(m_PP2Logger.Properties);
+                    blnSuccess = true;
                 }
             }
             catch (Exception e)
@@ -442,6 +451,11 @@ namespace Valmebex.Logger.PrimeMag.UI
             }
             finally
             {
+                // The progress dialog closes before any message is shown.
+                blnInProgram = false;
+                CloseProgress();
+                if (blnSuccess)
+                    UI.ShowMessageBox(this, resourceManager.GetString("srProgramSuccess"));
                 if (listChanges.Count > 0)
                 {
                     string strMsg = "";
@@ -451,8 +465,6 @@ namespace Valmebex.Logger.PrimeMag.UI
                         strMsg += change.Message + "\r\n";
                     UI.ShowMessageBox(this, strMsg);
                 }
-
-                CloseProgress();
                 ShowLoggerErrors();
             }
         }
