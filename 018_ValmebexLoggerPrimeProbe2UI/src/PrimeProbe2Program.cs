@@ -641,6 +641,8 @@ namespace Valmebex.Logger.PrimeProbe2.UI
                     // the progress form and shows logger errors before control returns here.
                     Readback();
                     listChanges = oldProperties.EqualTo(m_PP2Logger.Properties);
+                    List<ChangeInfo> changes = listChanges;
+                    BeginInvoke(new MethodInvoker(delegate { ShowInfo(changes); }));
                 }
             }
             catch (Exception ex)
@@ -1189,9 +1191,9 @@ namespace Valmebex.Logger.PrimeProbe2.UI
                 UpdateVelocity();
                 SetupProgressForm(resourceManager.GetString("srProgram"), ProgramThread());
                 m_frmProgress.ShowDialog(this);
-                // ShowDialog blocks until the worker closes the progress form, and Program fills
-                // listChanges before it does. The markers therefore describe the run that just
-                // ended.
+                // ShowDialog blocks until the worker closes the progress form. After a successful
+                // run Program also shows the markers itself once the comparison is done, so they
+                // describe the run that just ended.
                 ShowInfo(listChanges);
             }
             else
