@@ -31,6 +31,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
     private Button btnBatteries;
     private ContextMenuStrip mnuBatteries;
     private List<ChangeInfo> listChanges = new List<ChangeInfo>();
+    private bool blnNestedReadback = false;
     private TreeNode trnPrimeProbe2;
 
     private List<UserControl> usercontrols = new List<UserControl>();
@@ -370,8 +371,11 @@ namespace Valmebex.Logger.PrimeProbe2.UI
       {
         // Cleared before the form closes, so the closing handler sees no running thread.
         this.objThread = null;
-        CloseProgress();
-        ShowLoggerErrors();
+        if(!this.blnNestedReadback)
+        {
+          CloseProgress();
+          ShowLoggerErrors();
+        }
       }
     }
 
@@ -413,6 +417,7 @@ namespace Valmebex.Logger.PrimeProbe2.UI
       // Start with an empty list so that a failed or cancelled program shows no change message
       // here. btnProgram_Click also then gets nothing to highlight.
       listChanges = new List<ChangeInfo>();
+      bool blnSuccess = false;
       try
       {
         // Clone the settings before ProgramAll, because after the readback below, Properties holds
@@ -425,9 +430,10 @@ namespace Valmebex.Logger.PrimeProbe2.UI
         {
           // Runs synchronously on this worker thread, so the diff below always compares against
           // values taken after the readback.
+          this.blnNestedReadback = true;
           Readback();
-          UI.ShowMessageBox(this,resourceManager.GetString("srProgramSuccess"));
           listChanges = backup_properties.EqualTo(m_PP2Logger.Properties);
+          blnSuccess = true;
         }
       }
       catch(Exception e)
@@ -436,6 +442,13 @@ namespace Valmebex.Logger.PrimeProbe2.UI
       }
       finally
       {
+        // The progress dialog closes before any message is shown.
+        this.blnNestedReadback = false;
+        CloseProgress();
+        if(blnSuccess)
+        {
+          UI.ShowMessageBox(this,resourceManager.GetString("srProgramSuccess"));
+        }
         if(listChanges.Count > 0)
         {
           string strMessage = "";
@@ -445,7 +458,6 @@ namespace Valmebex.Logger.PrimeProbe2.UI
           }
           UI.ShowMessageBox(this,strMessage);
         }
-        CloseProgress();
         ShowLoggerErrors();
       }
     }
