@@ -213,7 +213,7 @@ namespace QuateNex
 										// if it is absent, the whole argument is used as the
 										// suffix.
 										Int32 intPos = strArgInForTypeCheck.LastIndexOf("'/'");
-										if(intPos >= 0) strArgInForTypeCheck = strArgInForTypeCheck.Substring(intPos + 1);
+										if(intPos >= 0) strArgInForTypeCheck = strArgInForTypeCheck.Substring(intPos + 3);
 										// Case-insensitive suffix match on the full type name, so
 										// a short name such as "ReportView" can match
 										// "Some.Namespace.ReportView"; the first matching type in
@@ -348,7 +348,7 @@ namespace QuateNex
 							// With DONT_DISPLAY_FORM the form is made an MDI child but left
 							// hidden, and the plug-in resources of the main window are left
 							// unchanged.
-							IntegrateForm( (Form)objPlugInForm, (ePlugInFormFlags & PlugInFormFlags.DONT_DISPLAY_FORM) == PlugInFormFlags.DONT_DISPLAY_FORM);
+							bShow = IntegrateForm( (Form)objPlugInForm, (ePlugInFormFlags & PlugInFormFlags.DONT_DISPLAY_FORM) == PlugInFormFlags.DONT_DISPLAY_FORM);
 						}
 					}
 					else
