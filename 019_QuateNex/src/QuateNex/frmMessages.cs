@@ -70,6 +70,14 @@ namespace QuateNex
 
             m_Messages.Enqueue(newMessage);
             listView.Items.Insert(0, GetNewListItem(newMessage));
+            while (m_Messages.Count > m_nMaxMessages)
+            {
+                m_Messages.Dequeue();
+            }
+            while (listView.Items.Count > m_nMaxMessages)
+            {
+                listView.Items.RemoveAt(listView.Items.Count - 1);
+            }
         }
 
         private ListViewItem GetNewListItem(PWMessage currentMessage)
