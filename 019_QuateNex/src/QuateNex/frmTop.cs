@@ -1065,7 +1065,7 @@ this.ResumeLayout(false);
 				foreach (ToolStrip c in controls)
 				{
 					// check to see if it is pw toolbar or ip's intenal toolbar
-					if (c.Name != "tlbrBrowse" && c.Name != "InternetSMSBar" && c.Name != "FtpDownloadBar" && c.Name != "XiLog+Bar")
+					if (controls.IndexOf(c) >= m_iPermanentToolBarsCount && c.Name != "tlbrBrowse" && c.Name != "InternetSMSBar" && c.Name != "FtpDownloadBar" && c.Name != "XiLog+Bar")
 						m_toolStripContainer.TopToolStripPanel.Controls.Remove(c);
 				}
 				m_toolStripContainer.TopToolStripPanel.ResumeLayout();
