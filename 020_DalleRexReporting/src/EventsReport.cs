@@ -235,9 +235,9 @@ namespace DalleRex.Reporting
 					a_objPWObject, (EventDataBlockTypes)a_objPWObject.CustomValues["EventDataType"]);
 				if (objEventData != null && objEventData.IsEmpty == false)
 				{
-					// The range is skipped only when it lies both after the data's end and before
-					// its start, a case that cannot arise when start precedes end.
-					if (!((a_objPWObject.SelectedDataStart > objEventData.EndDate) &&
+					// The range is skipped when it lies entirely after the data's end or entirely
+					// before its start.
+					if (!((a_objPWObject.SelectedDataStart > objEventData.EndDate) ||
 						(a_objPWObject.SelectedDataEnd < objEventData.StartDate)))
 					{
 						// Count is read on every pass because blocks are removed inside the loop.
