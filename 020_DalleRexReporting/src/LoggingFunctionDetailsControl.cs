@@ -230,9 +230,9 @@ namespace DalleRex.Reporting
 
 			pnlInfo.Controls.Add(objNewLabel);
 			m_arCustomLabels.Add(objNewLabel);
-			// Labels step by the label height plus 8 pixels, a different step from the text boxes.
-			// Because of this, label and box rows drift apart as more fields are added.
-			objNewLabel.Location = new Point(lblLoggingInterval.Left, lblLoggingInterval.Top + ((lblLoggingInterval.Height + 8) * m_arCustomLabels.Count));
+			// Labels step by the same row step as the text boxes.
+			// Because of this, label and box rows stay aligned as more fields are added.
+			objNewLabel.Location = new Point(lblLoggingInterval.Left, lblLoggingInterval.Top + ((txtDataType.Height+4) * m_arCustomLabels.Count));
 			objNewLabel.Name = strLabelID;
 			objNewLabel.Size = lblLoggingInterval.Size;
 			objNewLabel.Width+=50;
