@@ -654,19 +654,23 @@ namespace DalleRex.Reporting
 					int iLevelLowTimeColumn = 2;
 					DateTime dateTime = (DateTime)objOverflowReport.CustomValues["LoggingStartTime"];
 					TimeSpan timeSpan = dtOriginalItem.Subtract((DateTime)dateTime);
-					TimeSpan tsTime = TimeSpan.Parse(((ListViewItem)(arList[0])).SubItems[iLevelHighTimeColumn].Text); 
-					TimeSpan tsLevelLowTime = timeSpan - tsTime; 
-					((ListViewItem)(arList[0])).SubItems[iLevelLowTimeColumn].Text = tsLevelLowTime.ToString();
+					TimeSpan tsTime;
+					TimeSpan tsLevelLowTime;
+					if(TimeSpan.TryParse(((ListViewItem)(arList[0])).SubItems[iLevelHighTimeColumn].Text, out tsTime))
+					{
+						tsLevelLowTime = timeSpan - tsTime; 
+						((ListViewItem)(arList[0])).SubItems[iLevelLowTimeColumn].Text = tsLevelLowTime.ToString();
+					}
 
 					// Correct last item to the logging end
 					dtOriginalItem = DateTime.Parse(((ListViewItem)(arList[arList.Count - 1])).SubItems[0].Text).Subtract(tsInterval);
 					DateTime dtLogEnd  = (DateTime)objOverflowReport.CustomValues["LoggingEndTime"];
 					TimeSpan tsPartialDuration = dtLogEnd.Subtract(dtOriginalItem);
-					tsTime = TimeSpan.Parse(((ListViewItem)(arList[arList.Count - 1])).SubItems[iLevelHighTimeColumn].Text);
-					tsLevelLowTime = tsPartialDuration - tsTime; 
-					DateTime dtConvert = new DateTime();
-					dtConvert = dtConvert.Add(tsLevelLowTime);
-					((ListViewItem)(arList[arList.Count - 1])).SubItems[iLevelLowTimeColumn].Text = dtConvert.ToLongTimeString();
+					if(TimeSpan.TryParse(((ListViewItem)(arList[arList.Count - 1])).SubItems[iLevelHighTimeColumn].Text, out tsTime))
+					{
+						tsLevelLowTime = tsPartialDuration - tsTime; 
+						((ListViewItem)(arList[arList.Count - 1])).SubItems[iLevelLowTimeColumn].Text = tsLevelLowTime.ToString();
+					}
 	
 					m_objStatusBarProgressBar.Clear();
 
