@@ -817,7 +817,7 @@ namespace DalleRex.Reporting
                         // the pump's rated flow. A reading of 2 over a 3600 s interval at a flow
                         // rate of 4 gives 1800 s, shown as 00:30:00. The cast drops any fractional
                         // second.
-                        TimeSpan tRunTime = new TimeSpan(0, 0, (int)(fReading * tTimeInterval.TotalSeconds / m_dFlowRate));
+                        TimeSpan tRunTime = new TimeSpan(0, 0, m_dFlowRate > 0 ? (int)(fReading * tTimeInterval.TotalSeconds / m_dFlowRate) : 0);
                         tTotalRunTime += tRunTime;
                         // This goes negative when the reading implies more run time than the
                         // interval holds.
