@@ -321,10 +321,23 @@ namespace DalleRex.Reporting
 
         private int GetNumberOfPages(Rectangle rcReport)
         {
-            // Size pass: PrintReport with a null Graphics and bSizeOnly returns the total height
-            // from rcReport.Top. Integer division plus one gives the page count, so a report of
-            // 2.5 page heights gives 3. An exact multiple also gets one more page.
-            return (PrintReport(null, rcReport, true) / rcReport.Height) + 1;
+            // Size pass: the channels are laid out with the same page breaks and headings that
+            // PrintReport uses when drawing, counting each page that is started.
+            int iPages = 1;
+            int height = rcReport.Top + m_objHeadingFont.Height + DrawSiteDetails(null, rcReport, true)
+                + m_objHeadingFont.Height;
+            ArrayList arrChannels = propertiesControl1.GetCategories();
+            for (int i = 1; i < arrChannels.Count; i++)
+            {
+                int iChannel = DrawChannelDetails(null, rcReport, height, (string)arrChannels[i], true);
+                if (i > 1 && height + iChannel > rcReport.Bottom)
+                {
+                    iPages++;
+                    height = rcReport.Top + m_objHeadingFont.Height;
+                }
+                height += iChannel;
+            }
+            return iPages;
         }
 
         private int PrintReport(Graphics objGraphics, Rectangle rcReport, bool bSizeOnly)
@@ -384,8 +397,8 @@ namespace DalleRex.Reporting
                 }
             }
 
-            // This is an absolute Y from rcReport.Top, not a height. GetNumberOfPages divides it
-            // by the page height as is.
+            // This is an absolute Y from rcReport.Top, not a height. GetNumberOfPages follows the
+            // same page breaks itself rather than using it.
             return height;
         }
 
