@@ -135,7 +135,7 @@ namespace DalleRex.DalriVik
 		#region private functions
 		private void PopulateObject(DateTime a_objEntryTime)
 		{
-			m_strAlarmTime = a_objEntryTime.ToString("dd/MM/yy,HH:mm:ss");
+			m_strAlarmTime = a_objEntryTime.ToString("dd/MM/yy,HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 		}
 		#endregion private functions
 	}
