@@ -88,7 +88,14 @@ namespace Valmebex.SMSMessaging
         {
             foreach (ISMSClient client in objRegisteredClients)
             {
-                client.MessageReceipt(Message, Success);
+                try
+                {
+                    client.MessageReceipt(Message, Success);
+                }
+                catch (Exception e)
+                {
+                    ErrorLogger.LogError(e.ToString());
+                }
             }
 
         }
@@ -136,12 +143,19 @@ namespace Valmebex.SMSMessaging
 			foreach(ISMSClient objClient in objRegisteredClients)
 			{
 				//loop through all sms interfaces on all registered clients
-				foreach(ISMSInterface objSMSInterface in objClient.GetSMSInterfaces())
+				try
 				{
-					if(! colAllSMSInterfaces.Contains(objSMSInterface))
+					foreach(ISMSInterface objSMSInterface in objClient.GetSMSInterfaces())
 					{
-						colAllSMSInterfaces.Add(objSMSInterface);
+						if(! colAllSMSInterfaces.Contains(objSMSInterface))
+						{
+							colAllSMSInterfaces.Add(objSMSInterface);
+						}
 					}
+				}
+				catch (Exception e)
+				{
+					ErrorLogger.LogError(e.ToString());
 				}
 			}
 			
