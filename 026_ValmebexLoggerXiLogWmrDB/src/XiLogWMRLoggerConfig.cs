@@ -5,6 +5,7 @@ using System.Collections;
 using DalleRex.CommonData;
 using System.Resources;
 using System.Reflection;
+using System.Globalization;
 
 namespace Valmebex.Logger.XiLog.Wmr.DB
 {
@@ -85,6 +86,15 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 
 
 		#region Private Methods
+		private static DateTime ParseTime(string strTime)
+		{
+			DateTime dtTime;
+			if (DateTime.TryParse(strTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out dtTime))
+			{
+				return dtTime;
+			}
+			return DateTime.Parse(strTime);
+		}
 		#endregion
 
 		#region Public Methods
@@ -116,9 +126,9 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 			objLoggerConfigElement.SetAttribute("CMON",CommissioningModeOn.ToString());
 
 			XmlElement objMessageTimesElement = objLoggerConfigElement.AppendChild(base.XMLDocument.CreateElement("MessageTimes")) as XmlElement;
-			// ToShortTimeString follows the current culture, and Load reads the value back with
-			// DateTime.Parse in the current culture. A file written under one culture may not
-			// parse under another, for example "2:00 PM" against "14:00".
+			// ToShortTimeString follows the current culture. Load reads the value back with the
+			// invariant culture first and then the current culture, so "2:00 PM" and "14:00"
+			// both load under either.
 			objMessageTimesElement.SetAttribute("MessageReceiveTime",MessageReceiveTime.ToShortTimeString());
 			objMessageTimesElement.SetAttribute("EnableSMSReceipt",EnableSMSReceipt.ToString());
 			objMessageTimesElement.SetAttribute("MessageTransmitTime",MessageTransmitTime.ToShortTimeString());
@@ -190,14 +200,14 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 					// If the attribute is missing, the empty string goes to DateTime.Parse, which
 					// throws FormatException. When MessageTimes exists, every time field it holds
 					// must be present.
-					MessageReceiveTime = DateTime.Parse(mr);
+					MessageReceiveTime = ParseTime(mr);
                     
 					 // Stray indentation; this runs inside the MessageTimes block like the lines
 					 // around it.
 					 EnableSMSReceipt = GetXMLAttributeBoolean(objMessageTimesNodeList[0], "EnableSMSReceipt", "");
 
 					string mt = GetXMLAttributeString(objMessageTimesNodeList[0], "MessageTransmitTime", "");
-					MessageTransmitTime = DateTime.Parse(mt);
+					MessageTransmitTime = ParseTime(mt);
 
 					Period = GetXMLAttributeInt(objMessageTimesNodeList[0], "Period", "");
 
@@ -242,7 +252,7 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 					mrfw = GetXMLAttributeString(objChannelDetailsNodeList[0], "MinFlowRateWindow", "");
 					// As with the message times, a ChannelDetails element without
 					// MinFlowRateWindow makes DateTime.Parse throw.
-					MinFlowRateWindow = DateTime.Parse(mrfw);
+					MinFlowRateWindow = ParseTime(mrfw);
 				}
 				
 			    XmlNodeList objAlarmDetailsNodeList = objLoggerConfigNode.GetElementsByTagName("AlarmDetails");
