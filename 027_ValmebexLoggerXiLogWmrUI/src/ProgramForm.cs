@@ -203,7 +203,10 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 			// The alarm page is shown only for firmware 2.11 or later; a later read from the
 			// logger adds it if it is missing.
 			if((m_objWmrLoggerConfig != null) && (m_objWmrLoggerConfig.IsVersion2_11orGreater()))
+			{
 				m_objPropertiesControl.AddPage(objNode, m_objAlarmDetailsControl);
+				m_objAlarmDetailsControl.PopulateVisual(m_objWmrLoggerConfig);
+			}
 
 			this.m_objPropertiesControl.SelectedPage = this.m_objSiteDetailsControl;
 
@@ -777,6 +780,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 
 						m_objGeneralControl.PopulateVisual(m_objWmrLoggerConfig);
 						m_objSiteDetailsControl.PopulateVisual(m_objWmrLoggerConfig);
+						m_objAlarmDetailsControl.PopulateVisual(m_objWmrLoggerConfig);
 					}
 				}
 			}
