@@ -224,7 +224,7 @@ namespace DalleRex.Tests
 				Assert.True(Manager().ReabackWmrImmediate(logger, "B"));
 				Assert.True(Manager().ReabackWmrRemote(logger, "B", new DateTime(2026, 3, 5), new DateTime(2026, 3, 6)));
 			}
-			Assert.Equal(new[] { "#RIT=B", "#RIT=B,05/03/26", "#RIT=B,06/03/26" }, sent.ToArray());
+			Assert.Equal(new[] { "#RIT=B", "#RIT=B,05/03/26" }, sent.ToArray());
 
 			// Site B chosen by its phone number (the main site's) opens the readback form on channel B, and shows B chosen.
 			m_DataBase.SetConfigData(Site(), true);

@@ -252,8 +252,11 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(ReadbackForm.DEFAULT_CULTURE);
                 DateTime StartTime = DateTime.Now;
                 DateTime EndTime = DateTime.Now;
-                m_btnReadback.Enabled = false;
-                m_objReadbackLocalControl.GetStartEndDate(ref StartTime, ref EndTime);
+                this.Invoke((MethodInvoker)delegate
+                {
+                    m_btnReadback.Enabled = false;
+                    m_objReadbackLocalControl.GetStartEndDate(ref StartTime, ref EndTime);
+                });
 
                 m_objWmrDataManger.ReadBackWMRLocal(this,m_objWmrLogger, m_objReadbackLocalControl.ReadAll, StartTime, EndTime);
             }
@@ -436,10 +439,10 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 						if (MessageBox.Show(this, string.Format("{0} {1}",Messages,resourceManager.GetString("srMessagesSent")), 
 							resourceManager.GetString("srReadback"), MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
 						{
-								// Both the start and the end are passed one day later than the
-								// dates the user picked, to match the exclusive end date described
+								// The start is passed as picked and the end one day later than the
+								// date the user picked, to match the exclusive end date described
 								// above.
-								if (!m_objWmrDataManger.ReabackWmrRemote(m_objWmrLogger, strChannel, StartTime.AddDays(1), EndTime.AddDays(1)))
+								if (!m_objWmrDataManger.ReabackWmrRemote(m_objWmrLogger, strChannel, StartTime, EndTime.AddDays(1)))
 								{
 								MessageBox.Show( this, resourceManager.GetString("srFailedToSend"), resourceManager.GetString("srReadback"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
 								}

@@ -349,11 +349,11 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 			return a_objLogger.RequestImmediateTransmission(a_strChannel);
 		}
 
-		/// <summary>Asks the remote reader by SMS for the channel's (A or B) reports dated from the start to the end, one SMS each.</summary>
+		/// <summary>Asks the remote reader by SMS for the channel's (A or B) reports dated from the start up to the end, which is exclusive, one SMS each.</summary>
 		public bool ReabackWmrRemote(WmrLogger a_objLogger, string a_strChannel, DateTime a_dtStart, DateTime a_dtEnd)
 		{
 			bool sent = true;
-			for (DateTime day = a_dtStart.Date; day <= a_dtEnd.Date; day = day.AddDays(1))
+			for (DateTime day = a_dtStart.Date; day < a_dtEnd.Date; day = day.AddDays(1))
 				sent &= a_objLogger.RequestImmediateTransmission(a_strChannel, day.ToString("dd/MM/yy", CultureInfo.InvariantCulture));
 			return sent;
 		}
