@@ -430,6 +430,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 		{
 			//Initialise this one.
 			ProgramMenus( false );  // Disable possibly a Readback form being opened as well
+			m_enCommsType = CommsType.Direct;
 
 			XiLogWMRLoggerConfig objWmrConfig = 
 				(XiLogWMRLoggerConfig)m_objDataBase.GetConfigData( e.PWObject, typeof( XiLogWMRLoggerConfig ) ); //lint !e1516 !e27
@@ -470,6 +471,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 		private void m_objReadbackLocalContext_Click(object sender, PWContextMenuClickedEventArgs e)
 		{
 			ReadbackMenus( false );
+			m_enCommsType = CommsType.Direct;
 
 			XiLogWMRLoggerConfig objWmrConfig = 
 				(XiLogWMRLoggerConfig)m_objDataBase.GetConfigData( e.PWObject, typeof( XiLogWMRLoggerConfig ) ); //lint !e1516 !e27
@@ -671,7 +673,14 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 					if (objPW == null || blnMainSiteChanged == true)
 					{
 						PWObject parentSite = m_objDataBase.FindObject( objWmrConfig.SiteName, ObjectType.Site, m_objDataBase.RootPWObject, true );
-						parentSite.CustomValues.Add("MainSite", objWmrConfig.SiteName);
+						if (parentSite.CustomValues.ContainsKey("MainSite"))
+						{
+							parentSite.CustomValues["MainSite"] = objWmrConfig.SiteName;
+						}
+						else
+						{
+							parentSite.CustomValues.Add("MainSite", objWmrConfig.SiteName);
+						}
 					}
 					else
 					{
