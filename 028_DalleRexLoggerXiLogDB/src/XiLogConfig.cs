@@ -173,9 +173,8 @@ namespace DalleRex.Logger.XiLog.DB
                     // in.
                     cfg.m_DBSpecific = true;
                     db.GetConfigData(pw, cfg);
-                    // Load reads the config again by file name here, because m_pw is not set on
-                    // this object.
-                    cfg.Load();
+                    // The config was read from the object above, so only the merge step runs here.
+                    cfg.LoadEx();
                 }
             }
 		}
