@@ -107,7 +107,7 @@ namespace DalleRex.Logger.XiLog.UI.Custom
             }else if (NumberType == m_typeFloat) {
                 return float.Parse(Text);
             }else if (NumberType == m_typeShort) {
-                return short.Parse(Text);
+                return checked((short)Double.Parse(Text));
             } else if (NumberType == m_typeInt) {
                 return int.Parse(Text);
             }
