@@ -318,6 +318,16 @@ namespace DalleRex.Logger.XiLog.UI.Program
 			// Set before InitialiseControls assigns Value, so a negative stored flow total is
 			// already within range when it is assigned.
 			m_udFlowTotal.Minimum = -999999m ;
+			m_cmbSensor.SelectedIndexChanged -= new System.EventHandler(this.m_cmbSensor_SelectedIndexChanged);
+			m_cbEnabled.CheckedChanged -= new System.EventHandler(this.m_cbEnabled_CheckedChanged);
+			m_cmbUnits.SelectedIndexChanged -= new System.EventHandler(this.m_cmbUnits_SelectedIndexChanged);
+			m_cmbDescription.SelectedIndexChanged -= new System.EventHandler(this.m_cmbDescription_SelectedIndexChanged);
+			m_cmbFcalA.TextChanged -= new System.EventHandler(this.m_cmbFcalA_TextChanged);
+			m_cmbSensorType.SelectedIndexChanged -= new System.EventHandler(this.m_cmbSensorType_SelectedIndexChanged);
+			m_cmbFcalB.TextChanged -= new System.EventHandler(this.m_cmbFcalB_TextChanged);
+			m_cbDailyReports.CheckedChanged -= new System.EventHandler(this.m_cbDailyReports_CheckedChanged);
+			m_cbExternalPower.CheckedChanged -= new System.EventHandler(this.m_cbExternalPower_CheckedChanged);
+			m_cbVoltageDoubler.CheckedChanged -= new System.EventHandler(this.m_cbVoltageDoubler_CheckedChanged);
 			InitialiseControls();
 			// The panel follows the stored Enabled flag. The checkbox handler keeps it in step
 			// only after it is attached below.
@@ -382,12 +392,14 @@ namespace DalleRex.Logger.XiLog.UI.Program
 
 				// The logging functions offered depend on the current sensor type.
 				LoggingFunctionType[] lftDigitalChanList = ChannelProperties.GetLoggingFunctions(Sensor.SensorType);
+				m_cmbDescription.Items.Clear();
 				foreach(LoggingFunctionType lftDigitalChan in lftDigitalChanList)
 					m_cmbDescription.Items.Add(lftDigitalChan);
 				//Now set the selected index
 				m_cmbDescription.SelectedIndex = 0;
 
 				//Load up the existing Sensors into
+				m_cmbSensor.Items.Clear();
 				foreach(DigitalSensor objSensor in DigitalSensors.Instance)
 					m_cmbSensor.Items.Add(objSensor);
 
@@ -395,6 +407,7 @@ namespace DalleRex.Logger.XiLog.UI.Program
 				m_cmbSensor.SelectedIndex = 0;
 
 				DigitalSensorTypes objTempDigitalSensorTypes = new DigitalSensorTypes();
+				m_cmbSensorType.Items.Clear();
 				foreach(DigitalSensorType objDigitalSensorType in objTempDigitalSensorTypes)
 					m_cmbSensorType.Items.Add(objDigitalSensorType);
 
@@ -426,6 +439,7 @@ namespace DalleRex.Logger.XiLog.UI.Program
 						break;
 					}
 				}
+				SetDataUnits();
 
 				foreach(DigitalSensorType digitalSensorType in m_cmbSensorType.Items)
 				{
