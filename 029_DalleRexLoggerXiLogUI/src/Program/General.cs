@@ -406,7 +406,9 @@ namespace DalleRex.Logger.XiLog.UI.Program
         /// </summary>
         private void m_btnNetwork_Click(object sender, System.EventArgs e)
         {
+            m_lbNetworks.SelectedIndexChanged -= new System.EventHandler(this.m_lbNetworks_SelectedIndexChanged);
             m_lbNetworks.Items.Clear();
+            m_lbNetworks.SelectedIndexChanged += new System.EventHandler(this.m_lbNetworks_SelectedIndexChanged);
             SMSProperties sms = new SMSProperties();
             foreach (NetworkConfig.Network net in m_NetworkCfg)
                 m_lbNetworks.Items.Add(net);
