@@ -196,6 +196,14 @@ namespace DalleRex.Logger.XiLog.UI.Status
 			GetSignalStrength();
 		}	
 
+		private void RunOnUi(MethodInvoker action)
+		{
+			if(this.InvokeRequired)
+				this.BeginInvoke(action);
+			else
+				action();
+		}
+
 		/// <summary>
 		/// With no Logger or no SerialPort, nothing is read and Updating is cleared. Whenever
 		/// Logger is set, the finally block disconnects, even if the port was already open before
@@ -211,16 +219,18 @@ namespace DalleRex.Logger.XiLog.UI.Status
 					{
 						if(XiLogLoggerPlugIn.Connect(this.Logger,this))
 						{
-							m_statusControl.Updating = true;
-							m_statusControl.StatusPosition = this.Logger.GetSignalStrength();
+							RunOnUi(delegate { m_statusControl.Updating = true; });
+							var strength = this.Logger.GetSignalStrength();
+							RunOnUi(delegate { m_statusControl.StatusPosition = strength; });
 						}
 					}
 					else
 					{
-						m_statusControl.StatusPosition = this.Logger.GetSignalStrength();
+						var current = this.Logger.GetSignalStrength();
+						RunOnUi(delegate { m_statusControl.StatusPosition = current; });
 						// The return skips the final reset below, so Updating is cleared here;
 						// finally still runs.
-						m_statusControl.Updating = false;
+						RunOnUi(delegate { m_statusControl.Updating = false; });
 						return;
 					}
 				}
@@ -238,7 +248,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
 			}
 
 
-			m_statusControl.Updating = false;
+			RunOnUi(delegate { m_statusControl.Updating = false; });
 
 
 		}
