@@ -371,6 +371,11 @@ namespace DalleRex.Logger.XiLog.UI.Status
                     // Defaults the From date to seven days before the logger's last day, but not
                     // before its first day; an end of 20 Mar gives a From of 13 Mar.
                     DateTime dtFrom = m_SerialData.End.Subtract(new System.TimeSpan(7, 0, 0, 0));
+                    // Clear the limits left from an earlier upload before setting the new values.
+                    this.m_dtpFrom.MinDate = DateTimePicker.MinimumDateTime;
+                    this.m_dtpFrom.MaxDate = DateTimePicker.MaximumDateTime;
+                    this.m_dtpTo.MinDate = DateTimePicker.MinimumDateTime;
+                    this.m_dtpTo.MaxDate = DateTimePicker.MaximumDateTime;
                     // make sure the from date is not before the start date
                     if (dtFrom > m_SerialData.Start) {
                         this.m_dtpFrom.Value = dtFrom;
@@ -400,6 +405,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
                 UpdateTotalSMSMessages();
             }catch(Exception ex){
                 XiLogLoggerPlugIn.LogError(this,ex);
+                this.m_SerialData = null;
             }    
         }
 
