@@ -39,7 +39,7 @@ namespace DalleRex.Logger.XiLog.UI
 			InitializeComponent();
 			AddComms();
 			// The controls are filled from the settings object held at construction. Assigning
-			// Settings later does not reload them.
+			// Settings later reloads them from the new object.
 			valmebexLabelPath.Text = m_Settings.WINSExportPath;
             checkBoxEnabled.Checked = m_Settings.WINSExportEnabled;
             chkAlarms.Checked = m_Settings.ExportAlarms;
@@ -199,7 +199,15 @@ namespace DalleRex.Logger.XiLog.UI
 
         public XiLogSettings Settings
         {
-            set { m_Settings = value; }
+            set
+            {
+                m_Settings = value;
+                AddComms();
+                valmebexLabelPath.Text = m_Settings.WINSExportPath;
+                checkBoxEnabled.Checked = m_Settings.WINSExportEnabled;
+                chkAlarms.Checked = m_Settings.ExportAlarms;
+                textBox_AlarmLocation.Text = m_Settings.AlarmsExportLocation;
+            }
             get { return m_Settings; }
         }
 
