@@ -619,6 +619,7 @@ namespace DalleRex.Logger.XiLog.UI {
                         break;
                 }
             } catch (Exception ex) {
+                m_blnUploadComplete = true;
                 XiLogLoggerPlugIn.LogError(this, ex);
             }
             XiLogLoggerPlugIn.Disconnect(Logger);
@@ -657,6 +658,9 @@ namespace DalleRex.Logger.XiLog.UI {
         private void XiLogLoggerSiteProgram_Closed(object sender, System.EventArgs e)
         {
             XiLogLoggerPlugIn.m_mnuStatus.Enabled = true;
+            if (m_enConnectionMode == XiLogLoggerPlugIn.ConnectionMode.Remote) {
+                m_objSourcePlugIn.ProcessRemoteSMS = true;
+            }
             if (m_objPropertiesControl.SelectedPage != null) {
                 //save last selected page at the registry
                 DalleRex.Logger.XiLog.DB.XiLogConfig.SaveRegistyItem("Program", "SelectedPage", m_objPropertiesControl.SelectedPage.Text);
