@@ -501,6 +501,11 @@ namespace DalleRex.Logger.XiLog.UI
                 // it appears.
                 m_UploadTimer.Start();
                 m_ProgressDialog.ShowDialog(); 
+                // Wait for the worker thread to finish before the pages are shown and loaded.
+                while (!th.Join(100))
+                {
+                    Application.DoEvents();
+                }
                 this.m_propControl.Visible = true;
             }
             foreach (IStatus st in m_IStatusList)
@@ -769,6 +774,7 @@ namespace DalleRex.Logger.XiLog.UI
             // Closes only once; the handler removes itself so a second cancel does nothing.
             if ((m_ProgressDialog != null) && (m_ProgressDialog.Visible))
             {
+                Properties.Cancel = true;
                 m_ProgressDialog.evtCancel -= new ProgressForm.Cancel(m_ProgressDialog_evtCancel);
                 m_ProgressDialog.CloseEx();
             }
