@@ -1806,7 +1806,8 @@ namespace Valmebex.Logger.DeltaSeries.UI
                         {
                             // Explicit FTP address and credentials from the request take priority
                             // over the logger's stored FTP settings.
-                            Uri address = e.FTPAddress ?? new Uri("ftp://" + e.Logger.Config.FTPConfiguration.FTPServerUrl.Value);
+                            string url = e.Logger.Config.FTPConfiguration.FTPServerUrl.Value;
+                            Uri address = e.FTPAddress ?? new Uri(url.StartsWith("ftp://") ? url : "ftp://" + url);
                                 
                             object[] args = new object[]
                             {
