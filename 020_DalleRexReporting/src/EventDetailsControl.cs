@@ -259,12 +259,11 @@ namespace DalleRex.Reporting
 			Label lblCustom = new Label();
 			this.grpEventDetails.Controls.Add(lblCustom);
 			m_arCustomLabels.Add(lblCustom);
-			// Labels step by their own height plus 8, with the same 1-based count as the text
-			// boxes.
+			// Labels step by the text boxes' row step, with the same 1-based count.
 			lblCustom.Location =
 				new System.Drawing.Point(
 					lblSource.Left,
-					lblSource.Top + (lblSource.Height + 8) * this.m_arCustomLabels.Count + iBottom);
+					lblSource.Top + (txtSource.Height + 4) * this.m_arCustomLabels.Count + iBottom);
 			lblCustom.Name = strLabelID;
 			lblCustom.Size = lblSource.Size;
 			lblCustom.Width += 50;
