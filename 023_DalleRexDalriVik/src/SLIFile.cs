@@ -193,7 +193,7 @@ namespace DalleRex.DalriVik
 			m_strSiteName = a_objLoggingFunction.SiteName;
 			m_strTitle = m_strPointDescription = a_objLoggingFunction.FullDescription;
 			// The start time is taken from the export start, not from the first reading found.
-			m_strDateTime = a_objExportInfo.StartTime.ToString("dd/MM/yy,HH:mm:ss");
+			m_strDateTime = a_objExportInfo.StartTime.ToString("dd/MM/yy,HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
 			if (a_objPWObject != null)
 			{
