@@ -29,6 +29,7 @@ namespace DalleRex.Logger.XiLog.UI.Program
 		private NumericUpDown m_udSensitivity = new NumericUpDown();
 		private NumericUpDown m_udSpan = new NumericUpDown();
 		private bool m_Loading;
+		private bool m_Hooked;
 
 		public AnalogueChannelCfg(XiLogLoggerSiteProgram parent, AnalogueChannelProperties channel)
 		{
@@ -86,6 +87,7 @@ namespace DalleRex.Logger.XiLog.UI.Program
 				m_cbEnabled.Checked = m_Channel.Enabled;
 				m_pnlControls.Enabled = m_Channel.Enabled;
 				m_cbDailyReports.Checked = m_Channel.DailyReports;
+				m_cmbSensor.Items.Clear();
 				foreach (AnalogueSensor sensor in AnalogueSensors.Instance)
 				{
 					m_cmbSensor.Items.Add(sensor);
@@ -103,6 +105,13 @@ namespace DalleRex.Logger.XiLog.UI.Program
 				XiLogLoggerPlugIn.LogError(this, ex);
 			}
 			m_Loading = false;
+			// Load can run more than once: the handlers are attached the first time only.
+			if (m_Hooked)
+			{
+				m_Channel.ClearDirtyFlags();
+				return;
+			}
+			m_Hooked = true;
 			m_cbEnabled.CheckedChanged += delegate { m_pnlControls.Enabled = m_Channel.Enabled = m_cbEnabled.Checked; };
 			m_cbDailyReports.CheckedChanged += delegate { m_Channel.DailyReports = m_cbDailyReports.Checked; };
 			m_cmbSensor.SelectedIndexChanged += new EventHandler(m_cmbSensor_SelectedIndexChanged);
@@ -146,7 +155,7 @@ namespace DalleRex.Logger.XiLog.UI.Program
 		private void m_cmbSensor_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			AnalogueSensor sensor = m_cmbSensor.SelectedItem as AnalogueSensor;
-			if (sensor == null)
+			if (sensor == null || m_Loading)
 				return;
 			m_Channel.Sensor = sensor;
 			m_Channel.LoggingFunction = sensor.DefLoggingFunction;
