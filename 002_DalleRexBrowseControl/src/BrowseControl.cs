@@ -953,12 +953,12 @@ namespace DalleRex.BrowseControl
         /// Toolbar button handler.  Manages the addition and removal of groups, subgroups and sites.
         /// </summary>
         /// <param name="sender">the toolbar.</param>
-        /// <param name="tleTBEA">type info.</param>
-        private void BrowseButtonClick(object sender, ToolStripItemClickedEventArgs tleTBEA)
+        /// <param name="e">type info.</param>
+        private void BrowseButtonClick(object sender, ToolStripItemClickedEventArgs e)
         {
             // The button is identified by its position in the toolbar, so this switch depends on
             // m_enuToolBarButton matching the add order in the ToolBars getter.
-            int iButton = m_objToolBar.Items.IndexOf(tleTBEA.ClickedItem);
+            int iButton = m_objToolBar.Items.IndexOf(e.ClickedItem);
             TreeNode trnCurrent = m_objBrowseControl.SelectedNode;
 
             switch (iButton)
@@ -2809,10 +2809,10 @@ namespace DalleRex.BrowseControl
                     // can create.
                     return true;
                 case "createnewsite":
-                    System.Collections.ArrayList lala = a_objCmd.ArgIn as System.Collections.ArrayList;
-                    if (lala != null)
+                    System.Collections.ArrayList arlArgs = a_objCmd.ArgIn as System.Collections.ArrayList;
+                    if (arlArgs != null)
                     {
-                        string descr = lala[0].ToString();
+                        string descr = arlArgs[0].ToString();
                         if (descr.Equals(Language.srDerivedSite))
                         {
                             // The derived site is based on the node under the last mouse-down.

@@ -2003,18 +2003,18 @@ namespace DalleRex.Graph {
 			double dXval = 0;
 			double dYval = 0;
 
-			DateTime dtXastiming = ((TimeAxis)m_objGraphWindow.TimeAxes[objFirstTrace.TimeAxis]).StartTime;
-			DateTime dtYiximing = ((TimeAxis)m_objGraphWindow.TimeAxes[objSecondTrace.TimeAxis]).StartTime;
-			DateTime dtXastimingFinish = ((TimeAxis)m_objGraphWindow.TimeAxes[objFirstTrace.TimeAxis]).FinishTime;
-			DateTime dtYiximingFinish = ((TimeAxis)m_objGraphWindow.TimeAxes[objSecondTrace.TimeAxis]).FinishTime;
+			DateTime dtXAxisTime = ((TimeAxis)m_objGraphWindow.TimeAxes[objFirstTrace.TimeAxis]).StartTime;
+			DateTime dtYAxisTime = ((TimeAxis)m_objGraphWindow.TimeAxes[objSecondTrace.TimeAxis]).StartTime;
+			DateTime dtXAxisFinish = ((TimeAxis)m_objGraphWindow.TimeAxes[objFirstTrace.TimeAxis]).FinishTime;
+			DateTime dtYAxisFinish = ((TimeAxis)m_objGraphWindow.TimeAxes[objSecondTrace.TimeAxis]).FinishTime;
 			// Each trace is stepped from its own time axis start by its own interval, and the loop
 			// stops once either one passes its finish. Example: both axes 00:00 to 01:00 at 15
 			// minutes give samples at 00:00, 00:15, 00:30, 00:45 and 01:00, which is 5 values. The
 			// loop body always runs at least once.
 			do
 			{
-				dXval = objFirstTrace.LoggingFunction.GetReading(ref dtXastiming, false, (DataUnitsEnum)objFirstTrace.LoggingFunction.DataUnits);
-				dYval = objSecondTrace.LoggingFunction.GetReading(ref dtYiximing, false, (DataUnitsEnum)objSecondTrace.LoggingFunction.DataUnits);
+				dXval = objFirstTrace.LoggingFunction.GetReading(ref dtXAxisTime, false, (DataUnitsEnum)objFirstTrace.LoggingFunction.DataUnits);
+				dYval = objSecondTrace.LoggingFunction.GetReading(ref dtYAxisTime, false, (DataUnitsEnum)objSecondTrace.LoggingFunction.DataUnits);
 				double dResult = 0;
 
 				// A reading of -9999.99 from either trace is carried into the result unchanged
@@ -2028,9 +2028,9 @@ namespace DalleRex.Graph {
 					dResult = (dXval - dYval);
 				}
 				arYMinusVals.Add(dResult);
-				dtXastiming = dtXastiming.Add(objFirstTrace.LoggingFunction.DataInterval);
-				dtYiximing = dtYiximing.Add(objSecondTrace.LoggingFunction.DataInterval);
-			} while (dtXastiming <= dtXastimingFinish && dtYiximing <= dtYiximingFinish);
+				dtXAxisTime = dtXAxisTime.Add(objFirstTrace.LoggingFunction.DataInterval);
+				dtYAxisTime = dtYAxisTime.Add(objSecondTrace.LoggingFunction.DataInterval);
+			} while (dtXAxisTime <= dtXAxisFinish && dtYAxisTime <= dtYAxisFinish);
 
 			// The difference function copies the first trace's name, site, type, units and
 			// interval. Its block starts at the first trace's time axis start.

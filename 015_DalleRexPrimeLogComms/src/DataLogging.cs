@@ -509,9 +509,9 @@ namespace DalleRex.PrimeLogComms
 		private uint ConvertDtToJul(uint a_untDateTime)
 		{
 			uint i;
-			uint duh;
-			duh = (a_untDateTime & 0xFFFE0000)>>17;
-			i = duh*86400;
+			uint untDay;
+			untDay = (a_untDateTime & 0xFFFE0000)>>17;
+			i = untDay*86400;
 
 			i = i + (a_untDateTime & 0x0001FFFF);
 			return i;

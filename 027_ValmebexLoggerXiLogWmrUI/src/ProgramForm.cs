@@ -447,10 +447,10 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 				if(objWMRLoggerConfig != null)
 				{
 					// need to override previous phone number
-					PWObject objWmrLoggerConfigScite = m_objDataBase.FindObject(objWMRLoggerConfig.SiteName, ObjectType.LoggerConfiguration, null, false);
-					if(objWmrLoggerConfigScite != null)
+					PWObject objWmrLoggerConfigObject = m_objDataBase.FindObject(objWMRLoggerConfig.SiteName, ObjectType.LoggerConfiguration, null, false);
+					if(objWmrLoggerConfigObject != null)
 					{
-						XiLogWMRLoggerConfig objOriginalLoggerConfig = (XiLogWMRLoggerConfig)m_objDataBase.GetConfigData(objWmrLoggerConfigScite, typeof(XiLogWMRLoggerConfig));
+						XiLogWMRLoggerConfig objOriginalLoggerConfig = (XiLogWMRLoggerConfig)m_objDataBase.GetConfigData(objWmrLoggerConfigObject, typeof(XiLogWMRLoggerConfig));
 						if(objOriginalLoggerConfig != null)
 							objWMRLoggerConfig.PhoneNumber = objOriginalLoggerConfig.PhoneNumber;
 					}

@@ -89,9 +89,9 @@ namespace DalleRex.Logger.XiLog.DB
             ArrayList objList = new ArrayList();
             // The state is always Alarm, for cleared messages too; only the body text tells them
             // apart.
-            SystemEventEntry objEinvet = new SystemEventEntry(m_dtDateTime, SystemEventState.Alarm,
+            SystemEventEntry objEvent = new SystemEventEntry(m_dtDateTime, SystemEventState.Alarm,
                     m_strAlarmMsgBody);
-            objList.Add(objEinvet);
+            objList.Add(objEvent);
             EventData objEventData = new EventData(objList);
             objEventData.SiteName = m_strSiteName;
             return objEventData;
