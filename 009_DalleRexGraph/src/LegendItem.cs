@@ -168,7 +168,7 @@ namespace DalleRex.Graph
             // This text stands in for any value equal to LoggingFunction.NO_VALUE.
             string startupWarningsValue = objCommonDataResourceManager.GetString("srNoValue");
             string strText = "";
-            bool blnNoEnergyValue;
+            bool blnHasEnergyValue;
             double dblTotalDataUnits, dblTotalValueInSeconds, dblTotalEnergyValue;
 
 
@@ -249,16 +249,16 @@ namespace DalleRex.Graph
                         if ((ReadingsTypeEnum)objTrace.LoggingFunction.ReadingsType == ReadingsTypeEnum.Average ||
                             (ReadingsTypeEnum)objTrace.LoggingFunction.ReadingsType == ReadingsTypeEnum.Sum)
                         {
-                            // Despite its name, this is true when the average has a value, and
-                            // only then is the energy computed.
-                            blnNoEnergyValue = !LoggingFunction.IsNoValueReading(objTrace.SelectedRangeAverage);
+                            // True when the average has a value, and only then is the energy
+                            // computed.
+                            blnHasEnergyValue = !LoggingFunction.IsNoValueReading(objTrace.SelectedRangeAverage);
                             dblTotalDataUnits = DataUnitsType.ConvertUnits(objTrace.SelectedRangeTotal, (DataUnitsEnum)objTrace.DataUnitType, (DataUnitsEnum)DataUnitsEnum.Watts);
                             // The total in watts times the interval in seconds gives watt-seconds,
                             // e.g. 500 W over a 60 s interval gives 30000 Ws, which converts to
                             // about 0.0083 kWh.
                             dblTotalValueInSeconds = dblTotalDataUnits * objTrace.LoggingFunction.DataInterval.TotalSeconds;
                             // Convert to kilowatt/hours from watt/seconds
-                            dblTotalEnergyValue = (blnNoEnergyValue)
+                            dblTotalEnergyValue = (blnHasEnergyValue)
                                 ? DataUnitsType.ConvertUnits(dblTotalValueInSeconds, DataUnitsEnum.WattSeconds, DataUnitsEnum.KilowattHours)
                                 : LoggingFunction.NO_VALUE;
 							

@@ -47,10 +47,9 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
 		private string m_strNetwork = "0";
 		private bool m_blnSyncGSM = false;
 		/// <summary>
-		/// Despite the bln prefix this holds an int offset. It is saved and loaded with ToString
-		/// and GetXMLAttributeInt.
+		/// It is saved and loaded with ToString and GetXMLAttributeInt.
 		/// </summary>
-		private int m_blnGMTOffset = 0; 
+		private int m_intGMTOffset = 0; 
 		private bool m_blnXMS = false;
 		
 		private bool m_blnEnableHighAlarmA = false;
@@ -380,8 +379,8 @@ namespace Valmebex.Logger.XiLog.Wmr.DB
         }
         public int GMTOffset
         {
-            get { return m_blnGMTOffset; }
-            set { m_blnGMTOffset = value; }
+            get { return m_intGMTOffset; }
+            set { m_intGMTOffset = value; }
         }
         public bool useXMS
         {
