@@ -2019,9 +2019,9 @@ namespace DalleRex.Graph {
 
 				// A reading of -9999.99 from either trace is carried into the result unchanged
 				// instead of being subtracted.
-				if (dXval == -9999.99 || dYval == -9999.99)
+				if (dXval == LoggingFunction.NO_VALUE || dYval == LoggingFunction.NO_VALUE)
 				{
-					dResult = -9999.99;
+					dResult = LoggingFunction.NO_VALUE;
 				}
 				else
 				{

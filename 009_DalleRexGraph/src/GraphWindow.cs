@@ -1515,7 +1515,7 @@ namespace DalleRex.Graph
 				// The reserved legend height is one text row for each trace, up to 5 rows, plus 2
 				// rows of padding. For example, 3 traces at 13 px per row reserve (3 + 2) × 13 =
 				// 65 px.
-				rcGraph.Height -= (int)(Math.Min(5, GraphTraces.Count) * sizeF.Height) + (int)(sizeF.Height * 2);
+				rcGraph.Height -= (int)(Math.Min(MAX_TRACES_IN_LEGEND, GraphTraces.Count) * sizeF.Height) + (int)(sizeF.Height * 2);
 			}
 			// Set up the axis for drawing
 			ScaleAxis objScaleAxisPrimary = FindScaleAxis(CurrentTrace);

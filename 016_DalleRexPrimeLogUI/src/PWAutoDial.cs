@@ -681,7 +681,7 @@ namespace DalleRex.PrimeLogUI
 				{
 					tempDate = new DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, this.StartTime.Hour, this.StartTime.Minute, this.StartTime.Second);
 					this.StartTime = tempDate.AddDays(DaysInWeek + ((int)a_objDayOfWeek - (int)System.DateTime.Now.DayOfWeek));
-					if (this.StartTime.Date<System.DateTime.Now.Date) this.StartTime = this.StartTime.AddDays(7);
+					if (this.StartTime.Date<System.DateTime.Now.Date) this.StartTime = this.StartTime.AddDays(DaysInWeek);
 				}
 			}
 		}

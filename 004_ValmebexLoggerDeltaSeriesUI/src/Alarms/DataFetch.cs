@@ -123,7 +123,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.Alarms
 
                             // The sentinel reading -9999.99 becomes null so charts show a gap
                             // rather than a value.
-                            if (reading != -9999.99)
+                            if (reading != LoggingFunction.NO_VALUE)
                             {
                                 readings.Add(reading);
                             }

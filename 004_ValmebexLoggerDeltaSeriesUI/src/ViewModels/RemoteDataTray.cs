@@ -685,7 +685,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 bool success = true;
                 // Alarm and additional host numbers are validated whether or not a modem is
                 // present, up to 30 characters.
-                success = Validation.ValidatePhoneNumber(this, "AlarmNumberTwo", m_AlarmNumberTwo, 30, true);
+                success = Validation.ValidatePhoneNumber(this, "AlarmNumberTwo", m_AlarmNumberTwo, MAX_PHONENUMBER_LENGTH, true);
 
                 if(!m_IsPopulating)
                 {
@@ -711,7 +711,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 m_AlarmNumber = value;
                 Errors.Remove("AlarmNumber");
                 bool success = true;
-                success = Validation.ValidatePhoneNumber(this, "AlarmNumber", m_AlarmNumber, 30, true);
+                success = Validation.ValidatePhoneNumber(this, "AlarmNumber", m_AlarmNumber, MAX_PHONENUMBER_LENGTH, true);
 
                 if(!m_IsPopulating)
                 {
@@ -737,7 +737,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 m_AdditionalHostNumberTwo = value;
                 Errors.Remove("AdditionalHostNumberTwo");
                 bool success = true;
-                success = Validation.ValidatePhoneNumber(this, "AdditionalHostNumberTwo", m_AdditionalHostNumberTwo, 30, true);
+                success = Validation.ValidatePhoneNumber(this, "AdditionalHostNumberTwo", m_AdditionalHostNumberTwo, MAX_PHONENUMBER_LENGTH, true);
 
                 if(!m_IsPopulating)
                 {
@@ -763,7 +763,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 m_AdditionalHostNumberOne = value;
                 Errors.Remove("AdditionalHostNumberOne");
                 bool success = true;
-                success = Validation.ValidatePhoneNumber(this, "AdditionalHostNumberOne", m_AdditionalHostNumberOne, 30, true);
+                success = Validation.ValidatePhoneNumber(this, "AdditionalHostNumberOne", m_AdditionalHostNumberOne, MAX_PHONENUMBER_LENGTH, true);
 
                 if(!m_IsPopulating)
                 {
@@ -793,7 +793,7 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
                 // present.
                 if(HasModem)
                 {
-                    success = Validation.ValidatePhoneNumber(this, "HostNumber", m_HostNumber, 30, true);
+                    success = Validation.ValidatePhoneNumber(this, "HostNumber", m_HostNumber, MAX_PHONENUMBER_LENGTH, true);
                 }
 
                 if(!m_IsPopulating)

@@ -213,7 +213,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
                             m_cbLoggerInfo.Enabled = false;
                             Properties.GetLoggerInfo(Logger);
                         }
-                        nShow |= 1;
+                        nShow |= CurrentValuesFrm.ShowLoggerInfo;
                     }
 
                     //Current Values
@@ -224,7 +224,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
                             m_cbCurrentValues.Enabled = false;
                             Properties.GetCurrentValues(Logger);
                         }
-                        nShow |= 2;
+                        nShow |= CurrentValuesFrm.ShowCurrentValues;
                     }
 
                     //Total Flow
@@ -234,7 +234,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
                         // is already disabled.
                         m_cbTotalFlow.Enabled = false;
                         Properties.GetFlowTotal(Logger);
-                        nShow |= 8;
+                        nShow |= CurrentValuesFrm.ShowTotalFlow;
                     }
 
                     if (ParentObject != null)
@@ -258,7 +258,7 @@ namespace DalleRex.Logger.XiLog.UI.Status
                             m_cbClock.Enabled = false;
                             Properties.GetClockValues(Logger);
                         }
-                        nShow |= 4;
+                        nShow |= CurrentValuesFrm.ShowClock;
                     }
                     m_ValuesForm.ShowValues = nShow;
                 }
