@@ -319,7 +319,7 @@ namespace DalleRex.Tests
 
 			// The property page's port is kept in the settings and used by the cable.
 			Control page = plugIn.PropertyPages[0].PropertyPageControl;
-			((ComboBox)page.Controls.Find("commsSetupControl", true)[0].Controls.OfType<ComboBox>().First()).SelectedIndex = 2;
+			page.Controls.Find("commsSetupControl", true)[0].Controls.OfType<ComboBox>().First().SelectedIndex = 2;
 			plugIn.ApplyProperties(null, null);
 			Assert.Equal(3, new ConfigFile().GetInteger("Wmr", "Port", 0));
 		}

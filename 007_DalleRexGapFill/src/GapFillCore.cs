@@ -321,7 +321,7 @@ namespace DalleRex.GapFill
             GapFillCallback objCallback = state as GapFillCallback;
             if (objCallback.AssignedAutoGapSetting.PwSettingsObject != null)
             {
-                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Sending Gap Messages for " + ((BasePWObject)objCallback.AssignedAutoGapSetting.PwSettingsObject).Name;
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Sending Gap Messages for " + objCallback.AssignedAutoGapSetting.PwSettingsObject.Name;
                 FillGapsRequest(objCallback.AssignedAutoGapSetting.PwSettingsObject, m_SettingsList, objCallback.AssignedAutoGapSetting.Scope);
                 //Update the last date where a gap has been sent for it
                 objCallback.AssignedAutoGapSetting.SetLastAutoGapDate(true);

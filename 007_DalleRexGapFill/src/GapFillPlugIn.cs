@@ -138,7 +138,7 @@ namespace DalleRex.GapFill
 			foreach (Gaps gaps in e.gapList)
 			{
 				m_Host.Message(string.Format("Fill gaps request for {0} taken by {1}, {2} messages sent; {3}",
-					((BasePWObject)e.sitePWObject).Name, takenBy.Count > 0 ? string.Join(", ", takenBy.ToArray()) : "no logger plug-in",
+					e.sitePWObject.Name, takenBy.Count > 0 ? string.Join(", ", takenBy.ToArray()) : "no logger plug-in",
 					e.messagesSent, Describe(gaps)));
 			}
 		}
