@@ -1,6 +1,6 @@
 // Stand-in for a PrimeLog logger (the device at the other end of the COM port or the modem
 // call). It listens on a TCP port of 127.0.0.1 and answers the PrimeLog wire protocol of
-// 015_DalleRexPrimeLogComms: frames of [length, address, address, command, payload..., checksum],
+// DalleRex.PrimeLogComms: frames of [length, address, address, command, payload..., checksum],
 // answered by [length, command, status, payload..., checksum]. It keeps what it is programmed
 // with (host blocks, logging functions, triggers, phone numbers, conversion table, clock),
 // answers reads with it, and serves logged data and events made up from those settings.
