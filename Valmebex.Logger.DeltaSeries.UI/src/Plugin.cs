@@ -1806,8 +1806,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
                         {
                             // Explicit FTP address and credentials from the request take priority
                             // over the logger's stored FTP settings.
-                            string url = e.Logger.Config.FTPConfiguration.FTPServerUrl.Value;
-                            Uri address = e.FTPAddress ?? new Uri(url.StartsWith("ftp://") ? url : "ftp://" + url);
+                            Uri address = e.FTPAddress ?? ViewModels.FTPDetailsViewModel.ToFtpUri(e.Logger.Config.FTPConfiguration.FTPServerUrl.Value);
                                 
                             object[] args = new object[]
                             {

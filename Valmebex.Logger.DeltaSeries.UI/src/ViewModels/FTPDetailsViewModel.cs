@@ -217,8 +217,15 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
 
         public Uri GetFTPUri()
         {
-            // Builds an ftp URI from the address, adding the ftp scheme when it is not already present.
-            string URL = FtpAddress;
+            return ToFtpUri(FtpAddress);
+        }
+
+        /// <summary>
+        /// Builds an ftp URI from an address, adding the ftp scheme when it is not already present.
+        /// </summary>
+        internal static Uri ToFtpUri(string address)
+        {
+            string URL = address;
             if (!URL.StartsWith("ftp://"))
             {
                 URL = "ftp://" + URL;
