@@ -236,6 +236,10 @@ namespace DalleRex.Tests
 			typeof(Plugin).GetMethod("SaveLoggerConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_PlugIn, new object[] { tray.Logger.Config });
 
 			Assert.Equal("07700900999", Site("East Reservoir").PhoneNumber);
+
+			// A name with a comma is refused and the one before it kept.
+			tray.Name = "East, Reservoir";
+			Assert.Equal("East Reservoir", tray.Logger.Config.SiteName);
 		}
 
 		[Fact]

@@ -188,6 +188,14 @@ namespace DalleRex.Tests
 			Assert.Equal(new[] { "\"TEXT\",\"Alarm Status:Alarm\"", "\"TEXT\",\"Device Type:PR\"", "\"TEXT\",\"Device Number:1234\"", "\"TEXT\",\"Point Type:A\"",
 				"\"TEXT\",\"Point Number:0001\"", "\"TEXT\",\"Description:D1a High To\"", "\"TEXT\",\"Alarm Time:01/01/24,00:20:00\"", "\"TEXT\",\"Priority:P3\"" },
 				Output(@"SLA/PR1234-A0001-\d{8}-\d{6}\.sla"));
+
+			// A disable file says so in its status and holds no readings.
+			foreach (string file in Directory.GetFiles(m_Out, "*.sli", SearchOption.AllDirectories))
+				File.Delete(file);
+			syvaVia.FileActionProperty = FileAction.Disable;
+			Export(syvaVia, Site, T0, T0.AddMinutes(30));
+			string[] disable = Output(@"SLI/PR1234-A0001-\d{8}-\d{6}\.sli");
+			Assert.Equal(new[] { "\"TEXT\",\"Signal Status:Disable\"", "\"TEXT\",\"Point Type:A\"" }, new[] { disable[1], disable.Last() });
 		}
 
 		[Fact]

@@ -153,6 +153,11 @@ namespace DalleRex.Tests
 			a1.GetCustomChannelInfo("getreportcontrols", ref report);
 			a1.GetCustomChannelInfo("getreportcontrols", ref report);
 			Assert.Equal(2.5f, a1.objAnalogueSensor.Sensor.PCAL);
+
+			// Saved again as it was loaded, the configuration keeps its one event.
+			Assert.True(m_DataBase.SetConfigData(config));
+			config = (PrimeLogConfig)m_DataBase.GetConfigData(site, false);
+			Assert.Single(((LoggingFunctionConfig)((PrimeLogChannelConfig)config.Channels[2]).LoggingFunctions[0]).Events);
 		}
 
 		[Fact]
@@ -189,11 +194,27 @@ namespace DalleRex.Tests
 			Assert.True(ProgramForm.SaveConfig(null, logger, Language, m_DataBase, false, false));
 			m_AutoDial.Objects.Add(new AutoDialObject("South", ObjectType.Site));
 			m_AutoDial.Objects.Add(new AutoDialObject("Gone", ObjectType.Site));
+			// A site without a phone number ends the round unread, in its failure report.
+			Assert.True(ProgramForm.SaveConfig(null, Configure(new Logger(m_Modem), "East"), Language, m_DataBase, false, false));
+			m_AutoDial.Objects.Add(new AutoDialObject("East", ObjectType.Site));
+			string[] failed = null;
+			Timer close = new Timer { Interval = 200 };
+			close.Tick += delegate
+			{
+				foreach (ListMsgBox box in Application.OpenForms.OfType<ListMsgBox>().ToArray())
+				{
+					failed = box.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+					box.Close();
+				}
+			};
+			close.Start();
 
 			typeof(PWAutoDial).GetMethod("RunAutoDial", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_AutoDial, new object[] { null });
+			close.Stop();
 
 			Assert.Equal(96, m_DataBase.GetLoggedData(Node("South", "Digital 1a Average")).NumPoints);
-			Assert.Equal(new string[] { "South" }, Array.ConvertAll(m_AutoDial.Objects.ToArray(), o => o.ToString()));
+			Assert.Equal("East", failed.Last());
+			Assert.Equal(new string[] { "East", "South" }, Array.ConvertAll(m_AutoDial.Objects.ToArray(), o => o.ToString()));
 			Assert.Contains(ActivityFile.Instance.ReadLog(), line => line[1] == "TransferComplete" && line[2] == "South" && line[3] == NUMBER);
 		}
 
@@ -336,6 +357,9 @@ namespace DalleRex.Tests
 			VolumeUnit cubicMetres = new VolumeUnit(VolumeUnit.Units.m3);
 			Assert.Equal(35.3147, cubicMetres.ConvertTo(1, new VolumeUnit(VolumeUnit.Units.ft3)), 4);
 			Assert.Equal(264.1721, cubicMetres.ConvertTo(1, new VolumeUnit(VolumeUnit.Units.USgal)), 4);
+			// Flow and time units follow the same rule.
+			Assert.Equal(86.4, new FlowUnit(new DataUnitsType(DataUnitsEnum.m3PerDay)).ConvertTo(86.4, new FlowUnit(FlowUnit.Units.m3perday)), 6);
+			Assert.Equal(3600, new TimeUnit(TimeUnit.eType.hours).ConvertTo(1, new TimeUnit(TimeUnit.eType.seconds)), 6);
 		}
 
 		/// <summary>The link of a test straight to the simulated logger.</summary>

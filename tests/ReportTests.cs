@@ -258,6 +258,29 @@ namespace DalleRex.Tests
 			Assert.Equal("2.1", ((TextBox)((LoggerInformation)pages.Pages[1]).m_arCustomTextBoxes[0]).Text);
 			Assert.Equal(new[] { typeof(ChannelDetailsControl), typeof(LoggingFunctionDetailsControl), typeof(EventDetailsControl) },
 				pages.GetCategoryPages("A1 Flow").Cast<Control>().Select(c => c.GetType()));
+
+			// The events of a channel's second logging function, two each, add to its printed height.
+			int[] heights = new int[2];
+			for (int functions = 1; functions <= 2; functions++)
+			{
+				ReportConfig config = new ReportConfig { SiteName = "Reservoir" };
+				ChannelConfig channel = new ChannelConfig(config) { ID = "A1", Description = "Flow" };
+				for (int i = 0; i < functions; i++)
+				{
+					LoggingFunctionConfig function = new LoggingFunctionConfig(channel) { DataInterval = TimeSpan.FromMinutes(15) };
+					function.Events.AddRange(new[] { new EventConfig(function), new EventConfig(function) });
+					channel.LoggingFunctions.Add(function);
+				}
+				config.Channels.Add(channel);
+				m_Db.SetConfigData(config);
+				form.Close();
+				Report(m_Reports[5], "Reservoir");
+				form = Singleton.Instance.FormTop.MdiChildren.OfType<SiteConfigForm>().Single();
+				using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1))
+					heights[functions - 1] = (int)form.GetType().GetMethod("DrawChannelDetails", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(form, new object[] { System.Drawing.Graphics.FromImage(bitmap), new System.Drawing.Rectangle(0, 0, 800, 1000), 0, "A1 Flow", true });
+			}
+			Assert.True(heights[1] > heights[0]);
 		}
 
 		[Fact]

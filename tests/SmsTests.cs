@@ -27,13 +27,19 @@ namespace DalleRex.Tests
 	public class SmsHandlerPlug : FakePlug, IATSMSClient
 	{
 		public string Type = "TestLogger", Pattern = "^#";
-		public bool Result = true;
+		public bool Result = true, Throws;
 		public List<string> Processed = new List<string>();
 		public override string PlugID { get { return "Handler" + Type; } }
 		public override bool Exec(PlugCmd cmd) { cmd.ArgOut = this; return cmd.Cmd == "atsmsserviceplugin"; }
 		public string GetSMSType() { return Type; }
 		public bool CanProcessSMSMessage(string message) { return Regex.IsMatch(message, Pattern); }
-		public bool ProcessSMSMessage(string id, string phoneNumber, byte[] message, DateTime time) { Processed.Add(Encoding.ASCII.GetString(message)); return Result; }
+		public bool ProcessSMSMessage(string id, string phoneNumber, byte[] message, DateTime time)
+		{
+			Processed.Add(Encoding.ASCII.GetString(message));
+			if (Throws)
+				throw new InvalidOperationException("Unreadable report");
+			return Result;
+		}
 		public event EventHandler<SendMessageEventArgs> SendMessage;
 
 		public bool Send(string phoneNumber, string text)
@@ -186,6 +192,12 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void BinaryMessageFromAModemLeavesItsLineEndsOut()
+		{
+			Assert.Equal(new byte[] { 0x0A, 0x1B }, new SMSMessage("Logger", "+447700900123", "0A1B\n\n", null, DateTime.Now, true).BinaryMessage);
+		}
+
+		[Fact]
 		public void ExpiryFiresWhenThePeriodIsSetAfterSubscribing()
 		{
 			SMSMessage sms = new SMSMessage("+447700900123", "#ping");
@@ -262,6 +274,14 @@ namespace DalleRex.Tests
 			WaitFor(() => Status(reply) == ATSMSMessage.MessageStatus.Processed);
 			Assert.Equal(new[] { "!CV=1" }, xilog.Processed);
 			Assert.Equal("XiLog", m_Service.Messages.Find(m => m.ID == reply.ID).LoggerType);
+
+			// One the handler fails on is left Received for the next start, and no other handler gets it.
+			wmr.Throws = true;
+			ATSMSMessage failed = m_Service.Receive("+447700900001", "!CV=2");
+			m_Service.Receive("+447700900001", "!CV=3");
+			WaitFor(() => wmr.Processed.Contains("!CV=3"));
+			Assert.Equal(new[] { "!CV=1" }, xilog.Processed);
+			Assert.Equal(ATSMSMessage.MessageStatus.Received, Status(failed));
 		}
 
 		[Fact]

@@ -233,6 +233,21 @@ namespace DalleRex.Tests
 			Assert.True(((IPlugBI)m_PlugIn).Exec(new PlugCmd(null, "WMR", "executephonenumber", new PhoneNumberReturnObject((int)WmrPlugIn.FormID.Readback, siteB))));
 			ReadbackForm form = Singleton.Instance.FormTop.MdiChildren.OfType<ReadbackForm>().Single();
 			Assert.True(((RadioButton)form.Controls.Find("radioChannelB", true)[0]).Checked);
+
+			// Cancel on the form's progress dialog stops a readback over the cable after the day it is reading.
+			WmrDataManager manager = (WmrDataManager)typeof(ReadbackForm).GetField("m_objWmrDataManger", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			List<string> read = new List<string>();
+			manager.ProgressBarUpdate += delegate(object sender, Valmebex.Logger.SMS.Internet.ProgressBarUpdateEventArgs e)
+			{
+				if (e.ProgressType == Valmebex.Logger.SMS.Internet.enProgressType.Text)
+				{
+					read.Add(e.ProgressValue);
+					typeof(ReadbackForm).GetMethod("m_frmProgress_evtCancel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+				}
+			};
+			using (WmrLogger logger = Cable())
+				manager.ReadBackWMRLocal(null, logger, false, Day.AddDays(-3), Day.AddDays(-2));
+			Assert.Equal(new[] { "MILL LANE", "MILL LANE B" }, read.Select(r => r.Substring(0, r.LastIndexOf(' '))));
 		}
 
 		[Fact]

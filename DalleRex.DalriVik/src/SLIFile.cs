@@ -101,9 +101,7 @@ namespace DalleRex.DalriVik
 
 						objStreamWriter.WriteLine(HeaderInformation(m_objResourceManager.GetString("srTitle"), m_strTitle));
 
-						// Disable is written as Enable in the status line, while the data-block
-						// check further down still skips values for Disable.
-						objStreamWriter.WriteLine(HeaderInformation(m_objResourceManager.GetString("srSignalStatus"), m_enFileAction == FileAction.Disable ? FileAction.Enable.ToString() : m_enFileAction.ToString()));
+						objStreamWriter.WriteLine(HeaderInformation(m_objResourceManager.GetString("srSignalStatus"), m_enFileAction.ToString()));
 
 						objStreamWriter.WriteLine(HeaderInformation(m_objResourceManager.GetString("srSiteName"), m_strSiteName));
 

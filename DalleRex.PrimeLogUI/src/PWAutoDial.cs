@@ -544,6 +544,9 @@ namespace DalleRex.PrimeLogUI
 						if (objLoggerConfig.PhoneNumber == "")
 						{
 							m_Activity.SaveLog(objLoggerConfig.SiteName, objLoggerConfig.PhoneNumber, enActivityMessage.NoPhoneNumber);							
+							// The site counts as finished and is not dialled again this round.
+							objAutoDialObject.Retries = PWAutoDial.MaxRetries + 1;
+							CompletedAutoDials++;
 							return objSelectedLogger;
 						}
 						else

@@ -543,12 +543,13 @@ namespace DalleRex.Reporting
             
             TreeNode tnCategory = propertiesControl1.GetCategoryNode(strChannelDesc);
 
-            TreeNode tnEventCategory = propertiesControl1.GetCategoryNode(
-                resourceManager.GetString("srEventDetails"), tnCategory);
-            // Multi-event functions keep their events in a subcategory. Those events are appended
-            // after the channel's own pages, so all of a channel's events are laid out together.
-            if (tnEventCategory != null)
+            // Multi-event functions keep their events in a subcategory each, all of one name.
+            // Those events are appended after the channel's own pages, so all of a channel's
+            // events are laid out together.
+            foreach (TreeNode tnEventCategory in tnCategory.Nodes)
             {
+                if (!(tnEventCategory.Tag is ArrayList) || tnEventCategory.Text != resourceManager.GetString("srEventDetails"))
+                    continue;
                 ArrayList pages = propertiesControl1.GetCategoryPages(
                     resourceManager.GetString("srEventDetails"), tnEventCategory);
                 foreach(Control objControl in pages)

@@ -611,7 +611,7 @@ namespace Valmebex.ATSMSServicePlugIn {
 
 			// A message goes to the first handler whose CanProcessSMSMessage accepts it and whose
 			// ProcessSMSMessage takes it; a declined message (another family's, or a reply the
-			// handler does not know) or a throw moves on to a later handler.
+			// handler does not know) moves on to a later handler. A throw ends the search.
 			lock (m_SMSLoggerClients) {
 				foreach (IATSMSClient smsClient in m_SMSLoggerClients) {
 					if (smsClient.CanProcessSMSMessage(msg.Message)) {
@@ -631,10 +631,9 @@ namespace Valmebex.ATSMSServicePlugIn {
 
 						doSave = true;
 
-						// The status defaults to Processed, so when ProcessSMSMessage throws, the
-						// finally block still reports Processed to the service and the message is
-						// not offered again on the next start.
-						ATSMSMessage.MessageStatus msgStatus = ATSMSMessage.MessageStatus.Processed;
+						// When ProcessSMSMessage throws, the finally block reports the message as
+						// still Received, so it is offered again on the next start.
+						ATSMSMessage.MessageStatus msgStatus = ATSMSMessage.MessageStatus.Received;
 						
 						try {
 							if (smsClient.ProcessSMSMessage(msg.ID, msg.PhoneNumber, msgBytes, msg.DateTime)) {
@@ -645,6 +644,7 @@ namespace Valmebex.ATSMSServicePlugIn {
 						} 
 						catch (Exception ex) {
 							m_Host.ErrorMessage(msg.PhoneNumber + " : " + ex.Message);
+							break;
 						} 
 						finally {
 							if (IsArchive) {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DalleRex.PlugIn;
 using Valmebex.Logger.DeltaSeries.UI.View;
+using Valmebex.MVVM;
 using Valmebex.UILibrary.Wpf;
 
 namespace Valmebex.Logger.DeltaSeries.UI
@@ -186,13 +187,13 @@ namespace Valmebex.Logger.DeltaSeries.UI
         /// </summary>
         /// <param name="header">The header.</param>
         /// <param name="content">The content.</param>
-        /// <returns></returns>
+        /// <returns>The button chosen; None when the dialog closed without one. Blocks until
+        /// answered: not for the panel's own thread.</returns>
         public Valmebex.UILibrary.Wpf.DialogResult ShowDialogMessage(object header, object content)
         {
-            // Whatever the user chooses is not returned; the caller always gets a new, default
-            // DialogResult.
-            m_ControlPanel.Controller.ShowDialog(header, content);
-            return new Valmebex.UILibrary.Wpf.DialogResult();
+            DialogViewModel dialog = new DialogViewModel(content, header, DialogButtonFactory.GetOk());
+            m_ControlPanel.Controller.ShowDialog(dialog);
+            return (dialog.Wait() as Valmebex.UILibrary.Wpf.DialogResult?) ?? Valmebex.UILibrary.Wpf.DialogResult.None;
         }
 
         #region Fields

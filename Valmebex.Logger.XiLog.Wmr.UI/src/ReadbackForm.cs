@@ -384,7 +384,8 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 					m_frmProgress.Title = resourceManager.GetString("srReadback");
                     
 					// The worker must be started before ShowDialog, because ShowDialog blocks this
-					// handler until the dialog is closed by ProgressCloseDelegate or by cancel.
+					// handler until ProgressCloseDelegate closes the dialog as the worker ends
+					// (after a cancel too).
 					this.ReadbackLogger(true);					
 					
 					m_frmProgress.ShowDialog(this);
@@ -509,16 +510,12 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
         }
 
         /// <summary>
-        /// Detaches the handler before closing, so a further cancel from this same form does not
-        /// call CloseEx again.
+        /// Stops the readback after the day it is reading; the worker then closes the dialog, so
+        /// the form and its button wait for it.
         /// </summary>
         private void m_frmProgress_evtCancel()
         {
-            if (m_frmProgress != null)
-            {
-                m_frmProgress.evtCancel -= new Valmebex.Utilities.ProgressForm.Cancel(m_frmProgress_evtCancel);
-                m_frmProgress.CloseEx();
-            }
+            m_objWmrDataManger.Cancel = true;
         }
 #endregion
     }

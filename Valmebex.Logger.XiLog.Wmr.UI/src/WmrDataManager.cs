@@ -39,6 +39,9 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 
 		public event ProgressBarUpdateEventHandler ProgressBarUpdate;
 
+		/// <summary>Set (from any thread) to stop a readback over the cable.</summary>
+		public volatile bool Cancel;
+
 		private static ResourceManager resourceManager = new ResourceManager("XiLog.Wmr.UI.Languages.Language", Assembly.GetExecutingAssembly());
 		private static readonly TimeSpan INTERVAL = _10BitWMRMessageResponseEventArgs.Interval;
 
@@ -293,10 +296,12 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 		/// <summary>
 		/// Reads the logged data of the reader on the cable, of every day it holds or of the days
 		/// from the start to the end, and saves it to the sites the reader names: channel A's (and
-		/// B's of a bi-directional meter) to site A, B's of independent meters to site B.
+		/// B's of a bi-directional meter) to site A, B's of independent meters to site B. Cancel
+		/// stops it after the day it is reading.
 		/// </summary>
 		public void ReadBackWMRLocal(Form a_objOwner, WmrLogger a_objLogger, bool a_blnReadAll, DateTime a_dtStart, DateTime a_dtEnd)
 		{
+			Cancel = false;
 			Connect(a_objOwner, a_objLogger);
 			try
 			{
@@ -312,7 +317,7 @@ namespace Valmebex.Logger.XiLog.Wmr.UI
 				}
 				Progress(enProgressType.Max, ((a_dtEnd.Date - a_dtStart.Date).Days + 1) * count);
 				int saved = 0;
-				for (DateTime day = a_dtStart.Date; day <= a_dtEnd.Date; day = day.AddDays(1))
+				for (DateTime day = a_dtStart.Date; day <= a_dtEnd.Date && !Cancel; day = day.AddDays(1))
 				{
 					for (int channel = 0; channel < count; channel++)
 					{

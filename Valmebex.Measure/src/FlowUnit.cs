@@ -306,6 +306,7 @@ public class FlowUnit : Unit
 				units = Units.m3perhour;
 				break;
 			case DataUnitsEnum.m3PerDay:
+				units = Units.m3perday;
 				break;
 			case DataUnitsEnum.cm3PerMinute:
 				break;

@@ -1,7 +1,7 @@
 namespace Valmebex.Measure
 {
 /// <summary>
-/// Time units. Each base value is the number of seconds in one unit, for example 3600 for hours.
+/// Time units. Each base value is the number of units in one second, for example 1/3600 for hours.
 /// </summary>
 public class TimeUnit : Unit 
 {
@@ -28,19 +28,19 @@ public class TimeUnit : Unit
 					M_ResourceManager.GetString("srMinutes"), 
 					M_ResourceManager.GetString("srm"),
 					eType.minutes,
-					60
+					1.0 / 60
 					),
 			new TimeUnit(
 					M_ResourceManager.GetString("srHours"), 
 					M_ResourceManager.GetString("srh"),
 					eType.hours,
-					3600
+					1.0 / 3600
 					),
 			new TimeUnit(
 					M_ResourceManager.GetString("srDays"), 
 					M_ResourceManager.GetString("srd"),
 					eType.days,
-					24 * 3600
+					1.0 / (24 * 3600)
 					)
 		};
 		M_Instances.Add(typeof(TimeUnit).Name, units);

@@ -338,7 +338,7 @@ namespace Valmebex.SMSMessaging
 			for (intEndJunkCount = 0; (strPDUData.Length > 0 && strPDUData[strPDUData.Length - 1 - intEndJunkCount] == '\n'); intEndJunkCount++);
 
 			byte b = 0;
-			byte[] buffer = new byte[strPDUData.Length / 2];
+			byte[] buffer = new byte[(strPDUData.Length - intEndJunkCount) / 2];
 			Array.Clear(buffer, 0, buffer.Length);
 
 			int i;

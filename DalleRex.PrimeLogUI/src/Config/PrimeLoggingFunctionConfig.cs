@@ -74,7 +74,8 @@ namespace DalleRex.PrimeLogUI.Config {
             // of 90 gives 00:01:30.
             DataInterval = new TimeSpan(0, 0, 0, (int)PLUtility.Instance.IndexToMeasInt(LoggerDataObject.MeasurementInterval));
             // Only the first three mEvent slots are copied, and NONE slots produce no event
-            // config. Each non-empty slot appends a config, so Events grows on every save.
+            // config. Events is made anew from them on each save.
+            Events.Clear();
             for(enEventNum enSetNum=0; (int)enSetNum < 3;enSetNum++) {
                 evt = LoggerDataObject.mEvent[(int)enSetNum];
                 if(evt.EventType != enEventType.NONE) {

@@ -79,6 +79,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
               AfterValidation = false;
             }
           }
+          else
+            AfterValidation = false;
         }
         if (!m_IsPopulating)
         {
