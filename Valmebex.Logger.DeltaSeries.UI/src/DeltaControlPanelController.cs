@@ -96,10 +96,12 @@ namespace Valmebex.Logger.DeltaSeries.UI
             ControlPanelViewModel.DisplayDialog(dialog);
         }
 
-        /// <summary>Shows content under a header with an OK button.</summary>
-        public void ShowDialog(object header, object content)
+        /// <summary>Shows content under a header with an OK button; gives the dialog shown.</summary>
+        public DialogViewModel ShowDialog(object header, object content)
         {
-            ShowDialog(new DialogViewModel(content, header, DialogButtonFactory.GetOk()));
+            DialogViewModel dialog = new DialogViewModel(content, header, DialogButtonFactory.GetOk());
+            ShowDialog(dialog);
+            return dialog;
         }
 
         /// <summary>

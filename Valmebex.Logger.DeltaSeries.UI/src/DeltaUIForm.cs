@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DalleRex.PlugIn;
 using Valmebex.Logger.DeltaSeries.UI.View;
-using Valmebex.MVVM;
 using Valmebex.UILibrary.Wpf;
 
 namespace Valmebex.Logger.DeltaSeries.UI
@@ -191,9 +190,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
         /// answered: not for the panel's own thread.</returns>
         public Valmebex.UILibrary.Wpf.DialogResult ShowDialogMessage(object header, object content)
         {
-            DialogViewModel dialog = new DialogViewModel(content, header, DialogButtonFactory.GetOk());
-            m_ControlPanel.Controller.ShowDialog(dialog);
-            return (dialog.Wait() as Valmebex.UILibrary.Wpf.DialogResult?) ?? Valmebex.UILibrary.Wpf.DialogResult.None;
+            return (m_ControlPanel.Controller.ShowDialog(header, content).Wait() as Valmebex.UILibrary.Wpf.DialogResult?) ?? Valmebex.UILibrary.Wpf.DialogResult.None;
         }
 
         #region Fields
