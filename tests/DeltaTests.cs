@@ -290,6 +290,18 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void StartImmediatelyTickedAgainAfterAnUntickGivesBackTheSameStart()
+		{
+			LoggerInformationTray tray = new LoggerInformationTray(new DeltaLogger(), new SynchronousContext());
+			DateTime start = DateTime.Today.AddDays(3).AddHours(15);
+			tray.LoggingStartDate = start.Date;
+			tray.LoggingStartTime = start;
+			foreach (bool tick in new[] { true, false, true, false })
+				tray.StartImmediatly = tick;
+			Assert.Equal(start, tray.LoggingStartDate.Date + tray.LoggingStartTime.TimeOfDay);
+		}
+
+		[Fact]
 		public void SiteIdTypedUnderAMaskIsStoredMasked()
 		{
 			LoggerInformationTray tray = new LoggerInformationTray(new DeltaLogger(), new SynchronousContext());

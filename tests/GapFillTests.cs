@@ -123,6 +123,16 @@ namespace DalleRex.Tests
 			Assert.Equal(new string[] { "00:15-00:30", "00:30-00:45", "00:45-01:00" }, Periods(gaps));
 			// The logger's own section of the setup file is kept beside the gap section.
 			Assert.Equal("0123", ((DataBaseTests.TestConfig)m_DataBase.GetConfigData(Site, typeof(DataBaseTests.TestConfig))).PhoneNumber);
+
+			// A derived site's flow is made from its sources: it is not checked.
+			m_DataBase.SetConfigData(new Valmebex.DerivedSite.DerivedSiteConfig { SiteName = "Sum" });
+			LoggingFunction sum = new LoggingFunction("Sum Flow", "Sum", LoggingFunctionEnum.Flow, ReadingsTypeEnum.Average, DataUnitsEnum.lPerSecond, Quarter);
+			sum.AddLoggedDataBlock(Day, new double[] { 1, LoggingFunction.NO_VALUE, 2 }, DataUnitsEnum.lPerSecond);
+			m_DataBase.AddLoggingFunction(sum);
+			Click(0);
+			PWObject derived = m_DataBase.FindObject("Sum", ObjectType.Site, null, false);
+			Assert.True(derived.IsDerivedSite);
+			Assert.Null(m_DataBase.GetConfigData(derived, typeof(GapFillConfig)));
 		}
 
 		[Fact]

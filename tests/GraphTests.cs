@@ -186,6 +186,16 @@ namespace DalleRex.Tests
 			Assert.Equal(fullStart, axis.StartTime);
 			Assert.Equal(fullFinish, axis.FinishTime);
 
+			// Laid out in landscape, the bands left and right of the scale axes pan the scale.
+			window.Orientation = GraphOrientation.Landscape;
+			using (Graphics g = window.CreateGraphics())
+				window.UpdateGraphRectangle(g, window.ClientRectangle, false);
+			window.UpdateMouseCursor(new Point(window.TopRectangle.X + 1, window.TopRectangle.Y + 1));
+			Assert.Equal(PanDirection.pdTop, window.Pan);
+			window.UpdateMouseCursor(new Point(window.BottomRectangle.X + 1, window.BottomRectangle.Bottom - 1));
+			Assert.Equal(PanDirection.pdBottom, window.Pan);
+			window.Orientation = GraphOrientation.Portrait;
+
 			ComboBox range = Find<ComboBox>(Form(), "cboTimeScale");
 			Assert.Equal(5, range.Items.Count);
 			range.SelectedIndex = 2;

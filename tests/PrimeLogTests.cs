@@ -161,6 +161,41 @@ namespace DalleRex.Tests
 		}
 
 		[Fact]
+		public void ASavedConfigurationKeepsItsLookupTableAndPumpFlowThroughLoadAndSave()
+		{
+			Logger logger = Configure(new Logger(m_Serial), "Weir");
+			logger.LoggChannel[2].AnaSensor.ApplicationInt = enAnaApp.LookupTable;
+			LookupTable table = new LookupTable { Entries = 2 };
+			table.Height[0] = 0.1f; table.Flow[0] = 5;
+			table.Height[1] = 0.4f; table.Flow[1] = 30;
+			logger.LoggChannel[2].AnaSensor.Application = table;
+			Assert.True(ProgramForm.SaveConfig(null, logger, Language, m_DataBase, false, false));
+			// The pump's flow as a file of litres per second gives it: 10 l/s.
+			string file = Path.Combine(m_Folder, "Weir", "Weir.setup.xml");
+			System.Xml.XmlDocument setup = new System.Xml.XmlDocument();
+			setup.Load(file);
+			System.Xml.XmlElement pump = (System.Xml.XmlElement)setup.SelectSingleNode("//Pump");
+			pump.SetAttribute("FlowRate", "10");
+			pump.SetAttribute("FlowRateUnits", DataUnitsEnum.LitresPerSec.ToString());
+			setup.Save(file);
+
+			PWObject site = m_DataBase.FindObject("Weir", ObjectType.Site, null, true);
+			for (int save = 0; save < 2; save++)
+			{
+				PrimeLogConfig config = (PrimeLogConfig)m_DataBase.GetConfigData(site, false);
+				Logger loaded = new Logger();
+				loaded.SetLoggerType(config.LoggerObject.LoggerType);
+				Assert.True(config.GetSettings(ref loaded));
+				LookupTable read = (LookupTable)loaded.LoggChannel[2].AnaSensor.Application;
+				Assert.Equal(2, read.Entries);
+				Assert.Equal(new[] { 0.1f, 0.4f }, read.Height.Take(2).ToArray());
+				Assert.Equal(new[] { 5f, 30f }, read.Flow.Take(2).ToArray());
+				Assert.Equal(0.01f, ((Pump)loaded.LoggChannel[3].DigSensor.Application).FlowRate, 5);
+				Assert.True(m_DataBase.SetConfigData(config));
+			}
+		}
+
+		[Fact]
 		public void ARainGaugeOnDigital1aGetsItsOwnEventBlockBesideTheLoggingStartedEvent()
 		{
 			Logger logger = Configure(new Logger(m_Serial), "West");
@@ -197,6 +232,13 @@ namespace DalleRex.Tests
 			// A site without a phone number ends the round unread, in its failure report.
 			Assert.True(ProgramForm.SaveConfig(null, Configure(new Logger(m_Modem), "East"), Language, m_DataBase, false, false));
 			m_AutoDial.Objects.Add(new AutoDialObject("East", ObjectType.Site));
+			// A logger this program never programmed is not dialled again on the pass after "Gone" is dropped.
+			Logger dam = Configure(new Logger(m_Modem), "Dam");
+			dam.ThisPhoneNumber = "01515550199";
+			Assert.True(ProgramForm.SaveConfig(null, dam, Language, m_DataBase, false, false));
+			m_AutoDial.Objects.Add(new AutoDialObject("Dam", ObjectType.Site));
+			// The schedule's start is days past: the next one is the first still to come.
+			m_AutoDial.StartTime = DateTime.Now.AddDays(-3).AddMinutes(5);
 			string[] failed = null;
 			Timer close = new Timer { Interval = 200 };
 			close.Tick += delegate
@@ -213,8 +255,10 @@ namespace DalleRex.Tests
 			close.Stop();
 
 			Assert.Equal(96, m_DataBase.GetLoggedData(Node("South", "Digital 1a Average")).NumPoints);
-			Assert.Equal("East", failed.Last());
-			Assert.Equal(new string[] { "East", "South" }, Array.ConvertAll(m_AutoDial.Objects.ToArray(), o => o.ToString()));
+			Assert.Equal(new[] { "Dam", "East" }, failed.Skip(failed.Length - 2).ToArray());
+			Assert.Equal(new string[] { "Dam", "East", "South" }, Array.ConvertAll(m_AutoDial.Objects.ToArray(), o => o.ToString()));
+			Assert.Single(ActivityFile.Instance.ReadLog(), line => line[2] == "Dam" && line[1] == "Error");
+			Assert.InRange(m_AutoDial.StartTime - DateTime.Now, TimeSpan.Zero, TimeSpan.FromMinutes(6));
 			Assert.Contains(ActivityFile.Instance.ReadLog(), line => line[1] == "TransferComplete" && line[2] == "South" && line[3] == NUMBER);
 		}
 
@@ -303,6 +347,13 @@ namespace DalleRex.Tests
 			DateTime last = new DateTime(2024, 1, 1, 0, 45, 0);
 			Assert.Equal(4, derived.NumPoints);
 			Assert.Equal(4, derived.GetReading(ref last), 6);
+
+			// With no output site nothing is stored, and the window says why instead of "saved".
+			Calculate(LoggingFunctionEnum.DerivedFlow, "", "A");
+			DalleRex.CommonLib.ModelessMessageBox[] boxes = Application.OpenForms.OfType<DalleRex.CommonLib.ModelessMessageBox>().ToArray();
+			Assert.Equal("PrimeCalc", boxes.Last().Text);
+			foreach (Form box in boxes)
+				box.Close();
 		}
 
 		/// <summary>A left click on the grid's cell (row, column 0 = Select), as the mouse gives it.</summary>

@@ -255,7 +255,7 @@ namespace DalleRex.GapFill
 				LoggingFunction lfSelected = m_LocalDatabase.GetLoggedData(a_PWObject);
 				CheckGaps(lfSelected, objGapFillConfig);
 			}
-			else
+			else if (!a_PWObject.IsDerivedSite)
 			{
 				// The Count check only avoids an empty loop; recursion ends at nodes with no
 				// children.

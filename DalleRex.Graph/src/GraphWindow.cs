@@ -1572,10 +1572,14 @@ namespace DalleRex.Graph
 						objScaleAxisSecondary.Position = (m_TimeAxes[0] as TimeAxis).Start + (m_TimeAxes[0] as TimeAxis).Length;
 					}
 
-					LeftRectangle = new System.Drawing.Rectangle(rcGraph.Left, objScaleAxisPrimary.Start, objScaleAxisPrimary.Position, objScaleAxisPrimary.Length);
+					// Left is the band above the scale axes (shown as north), Right the band below
+					// them (south).
+					LeftRectangle = new System.Drawing.Rectangle(objScaleAxisPrimary.Start, rcGraph.Top, objScaleAxisPrimary.Length, objScaleAxisPrimary.Position);
 					RightRectangle = new System.Drawing.Rectangle((m_TimeAxes[0] as TimeAxis).Position, (m_TimeAxes[0] as TimeAxis).Start + (m_TimeAxes[0] as TimeAxis).Length, objScaleAxisPrimary.Length, rcGraph.Height - (m_TimeAxes[0] as TimeAxis).Start - (m_TimeAxes[0] as TimeAxis).Length);
-					TopRectangle = new System.Drawing.Rectangle(0, objScaleAxisPrimary.Position, Width, (m_TimeAxes[0] as TimeAxis).Length);
-					BottomRectangle = new System.Drawing.Rectangle(0, objScaleAxisPrimary.Position, Width, (m_TimeAxes[0] as TimeAxis).Length);
+					// Top and bottom are the bands beside the time range: right of the scale axes
+					// (shown as east) and left of them (shown as west).
+					TopRectangle = new System.Drawing.Rectangle(objScaleAxisPrimary.Start + objScaleAxisPrimary.Length, objScaleAxisPrimary.Position, Width - objScaleAxisPrimary.Start - objScaleAxisPrimary.Length, (m_TimeAxes[0] as TimeAxis).Length);
+					BottomRectangle = new System.Drawing.Rectangle(0, objScaleAxisPrimary.Position, objScaleAxisPrimary.Start, (m_TimeAxes[0] as TimeAxis).Length);
 				}
 				else
 				{ // GraphOrientation.Upright

@@ -324,7 +324,7 @@ namespace DalleRex.PrimeLogUI
 		{
 			// Only sites that are not yet completed and have not used up their retries are
 			// dialled. A site missing from the database is flagged for removal instead.
-			if(objAutoDialObject.Retries <= PWAutoDial.MaxRetries && objAutoDialObject.Completed == false)
+			if(objAutoDialObject.Retries < PWAutoDial.MaxRetries && objAutoDialObject.Completed == false)
 			{
 				objAutoDialObject.StartedCommunications = true;
                 
@@ -488,8 +488,10 @@ namespace DalleRex.PrimeLogUI
 			objNotificationStatus.StatusIcon.Text = resourceManager.GetString("srAutoDialActivated");
             // The next run is one Interval after the previous StartTime, not after now. For
             // example, with a start of 02:00 and a daily interval, the next run is 02:00 the
-            // following day, so the timer delay is 24 hours less the time the round took.
+            // following day, so the timer delay is 24 hours less the time the round took. A start
+            // that is still past moves on by whole intervals, as ActivateAutoDial does.
             StartTime += Interval;
+            while (DateTime.Now > StartTime) StartTime += Interval;
 			// The new StartTime is written to the config file so a restart keeps the schedule.
 			SaveSettings(AutoDialEnabled);  // To save the current time of Autodial start
 			TimeSpan objDiff = this.StartTime - DateTime.Now;
@@ -634,6 +636,10 @@ namespace DalleRex.PrimeLogUI
 			}
 			catch(Exception ex)
 			{
+				// A site already marked completed (its logged data failed to save) still counts
+				// as finished, or the round would wait on it for ever.
+				if (((AutoDialObject)a_objAutoDialObject).Completed)
+					CompletedAutoDials++;
 				if(objSelectedLogger != null)
 					m_Activity.SaveLog(objSelectedLogger.Name, objSelectedLogger.PhoneNumber, ex.Message, enActivityMessage.Error);
 				else

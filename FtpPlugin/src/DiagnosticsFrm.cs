@@ -794,7 +794,7 @@ namespace FtpPlugin
             this.tbInfo.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tbInfo.Location = new System.Drawing.Point(0, 0);
             this.tbInfo.Margin = new System.Windows.Forms.Padding(0);
-            this.tbInfo.MaxLength = 200;
+            this.tbInfo.MaxLength = 2147483647;
             this.tbInfo.Name = "tbInfo";
             this.tbInfo.Size = new System.Drawing.Size(531, 284);
             this.tbInfo.TabIndex = 0;

@@ -571,24 +571,30 @@ namespace Valmebex.ATSMSServicePlugIn {
 		}
 
 		private void GetMessages(object state) {
-			PageInfo unsentPage = new PageInfo(ATSMSMessage.MessageType.Received, 1, int.MaxValue, PageInfo.SortBy.DateTime, true);
-			// The query ORs every registered handler's type (if any) with two more LoggerType
-			// values, then restricts to Status "Received", so messages left unprocessed while
-			// disconnected are picked up. The page size of int.MaxValue fetches them all in one call.
-			List<ATSMSMessage> msgs = m_Client.GetMessagesSync(unsentPage, "(" + m_XPathLoggerQuery + 
-                string.Format("{0}{1}\"{2}\"", m_XPathLoggerQuery.Length > 0 ? " or " : "", m_XPathLoggerType, "\r\n    ") + 
-                string.Format(" or {0}\"{1}\") and Status = \"{2}\"", m_XPathLoggerType, "", "Received"));
-			int msgCount = 0;
+			// This runs on the thread pool: a client that disconnects meanwhile is reported, not
+			// left to end the program.
+			try {
+				PageInfo unsentPage = new PageInfo(ATSMSMessage.MessageType.Received, 1, int.MaxValue, PageInfo.SortBy.DateTime, true);
+				// The query ORs every registered handler's type (if any) with two more LoggerType
+				// values, then restricts to Status "Received", so messages left unprocessed while
+				// disconnected are picked up. The page size of int.MaxValue fetches them all in one call.
+				List<ATSMSMessage> msgs = m_Client.GetMessagesSync(unsentPage, "(" + m_XPathLoggerQuery + 
+                    string.Format("{0}{1}\"{2}\"", m_XPathLoggerQuery.Length > 0 ? " or " : "", m_XPathLoggerType, "\r\n    ") + 
+                    string.Format(" or {0}\"{1}\") and Status = \"{2}\"", m_XPathLoggerType, "", "Received"));
+				int msgCount = 0;
 
-            if (m_Client.Connected) {
-                msgs.ForEach(delegate(ATSMSMessage msg) {
-                    if (SaveMessage(msg, false, string.Empty)) {
-                        msgCount++;
-                    }
-                });
-            } else {
-                ShowServiceNotFoundDialog();
-            }
+                if (m_Client.Connected) {
+                    msgs.ForEach(delegate(ATSMSMessage msg) {
+                        if (SaveMessage(msg, false, string.Empty)) {
+                            msgCount++;
+                        }
+                    });
+                } else {
+                    ShowServiceNotFoundDialog();
+                }
+			} catch (Exception ex) {
+				Error(ex);
+			}
 		}
 
 		private bool CheckValidLoggerType(string msgLoggerType) {

@@ -237,7 +237,7 @@ namespace Valmebex.Logger.DeltaSeries.UI
             function.Type = averageLog.Type;
 
             // The totaliser is stored here only for digital channels. For other channel types it
-            // is returned unsaved, and SaveLoggedData(ReadLogDataFile) stores it with the average.
+            // is returned unsaved, and the SaveLoggedData that asked for it stores it.
             if (channel.ChannelType == ChannelType.Digital)
             {
                 (Host.GetAppInfo().Database as DataBase).AddLoggingFunction(function);
@@ -505,6 +505,11 @@ namespace Valmebex.Logger.DeltaSeries.UI
                 && smsMessage.HasTotaliser)
             {
                 totaliser = SaveTotaliser(logger, smsMessage.ChannelNumber, function, smsMessage.TotaliserValue, smsMessage.TotaliserUnits);
+                // SaveTotaliser stores only a digital channel's totaliser; the others are stored here.
+                if (totaliser != null && smsMessage.ChannelNumber.ChannelType != ChannelType.Digital)
+                {
+                    database.AddLoggingFunction(totaliser);
+                }
             }
 
             // The end time is the timestamp plus one interval for each value, as in the file path.

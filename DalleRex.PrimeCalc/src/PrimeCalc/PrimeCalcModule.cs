@@ -209,9 +209,9 @@ namespace DalleRex.PrimeCalc
                     ModelessMessageBox.Show(resourceManager.GetString("srSaved"), resourceManager.GetString("srCalculationSaved"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                //do nothing
+                ModelessMessageBox.Show(ex.Message, resourceManager.GetString("srPrimeCalc"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -1180,7 +1180,8 @@ namespace DalleRex.PrimeCalc
             }
             catch
             {
-                //do nothing
+                // Calculate shows the failure instead of its saved message.
+                throw;
             }
         }
 

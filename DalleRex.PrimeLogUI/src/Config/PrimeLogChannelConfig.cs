@@ -162,7 +162,8 @@ namespace DalleRex.PrimeLogUI.Config
                     XmlElement objPumpElement = objLoggerConfigElement.AppendChild
                         (XMLDocument.CreateElement ("Pump")) as XmlElement;
                     objPumpElement.SetAttribute ("FlowRate", objPump.FlowRate.ToString ());
-                    objPumpElement.SetAttribute ("FlowRateUnits", objPump.FlowRateUnits.ToString());
+                    // FlowRate is held in cubic metres per second, whatever units it was read in.
+                    objPumpElement.SetAttribute ("FlowRateUnits", DataUnitsEnum.CubicMetresPerSec.ToString());
                     objPumpElement.SetAttribute ("ActiveHigh", objPump.ActiveHigh.ToString ());
 
                     objPumpElement.SetAttribute ("M1", objDigitalSensor.Application.m_usM1.ToString ());
@@ -281,6 +282,24 @@ namespace DalleRex.PrimeLogUI.Config
                     objApplicationElement.SetAttribute ("CoeffWallFric", ((VenturiChannel) objAnalogueSensor.Application).CoeffWallFric.ToString ());
                     objApplicationElement.SetAttribute ("MaxHead", ((VenturiChannel) objAnalogueSensor.Application).MaxHead.ToString ());
                     objApplicationElement.SetAttribute ("MinHead", ((VenturiChannel) objAnalogueSensor.Application).MinHead.ToString ());
+                }
+                else if (objAnalogueSensor.ApplicationInt == enAnaApp.enAnaApp_Stream_LookupTable)
+                {
+                    LookupTable objTable = (LookupTable) objAnalogueSensor.Application;
+                    XmlElement objApplicationElement = objLoggerConfigElement.AppendChild
+                        (XMLDocument.CreateElement ("LookupTable")) as XmlElement;
+
+                    objApplicationElement.SetAttribute ("Entries", objTable.Entries.ToString ());
+                    objApplicationElement.SetAttribute ("HeightUnits", objTable.HeightUnits.GetPrimeLogdataUnitIndex (LoggingFunctionEnum.enLogFuncStream).ToString ());
+                    objApplicationElement.SetAttribute ("FlowUnits", objTable.FlowUnits.GetPrimeLogdataUnitIndex (LoggingFunctionEnum.enLogFuncFlow).ToString ());
+                    for (int i = 0; i < objTable.Entries; i++)
+                    {
+                        XmlElement objEntryElement = objLoggerConfigElement.AppendChild
+                            (XMLDocument.CreateElement ("TableEntry")) as XmlElement;
+                        objEntryElement.SetAttribute ("Index", i.ToString ());
+                        objEntryElement.SetAttribute ("Height", objTable.Height [i].ToString ());
+                        objEntryElement.SetAttribute ("Flow", objTable.Flow [i].ToString ());
+                    }
                 }
                 else if (objAnalogueSensor.ApplicationInt == enAnaApp.enAnaApp_Stream_PolynomialFormula)
                 {
@@ -1069,6 +1088,15 @@ namespace DalleRex.PrimeLogUI.Config
                                         LoggingFunctionEnum.enLogFuncFlow,
                                         LoggerConfig.GetXMLAttributeInt (
                                         arNodes [0], "FlowUnits", ""));
+
+                                    // Each TableEntry fills its row of this table.
+                                    foreach (XmlNode objEntryNode in objLoggerConfigNode.GetElementsByTagName ("TableEntry"))
+                                    {
+                                        objLookupTable.Height [LoggerConfig.GetXMLAttributeInt (objEntryNode, "Index", "")] =
+                                            LoggerConfig.GetXMLAttributeFloat (objEntryNode, "Height", "");
+                                        objLookupTable.Flow [LoggerConfig.GetXMLAttributeInt (objEntryNode, "Index", "")] =
+                                            LoggerConfig.GetXMLAttributeFloat (objEntryNode, "Flow", "");
+                                    }
                                 }
                                 else
                                 {

@@ -190,9 +190,9 @@ namespace DalleRex.PrimeLogUI.Config {
                         // The attribute is parsed as enEventType and then cast to EventType,
                         // so both enums must keep matching values.
                         objNewEventConfig.EventType = (EventType)Enum.Parse(typeof(enEventType), LoggerConfig.GetXMLAttributeString(eventNodeList[i], "EventType", ""), true);
-                        // The raw legacy Output value is stored as the one-based OutputIndex,
-                        // which the loop below reduces to pick the event slot.
-                        objNewEventConfig.OutputIndex = LoggerConfig.GetXMLAttributeInt(eventNodeList[i], "Output", "");
+                        // The zero-based legacy Output is stored as the one-based OutputIndex,
+                        // which the loop below reduces to pick the same event slot.
+                        objNewEventConfig.OutputIndex = LoggerConfig.GetXMLAttributeInt(eventNodeList[i], "Output", "") + 1;
                         objNewEventConfig.HighThreshold = LoggerConfig.GetXMLAttributeFloat(eventNodeList[i], "HiThres", "");
                         objNewEventConfig.LowThreshold = LoggerConfig.GetXMLAttributeFloat(eventNodeList[i], "LoThres", "");
                         objNewEventConfig.Deadband = LoggerConfig.GetXMLAttributeFloat(eventNodeList[i], "Deadband", "");

@@ -321,8 +321,8 @@ namespace Valmebex.Logger.DeltaSeries.UI.ViewModels
         // restores what was there before.
         if (value)
         {
-          m_StartTimeBackup = (m_LoggingStartDate).AddTicks(m_LoggingStartTime.TimeOfDay.Ticks);
-          m_EndTimeBackup = (m_LoggingEndDate).AddTicks(m_LoggingEndTime.TimeOfDay.Ticks);
+          m_StartTimeBackup = (m_LoggingStartDate.Date).AddTicks(m_LoggingStartTime.TimeOfDay.Ticks);
+          m_EndTimeBackup = (m_LoggingEndDate.Date).AddTicks(m_LoggingEndTime.TimeOfDay.Ticks);
           hasBackupDates = true;
           // Each setter calls ValidateDates on its own, so a mismatch may be reported between
           // these steps until all four are set.
