@@ -622,7 +622,7 @@ namespace DalleRex.PrimeLogUI
 						m_Activity.SaveLog(objLogger.SiteName, objLogger.ThisPhoneNumber, "Reading Configuration Failed :" + eComms.ToString(), enActivityMessage.Error);
 					}
 
-					// The completed counter only moves when a site succeeds or reaches exactly
+					// Here the completed counter moves when a site succeeds or reaches exactly
 					// MaxRetries. This is the count that the loop in RunAutoDial waits on.
 					if (objAutoDialObject.Retries == PWAutoDial.MaxRetries || objAutoDialObject.Completed)
 					{
